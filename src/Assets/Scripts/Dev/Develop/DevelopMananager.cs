@@ -1,0 +1,19 @@
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Quavetro.Game.Base;
+
+namespace Quavetro.Game.Develop
+{
+    public class DevelopMananager
+    {
+        private void Initialize()
+        {
+            var obj = new GameObject("Develop", typeof(DevelopInitializer));
+            var devInitialize = obj.GetComponent<DevelopInitializer>();
+            devInitialize.AddPanel();
+            devInitialize.Kill();
+
+            SceneManager.LoadScene(Locations.GetName(Location.DEV));
+        }
+    }
+}

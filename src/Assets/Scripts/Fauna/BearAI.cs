@@ -1,0 +1,12 @@
+namespace Quavetro.Game.Fauna {
+    public class BearAI : CreatureAI {
+        public BearAI() {
+            mBehaviourStack.AddBehaviour(new AngerBehaviour());
+            mBehaviourStack.AddBehaviour(new OutgoingBehaviour());
+            mBehaviourStack.AddBehaviour(new ReturnBehaviour());
+            mBehaviourStack.AddBehaviour(new MoveBehaviour());
+            mBehaviourStack.AddBehaviour(new BaseBehaviour());
+            mBehaviourStack.AddBehaviour(new StunBehaviour());
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Quavetro.Game.Fauna {
+    public class BeggarAI : CreatureAI {
+        public BeggarAI() {
+            mBehaviourStack.AddBehaviour(new BaseBehaviour());
+        }
+    }
+}

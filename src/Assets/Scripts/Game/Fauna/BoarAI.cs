@@ -1,0 +1,18 @@
+using Quavetro.Game.Items;
+using Quavetro.Game.Actors;
+
+namespace Quavetro.Game.Fauna
+{
+    public class BoarAI : CreatureAI
+    {
+        public BoarAI()
+        {
+            mBehaviourStack.AddBehaviour(new AngerBehaviour());
+            mBehaviourStack.AddBehaviour(new OutgoingBehaviour());
+            mBehaviourStack.AddBehaviour(new ReturnBehaviour());
+            mBehaviourStack.AddBehaviour(new MoveBehaviour());
+            mBehaviourStack.AddBehaviour(new BaseBehaviour());
+            mBehaviourStack.AddBehaviour(new StunBehaviour());
+        }
+    }
+}

@@ -1,0 +1,19 @@
+using Quavetro.Game.Items;
+using Quavetro.Game.Actors;
+
+namespace Quavetro.Game.Fauna
+{
+    public class ChikenAI : CreatureAI
+    {
+        public ChikenAI()
+        {
+            mBehaviourStack.AddBehaviour(new HidingInBushBehaviour());
+            mBehaviourStack.AddBehaviour(new JitteryBehaviour());
+            mBehaviourStack.AddBehaviour(new OutgoingBehaviour());
+            mBehaviourStack.AddBehaviour(new ReturnBehaviour());
+            mBehaviourStack.AddBehaviour(new MoveBehaviour());
+            mBehaviourStack.AddBehaviour(new BaseBehaviour());
+            mBehaviourStack.AddBehaviour(new StunBehaviour());
+        }
+    }
+}

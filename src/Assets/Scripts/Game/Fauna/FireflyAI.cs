@@ -1,0 +1,16 @@
+using Quavetro.Game.Items;
+using Quavetro.Game.Actors;
+
+namespace Quavetro.Game.Fauna
+{
+    public class FireflyAI : CreatureAI
+    {
+        public FireflyAI()
+        {
+            mBehaviourStack.AddBehaviour(new ReturnBehaviour());
+            mBehaviourStack.AddBehaviour(new MoveBehaviour());
+            mBehaviourStack.AddBehaviour(new BaseBehaviour());
+            mBehaviourStack.AddBehaviour(new StunBehaviour());
+        }
+    }
+}

@@ -1,0 +1,17 @@
+using Quavetro.Game.Items;
+using Quavetro.Game.Actors;
+
+namespace Quavetro.Game.Fauna
+{
+    public class FrogAI : CreatureAI
+    {
+        public FrogAI()
+        {
+            mBehaviourStack.AddBehaviour(new OutgoingBehaviour());
+            mBehaviourStack.AddBehaviour(new ReturnBehaviour());
+            mBehaviourStack.AddBehaviour(new MoveBehaviour());
+            mBehaviourStack.AddBehaviour(new BaseBehaviour());
+            mBehaviourStack.AddBehaviour(new StunBehaviour());
+        }
+    }
+}

@@ -1,0 +1,18 @@
+using Quavetro.Game.Items;
+
+namespace Quavetro.Game.Fauna
+{
+    public class SimpleSkeletonAI : CreatureAI
+    {
+        public SimpleSkeletonAI()
+        {
+            mBehaviourStack.AddBehaviour(new DungeonBehaviour());
+            mBehaviourStack.AddBehaviour(new AggressiveBehaviour());
+            mBehaviourStack.AddBehaviour(new KillerBehaviour());
+            mBehaviourStack.AddBehaviour(new ReturnBehaviour());
+            mBehaviourStack.AddBehaviour(new MoveBehaviour());
+            mBehaviourStack.AddBehaviour(new BaseBehaviour());
+            mBehaviourStack.AddBehaviour(new StunBehaviour());
+        }
+    }
+}

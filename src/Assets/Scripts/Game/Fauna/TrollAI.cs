@@ -1,0 +1,15 @@
+namespace Quavetro.Game.Fauna
+{
+    public class TrollAI : CreatureAI
+    {
+        public TrollAI()
+        {
+            mBehaviourStack.AddBehaviour(new DungeonBehaviour());
+            mBehaviourStack.AddBehaviour(new AngerBehaviour());
+            mBehaviourStack.AddBehaviour(new CautiousBehaviour());
+            mBehaviourStack.AddBehaviour(new MoveBehaviour());
+            mBehaviourStack.AddBehaviour(new BaseBehaviour());
+            mBehaviourStack.AddBehaviour(new StunBehaviour());
+        }
+    }
+}

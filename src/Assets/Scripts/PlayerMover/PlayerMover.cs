@@ -1,0 +1,8 @@
+using Quavetro.Game.Actors;
+
+namespace Quavetro.Game.Players
+{
+    public class PlayerMover: ActorMover
+    {
+    }
+}

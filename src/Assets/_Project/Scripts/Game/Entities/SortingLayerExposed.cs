@@ -1,0 +1,13 @@
+using UnityEngine;
+using UnityEngine.UI;
+using UnityEngine.EventSystems;
+using Engine.Helpers;
+using Quavetro.Game.Base;
+using Engine.Input;
+using Quavetro.Game;
+using Quavetro.Game.Configs;
+using Quavetro.Game.Items;
+
+public class SortingLayerExposed : MonoBehaviour
+{
+}

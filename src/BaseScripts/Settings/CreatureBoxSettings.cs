@@ -1,0 +1,10 @@
+namespace Quavetro.Game.Settings
+{
+  public class CreatureBoxSettings : BaseItemSettings<CreatureBox>
+  {
+    public CreatureBoxSettings()
+    {
+      FileName = "CreatureSettings.txt";
+    }
+  }
+}

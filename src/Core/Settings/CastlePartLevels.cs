@@ -1,0 +1,9 @@
+namespace Quavetro.Game.Settings
+{
+	public class CastlePartLevels : EntityLevels<CastlePartLevel>
+	{
+		public CastlePartLevels() : base()
+		{
+		}
+	}
+}

@@ -1,0 +1,47 @@
+namespace Quavetro.Game.UI.Forms
+{
+    using Assets.Quavetro.Game.Engine.Scripts;
+    using Engine.Attributes;
+    using Engine.UI;
+    using Items.Builds;
+    using Object;
+    using UnityEngine;
+
+    public class WorkshopForm : BaseBuildForm
+    {
+        #region Constants
+
+        public const string PrefabName = "Workshop";
+        
+        #endregion
+
+        [SerializeField]
+        [FieldName("Description Label")]
+        private TextLabel mDescriptionLabel;
+
+        #region Properties
+       
+
+        public string DescriptionId
+        {
+            get
+            {
+                return mDescriptionLabel != null ? mDescriptionLabel.TextId : string.Empty;
+            }
+            set
+            {
+                if (mDescriptionLabel != null)
+                {
+                    mDescriptionLabel.TextId = value;
+                }
+            }
+        }
+
+        #endregion
+
+        protected override void OnActivate()
+        {
+            base.OnActivate();
+        }
+    }
+}

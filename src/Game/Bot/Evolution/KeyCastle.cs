@@ -1,0 +1,21 @@
+using System;
+using Engine.Common;
+using Engine.Storage;
+using Quavetro.Game.Actors;
+using Quavetro.Game.Buildings;
+using Quavetro.Utils;
+using Quavetro.UI;
+using Quavetro.UI.Bot;
+using UnityEngine;
+
+namespace Quavetro.Game.Bot.Evolution
+{
+    public class KeyCastle : Key
+    {
+        public KeyCastle() {}
+		
+		public override Key.Type GetKeyType() {
+			return Key.Type.Castle;
+		}
+    }
+}

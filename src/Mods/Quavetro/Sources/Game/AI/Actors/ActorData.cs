@@ -1,0 +1,18 @@
+using Quavetro.Game;
+using Quavetro.Game.Base;
+using Quavetro.Game.Calc;
+using Quavetro.Game.Inventory;
+using Quavetro.Game.Quiz;
+using Quavetro.Game.Res;
+using Quavetro.Game.Settings;
+
+namespace Quavetro.Game.Actors
+{
+	public class ActorData
+	{
+		public ActorDataType			Type;
+		public ActorClass				ActorClass;
+		public string					Name = string.Empty;
+		public Land						Land = Land.Unknown;
+	}
+}

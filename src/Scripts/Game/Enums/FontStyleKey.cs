@@ -1,0 +1,5 @@
+public enum StyleKeyType
+{
+    Normal = 0,
+    Long
+}

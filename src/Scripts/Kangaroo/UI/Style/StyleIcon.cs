@@ -1,0 +1,8 @@
+using UnityEngine;
+
+[CreateAssetMenu(fileName = "StyleIcon", menuName = "Components/Styles/Icon")]
+public class StyleIcon: ScriptableObject
+{
+    public Sprite iconSprite;
+    public string iconLabel;
+}

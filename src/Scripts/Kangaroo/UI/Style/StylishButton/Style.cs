@@ -1,0 +1,7 @@
+using UnityEngine;
+
+[System.Serializable]
+public abstract class Style : ScriptableObject
+{
+    public abstract void Setup(object obj);
+}

@@ -1,0 +1,12 @@
+namespace Quavetro.Game.Actors
+{
+    public enum ActorClass
+    {
+        Undefined = -1,
+        Warrior = 0,
+        Valkyrie,
+        Berserk,
+        Shaman,
+        Count,
+    }
+}

@@ -1,0 +1,9 @@
+namespace Quavetro.Game.Actors
+{
+    public enum ActorDataType
+    {
+        Player,
+        Bot,
+        Multiplayer,
+    }
+}

@@ -1,0 +1,8 @@
+namespace Quavetro.Game.Actors
+{
+    public enum ActorType
+    {
+        Player,
+        Bot
+    }
+}

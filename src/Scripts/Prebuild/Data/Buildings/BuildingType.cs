@@ -1,0 +1,61 @@
+namespace Quavetro.Game.Buildings
+{
+    public enum WorkshopType
+    {
+        Alchemy,
+        Joinery,
+        Kitchen,
+        Smithy
+    }
+
+    public enum BuildingType
+    {
+        None = -1,
+        GreenHouse,
+        ChickenCoop,
+        SheepFold
+    }
+
+    public enum CastlePartMaterial
+    {
+        None = -1,
+        Wood,
+        Clay,
+        Stone,
+        Count,
+    }
+
+    public enum CastlePartPlace
+    {
+        Unknown = -1,
+        Citadel = 0,
+        LeftWall,
+        RightWall,
+        LeftTower,
+        RightTower,
+        Count,
+    }
+
+    public enum CastlePartType : sbyte
+    {
+        Unknown = -1,
+        Citadel = 0,
+        Wall,
+        Tower,
+        Count,
+    }
+
+    public enum BuildingSide
+    {
+        Left = 0,
+        Right,
+        Count
+    }
+
+    public enum BuildingSlot
+    {
+        Source = 0,
+        Product,
+        Count
+    }
+}

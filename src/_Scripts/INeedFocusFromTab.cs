@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public interface INeedFocusFromTab
+{
+	void SetFocusFromTab(GameObject focus);
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public enum PlatformType
+{
+	Auto,
+	PC,
+	PS,
+	XBOX
+}
