@@ -4,7 +4,6 @@ using Steamworks;
 
 using UnityEngine;
 
-using Engine.Runtime;
 
 using Quavetro.Game.Utils;
 using System.Security.Cryptography;

@@ -2,7 +2,6 @@ using DG.Tweening;
 using Quavetro.Game.Actors;
 using Quavetro.Game.UI.Components;
 using Engine.Attributes;
-using Engine.Bus;
 using Engine.Common;
 using Engine.Components;
 using Engine.UI;

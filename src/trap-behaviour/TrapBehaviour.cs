@@ -7,7 +7,7 @@ using Quavetro.Game.Utils;
 using Engine;
 using Engine.Attributes;
 using Engine.Components.Extenstions;
-using Kernel;
+using static Quavetro.Game.Kernel;
 using System.Collections;
 using UnityEngine;
 

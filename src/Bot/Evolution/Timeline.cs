@@ -4,7 +4,6 @@ using System.Collections;
 using System.Collections.Generic;
 
 using Engine.Storage;
-using Engine.Storage.Texts;
 
 using UnityEngine;
 

@@ -1,6 +1,7 @@
 using System.IO;
 using Quavetro.Game.Settings;
 using UnityEngine;
+using Quavetro.Game.GameEditor;
 
 namespace Quavetro.Game.Utils
 {

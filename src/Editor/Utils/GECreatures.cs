@@ -4,7 +4,6 @@ using System;
 using System.Linq;
 
 using Quavetro.Game.Actors;
-using Quavetro.Game.Common;
 
 using Quavetro.Game.Items;
 
@@ -15,9 +14,9 @@ using Engine.Storage;
 
 using Engine.Storage.Collections;
 
-using UnityEditor;
 using UnityEngine;
 using List = System.Collections.Generic.List<int>;
+using Quavetro.Game.GameEditor;
 
 namespace Quavetro.Game.Utils
 {

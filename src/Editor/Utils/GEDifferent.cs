@@ -1,4 +1,5 @@
 using UnityEngine;
+using Quavetro.Game.GameEditor;
 
 namespace Quavetro.Game.Utils
 {

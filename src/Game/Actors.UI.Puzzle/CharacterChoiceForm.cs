@@ -3,7 +3,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using Engine;
 using Engine.Attributes;
-using Engine.Common.TagProccessor;
 using Engine.UI;
 using Engine.UI.Forms;
 using Quavetro.Data;

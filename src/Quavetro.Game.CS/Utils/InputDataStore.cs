@@ -10,9 +10,7 @@ using Rewired;
 using Rewired.Data;
 using Rewired.ComponentControls;
 
-using Engine.Runtime;
 using Engine.Utility;
-using Engine.Utility.XmlSerializer;
 using Engine.IO;
 
 

@@ -1,7 +1,6 @@
 using UnityEngine;
 using Quavetro.Entities;
 using Quavetro.Game.Base;
-using Quavetro.Game.Services;
 using Quavetro.Game.Buildings;
 using Engine;
 

@@ -10,7 +10,6 @@ using Engine.Storage;
 using Engine.Common;
 using Quavetro.Game.Session;
 using Quavetro.Game.Utils;
-using Quavetro.Game.Utils.Pool;
 using Quavetro.Game.Actors;
 using Quavetro.Game.Settings;
 

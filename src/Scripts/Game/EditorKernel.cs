@@ -6,7 +6,6 @@ using Engine.Storage.Collections;
 using Engine.Collections;
 using Engine.Localization;
 using Engine.Graphics;
-using Quavetro.Game.ObjectCommands;
 using Engine.Common;
 
 using Autofac;

@@ -1,7 +1,6 @@
 using Quavetro.Game.Base;
 using Quavetro.Game.Effects;
 using Quavetro.Game.Entities;
-using Quavetro.Game.Localization;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;

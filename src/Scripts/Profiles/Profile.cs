@@ -4,7 +4,6 @@ using System.IO;
 using Quavetro.Game.Actors;
 using Quavetro.Game.Base;
 using Engine.Storage;
-using Engine.Tools.Extenstions;
 
 namespace Quavetro.Game.Profiles
 {

@@ -5,9 +5,7 @@ using Engine.Geom2d;
 using Quavetro.Game.Base;
 using Quavetro.Game.Utils;
 using Quavetro.Game.Actors;
-using Quavetro.Game.Knights;
 using Quavetro.Game.Players;
-using Quavetro.Game.Pathfinding;
 
 namespace Quavetro.Game.Entities
 {

@@ -2,7 +2,6 @@ using UnityEngine;
 using Quavetro.Game.Base;
 using Quavetro.Game.Utils;
 using Quavetro.Game.Players;
-using Quavetro.Game.Pathfinding;
 
 namespace Quavetro.Game.Entities
 {
@@ -35,7 +34,7 @@ namespace Quavetro.Game.Entities
                     land = player.HomeLand;
                 }
 
-                location = Lands.GetWorkshop(land);
+                location = Base.Lands.GetWorkshop(land);
 
                 player.Behaviour.StopController();
                 player.StartAnchor = Player.LocationAnchor.Portal;

@@ -3,7 +3,6 @@ using Engine.Attributes;
 using Quavetro.Game.Base;
 using Quavetro.Game.Utils;
 using Quavetro.Game.Players;
-using Quavetro.Game.Pathfinding;
 using Quavetro.Game.Entities;
 
 namespace Quavetro.Game.Base

@@ -14,12 +14,10 @@ using Quavetro.Game.Base;
 using Quavetro.Game.Lands;
 using Quavetro.Game.Actors;
 using Quavetro.Game.Stories;
-using Quavetro.Game.Surrogates;
 using Quavetro.Game.Scenes;
 using Quavetro.Game.Bot;
 using Quavetro.Game.Bot.SimpleAi;
 
-using Quavetro.Game.Users;
 using Quavetro.Game.Packs;
 using Quavetro.Game.Storages;
 using Quavetro.Game.Inventories;

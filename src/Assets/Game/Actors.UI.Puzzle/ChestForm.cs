@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using Engine;
 using Engine.Attributes;
-using Engine.Common.TagProccessor;
 using Engine.Localization;
 using Engine.UI;
 using Engine.UI.Forms;
@@ -11,7 +10,6 @@ using Quavetro.Game.UI;
 using Quavetro.Game.Storages;
 using Quavetro.Game.Packs;
 using Quavetro.Game.Session;
-using Quavetro.Game.Sounds;
 using Quavetro.Game.Utils;
 using Quavetro.Game.UI.Utils;
 

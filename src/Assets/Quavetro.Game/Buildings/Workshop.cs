@@ -1,9 +1,7 @@
 using Engine;
 using Engine.Attributes;
 using Engine.Common;
-using Engine.Data;
 using Engine.Graphics;
-using Engine.Serialization;
 using Quavetro.Game.Base;
 using Quavetro.Game.Settings;
 using Quavetro.Game.Utils;

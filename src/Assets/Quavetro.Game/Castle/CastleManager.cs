@@ -8,8 +8,6 @@ using Quavetro.Game.Players;
 using Quavetro.Game.Rpgs;
 using Quavetro.Game.Settings;
 using Quavetro.Game.Utils;
-using Quavetro.Game.World;
-using Quavetro.UI.Forms;
 using UnityEngine;
 
 namespace Quavetro.Game.Buildings
@@ -19,6 +17,7 @@ namespace Quavetro.Game.Buildings
         public const int MaxState = 100;
         private int mLevel;
         private Castle mParent;
+        public UnityEngine.Vector2 Position;
 
         private Quavetro.Game.Settings.CastlePart mData;
         private Quavetro.Game.Settings.CastlePartLevel mLevelData;

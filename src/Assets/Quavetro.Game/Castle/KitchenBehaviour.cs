@@ -1,7 +1,6 @@
 using Quavetro.Game.Base;
 using Quavetro.Game.Players;
 using Quavetro.Game.Utils;
-using Quavetro.UI.Forms;
 using UnityEngine;
 
 namespace Quavetro.Game.Buildings

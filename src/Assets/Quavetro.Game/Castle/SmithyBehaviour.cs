@@ -1,7 +1,6 @@
 using UnityEngine;
 using Quavetro.Game.Base;
 using Quavetro.Game.Utils;
-using Quavetro.UI.Forms;
 
 namespace Quavetro.Game.Buildings
 {

@@ -4,7 +4,6 @@ using Engine;
 using Engine.Attributes;
 using Engine.Components;
 using Engine.Components.Extenstions;
-using Engine.Data;
 using Engine.UI;
 using Engine.Utility;
 using Quavetro.Game.Audio;

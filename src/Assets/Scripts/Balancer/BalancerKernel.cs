@@ -13,7 +13,6 @@ using Quavetro.Game.Effects;
 using Quavetro.Game.Entities;
 using Quavetro.Game.Fauna;
 using Quavetro.Game.FlyingTexts;
-using Quavetro.Game.Game.Battle;
 using Quavetro.Game.GameKit;
 using Quavetro.Game.Input;
 using Quavetro.Game.Inventories;
@@ -450,7 +449,7 @@ namespace Quavetro.Game.Balancer
 
             var actorClass = (ActorClass)allVal.GetValue(index);
 
-            currentBot = (BotPlayer)this.actorManager.CreateActor("bot1", ActorType.Bot, Lands.Get(0), actorClass);
+            currentBot = (BotPlayer)this.actorManager.CreateActor("bot1", ActorType.Bot, Base.Lands.Get(0), actorClass);
 
             foreach (var pair in model.ActorLevel) {
                 for (var i = 0; i < pair.Value; i ++)

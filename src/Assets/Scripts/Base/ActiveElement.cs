@@ -1,10 +1,8 @@
 using UnityEngine;
 
-using Engine.Behaviours;
 using Engine.Components;
 using Engine.Utils;
 
-using Quavetro.Game.Database;
 using Quavetro.Game.Utils;
 
 namespace Quavetro.Game.Base

@@ -3,29 +3,19 @@ using DG.Tweening;
 using Spine.Unity;
 using UniRx;
 
-using Engine.DependencyInjection;
-using Engine.Entities;
-using Engine.Forms;
 using Engine.Audio;
 using Engine.UI;
 using Engine.UI.Forms;
-using Engine.Patterns;
 using Engine.Input;
 using Engine.Attributes;
 using Engine.Utils;
-using Engine.Behaviours;
 using Engine.Carrier;
 using Engine.Components;
 using Engine.Geom2d;
 
-using Quavetro.Game.Database;
 using Quavetro.Game.Entities;
 using Quavetro.Game.Session;
 using Quavetro.Game.Actors;
-using Quavetro.Game.Actors.Components;
-using Quavetro.Game.Actors.Behaviours;
-using Quavetro.Game.Actors.Players;
-using Quavetro.Game.Database.HeroesCaravan;
 using Quavetro.Game.Base;
 using Quavetro.Game.UI.Forms;
 
@@ -52,7 +42,7 @@ namespace Quavetro.Game.Utils
 		
 		public void Update(float theDelta)
 		{
-			Vector2i mousePosition = (Vector2i)Input.mousePosition;
+			Vector2i mousePosition = (Vector2i)UnityEngine.Input.mousePosition;
 			if (mInput.GetAnyButtonDown() || mousePosition != mMousePosition)
 			{//player doing something, reset autopause
 				mAutoPauseTime = 0;

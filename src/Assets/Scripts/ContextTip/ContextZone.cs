@@ -1,6 +1,5 @@
 using Quavetro.Game.Develop;
 using Engine.Components;
-using Engine.Scripting;
 using Rewired;
 using System;
 using TMPro;

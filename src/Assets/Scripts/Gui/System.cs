@@ -3,11 +3,9 @@ using System;
 using UnityEngine;
 
 using Engine.Components;
-using Engine.DependencyInjection;
 using Engine.Audio;
 using Engine.UI;
 using Engine.UI.Forms;
-using Engine.Patterns;
 using Engine.Attributes;
 using Engine.Carrier;
 
@@ -17,7 +15,6 @@ using Quavetro.Game.UI;
 using Quavetro.Game.UI.Forms;
 using Quavetro.Game.Session;
 using Quavetro.Game.Scenes;
-using Quavetro.Game.Database;
 using Quavetro.Game.Actors;
 using Quavetro.Game.Base;
 

@@ -3,7 +3,6 @@ using System;
 using UnityEngine;
 
 using Quavetro.Game.Base;
-using Quavetro.Game.Database;
 
 namespace Quavetro.Game
 {

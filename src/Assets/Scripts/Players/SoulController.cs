@@ -1,10 +1,7 @@
 using Quavetro.Game.Actors;
 using Quavetro.Game.Entities;
 using Engine;
-using Engine.Tools;
-using Engine.Tools.Extenstions;
 using Engine.Tools.Input;
-using Engine.Tools.TimerTasks;
 using Spine;
 using UnityEngine;
 
@@ -84,7 +81,7 @@ namespace Quavetro.Game.Players
                         if (Kernel.InputModule.GetButton(GameInput.TargetMove) && mSceneCamera != null && !mSceneCamera.IsPointerOverUiObject())
                         {
                             Camera mainCamera = mSceneCamera.GetComponent<Camera>();
-                            Vector3 cursorPos = mainCamera.ScreenToWorldPoint(Input.mousePosition);
+                            Vector3 cursorPos = mainCamera.ScreenToWorldPoint(UnityEngine.Input.mousePosition);
                             if (Mathf.Abs(transform.position.x - cursorPos.x) > 0.5f)
                             {
                                 if (transform.position.x > cursorPos.x)

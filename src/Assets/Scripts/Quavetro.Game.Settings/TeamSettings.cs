@@ -3,7 +3,6 @@ using System.IO;
 using Engine.Storage;
 using Engine.Storage.Collections;
 
-using Quavetro.Game.Data;
 using Quavetro.Game.Items;
 
 namespace Quavetro.Game.Settings

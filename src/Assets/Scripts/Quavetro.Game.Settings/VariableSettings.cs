@@ -7,7 +7,6 @@ using Engine.Storage.Collections;
 using Engine.Localization;
 
 using Quavetro.Game.Utils;
-using Quavetro.Game.Data;
 
 namespace Quavetro.Game.Settings
 {

@@ -3,7 +3,6 @@ using Engine.Storage.Collections;
 
 using Engine.Common;
 
-using Quavetro.Game.Fight;
 using Quavetro.Game.Items;
 using Quavetro.Game.Utils;
 

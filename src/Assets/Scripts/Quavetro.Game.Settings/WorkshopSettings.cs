@@ -4,7 +4,6 @@ using Engine.Common;
 using Engine.Storage;
 using Engine.Storage.Collections;
 
-using Quavetro.Game.Data;
 using Quavetro.Game.Utils;
 
 namespace Quavetro.Game.Settings

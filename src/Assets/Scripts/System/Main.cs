@@ -2,7 +2,6 @@ using UnityEngine;
 
 using Engine;
 using Engine.Components;
-using Engine.DependencyInjection;
 
 using Quavetro.Game.Entities;
 

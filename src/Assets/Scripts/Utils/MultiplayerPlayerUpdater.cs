@@ -7,7 +7,6 @@ using Quavetro.Battle.Interfaces;
 using Quavetro.Controllers;
 using Quavetro.PlayerView;
 using Quavetro.Quests;
-using Quavetro.UI;
 using Quavetro.UI.MultiplayerMenu;
 using Quavetro.Utils;
 using Quavetro.WorldMap;

@@ -9,6 +9,7 @@ using Quavetro.Game.Settings;
 using Quavetro.Game.Session;
 using Quavetro.Game.Packs;
 using Quavetro.Game.Storages;
+using Engine;
 
 namespace Quavetro.Game.UI
 {

@@ -2,7 +2,7 @@ using TMPro;
 using UnityEngine;
 using Rewired;
 
-using Quavetro.Game.Kernel;
+using static Quavetro.Game.Kernel;
 
 public class ComponentLabelHelp : MonoBehaviour {
     [ActionIdProperty(typeof(RewiredActions))]

@@ -1,5 +1,4 @@
 using Engine.Common;
-using Engine.Debugging;
 using Engine.Storage.Collections;
 using Quavetro.Game.Players;
 using Quavetro.Game.Stories;

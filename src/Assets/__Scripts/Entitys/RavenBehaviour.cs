@@ -15,6 +15,7 @@ namespace Quavetro.Game.Entities
 {
 public class RavenBehaviour : InteractiveElement
 {
+    private Vector2 flyOffset;
    
     public enum State
     {

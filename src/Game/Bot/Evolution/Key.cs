@@ -3,7 +3,6 @@ using Engine.Common;
 using Engine.Storage;
 using UnityEngine;
 using Quavetro.Game.Actors;
-using Quavetro.Game.Heroes;
 using Quavetro.Game.Buildings;
 
 namespace Quavetro.Game.Bot.Evolution

@@ -4,8 +4,6 @@ using Engine.Storage;
 using Quavetro.Game.Actors;
 using Quavetro.Game.Buildings;
 using Quavetro.Utils;
-using Quavetro.UI;
-using Quavetro.UI.Bot;
 using UnityEngine;
 
 namespace Quavetro.Game.Bot.Evolution

@@ -6,8 +6,6 @@ using System.IO;
 using UnityEngine;
 using Quavetro.Game.Items;
 using Quavetro.Utils;
-using Quavetro.UI;
-using Quavetro.UI.Bot;
 
 namespace Quavetro.Game.Bot.Evolution
 {

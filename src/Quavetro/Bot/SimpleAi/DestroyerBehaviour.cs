@@ -104,7 +104,7 @@ namespace Quavetro.Game.Bot.SimpleAi
 								{
 										if (ai.Target != null) {
 												Castle castle = ai.Target.Entity as Castle;
-												if (!(castle != null) || !(ai.Bot != null) || !(ai.Bot.Location != Lands.GetGround (castle.Land))) {
+												if (!(castle != null) || !(ai.Bot != null) || !(ai.Bot.Location != Base.Lands.GetGround (castle.Land))) {
 													ai.Bot.Hit (ai.Target.Entity);
 												} else {
 														ai.Target = null;

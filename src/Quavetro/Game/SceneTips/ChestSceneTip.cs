@@ -1,5 +1,4 @@
-using Quavetro.Engine;
-using Quavetro.Engine.Attributes;
+using Engine.Attributes;
 using Quavetro.Game.Chests;
 using UnityEngine;
 

@@ -1,14 +1,9 @@
-using Quavetro.Engine;
 using Quavetro.Game.Chests;
 using Quavetro.Game.Entities;
 using Quavetro.Game.Fauna;
-using Quavetro.Game.Houses;
-using Quavetro.Game.Installations;
-using Quavetro.Game.Mining;
 using Quavetro.Game.Players;
 using Quavetro.Game.Session;
 using Quavetro.Game.Teams;
-using Quavetro.Game.Teleports;
 using UnityEngine;
 
 namespace Quavetro.Game.SceneTips

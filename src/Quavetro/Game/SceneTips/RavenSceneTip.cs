@@ -1,14 +1,8 @@
-using Quavetro.Engine;
-using Quavetro.Engine.Attributes;
+using Engine.Attributes;
 using Quavetro.Game.Chests;
 using Quavetro.Game.Entities;
-using Quavetro.Game.Houses;
-using Quavetro.Game.Installations;
-using Quavetro.Game.Mining;
 using Quavetro.Game.Players;
-using Quavetro.Game.Routes;
 using Quavetro.Game.Session;
-using Quavetro.Game.Splines;
 using UnityEngine;
 
 namespace Quavetro.Game.SceneTips

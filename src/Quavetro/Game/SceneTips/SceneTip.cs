@@ -1,12 +1,5 @@
-using Quavetro.Engine;
-using Quavetro.Engine.Attributes;
-using Quavetro.Engine.GameSpace;
-using Quavetro.Game.Clans;
-using Quavetro.Game.Localization;
-using Quavetro.Game.Messaging;
+using Engine.Attributes;
 using Quavetro.Game.Players;
-using Quavetro.Game.Server;
-using Quavetro.Game.Tutorial;
 using UnityEngine;
 
 namespace Quavetro.Game.SceneTips

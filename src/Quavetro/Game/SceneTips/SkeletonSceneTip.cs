@@ -1,18 +1,10 @@
 using Autofac;
-using Quavetro.Engine;
-using Quavetro.Engine.Attributes;
-using Quavetro.Engine.GameSpace;
+using Engine.Attributes;
 using Quavetro.Game.Chests;
 using Quavetro.Game.Entities;
 using Quavetro.Game.Fauna;
-using Quavetro.Game.Handlings;
-using Quavetro.Game.Houses;
-using Quavetro.Game.Installations;
-using Quavetro.Game.Mining;
 using Quavetro.Game.Players;
-using Quavetro.Game.Routes;
 using Quavetro.Game.Session;
-using Quavetro.Game.Splines;
 using UnityEngine;
 
 namespace Quavetro.Game.SceneTips

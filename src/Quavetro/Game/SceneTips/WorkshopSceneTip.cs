@@ -1,15 +1,10 @@
-using Quavetro.Engine;
-using Quavetro.Engine.Attributes;
+using Engine.Attributes;
 using Quavetro.Game.Buildings;
 using Quavetro.Game.Chests;
 using Quavetro.Game.Entities;
-using Quavetro.Game.Houses;
-using Quavetro.Game.Installations;
-using Quavetro.Game.Mining;
 using Quavetro.Game.Players;
 using Quavetro.Game.Storage;
 using Quavetro.Game.Session;
-using Quavetro.Game.Workshops;
 using UnityEngine;
 
 namespace Quavetro.Game.SceneTips

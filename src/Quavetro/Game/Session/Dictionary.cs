@@ -1,6 +1,5 @@
-using Quavetro.Engine;
-using Quavetro.Engine.Common;
-using Quavetro.Engine.Storage;
+using Engine.Common;
+using Engine.Storage;
 using System;
 using System.Collections;
 using System.Collections.Generic;

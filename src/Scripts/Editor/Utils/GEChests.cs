@@ -1,6 +1,5 @@
 using Quavetro.Game.Items;
 
-using UnityEditor;
 using UnityEngine;
 
 namespace Quavetro.Game.Utils

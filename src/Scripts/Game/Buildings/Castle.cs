@@ -8,7 +8,6 @@ using Quavetro.Game.Utils;
 using Quavetro.Game.Actors;
 using Quavetro.Game.Rpgs;
 using Quavetro.Game.Items;
-using Quavetro.Geometry;
 using Quavetro.Game.Fauna;
 
 namespace Quavetro.Game.Buildings
@@ -1151,7 +1150,7 @@ namespace Quavetro.Game.Buildings
 		{
 			if (StorageId == ushort.MaxValue) CreateStorage();
 
-			if (mParent == null || GameSession.Actors.IsAnyHumanPlayersOnLocation(Lands.GetGround(Parent.Land))) return;
+			if (mParent == null || GameSession.Actors.IsAnyHumanPlayersOnLocation(Base.Lands.GetGround(Parent.Land))) return;
 
 			if (GameSession.IsMultiplayer == true && GameSession.Multiplayer.IsServer() == false) return;
 
@@ -1205,7 +1204,7 @@ namespace Quavetro.Game.Buildings
 
 			float minX = partPosition.x - weapon.Range / 100.0f;
 			float maxX = partPosition.x + weapon.Range / 100.0f;
-			Location location = Lands.GetGround(Parent.Land);
+			Location location = Base.Lands.GetGround(Parent.Land);
 
 			foreach (Quavetro.Game.Bot.BotPlayer bot in GameSession.Actors.Bots)
 			{

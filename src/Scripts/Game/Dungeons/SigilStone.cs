@@ -36,7 +36,7 @@ namespace Quavetro.Game.Dungeons
 
         private void Awake()
         {
-            trigger.InitSubRenderers(spriteRenderer.GetComponent<Renderer>());
+            trigger.InitSubRenderers(new[] { spriteRenderer.GetComponent<Renderer>() });
         }
 
         public void Set(string ID, int x, int y)
@@ -97,7 +97,7 @@ namespace Quavetro.Game.Dungeons
             else
             {
                 Destroy(gameObject);
-                Quavetro.Kernel.Multiplayers.GetSigil(x, y, ID);
+                Kernel.Multiplayers.GetSigil(x, y, ID);
             }
         }
     }

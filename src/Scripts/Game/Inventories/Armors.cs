@@ -7,8 +7,6 @@ using Quavetro.Game.Storages;
 using Quavetro.Game.Packs;
 using Quavetro.Game.Settings;
 using Engine.Common;
-using Engine.Voting;
-using Engine.Serialization;
 using UnityEngine;
 
 namespace Quavetro.Game.Inventories
@@ -19,10 +17,13 @@ namespace Quavetro.Game.Inventories
         public delegate void ArmorSetEventHandler(Armors theArmors, ArmorSet theArmorSet);
         public delegate void DurabilityEventHandler(Armors theArmors, Cell theCell, int thePrevDurability);
 		
+		private const int ArmorSlotsCount = 8;
+		private const int ArmorShieldSlot = 7;
+
 		private Inventory mParent;
 		private Storage mStorage;
-		private readonly Armor[] mArmors = new Armor[Inventory.StorageSizes.ArmorSlotsCount];
-		private readonly int[] mDurabilities = new int[Inventory.StorageSizes.ArmorSlotsCount];
+		private readonly Armor[] mArmors = new Armor[ArmorSlotsCount];
+		private readonly int[] mDurabilities = new int[ArmorSlotsCount];
 		private ArmorSet mArmorSet;
 		private ArmorEventHandler mAddArmorEvent;
 		private ArmorEventHandler mRemoveArmorEvent;
@@ -136,7 +137,7 @@ namespace Quavetro.Game.Inventories
 		    if(Storage != null)
             {
                 for(int i = 0;
-                    i <= Inventory.StorageSizes.ArmorShieldSlot; ++i)
+                    i <= ArmorShieldSlot; ++i)
                         mStorage[i].Capacity = 1;
             }
 		}
@@ -251,9 +252,9 @@ namespace Quavetro.Game.Inventories
 		public bool CheckRestoreDurability(int percent)
 		{
 		    bool hasArmor = false;
-            for(int aSlot = 0; aSlot < Inventory.StorageSizes.ArmorSlotsCount; ++aSlot)
+            for(int aSlot = 0; aSlot < ArmorSlotsCount; ++aSlot)
             {
-                if(aSlot == Inventory.StorageSizes.ArmorShieldSlot)
+                if(aSlot == ArmorShieldSlot)
                     continue;
                 
                 Pack pack = GetPack(aSlot);
@@ -269,7 +270,7 @@ namespace Quavetro.Game.Inventories
 		
 		public bool CheckRestoreShieldDurability(int percent)
 		{
-		    Pack pack = GetPack(Inventory.StorageSizes.ArmorShieldSlot);
+		    Pack pack = GetPack(ArmorShieldSlot);
 		    if(pack != null)
             {
                 pack.CheckRestoreDurability(percent);
@@ -298,7 +299,7 @@ namespace Quavetro.Game.Inventories
 		
 		public bool ProvideShield()
 		{
-			Cell aShieldCell = this.Storage.GetCell(Inventory.StorageSizes.ArmorShieldSlot);
+			Cell aShieldCell = this.Storage.GetCell(ArmorShieldSlot);
 			if(aShieldCell == null)
 				return false;
 			

@@ -1,5 +1,4 @@
 using Engine.Components.Extenstions;
-using Quavetro.Common;
 using Quavetro.Game.Actors;
 using Quavetro.Game.Base;
 using Quavetro.Game.Rpgs;

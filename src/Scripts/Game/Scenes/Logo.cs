@@ -145,7 +145,7 @@ namespace Quavetro.Game.Scenes
 			
 			else if (state == 2)
 			{
-				if (!movie.isPlaying || Input.anyKey)
+				if (!movie.isPlaying || UnityEngine.Input.anyKey)
 				{
 					LoadNextScene(Location.MainMenu);
 				}

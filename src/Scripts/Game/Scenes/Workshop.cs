@@ -1,7 +1,6 @@
 using System.Collections;
 using Quavetro.Game.Base;
 using Quavetro.Game.Entities;
-using Quavetro.Game.PlayerActions.Destructable;
 using Engine;
 using Engine.Attributes;
 using Engine.UI;

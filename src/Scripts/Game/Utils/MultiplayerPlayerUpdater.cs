@@ -1,11 +1,6 @@
-using Quavetro.Core;
-using Quavetro.Core.UI;
 using Quavetro.Game.Actors;
 using Quavetro.Game.Base;
 using Quavetro.Game.Buildings;
-using Quavetro.Game.GameServer;
-using Quavetro.Game.Meta;
-using Quavetro.Game.Professions;
 using Quavetro.Game.Settings;
 using Quavetro.Game.Statistics;
 using Quavetro.Game.UI;

@@ -1,11 +1,7 @@
-using Quavetro.Game.Hero;
-using Quavetro.Game.Hero.Systems;
 using Quavetro.Game.Packs;
 using Quavetro.Game.Settings;
-using Quavetro.Game.Settings.Injectors;
 using Quavetro.Game.Utils;
 using Engine.Carrier;
-using Engine.Common.TagProccessor;
 using TMPro;
 using UnityEngine;
 

@@ -1,5 +1,3 @@
-using Quavetro.Game.Hero;
-using Quavetro.Game.Kernel;
 using Quavetro.Game.Packs;
 using Quavetro.Game.Session;
 using Quavetro.Game.Settings;

@@ -3,6 +3,7 @@ using Engine;
 using Quavetro.Game.Settings;
 
 using Engine.Localization;
+using Quavetro.Game.GameEditor;
 
 namespace Quavetro.Game.Utils
 {

@@ -1,5 +1,4 @@
 using Quavetro.Game.Items;
-using Quavetro.Game.Messages;
 using Quavetro.Game.Utils;
 using Engine.Common;
 using Engine.Localization;

@@ -1,5 +1,4 @@
 using Quavetro.Game.Base;
-using Quavetro.Game.World;
 using System.Collections.Generic;
 using UnityEngine;
 

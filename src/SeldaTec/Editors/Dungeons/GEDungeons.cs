@@ -17,7 +17,7 @@ namespace Quavetro.Game.Utils
         {
                 Engine.DContainer.TryResolve<ILocalization>(out mLocalization);
 
-            mDungeonSettings = Game.Utils.Kernel.GameBalance.Dungeons;
+            mDungeonSettings = Kernel.GameBalance.Dungeons;
             mList = mDungeonSettings;
             mTitle = "Creatures";
         }
@@ -27,7 +27,7 @@ namespace Quavetro.Game.Utils
             if (mLocalization == null) {
                 return base.GetItemName(theDungeon);
             }
-            return base.GetItemName(theDungeon) + "  [" + theDungeon.Location + "]  '" + mLocalization.Get(Lands.GetTextId(theDungeon.Land)) + "'";
+            return base.GetItemName(theDungeon) + "  [" + theDungeon.Location + "]  '" + mLocalization.Get(Base.Lands.GetTextId(theDungeon.Land)) + "'";
         }
 
         public override void DrawUI()

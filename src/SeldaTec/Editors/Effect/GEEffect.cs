@@ -16,7 +16,7 @@ namespace Quavetro.Game.GameEditor
 
         private static void UpdateCharacterisitcList()
         {
-            EffectSettings settings = Game.Utils.Kernel.GameBalance.Effects;
+            EffectSettings settings = Kernel.GameBalance.Effects;
             
             if((sEffectIds.Length - 1) == settings.Count)
             {

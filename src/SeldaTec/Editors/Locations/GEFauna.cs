@@ -18,8 +18,8 @@ namespace Quavetro.Game.Utils
 
         public GEFauna(string name) : base(name)
         {
-			mFauna = Game.Utils.Kernel.GameBalance.Fauna;
-            mTroops = Game.Utils.Kernel.GameBalance.Troops;
+			mFauna = Kernel.GameBalance.Fauna;
+            mTroops = Kernel.GameBalance.Troops;
             mList = mFauna;
             mTitle = "Locations";
         }

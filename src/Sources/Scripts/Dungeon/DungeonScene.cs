@@ -14,7 +14,6 @@ namespace Quavetro.Game.Dungeons
 
     using Fauna;
 
-    using Overrides;
 
     using Players;
 

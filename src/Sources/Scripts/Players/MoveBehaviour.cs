@@ -143,7 +143,7 @@ namespace Quavetro.Game.Players
 
             if (mCaptureMouse && aSceneCamera != null && aInputModule.GetButton((byte)(ActionParam.Movement)))
             {
-                Vector3 aMousePosition = aSceneCamera.GetComponent<Camera>().ScreenToWorldPoint(Input.mousePosition);
+                Vector3 aMousePosition = aSceneCamera.GetComponent<Camera>().ScreenToWorldPoint(UnityEngine.Input.mousePosition);
                 float aSubRange = Mathf.Abs(aPlayer.transform.position.x - aMousePosition.x);
                 if (aSubRange > 0.5f)
                 {

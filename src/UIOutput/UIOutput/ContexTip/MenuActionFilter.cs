@@ -3,18 +3,13 @@ using Engine.UI.Forms;
 using Engine.Components;
 using Engine.UI;
 using Assets.Scripts.Quavetro.Game.ContexTip;
-using Quavetro.Game.Forms;
 using Quavetro.Game.Storages;
 using Quavetro.Game.UI;
 using Quavetro.Game.Inventories;
 using Quavetro.Game.Packs;
-using Quavetro.Game.Upgrades;
 using Quavetro.Game.Utils;
 using Quavetro.Game.Settings;
 using Quavetro.Game.Players;
-using Quavetro.Game.Kernel;
-using Quavetro.Game.Sounds;
-using Quavetro.Game.Sessions;
 using Quavetro.Game.UI.Forms;
 using Quavetro.Game.UI.Hero;
 

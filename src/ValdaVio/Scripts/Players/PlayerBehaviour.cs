@@ -2,24 +2,18 @@ using UnityEngine;
 using Spine;
 
 using Engine.Common;
-using Engine.Common.Colors;
 using Engine.Components.Extenstions;
 
-using Engine.Services.Sounds;
-using Engine.Utils.Services;
 
 using Quavetro.Game.Inventories;
 using Quavetro.Game.Effects;
 using Quavetro.Game.Actors;
-using Quavetro.Game.Players.UI;
-using Quavetro.Game.Providers;
 using Quavetro.Game.Rpgs;
 using Quavetro.Game.Settings;
 using Quavetro.Game.UI.Forms;
 using Quavetro.Game.Utils;
 using Quavetro.Game.UI;
 using Quavetro.Game.Entities;
-using Quavetro.Game.Utils.Math;
 
 namespace Quavetro.Game.Players
 {

@@ -1,4 +1,3 @@
-using Quavetro.Game.Arise;
 using Quavetro.Game.Dungeon;
 using Quavetro.Game.Flora;
 using UnityEngine;

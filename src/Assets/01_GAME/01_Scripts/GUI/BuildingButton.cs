@@ -1,6 +1,5 @@
 using UnityEngine;
 using Quavetro.Game.Base;
-using Engine.Api;
 using Engine.Attributes;
 using UnityEngine.Serialization;
 

@@ -15,6 +15,7 @@ using Quavetro.Game.Actors;
 using Quavetro.Game.Input;
 using Quavetro.Game.Settings;
 using Engine.UI;
+using Quavetro.Game.Utils;
 
 namespace Quavetro.Game.UI.Hero
 {

@@ -4,7 +4,7 @@ using System.Linq;
 using System.Reflection;
 using Engine.Common;
 using UnityEngine;
-using Plugins_ItemSprites = Kernel.ItemSprites;
+using Quavetro.Game.GameEditor;
 
 namespace Quavetro.Game.Utils
 {
@@ -154,7 +154,7 @@ namespace Quavetro.Game.Utils
 
 		public void ItemImageField(string theItemId)
 		{
-			Texture2D itemImage = Plugins_ItemSprites.GetTextureEx(theItemId);
+			Texture2D itemImage = Kernel.ItemSprites.GetTextureEx(theItemId);
 			DrawTextureField(itemImage);
 		}
 
@@ -169,7 +169,7 @@ namespace Quavetro.Game.Utils
 		{
 			if (theTexture == null)
 			{
-				theTexture = Plugins_ItemSprites.GetTextureEx("Unknown");
+				theTexture = Kernel.ItemSprites.GetTextureEx("Unknown");
 			}
 			if (theTexture)
 			{
@@ -274,7 +274,7 @@ namespace Quavetro.Game.Utils
 						Texture2D texture = null;
 						if (text != "NULL")
 						{
-							texture = Plugins_ItemSprites.GetTextureEx(text);
+							texture = Kernel.ItemSprites.GetTextureEx(text);
 						}
 						if ((bool)texture)
 						{

@@ -4,7 +4,6 @@ using UnityEngine;
 using Quavetro.Game.Rpgs;
 using Quavetro.Game.Gui;
 using Quavetro.Game.Utils;
-using Quavetro.Game.Interfaces;
 using Quavetro.Game.Base;
 using Quavetro.Game.UI.Forms;
 using Quavetro.Game.Lands;
@@ -16,8 +15,6 @@ using Engine.UI.Forms;
 using Quavetro.Game.Buildings;
 using Quavetro.Game.Session;
 using Quavetro.Game.Players;
-using Quavetro.Game.Utils.Multiplayer;
-using Quavetro.Game.Utils.Pool;
 
 namespace Quavetro.Game.Buildings
 {

@@ -4,7 +4,6 @@ using Quavetro.Game.Gui;
 using Quavetro.Game.Base;
 using Quavetro.Game.Utils;
 using Quavetro.Game.UI.Components;
-using Quavetro.Game.Utils.Multiplayer;
 using Engine.Audio;
 using Engine.UI.Forms;
 

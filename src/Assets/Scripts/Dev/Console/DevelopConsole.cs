@@ -1,5 +1,4 @@
 using Engine.Components;
-using Engine.Scripting;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 

@@ -1,6 +1,5 @@
 using Quavetro.Game.Develop;
 using Engine.Components;
-using Engine.Scripting;
 using UnityEngine;
 
 namespace Quavetro.Game.Develop
@@ -30,7 +29,7 @@ namespace Quavetro.Game.Develop
 
         private void Update()
         {
-            if (Input.GetKeyUp(KeyCode.BackQuote))
+            if (UnityEngine.Input.GetKeyUp(KeyCode.BackQuote))
             {
                 showConsole = !showConsole;
                 if (showConsole)

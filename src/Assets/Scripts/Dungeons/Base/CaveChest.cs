@@ -1,4 +1,3 @@
-using Quavetro.Game.Balance.GameInitData;
 using Quavetro.Game.Chests;
 using Quavetro.Game.Loots;
 

@@ -1,7 +1,6 @@
 using Engine.Common;
 using Quavetro.Game.Items;
 using Quavetro.Game.Settings;
-using Quavetro.Game.Combat;
 
 namespace Quavetro.Game.GameEditor
 {

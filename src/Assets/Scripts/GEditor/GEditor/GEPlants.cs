@@ -5,7 +5,6 @@ using Engine;
 using Engine.Common;
 using Engine.Graphics;
 using Engine.Localization;
-using Quavetro.Game.Combat;
 using Quavetro.Game.Settings;
 using Quavetro.Game.Items;
 

@@ -8,15 +8,12 @@ using Quavetro.Game.Effects;
 using Quavetro.Game.Settings;
 using Quavetro.Game.Players;
 using Quavetro.Game.UI;
-using Quavetro.Game.Dialogs;
-using Quavetro.Game.Mathematics;
 using Quavetro.Game.Stories;
 
 using Engine;
 using Engine.Utility;
 using Engine.UI;
 using Engine.Attributes;
-using Engine.Inputs;
 using Engine.Audio;
 
 namespace Quavetro.Game.Entities

@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using Quavetro.Game.Core;
 using Quavetro.Game.Teams;
 
 namespace Quavetro.Game.Entities

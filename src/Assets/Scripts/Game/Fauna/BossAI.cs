@@ -1,6 +1,4 @@
 using UnityEngine;
-using Quavetro.Core;
-using Quavetro.Core.Interpolators;
 using Quavetro.Game;
 using Quavetro.Game.Chests;
 using Quavetro.Game.Items;

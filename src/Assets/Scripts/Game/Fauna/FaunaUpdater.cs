@@ -94,7 +94,7 @@ namespace Quavetro.Game.Fauna {
         }
 
         public void PreparePrefabs() {
-            foreach (Creature aCreature in mGameBalance.Creatures) {
+            foreach (Settings.Creature aCreature in mGameBalance.Creatures) {
                 if (mPrefabs.ContainsKey(aCreature.PrefabName)) {
                     continue;
                 }

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Quavetro.Core;
 using Quavetro.Game.Fauna;
 using Quavetro.Game.Items;
 

@@ -351,14 +351,14 @@ namespace Quavetro.Game.Inventories
 
 		public bool CheckAmmunition()
 		{
-			Cell lAmmunitionCell = Storage.GetCell(EquipmentSlot.Ammunition);
+			Cell lAmmunitionCell = Storage.GetCell((int)EquipmentSlot.Ammunition);
 			return !lAmmunitionCell.IsEmpty && CanWeaponUseAmmunition;
 		}
 		public bool ProvideAmmunition()
 		{
 			if (CheckAmmunition()) { return true; }
 
-			Cell lAmmunitionCell = Storage.GetCell(EquipmentSlot.Ammunition);
+			Cell lAmmunitionCell = Storage.GetCell((int)EquipmentSlot.Ammunition);
 			if (lAmmunitionCell == null) { return false; }
 
 			Weapon lWeapon = Weapon;
@@ -440,7 +440,7 @@ namespace Quavetro.Game.Inventories
 			Storage lStorage = Storage;
 			if (lStorage == null || mParent == null) { return false; }
 
-			Cell lEquipmentCell = lStorage.GetCell(EquipmentSlot.Cleaver);
+			Cell lEquipmentCell = lStorage.GetCell((int)EquipmentSlot.Cleaver);
 			if (lEquipmentCell == null) { return false; }
 			if (!lEquipmentCell.IsEmpty) { return true; }
 
@@ -460,7 +460,7 @@ namespace Quavetro.Game.Inventories
 			Storage lStorage = Storage;
 			if (lStorage == null || mParent == null) { return false; }
 
-			Cell lEquipmentCell = lStorage.GetCell(EquipmentSlot.Pick);
+			Cell lEquipmentCell = lStorage.GetCell((int)EquipmentSlot.Pick);
 			if (lEquipmentCell == null) { return false; }
 			if (!lEquipmentCell.IsEmpty) { return true; }
 

@@ -1,8 +1,6 @@
 using UnityEngine;
 using Quavetro.Game.Actors;
-using Quavetro.Game.Interfaces;
 using Quavetro.Game.Base;
-using Quavetro.Game.Messages;
 using UnityEngine.UI;
 using Quavetro.Game.Rpgs;
 using Quavetro.Game.UI;

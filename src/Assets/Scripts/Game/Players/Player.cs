@@ -2,7 +2,6 @@ using UnityEngine;
 using Quavetro.Game.Actors;
 using Quavetro.Game.Settings;
 using Quavetro.Game.Effects;
-using Quavetro.Game.Last;
 using Quavetro.Game.Rpgs;
 using Quavetro.Game.Statistics;
 using Quavetro.Game.Inventories;

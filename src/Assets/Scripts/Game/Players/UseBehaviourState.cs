@@ -1,7 +1,5 @@
 using UnityEngine;
 using Quavetro.Game.Entities;
-using Quavetro.Game.Interfaces;
-using Quavetro.Game.Messages;
 
 namespace Quavetro.Game.Players
 {

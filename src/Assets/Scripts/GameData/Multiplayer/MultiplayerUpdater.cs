@@ -1441,7 +1441,7 @@ namespace Quavetro.Game.Utils
 				}
 			}
 			Hit hit = HitPool.AllocateHit(force);
-			if (Lands.GetGround(theLand) == Kernel.SceneLoader.location)
+			if (Base.Lands.GetGround(theLand) == Kernel.SceneLoader.location)
 			{
 				if (player_id != -1)
 				{
@@ -1475,7 +1475,7 @@ namespace Quavetro.Game.Utils
 			Building building = group.GetMiniBuilding((BuildingSide)side);
 			int force = building.Hp - health;
 			Hit hit = HitPool.AllocateHit(force);
-			if (Lands.GetGround(theLand) == Kernel.SceneLoader.location && building.Behaviour != null)
+			if (Base.Lands.GetGround(theLand) == Kernel.SceneLoader.location && building.Behaviour != null)
 			{
 				building.Hp = health + force;
 				building.Behaviour.OnHit(hit);

@@ -3,7 +3,6 @@ using DG.Tweening;
 using Autofac;
 
 using Quavetro.Game.Base;
-using Engine.Assets.Clients;
 using Quavetro.Game.Utils;
 using Quavetro.Game.Settings;
 using Quavetro.Game.Players;
@@ -13,7 +12,6 @@ using Quavetro.Game.Packs;
 using Quavetro.Game.UI;
 using Quavetro.Game.UI.Forms;
 using Quavetro.Game.Audio;
-using Quavetro.Game.FX;
 using Quavetro.Game.Session;
 using Quavetro.Game.Dungeons;
 
@@ -306,7 +304,7 @@ namespace Quavetro.Game.GameKit
                 foreach (Player aPlayer in mGameSession.Actors.Players)
                 {
                     //если у игрока есть деревня и эта деревня та, о которой идет речь
-                    if (aPlayer.ActorType == ActorType.Human && aPlayer.HomeLand == aLand)
+                    if (aPlayer.ActorType == Actors.ActorType.Player && aPlayer.HomeLand == aLand)
                     {
                         //запускаем орду для этой деревни
                         mGameSession.Fauna.StartHorde(aLand.GetGround(), waveNumber);

@@ -1,4 +1,3 @@
-using Quavetro.Game.Messages;
 using Quavetro.Game.Utils;
 using Engine.Common;
 using Engine.Localization;

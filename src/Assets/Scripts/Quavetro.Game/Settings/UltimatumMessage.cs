@@ -1,5 +1,4 @@
 using Quavetro.Game.Items;
-using Quavetro.Game.Messages;
 using Engine.Common;
 using Engine.Storage;
 

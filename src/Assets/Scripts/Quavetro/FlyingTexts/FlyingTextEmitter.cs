@@ -5,7 +5,6 @@ using UnityEngine;
 using Engine.Attributes;
 using Engine.Components;
 using Quavetro.Game.Rpgs;
-using Quavetro.Game.Sounds;
 
 namespace Quavetro.Game.FlyingTexts
 {

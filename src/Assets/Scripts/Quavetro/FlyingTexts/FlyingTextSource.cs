@@ -8,7 +8,6 @@ using Engine.Components;
 using Engine.Common;
 using Engine.Localization;
 using Quavetro.Game.Rpgs;
-using Quavetro.Game.Sounds;
 
 namespace Quavetro.Game.FlyingTexts
 {

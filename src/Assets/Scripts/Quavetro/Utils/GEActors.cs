@@ -6,7 +6,6 @@ using Engine;
 using Engine.Attributes;
 using Engine.Collections;
 using Engine.Common;
-using Engine.Interfaces;
 using Engine.Localization;
 using Engine.Storage.Collections;
 using UnityEngine;

@@ -1,13 +1,9 @@
-using Quavetro.Game.DOFsystem;
 using Quavetro.Game.Scene;
-using Quavetro.Game.Sounds;
 using Engine;
-using Engine.UI.GamepadCursors;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using Engine.UI.Forms;
 using Quavetro.Game.Input;
-using QuavetroGame.Dlls.MainMenu.Source;
 using Engine.Components.Extenstions;
 using Engine.UI;
 

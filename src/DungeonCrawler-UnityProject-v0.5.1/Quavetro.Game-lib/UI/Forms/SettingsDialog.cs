@@ -2,7 +2,6 @@ namespace Quavetro.Game.UI.Forms
 {
     using System;
     using Engine.Attributes;
-    using Engine.Diagnostics;
     using Engine.UI;
     using Engine.UI.Forms;
     using Rewired;

@@ -1,6 +1,5 @@
 namespace Quavetro.Game.UI.Forms
 {
-    using Engine.Diagnostics;
     using Engine.UI.Forms;
 
     public class StartMultiplayerDialog : Form

@@ -2,10 +2,8 @@ namespace Quavetro.Game.UI.Forms
 {
     using Engine;
     using Engine.Attributes;
-    using Engine.Serialization;
     using Engine.UI;
     using Engine.UI.Forms;
-    using Localization;
     using TMPro;
     using UnityEngine;
     using UnityEngine.UI;

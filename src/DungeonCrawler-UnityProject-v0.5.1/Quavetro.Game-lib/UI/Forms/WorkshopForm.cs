@@ -1,10 +1,7 @@
 namespace Quavetro.Game.UI.Forms
 {
-    using Assets.Quavetro.Game.Engine.Scripts;
     using Engine.Attributes;
     using Engine.UI;
-    using Items.Builds;
-    using Object;
     using UnityEngine;
 
     public class WorkshopForm : BaseBuildForm

@@ -192,7 +192,7 @@ namespace Quavetro.Game.UI.Forms
 			}
 			else if (mState == 2)
 			{
-				if (!mMovieTexture.isPlaying || Input.anyKey)
+				if (!mMovieTexture.isPlaying || UnityEngine.Input.anyKey)
 				{
 					LoadMainMenu();
 				}

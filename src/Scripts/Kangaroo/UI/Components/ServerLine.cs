@@ -1,6 +1,4 @@
-using Quavetro.Game.Network.Matchmaking;
 using Quavetro.Game.Settings;
-using Quavetro.Game.UI.Components.Graph;
 using Quavetro.Game.Utils;
 using TMPro;
 using UnityEngine;

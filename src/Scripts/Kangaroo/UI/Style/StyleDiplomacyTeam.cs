@@ -1,5 +1,4 @@
 using Quavetro.Game.Players;
-using Quavetro.Game.UI.Diplomacy;
 using UnityEngine;
 
 [CreateAssetMenu(fileName = "StyleDiplomacyTeam", menuName = "Components/Styles/DiplomacyTeam")]

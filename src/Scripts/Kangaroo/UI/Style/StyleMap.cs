@@ -1,5 +1,4 @@
 using Quavetro.Game.Settings;
-using Quavetro.Game.UI.Map;
 using UnityEngine;
 
 [CreateAssetMenu(fileName = "StyleMap", menuName = "Components/Styles/Map")]

@@ -1,14 +1,13 @@
 using System;
 using System.Collections.Generic;
 
-using Banner;
+using Color = Quavetro.Game.Banner.Color;
 
 using Engine.Common;
 using Engine.Storage;
 
 using Quavetro.Game.Actors;
 using Quavetro.Game.Base;
-using Quavetro.Game.Data;
 using Quavetro.Game.Items;
 using Quavetro.Game.Journals;
 using Quavetro.Game.MailBoxes;

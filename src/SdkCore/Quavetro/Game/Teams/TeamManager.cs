@@ -3,7 +3,7 @@ using System.Collections;
 using Engine.Common;
 using Engine.Storage;
 
-using Banner;
+using Color = Quavetro.Game.Banner.Color;
 
 using Quavetro.Game.Journals;
 using Quavetro.Game.Packs;

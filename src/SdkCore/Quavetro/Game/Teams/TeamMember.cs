@@ -6,7 +6,6 @@ using Engine.Storage;
 using UnityEngine;
 
 using Quavetro.Game.Actors;
-using Quavetro.Game.Data;
 using Quavetro.Game.Items;
 using Quavetro.Game.Settings;
 using Quavetro.Game.Utils;

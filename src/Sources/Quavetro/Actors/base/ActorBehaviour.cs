@@ -1,7 +1,7 @@
 using DG.Tweening;
 using Engine;
-using Engine.Common.TagProccessor;
-using Engine.Data;
+using Attributes = Engine.Attributes;
+using TagHandler = Engine.Common.TagProccessor.TagHandler;
 using Engine.Localization;
 using Quavetro.Game.Audio;
 using Quavetro.Game.Base;
@@ -15,7 +15,6 @@ using Quavetro.Game.Packs;
 using Quavetro.Game.Rpgs;
 using Quavetro.Game.Session;
 using Quavetro.Game.Settings;
-using Quavetro.Game.Skills;
 using Quavetro.Game.UI.Forms;
 using Quavetro.Game.Utils;
 using Spine;

@@ -4,7 +4,6 @@ using Quavetro.Game.Actors;
 using Quavetro.Game.Rpgs;
 using Quavetro.Game.Base;
 using Quavetro.Game.Bot.SimpleAi;
-using Quavetro.Game.Map.ManaRegion;
 using Quavetro.Game.Session;
 
 namespace Quavetro.Game.Bot

@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections;
-using Kernel;
+using static Quavetro.Game.Kernel;
 
 namespace Quavetro.Game.Effects
 {

@@ -3,9 +3,7 @@ using Engine;
 using Engine.Animation;
 using Engine.Attributes;
 using Engine.Components;
-using Engine.Events;
 using Engine.Utility;
-using Kernel;
 
 namespace Quavetro.Game.Effects
 {

@@ -2,8 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using Engine;
 using Engine.Attributes;
-using Engine.Events;
-using Kernel;
 
 namespace Quavetro.Game.Effects
 {

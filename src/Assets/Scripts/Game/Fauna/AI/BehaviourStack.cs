@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using Quavetro.Game.Players;
 using Quavetro.Game.Utils;
-using Kernel;
 using Quavetro.Game.Rpgs;
 
 namespace Quavetro.Game.Fauna

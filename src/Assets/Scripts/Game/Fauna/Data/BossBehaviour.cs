@@ -1,7 +1,5 @@
 using System;
 using UnityEngine;
-using Quavetro.Core;
-using Quavetro.Core.Interpolators;
 using Quavetro.Game;
 using Quavetro.Game.Chests;
 using Quavetro.Game.Items;

@@ -3,13 +3,11 @@ using Engine;
 using UnityEngine;
 using UnityEngine.UI;
 using Engine.Components;
-using Engine.Analytics;
 using Engine.Common;
 using Engine.Localization;
 using Engine.UI;
 using Engine.UI.Forms;
 using Quavetro.Game.Actors;
-using Quavetro.Game.Analytics;
 using Quavetro.Game.Base;
 using Quavetro.Game.Buildings;
 using Quavetro.Game.Input;
@@ -226,7 +224,7 @@ namespace Quavetro.Game.UI.Forms
                 return;
             }
             
-            Land land = Lands.Parse(container["Land"]);
+            Land land = Base.Lands.Parse(container["Land"]);
             if (mActor.Player.HomeLandVisited == false)
             {
                 VisitHomeland(land);                
@@ -234,7 +232,7 @@ namespace Quavetro.Game.UI.Forms
             else if (mActor.Player.OwnsLand(land))
             {
                 mActor.Player.StartAnchor = Player.LocationAnchor.Center;
-                Kernel.SceneLoader.SwitchToScene(Lands.GetGround(land));
+                Kernel.SceneLoader.SwitchToScene(Base.Lands.GetGround(land));
             }
 
         }
@@ -277,7 +275,7 @@ namespace Quavetro.Game.UI.Forms
         {
             if (Kernel.GameSession.Actors.Player.OwnsLand(theLand))
             {
-                Kernel.SceneLoader.SwitchToScene(Lands.GetGround(theLand));
+                Kernel.SceneLoader.SwitchToScene(Base.Lands.GetGround(theLand));
             }
             else
             {
@@ -318,7 +316,7 @@ namespace Quavetro.Game.UI.Forms
                     continue;
                 }
 
-                Land land = Lands.Parse(container["Land"]);
+                Land land = Base.Lands.Parse(container["Land"]);
                 Actor landlord = mActor.GetLandlord(land);
                 if (landlord == null)
                 {
@@ -363,7 +361,7 @@ namespace Quavetro.Game.UI.Forms
                     continue;
                 }
 
-                Land land = Lands.Parse(container["Land"]);
+                Land land = Base.Lands.Parse(container["Land"]);
                 if (mActor.Player.OwnsLand(land) == false)
                 {
                     attackMarker.SetActive(false);
@@ -452,7 +450,7 @@ namespace Quavetro.Game.UI.Forms
             var stringContainer = buttonSelect.GetComponent<KeyStringContainer>();
             if (stringContainer != null)
             {
-                selectLand = Lands.Parse(stringContainer["Land"]);
+                selectLand = Base.Lands.Parse(stringContainer["Land"]);
             }
             else
             {

@@ -3,6 +3,7 @@ using Engine.UI.Forms;
 using Quavetro.Game.Actors;
 using Quavetro.Game.UI.Forms;
 using UnityEngine;
+using Quavetro.Game.UI.MainMenu;
 
 namespace Quavetro.Game.UI.Hero
 {

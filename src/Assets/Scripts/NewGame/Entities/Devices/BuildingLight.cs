@@ -2,7 +2,6 @@ using UnityEngine;
 
 using Engine.Common;
 
-using Quavetro.Game.Children;
 using Quavetro.Game.Rpgs;
 using DG.Tweening;
 using Engine;

@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 
-using Engine.Utilities;
 
 using Quavetro.Game.Base;
 using Quavetro.Game.Actors;
@@ -17,6 +16,8 @@ namespace Quavetro.Game.Bot
         {
             Undefined = 0xFF,
         }
+
+        public const byte InvalidActionId = 0xFF;
         
         protected BehaviourStack mParent;
         protected byte mBeginActionId;

@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using Spine;
 
-using Engine.Utilities;
 
 using Quavetro.Game.Base;
 using Quavetro.Game.Actors;

@@ -1,13 +1,10 @@
 using System;
 using UnityEngine;
 
-using Engine.Utilities;
 using Engine.Components.Extenstions;
 
 using Quavetro.Game.Base;
-using Quavetro.Game.Client.Inputs;
 using Quavetro.Game.Actors;
-using Quavetro.Game.Actors.Info;
 using Quavetro.Game.Session;
 using Quavetro.Game.Rpgs;
 

@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 
-using Engine.Utilities;
 
 using Quavetro.Game.Base;
 using Quavetro.Game.Actors;

@@ -5,7 +5,6 @@ using Engine;
 using Quavetro.Game;
 using Quavetro.Game.Base;
 using Engine.Input;
-using Engine.Entities;
 using Engine.Attributes;
 using Engine.EventSystems;
 using Engine.Carrier;
@@ -69,7 +68,7 @@ namespace Quavetro.Game.Entities
         {
             get
             {
-                return mCamera.ScreenToWorldPoint(Input.mousePosition);
+                return mCamera.ScreenToWorldPoint(UnityEngine.Input.mousePosition);
             }
         }
 
@@ -163,7 +162,7 @@ namespace Quavetro.Game.Entities
                 return null;
 
             GameObject retVal = null;
-            var mousePos = (Vector2)mCamera.ScreenToWorldPoint(Input.mousePosition);
+            var mousePos = (Vector2)mCamera.ScreenToWorldPoint(UnityEngine.Input.mousePosition);
             var collider = Physics2D.OverlapPoint(mousePos, mask, -150.0f, 150.0f);
 
             if (collider != null && collider.transform != null)

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
-using Engine.Helpers;
 using Quavetro.Game.Base;
 using Engine.Input;
 using Quavetro.Game;

@@ -5,7 +5,7 @@ using Quavetro.Game.Settings;
 using Quavetro.Game.UI.Forms;
 using Engine;
 using Engine.Attributes;
-using Engine.Common.TagProccessor;
+using TagHandler = Engine.Common.TagProccessor.TagHandler;
 using Engine.Localization;
 using Engine.UI;
 using UnityEngine;

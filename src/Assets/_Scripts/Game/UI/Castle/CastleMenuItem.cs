@@ -1,7 +1,7 @@
 using Quavetro.Game.Buildings;
 using Quavetro.Game.UI.Forms;
 using Engine.Attributes;
-using Engine.Common.TagProccessor;
+using TagHandler = Engine.Common.TagProccessor.TagHandler;
 using Engine.Components;
 using Engine.UI;
 using UnityEngine;
@@ -14,11 +14,11 @@ namespace Quavetro.Game.UI.Castle
         [FieldName("Title")] [SerializeField] protected TextLabel mTitleLabel;
         [FieldName("Description")] [SerializeField] protected TextLabel mDescriptionLabel;
 
-        protected Castle mCastle;
+        protected Buildings.Castle mCastle;
 
         [SerializeField] [FieldName("Type")] [FormerlySerializedAs("Type")] private CastleForm.MenuItems mType = CastleForm.MenuItems.None;
 
-        public Castle Castle
+        public Buildings.Castle Castle
         {
             get { return mCastle; }
             set

@@ -15,14 +15,14 @@ namespace Quavetro.Game.UI.Castle
         [FieldName("RepairButton")] [SerializeField] protected Button mBuildButton;
         [SerializeField] [EventName("Repair Event")] private ComponentEvent mRepairEvent = new ComponentEvent();
 
-        private Castle mCastle;
+        private Buildings.Castle mCastle;
 
         public ComponentEvent RepairEvent
         {
             get { return mRepairEvent; }
         }
 
-        public Castle Castle
+        public Buildings.Castle Castle
         {
             get
             {

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.Audio;
-using Engine.Data;
 using Engine.Audio;
 
 namespace Quavetro.Game.Audio

@@ -1,3 +1,4 @@
+using Quavetro.Game.GameEditor;
 namespace Quavetro.Game.Utils
 {
     public class GEFloraUnion : GEUnion

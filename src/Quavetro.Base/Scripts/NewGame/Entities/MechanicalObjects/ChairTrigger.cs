@@ -1,8 +1,6 @@
 using UnityEngine;
 using Quavetro.Game.Base;
 using Quavetro.Game.Gui;
-using Quavetro.Game.Interactive;
-using Quavetro.Game.Modularity;
 using Quavetro.Game.Players;
 using Quavetro.Game.Scenes;
 

@@ -4,8 +4,6 @@ using Engine;
 using Engine.Attributes;
 using Engine.UI;
 
-using Kernel.Config;
-using Kernel.Misc;
 
 using Quavetro.Game.Base;
 using Quavetro.Game.Entities;
@@ -147,7 +145,7 @@ namespace Quavetro.Game.Chests
       {
         if (chest.IsOpen)
         {
-          GameForm.LogMessageId(GameLog.PlaceBusyByPlayer, null);
+          GameForm.LogMessageId(Kernel.Config.GameLog.PlaceBusyByPlayer, null);
         }
         else
         {

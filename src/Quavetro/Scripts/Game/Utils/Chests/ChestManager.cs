@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 
-using Kernel;
 
 using Engine;
 using Engine.Common;
@@ -89,14 +88,14 @@ namespace Quavetro.Game.Chests
 
       for (int i = 0; i < LandCount; i++)
       {
-        Land land = Lands.Get(i);
-        Location location = Lands.GetWorkshop(land);
+        Land land = Base.Lands.Get(i);
+        Location location = Base.Lands.GetWorkshop(land);
         Group group =  AddGroup(location);
         group.CreateWorkshopChests();
 
 
 
-        location = Lands.GetGrave(land);
+        location = Base.Lands.GetGrave(land);
         group = AddGroup(location);
         group.CreateGraveChests();
       }
@@ -153,9 +152,9 @@ namespace Quavetro.Game.Chests
       // make sure we always have chests for the graves
       for (int i = 0; i < LandCount; i++)
       {
-        var land = Lands.Get(i);
+        var land = Base.Lands.Get(i);
         // add chests for the grave site
-        var location = Lands.GetGrave(land);
+        var location = Base.Lands.GetGrave(land);
         var group = GetGroup(location);
         if (group == null) group = AddGroup(location);
 

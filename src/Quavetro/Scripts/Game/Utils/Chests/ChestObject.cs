@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 
-using Kernel.Config;
 
 using Engine.Storage;
 
@@ -13,8 +12,7 @@ using Quavetro.Game.Actors;
 using Quavetro.Game.Items;
 using Quavetro.Game.Players;
 
-using Engine.Common.TagProccessor;
-using Kernel;
+using static Quavetro.Game.Kernel;
 using Quavetro.Game.UI.Forms;
 
 namespace Quavetro.Game.Entities

@@ -1,7 +1,5 @@
 using UnityEngine;
 
-using Kernel.Config;
-using Kernel.Misc;
 
 using Engine;
 using Engine.Common;
@@ -15,8 +13,6 @@ using Quavetro.Game.Actors;
 using Quavetro.Game.Players;
 using Quavetro.Game.UI.Forms;
 using Quavetro.Game.Utils;
-using Quavetro.Game.UI.Controllers;
-using Quavetro.Game.UI.States;
 using Engine.UI.Forms;
 using Quavetro.Game.Storages;
 

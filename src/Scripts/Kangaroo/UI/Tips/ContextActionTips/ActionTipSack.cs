@@ -1,7 +1,5 @@
 using Quavetro.Game.Input;
 using Quavetro.Game.Items;
-using Quavetro.Game.Kernel;
-using Quavetro.Game.Services;
 using Quavetro.Game.Session;
 using Quavetro.Game.Settings;
 using Quavetro.Game.UI;

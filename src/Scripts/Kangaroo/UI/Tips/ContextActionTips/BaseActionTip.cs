@@ -1,7 +1,7 @@
 using System.Text;
 using UnityEngine;
 using System.Collections.Generic;
-using Quavetro.Game.Kernel;
+using static Quavetro.Game.Kernel;
 using TMPro;
 using UnityEngine.EventSystems;
 using Engine.UI;

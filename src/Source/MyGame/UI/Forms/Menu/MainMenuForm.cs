@@ -293,7 +293,7 @@ namespace Quavetro.Game.UI.Forms
 			if(!profile.IsMultiplayer)
 			{
 				mSessionCreator.Reset();
-				mSessionCreator.AddActor(ActorDataType.Player, mMultiplayers.gameSettings.players[0].name, Lands.Get(dlg.TotemIndex), ActorClass.Warrior);
+				mSessionCreator.AddActor(ActorDataType.Player, mMultiplayers.gameSettings.players[0].name, Base.Lands.Get(dlg.TotemIndex), ActorClass.Warrior);
 
 				int botCounter = 0;
 				for (int i = 0; i < 4; i++)
@@ -303,7 +303,7 @@ namespace Quavetro.Game.UI.Forms
 						int characterIndex			= mMultiplayers.gameSettings.bots[botCounter].nameIndex;
 						ActorClass actorClass		= mMultiplayers.gameSettings.bots[botCounter].actorClass;
 						string botName				= (actorClass == ActorClass.Valkyrie) ? mMultiplayers.GetFemaleBotName(characterIndex) : mMultiplayers.GetBotName(characterIndex);
-						mSessionCreator.AddActor(ActorDataType.Bot, botName, Lands.Get(i), actorClass);
+						mSessionCreator.AddActor(ActorDataType.Bot, botName, Base.Lands.Get(i), actorClass);
 						++botCounter;
 					}
 				}
@@ -352,7 +352,7 @@ namespace Quavetro.Game.UI.Forms
 				mSessionCreator.Reset();
 				MultiplayerPlayerData player = mMultiplayers.FindPlayer(mMultiplayers.GetSteamID());
 				if (player != null)
-					mSessionCreator.AddActor(ActorDataType.Player, player.name, Lands.Get(player.totemID), mMultiplayers.gameSettings.PlayerClass);
+					mSessionCreator.AddActor(ActorDataType.Player, player.name, Base.Lands.Get(player.totemID), mMultiplayers.gameSettings.PlayerClass);
 
 				int botCounter = 0;
 				int playerPerWorld = mMultiplayers.gameSettings.numPlayersMax / 4;
@@ -365,7 +365,7 @@ namespace Quavetro.Game.UI.Forms
 							int characterIndex			= mMultiplayers.gameSettings.bots[botCounter].nameIndex;
 							ActorClass actorClass		= mMultiplayers.gameSettings.bots[botCounter].actorClass;
 							string botName				= (actorClass == ActorClass.Valkyrie) ? mMultiplayers.GetFemaleBotName(characterIndex) : mMultiplayers.GetBotName(characterIndex);
-							mSessionCreator.AddActor(ActorDataType.Bot, botName, Lands.Get(i), actorClass);
+							mSessionCreator.AddActor(ActorDataType.Bot, botName, Base.Lands.Get(i), actorClass);
 							++botCounter;
 						}
 					}

@@ -19,6 +19,16 @@ namespace Quavetro.Game.Input
 				Count
 			}
 
+			public enum Action
+			{
+				UI_PREV = RewiredActions.KeybordSelectorLeft,
+				UI_NEXT = RewiredActions.KeybordSelectorRight,
+				UI_SCROLL_DOWN = RewiredActions.ControlsScrollDown,
+				UI_SCROLL_UP = RewiredActions.ControlsScrollUp,
+				UI_DEFAULT = RewiredActions.ControlsDefault,
+				UI_SUBMIT = RewiredActions.ControlsSave
+			}
+
         #endregion
         #region Fields
 

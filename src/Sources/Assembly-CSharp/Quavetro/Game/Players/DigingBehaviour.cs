@@ -1,7 +1,7 @@
 namespace Quavetro.Game.Players
 {
     using Quavetro.Game.Actors;
-    using Quavetro.Game.Engine.Components.Extenstions;
+    using Engine.Components.Extenstions;
     using Quavetro.Game.Rpgs;
     using System;
     using UnityEngine;

@@ -405,7 +405,7 @@ namespace Quavetro.Game.Players
 
         public override bool GenerateCommand(out byte theCommandId)
         {
-            if (base.Kernel.InputModule.GetButtonDown(7) && this.IsAvailableTarget())
+            if (Kernel.InputModule.GetButtonDown(7) && this.IsAvailableTarget())
             {
                 if (base.Controller.InDoorway)
                 {
@@ -415,7 +415,7 @@ namespace Quavetro.Game.Players
                 theCommandId = base.GetGlobalCommandId(0);
                 return true;
             }
-            if (((base.Kernel.InputModule.GetButtonDown(8) && this.IsAvailableTarget()) && base.Controller.InDoorway))
+            if (((Kernel.InputModule.GetButtonDown(8) && this.IsAvailableTarget()) && base.Controller.InDoorway))
             {
                 theCommandId = base.GetGlobalCommandId(4);
                 return true;

@@ -67,7 +67,7 @@ namespace Quavetro.Game.Players
 
         public override bool GenerateCommand(out byte theCommandId)
         {
-            if (base.Kernel.InputModule.GetButtonDown(0x73))
+            if (Kernel.InputModule.GetButtonDown(0x73))
             {
                 theCommandId = base.GetGlobalCommandId(0);
                 return true;

@@ -1,7 +1,7 @@
 namespace Quavetro.Game.Players
 {
     using Quavetro.Game.Actors;
-    using Quavetro.Game.Engine.Components.Extenstions;
+    using Engine.Components.Extenstions;
     using Quavetro.Game.Flora;
     using Quavetro.Game.Rpgs;
     using Quavetro.Game.Settings;
@@ -70,7 +70,7 @@ namespace Quavetro.Game.Players
         public override bool GenerateCommand(out byte theCommandId)
         {
             theCommandId = 0xff;
-            if (base.Kernel.InputModule.GetButton(3) && this.IsAvailableTarget())
+            if (Kernel.InputModule.GetButton(3) && this.IsAvailableTarget())
             {
                 this.RefreshTarget();
                 theCommandId = base.GetGlobalCommandId(0);
@@ -122,7 +122,7 @@ namespace Quavetro.Game.Players
         public override void OnCommandStop(byte theLocalCommandId)
         {
             base.OnCommandComplete(theLocalCommandId);
-            if (!base.Kernel.InputModule.GetButton(3))
+            if (!Kernel.InputModule.GetButton(3))
             {
                 base.Controller.Player.SelectAttackWeapon();
             }
@@ -136,7 +136,7 @@ namespace Quavetro.Game.Players
                 PlayerBehaviour behaviour = (base.Controller != null) ? base.Controller.Behaviour : null;
                 if (behaviour != null)
                 {
-                    behaviour.FlyMsgTextId(base.Kernel.Config.GameLog.PlayerMustUseCleaver.MessageId, null);
+                    behaviour.FlyMsgTextId(Kernel.Config.GameLog.PlayerMustUseCleaver.MessageId, null);
                 }
                 return false;
             }

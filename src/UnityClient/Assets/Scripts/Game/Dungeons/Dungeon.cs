@@ -10,8 +10,6 @@ using Engine.Geom2d;
 using System;
 using Quavetro.Game.Actors;
 using Quavetro.Game.Utils;
-using Quavetro.Game.SmartTips;
-using Quavetro.Game.Battle.Targets;
 using Quavetro.Game.Chests;
 using System.Collections.Generic;
 using Engine.IO;

@@ -5,7 +5,6 @@ using Quavetro.Game.Dungeons;
 using Quavetro.Game.Players;
 using Quavetro.Game.Rpgs;
 using Quavetro.Game.Utils.Physics;
-using Kernel;
 using UnityEngine;
 
 namespace Quavetro.Game.Fauna

@@ -1,5 +1,5 @@
 using System.ComponentModel;
-using Kernel;
+using static Quavetro.Game.Kernel;
 
 namespace Quavetro.Game.Fauna
 {

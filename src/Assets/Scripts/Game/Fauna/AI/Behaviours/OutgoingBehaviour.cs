@@ -1,6 +1,5 @@
 using System.ComponentModel;
 using Quavetro.Game.Buildings;
-using Quavetro.Game.Locations;
 using Quavetro.Game.Players;
 using UnityEngine;
 using Random = UnityEngine.Random;

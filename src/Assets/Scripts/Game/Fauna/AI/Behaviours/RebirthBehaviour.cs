@@ -1,4 +1,4 @@
-using Kernel;
+using static Quavetro.Game.Kernel;
 
 namespace Quavetro.Game.Fauna
 {

@@ -1,7 +1,6 @@
 using System.Text.RegularExpressions;
 using UnityEngine;
 using Rewired;
-using Engine.Common.TagProccessor;
 using Engine.UI;
 using Quavetro.Game;
 

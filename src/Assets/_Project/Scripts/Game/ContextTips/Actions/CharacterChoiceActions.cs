@@ -4,14 +4,10 @@ using UnityEngine.EventSystems;
 using Engine;
 using Engine.Attributes;
 using Engine.Utils;
-using Quavetro.Environments.Gods.Ultimatum.Listeners;
 using Quavetro.Game.UI;
 using Engine.UI;
 using Quavetro.Game;
 using Quavetro.Game.UI.Forms;
-using Engine.Common.TagProccessor;
-using Quavetro.Game.Cheats;
-using Engine.Tools.Console;
 using Engine.Common;
 
 namespace Assets.Scripts.Quavetro.Game.ContexTip

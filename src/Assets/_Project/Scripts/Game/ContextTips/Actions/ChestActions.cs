@@ -1,11 +1,8 @@
 using UnityEngine;
 using Quavetro.Game.UI;
-using Quavetro.Game.Cheats;
 using Quavetro.Game;
 using Quavetro.Game.Players;
 using Quavetro.Game.Packs;
-using Engine.Tools.Console;
-using Quavetro.Game.Environments.Storages;
 using Engine.Common;
 using Quavetro.Game.Settings;
 using Quavetro.Game.UI.Forms;

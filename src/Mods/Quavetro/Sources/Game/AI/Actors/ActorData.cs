@@ -1,9 +1,6 @@
 using Quavetro.Game;
 using Quavetro.Game.Base;
-using Quavetro.Game.Calc;
 using Quavetro.Game.Inventory;
-using Quavetro.Game.Quiz;
-using Quavetro.Game.Res;
 using Quavetro.Game.Settings;
 
 namespace Quavetro.Game.Actors

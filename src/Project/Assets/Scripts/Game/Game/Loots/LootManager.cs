@@ -12,7 +12,6 @@ using Quavetro.Game.Packs;
 using Quavetro.Game.Session;
 using Quavetro.Game.Settings;
 using Quavetro.Game.Utils;
-using Kernel = Quavetro.Game.Core.Kernel;
 using Random = UnityEngine.Random;
 
 namespace Quavetro.Game.Loots

@@ -6,7 +6,6 @@ using Quavetro.Game.Actors;
 using Quavetro.Game.Players;
 using Quavetro.Game.Session;
 using Quavetro.Game.Settings;
-using Quavetro.Game.StoryRays;
 using Quavetro.Game.Utils;
 
 namespace Quavetro.Game.MailBoxes

@@ -3,7 +3,6 @@ using UnityEngine.UI;
 using DG.Tweening;
 using System.Collections.Generic;
 using Engine.Attributes;
-using Engine.GameStates;
 using Engine.UI;
 using Engine.UI.Forms;
 using Quavetro.Game.Actors;

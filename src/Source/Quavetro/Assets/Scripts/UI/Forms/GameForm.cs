@@ -5,7 +5,6 @@ using Quavetro.Game.Input;
 using Quavetro.Game.UI.EventLog;
 using Engine.Attributes;
 using Engine.Common;
-using Engine.Motion;
 using Engine.UI;
 using Engine.UI.Forms;
 using Steamworks;
@@ -765,7 +764,7 @@ namespace Quavetro.Game.UI.Forms
             var go = UnityEngine.EventSystems.EventSystem.current.currentSelectedGameObject;
             if (go == null) return null;
 
-            var view = go.GetComponent<Quavetro.Game.UI.Forms.CellView>();
+            var view = go.GetComponent<Quavetro.Game.UI.CellView>();
             if (view == null) return null;
 
             return view.Cell;

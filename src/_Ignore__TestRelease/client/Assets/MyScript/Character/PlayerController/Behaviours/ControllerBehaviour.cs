@@ -3,7 +3,6 @@ using System;
 
 using System.Collections.Generic;
 
-using Quavetro.Engine.Components;
 using Quavetro.Game.Actors;
 using Quavetro.Game.Rpgs;
 

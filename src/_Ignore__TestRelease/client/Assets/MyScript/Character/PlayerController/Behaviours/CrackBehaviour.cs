@@ -1,7 +1,7 @@
 using UnityEngine;
 using System;
 
-using Quavetro.Engine.Components.Extenstions;
+using Engine.Components.Extenstions;
 using Quavetro.Game.Actors;
 using Quavetro.Game.Rpgs;
 

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace Quavetro.Game.Dungeons
+{
+	public partial class BaseDungeonGenerator
+	{
+		protected Vector2 start;
+	}
+}

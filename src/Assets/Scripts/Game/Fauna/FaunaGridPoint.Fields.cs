@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace Quavetro.Game.Fauna
+{
+	public partial class FaunaGridPoint
+	{
+		public Vector2 Position;
+	}
+}

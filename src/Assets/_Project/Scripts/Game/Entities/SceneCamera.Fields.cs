@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace Quavetro.Game.Entities
+{
+	public partial class SceneCamera
+	{
+		private Vector2 mCameraPosition;
+	}
+}

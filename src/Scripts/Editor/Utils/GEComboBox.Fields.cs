@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace Quavetro.Game.Utils
+{
+	public partial class ComboBoxData
+	{
+		public Vector2 ScrollPos;
+	}
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace Quavetro.Game.Scenes
+{
+	public partial class SceneSettings
+	{
+		public Vector2[] startPlayerPosition;
+	}
+}

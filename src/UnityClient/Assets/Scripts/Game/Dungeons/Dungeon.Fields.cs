@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace Quavetro.Game.Dungeons
+{
+	public partial class Dungeon
+	{
+		private Vector2 mTileOffset;
+	}
+}
