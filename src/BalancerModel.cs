@@ -4,6 +4,7 @@ using Quavetro.Game.Fauna;
 using Quavetro.Game.Items;
 using Quavetro.Game.Base;
 using Quavetro.Game.Settings;
+using Troop = Quavetro.Game.Fauna.Troop;
 using System.Collections.Generic;
 using UniRx;
 

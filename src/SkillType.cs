@@ -11,7 +11,8 @@ namespace Quavetro.Game.Actors
         Warrior,
         Hunter,
         Farmer,
-        Count
+        Count,
+        COUNT = Count
     }
 
 }

@@ -8,6 +8,7 @@ using Engine.UI;
 using UnityEngine;
 using UnityEngine.Serialization;
 using UnityEngine.UI;
+using Entity = Quavetro.Game.Rpgs.Entity;
 
 namespace Quavetro.Game.UI {
     public class HealthBar : MonoBehaviour {
@@ -79,7 +80,7 @@ namespace Quavetro.Game.UI {
             float deltaTime = Time.deltaTime;
             mRefreshTime += deltaTime;
             if (mRefreshTime > 0.1f) {
-                mRefreshTime -= 1f;
+                mRefreshTime -= 0.1f;
                 UpdateState();
             }
         }

@@ -203,6 +203,8 @@ namespace Quavetro.Game.UI.Components
                     for (int j = i; j < numPlayersMax - 1; ++j)
                     {
                         players[j].Text = players[j + 1].Text;
+                        players[j].Color = players[j + 1].Color;
+                        playerIds[j] = playerIds[j + 1];
                         players[j].InvalidateState();
                     }
                     --numPlayers;

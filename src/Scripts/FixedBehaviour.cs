@@ -11,6 +11,10 @@ namespace Quavetro.Game.Fauna
             Unfix,
             Fixed,
             End,
+            // Names used by SittingBehaviour
+            Sit = Fix,
+            Stay = Fixed,
+            Stand = Unfix,
         }
 
         protected bool mFixed;

@@ -89,14 +89,14 @@ namespace UnityEngine
 			}
 		}
 
-		public void SetActive(bool theValue)
+		public void SetActive(bool value)
 		{
-			if (mActiveSelf == theValue || mDestroyed)
+			if (mActiveSelf == value || mDestroyed)
 			{
 				return;
 			}
 			bool aWasActive = activeInHierarchy;
-			mActiveSelf = theValue;
+			mActiveSelf = value;
 			if (aWasActive != activeInHierarchy)
 			{
 				EngineHost.ActiveChanged(this, !aWasActive);

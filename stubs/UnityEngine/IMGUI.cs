@@ -334,7 +334,7 @@ namespace UnityEngine
 		public static GUILayoutOption MaxWidth(float theWidth) { return new GUILayoutOption(GUILayoutOption.Kind.MaxWidth, theWidth); }
 		public static GUILayoutOption MinHeight(float theHeight) { return new GUILayoutOption(GUILayoutOption.Kind.MinHeight, theHeight); }
 		public static GUILayoutOption MaxHeight(float theHeight) { return new GUILayoutOption(GUILayoutOption.Kind.MaxHeight, theHeight); }
-		public static GUILayoutOption ExpandWidth(bool theExpand) { return new GUILayoutOption(GUILayoutOption.Kind.ExpandWidth, theExpand ? 1f : 0f); }
+		public static GUILayoutOption ExpandWidth(bool expand) { return new GUILayoutOption(GUILayoutOption.Kind.ExpandWidth, expand ? 1f : 0f); }
 
 		public static void Label(string theText, params GUILayoutOption[] theOptions)
 		{

@@ -13,7 +13,7 @@ namespace Quavetro.Game.Utils
         public GEWorkshops(string name) : base(name)
         {
             mList = Kernel.GameBalance.Workshops;
-            mTitle = "Stories";
+            mTitle = "Workshops";
             Engine.DContainer.TryResolve(out mLocalization);
         }
 

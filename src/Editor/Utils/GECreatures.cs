@@ -81,7 +81,7 @@ namespace Quavetro.Game.Utils
             GameEditor.GEEntity.DrawEntity(this, theCreature, "Characteristics", "Char" + theIndex);
             bool show;
             Foldout("Levels", "Lvls" + theIndex, out show);
-            if (show) DrawIList(theCreature.Levels, ref mLevelIndex, DrawLevel, GetLevelName, "Lvls" + theIndex);
+            if (show) DrawIList<CreatureLevel, byte>(theCreature.Levels, ref mLevelIndex, DrawLevel, GetLevelName, "Lvls" + theIndex);
             Foldout("Loots", "Lts" + theIndex, out show);
             if (show)
             {
@@ -92,7 +92,7 @@ namespace Quavetro.Game.Utils
                     var oldList = theCreature.LootItems.ToList(); //Copy
                     theCreature.LootItems.Clear();
                     Save();
-                    var newList = new List<ItemChanceLevel>();
+                    var newList = new System.Collections.Generic.List<ItemChanceLevel>();
                     foreach (var oldItem in oldList)
                     {
                         for (int i = 0; i < range.Count; i++)
@@ -104,7 +104,7 @@ namespace Quavetro.Game.Utils
                     }
                     Save();
                 }
-                DrawIList(range, ref mLootLevelIndex,
+                DrawIList<int, int>(range, ref mLootLevelIndex,
                     (x, y) =>
                     {
                         DrawLoot(theCreature.LootItems.Where(l => l.Level == y).ToList(), y,

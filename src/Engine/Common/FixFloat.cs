@@ -122,6 +122,16 @@ namespace Engine.Common
 			return new FixFloat(theFirst.Int - theSecond.Int, theFirst.Frac - theSecond.Frac);
 		}
 
+		public static FixFloat operator -(FixFloat theValue, float theDelta)
+		{
+			return new FixFloat(theValue.Int, theValue.Frac - theDelta);
+		}
+
+		public static float operator *(FixFloat theValue, float theFactor)
+		{
+			return (theValue.Int + theValue.Frac) * theFactor;
+		}
+
 		//-------------------------------------------------
 		public int CompareTo(FixFloat theOther)
 		{

@@ -67,7 +67,7 @@ namespace Quavetro.Game.Fauna.SimpleAi
 			if ((ai != null) && (ai.Creature != null))
 			{
 				float distanceFromHome	= Mathf.Abs(ai.Creature.HomePositionX - ai.Position.x);
-				if (distanceFromHome < (2.0f * ai.VisibleRange))
+				if (distanceFromHome > (2.0f * ai.VisibleRange))
 				{
 					theActionId	= GetGlobalActionId((byte)Action.Return);
 					return true;

@@ -303,7 +303,7 @@ namespace Quavetro.Game.UI.Forms
 			}
 			mBuildPanel.Actor = mActor;
 			mBuildPanel.PartType = theType;
-			CastlePart aCastlePart = mCastle != null ? mCastle.GetPart(Quavetro.Game.Buildings.Castle.GetLeftPartPlace(theType)) : null;
+			Quavetro.Game.Buildings.CastlePart aCastlePart = mCastle != null ? mCastle.GetPart(Quavetro.Game.Buildings.Castle.GetLeftPartPlace(theType)) : null;
 			if (aCastlePart != null) {
 				mBuildPanel.PartIndex = Quavetro.Game.Settings.Castle.GetPartIndex(aCastlePart.Type, aCastlePart.Level + 1);
 			} else {
@@ -324,6 +324,7 @@ namespace Quavetro.Game.UI.Forms
 				return;
 			}
 			mRepairPanel.Actor = mActor;
+			mRepairPanel.Castle = mCastle;
 			Recipe aRecipe = mCastle != null ? mCastle.GetRepairRecipe() : null;
 			mRepairPanel.Recipe = aRecipe;
 			DescriptionTextId = mGameBalance.Buildings.keyRepair;

@@ -22,7 +22,8 @@ namespace Quavetro.Game.UI.Forms
 		public enum ActionResult {
 			Close,
 			Back,
-			Ok
+			Ok,
+			None = Close
 		}
 		private ActionResult mResult = ActionResult.Close;
 		[SerializeField][FieldName("OkButton")] private Button mOkButton = null;
@@ -172,7 +173,7 @@ namespace Quavetro.Game.UI.Forms
 
 		private void UpdateButtons()
 		{
-			mOkButton.interactable = mActorClass >= ActorClass.None;
+			mOkButton.interactable = mActorClass >= ActorClass.Undefined;
 		}
 
 		public void OnSelectCharacter(CharacterView theCharacter)

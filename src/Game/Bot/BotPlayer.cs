@@ -4,11 +4,11 @@ using UnityEngine;
 using System.Xml.Linq;
 using Engine.Common;
 using Engine.Storage;
-using Quavetro.Utils;
 using Quavetro.Entities;
 using Quavetro.Game.Base;
 using Quavetro.Game.Storages;
 using Quavetro.Game.Inventories;
+using Quavetro.Game.Items;
 using Quavetro.Game.Actors;
 using Quavetro.Game.Buildings;
 using Quavetro.Game.Dungeons;
@@ -19,6 +19,7 @@ using Quavetro.Game.Utils;
 using Quavetro.Game.Flora;
 using Quavetro.Game.Settings;
 using Spine;
+using Actor = Quavetro.Game.Actors.Actor;
 
 namespace Quavetro.Game.Bot
 {
@@ -430,7 +431,7 @@ namespace Quavetro.Game.Bot
 
             foreach (KeySupport.Item item in theKey.Items) {
 
-                Building building = group.GetMiniBuilding(item.side);
+                Buildings.Building building = group.GetMiniBuilding(item.side);
                 if (building == null) continue;
 
                 if (building.Level == 0) {
@@ -453,7 +454,7 @@ namespace Quavetro.Game.Bot
             if (group == null) return;
 
             foreach (KeyWorkshop.Item item in theKey.Items){
-                Workshop workshop = group.GetWorkshopRoom(item.type);
+                Buildings.Workshop workshop = group.GetWorkshopRoom(item.type);
                 if (workshop != null) {
                     workshop.SetLevel(item.level);
                 }
@@ -462,7 +463,7 @@ namespace Quavetro.Game.Bot
 
         private void OnDungeonDiggingKey(KeyDungeonDigging theKey) {
             Location location = Locations.GetCenterDungeon(HomeLocation);
-            Dungeon dungeon = GameSession.Dungeons.GetDungeon(location);
+            Dungeons.Dungeon dungeon = GameSession.Dungeons.GetDungeon(location);
             if (dungeon!=null)
             {
                 dungeon.DigFloor(theKey.Floor);
@@ -582,7 +583,7 @@ namespace Quavetro.Game.Bot
                 return;
             }
 
-            Plant plant = group.GetLivePlantNearPosition(Position.x);
+            Flora.Plant plant = group.GetLivePlantNearPosition(Position.x);
             if (plant != null) {
                 if (GameSession.IsMultiplayer) {
                     plant.MultiplayerEvent(PlantEvent.Kill, -1);

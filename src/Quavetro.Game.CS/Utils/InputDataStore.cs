@@ -10,7 +10,6 @@ using Rewired;
 using Rewired.Data;
 using Rewired.ComponentControls;
 
-using Engine.Utility;
 using Engine.IO;
 
 

@@ -12,6 +12,7 @@ using Quavetro.Game.Session;
 using Quavetro.Game.Utils;
 using Quavetro.Game.Actors;
 using Quavetro.Game.Settings;
+using Actor = Quavetro.Game.Actors.Actor;
 
 namespace Quavetro.Game.Buildings
 {

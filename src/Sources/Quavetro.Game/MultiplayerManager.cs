@@ -37,6 +37,17 @@ using Quavetro.Game.MailBoxes;
 using Quavetro.Game.Statistics;
 using Quavetro.Game.Teams;
 using Quavetro.Game.Session;
+using BotAi = Quavetro.Game.Bot.SimpleAi.BotAi;
+using Building = Quavetro.Game.Buildings.Building;
+using Castle = Quavetro.Game.Buildings.Castle;
+using Creature = Quavetro.Game.Fauna.Creature;
+using Effect = Quavetro.Game.Rpgs.Effect;
+using Plant = Quavetro.Game.Flora.Plant;
+using Trap = Quavetro.Game.Traps.Trap;
+using Troop = Quavetro.Game.Fauna.Troop;
+using Actor = Quavetro.Game.Actors.Actor;
+using Entity = Quavetro.Game.Rpgs.Entity;
+using EntityType = Quavetro.Game.Rpgs.EntityType;
 
 namespace Quavetro.Game.Utils
 {
@@ -51,8 +62,8 @@ namespace Quavetro.Game.Utils
 
 		int hostPort = 5555;
 
-		Dictionary<int, MultiplayerPlayerData> playerIndex = new Dictionary<int, MultiplayerPlayerData>();
-		Dictionary<int, MultiplayerPlayerData> pawnIndex = new Dictionary<int, MultiplayerPlayerData>();
+		System.Collections.Generic.Dictionary<int, MultiplayerPlayerData> playerIndex = new System.Collections.Generic.Dictionary<int, MultiplayerPlayerData>();
+		System.Collections.Generic.Dictionary<int, MultiplayerPlayerData> pawnIndex = new System.Collections.Generic.Dictionary<int, MultiplayerPlayerData>();
 		MultiplayerSesssionData sessionData = new MultiplayerSesssionData();
 
 		PingResponseHandler pingResponseHandler;

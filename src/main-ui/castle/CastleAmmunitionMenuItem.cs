@@ -6,6 +6,7 @@ using Engine.UI;
 using System.Text;
 using UnityEngine;
 using UnityEngine.Serialization;
+using Actor = Quavetro.Game.Actors.Actor;
 
 namespace Quavetro.Game.UI.Castle
 {

@@ -11,7 +11,6 @@ using Quavetro.Game.Storages;
 using Quavetro.Game.Packs;
 using Quavetro.Game.Session;
 using Quavetro.Game.Utils;
-using Quavetro.Game.UI.Utils;
 
 namespace Quavetro.Game.UI.Forms
 {

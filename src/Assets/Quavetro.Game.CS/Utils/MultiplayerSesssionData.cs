@@ -5,7 +5,6 @@ using System.Globalization;
 using Steamworks;
 
 using Engine.Storage;
-using Engine.Utility;
 
 using Quavetro.Game.Session;
 
@@ -17,7 +16,7 @@ namespace Quavetro.Game.Utils
         public const string FileName = "MultiplayerSession.txt";
         public const uint FileVersion = 1;
 
-        private readonly Dictionary<ulong, string> playerNameIndex = new Dictionary<ulong, string>();
+        private readonly System.Collections.Generic.Dictionary<ulong, string> playerNameIndex = new System.Collections.Generic.Dictionary<ulong, string>();
 
         public override uint GetFileVersion()
         {

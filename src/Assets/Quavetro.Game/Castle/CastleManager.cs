@@ -9,6 +9,7 @@ using Quavetro.Game.Rpgs;
 using Quavetro.Game.Settings;
 using Quavetro.Game.Utils;
 using UnityEngine;
+using Entity = Quavetro.Game.Rpgs.Entity;
 
 namespace Quavetro.Game.Buildings
 {

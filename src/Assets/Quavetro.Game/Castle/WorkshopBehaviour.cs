@@ -5,7 +5,6 @@ using Engine.Attributes;
 using Engine.Components;
 using Engine.Components.Extenstions;
 using Engine.UI;
-using Engine.Utility;
 using Quavetro.Game.Audio;
 using Quavetro.Game.Base;
 using Quavetro.Game.Buildings;

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using Autofac;
+using Autofac.Builder;
 using Quavetro.Game.Actors;
 using Quavetro.Game.Audio;
 using Quavetro.Game.Base;
@@ -39,6 +40,7 @@ using Engine.Localization;
 using Engine.UI;
 using Engine.UI.Forms;
 using Cursor = Engine.Cursor.Manager;
+using Actor = Quavetro.Game.Actors.Actor;
 
 namespace Quavetro.Game.Balancer
 {
@@ -292,9 +294,9 @@ namespace Quavetro.Game.Balancer
             builder.Register(c => c.Resolve<SceneCamera>().Camera).Named<Camera>("SceneCamera").SingleInstance();
 
             //Игровая сессия
-            builder.RegisterType<BalancerGameSession>().As<IGameSession>();
+            builder.RegisterType<BalancerGameSession>().As<IGameSession>().SingleInstance();
             //Менеджер акторов
-            builder.RegisterType<BalancerActorManager>().As<IActorManager>();
+            builder.RegisterType<BalancerActorManager>().As<IActorManager>().SingleInstance();
             //Менеджер пакетов
             builder.RegisterType<PackManager>().SingleInstance();
             //Менеджер хранилищ
@@ -510,7 +512,7 @@ namespace Quavetro.Game.Balancer
             if (player.ActorBehaviour != null) player.ActorBehaviour.GetComponent<Rigidbody2D>().isKinematic = true;
 
             foreach (var pair in model.ActorEquip.Where(x => x.Value != null)) {
-                Effect effect = GameBalance.Effects.Get(pair.Value.ItemId);
+                Settings.Effect effect = GameBalance.Effects.Get(pair.Value.ItemId);
                 if (effect != null)
                 {
                     player.Effects.StartEffect(effect.Id);

@@ -1,7 +1,6 @@
 using UnityEngine;
 
 using Engine.Components;
-using Engine.Utils;
 
 using Quavetro.Game.Utils;
 

@@ -8,7 +8,6 @@ using Engine.UI;
 using Engine.UI.Forms;
 using Engine.Input;
 using Engine.Attributes;
-using Engine.Utils;
 using Engine.Carrier;
 using Engine.Components;
 using Engine.Geom2d;

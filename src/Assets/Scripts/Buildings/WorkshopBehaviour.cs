@@ -17,6 +17,7 @@ using UnityEngine.Serialization;
 using Engine.Audio;
 using Quavetro.Game;
 using Engine.UI.Forms;
+using Actor = Quavetro.Game.Actors.Actor;
 
 namespace Quavetro.Game.Buildings
 {

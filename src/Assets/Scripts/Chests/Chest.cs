@@ -15,6 +15,11 @@ namespace Quavetro.Game.Chests
 
 		public const ushort InvalidId = 65535;
 
+		/// <summary>
+		/// Id of the safe among the workshop chests.
+		/// </summary>
+		public const ushort SafeChestId = (ushort)Group.WorkshopChest.Safe;
+
 		private ushort mId = 65535;
 
 		private Group mGroup;

@@ -15,7 +15,7 @@ namespace Quavetro.Game.Fauna {
 		protected BehaviourStack			mBehaviourStack;
 		protected CreatureBehaviour			mBehaviour;
 		protected bool						mIsRun;
-		protected Dictionary<byte, Action>	mActions = new Dictionary<byte, Action>();
+		protected System.Collections.Generic.Dictionary<byte, Action>	mActions = new System.Collections.Generic.Dictionary<byte, Action>();
 		protected byte						mActionId = 0xFF;
 		protected byte						mPrevActionId = 0xFF;
 		protected GameObject				mTarget;

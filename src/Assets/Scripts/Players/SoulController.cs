@@ -1,7 +1,6 @@
 using Quavetro.Game.Actors;
 using Quavetro.Game.Entities;
 using Engine;
-using Engine.Tools.Input;
 using Spine;
 using UnityEngine;
 

@@ -180,7 +180,7 @@ namespace Quavetro.Game.Settings
 			FileName = "StoneSettings.txt";
 
 			mGrids.Clear ();
-			for( Location i = Location.Siberia; i <= Location.No13; i++)
+			for( Location i = Location.Siberia; i <= Location.Forest; i++)
 			{
 				StoneGrid stoneGrid = new StoneGrid (i);
 				mGrids.Add ((int) i, stoneGrid);

@@ -8,7 +8,6 @@ using Quavetro.Controllers;
 using Quavetro.PlayerView;
 using Quavetro.Quests;
 using Quavetro.UI.MultiplayerMenu;
-using Quavetro.Utils;
 using Quavetro.WorldMap;
 using LocationTypes;
 using Keeper;

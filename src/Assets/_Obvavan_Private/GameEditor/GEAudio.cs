@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using Quavetro.Game.Settings;
+using AudioSettings = Quavetro.Game.Settings.AudioSettings;
 
 namespace Quavetro.Game.Utils
 {

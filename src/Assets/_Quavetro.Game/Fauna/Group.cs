@@ -10,6 +10,7 @@ using Quavetro.Game.Lands;
 using Quavetro.Game.Session;
 using Quavetro.Game.Settings;
 using Quavetro.Game.Utils;
+using Dungeon = Quavetro.Game.Dungeons.Dungeon;
 
 namespace Quavetro.Game.Fauna
 {
@@ -166,7 +167,7 @@ namespace Quavetro.Game.Fauna
             Troop aTroop = new Troop();
             if (theTroopId == -1)
                 theTroopId = GetUniqueItemId();
-            aTroop.Id = theTroopId;
+            ((IOwnerId<int>)aTroop).Id = theTroopId;
             if (!Add(aTroop))
                 return null;
             aTroop.CreatureRegistrator = mTroopRegistrator;
@@ -343,7 +344,7 @@ namespace Quavetro.Game.Fauna
             PartOfDay thePartOfDay = PartOfDay.Any)
         {
             theTroopData = null;
-            List<Settings.Troop> aDataTroops = new List<Settings.Troop>();
+            System.Collections.Generic.List<Settings.Troop> aDataTroops = new System.Collections.Generic.List<Settings.Troop>();
             if (!TryGetDataTroops(aDataTroops, thePointLevel, thePlayerLevel, theTimeLevel, thePartOfDay))
                 return false;
             int anItemIndex = Random.Range(0, aDataTroops.Count);
@@ -354,7 +355,7 @@ namespace Quavetro.Game.Fauna
         /// <summary>
         /// Попытка получить все данные об отрядах существ соответствующих указанным критериям
         /// </summary>
-        public bool TryGetDataTroops(List<Settings.Troop> theDataTroops, int thePointLevel, int thePlayerLevel = 1, int theTimeLevel = 1,
+        public bool TryGetDataTroops(System.Collections.Generic.List<Settings.Troop> theDataTroops, int thePointLevel, int thePlayerLevel = 1, int theTimeLevel = 1,
             PartOfDay thePartOfDay = PartOfDay.Any)
         {
             theDataTroops.Clear();

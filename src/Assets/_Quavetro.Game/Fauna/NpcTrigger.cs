@@ -170,7 +170,7 @@ namespace Quavetro.Game.Fauna
             if (aDialog != null)
             {
                 // Определение, будет ли запущена игровая история, в зависимости как активирован диалог
-                aDialog.ContinueStoryOnDeactivate = aStoryTeller.KeyEvent.Message.Type == MessageType.Magic ||
+                aDialog.ContinueStoryOnDeactivate = aStoryTeller.KeyEvent.Message.Type == Settings.MessageType.Magic ||
                     !aStoryTeller.KeyEvent.Storable;
             }
 

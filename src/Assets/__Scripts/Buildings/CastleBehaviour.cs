@@ -21,6 +21,8 @@ using Quavetro.Game.Gui;
 using Quavetro.Game.UI.Forms;
 using Quavetro.Game.Fauna;
 using Quavetro.Game.Storages;
+using Actor = Quavetro.Game.Actors.Actor;
+using Variable = Quavetro.Game.Rpgs.Variable;
 
 namespace Quavetro.Game.Buildings {
    
@@ -557,7 +559,7 @@ namespace Quavetro.Game.Buildings {
         public float                             loadingTime;
 
         public LoadingBar                        timeBar;
-        public BuildingButton                    buttonMain;
+        public Gui.BuildingButton                buttonMain;
 
         private int                              mCreateType;
         private AudioPlayer                      mCreateSoundPlayer;

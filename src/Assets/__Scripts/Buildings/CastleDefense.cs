@@ -224,7 +224,7 @@ namespace Quavetro.Game.Buildings {
 
             for(int aTroopIndex = 0; aTroopIndex < aPlayersCount; ++aTroopIndex)
              {
-                Troop aTroop = aGroup.GetByIndex(aTroopIndex);
+                Fauna.Troop aTroop = aGroup.GetByIndex(aTroopIndex);
 
                 if( ! aTroop.Borned)
                     continue;
@@ -233,7 +233,7 @@ namespace Quavetro.Game.Buildings {
 
                 for(int aCreatureIndex = 0; aCreatureIndex < aCreaturesCount; ++aCreatureIndex)
                  {
-                    Creature aCreature = aTroop.GetByIndex(aCreatureIndex);
+                    Fauna.Creature aCreature = aTroop.GetByIndex(aCreatureIndex);
                     if(aCreature.TypeAgressive != CreatureBehaviours.AGRESSIVE)
                         continue;
 

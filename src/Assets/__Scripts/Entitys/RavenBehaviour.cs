@@ -457,7 +457,7 @@ public class RavenBehaviour : InteractiveElement
         var form = UI.Forms.MessageForm.Show(player, teller.KeyEvent.Message, UI.Forms.MessageForm.OnDialogActivate, onDeactivate);
         if (form != null)
         {
-            form.ContinueStoryOnDeactivate = teller.KeyEvent.Message.Type == Story.MessageType.Normal || teller.KeyEvent.Storable == false;
+            form.ContinueStoryOnDeactivate = teller.KeyEvent.Message.Type == Settings.MessageType.Normal || teller.KeyEvent.Storable == false;
         }
 
         return true;

@@ -94,6 +94,18 @@ namespace Engine.Components.Extenstions
 		}
 
 		//-------------------------------------------------
+		// Place of the object among its siblings (its transform's).
+		public static int GetSiblingIndex(this GameObject theObject)
+		{
+			return theObject.transform.GetSiblingIndex();
+		}
+
+		public static void SetSiblingIndex(this GameObject theObject, int theIndex)
+		{
+			theObject.transform.SetSiblingIndex(theIndex);
+		}
+
+		//-------------------------------------------------
 		private static Transform FindTransform(Transform theRoot, string theName)
 		{
 			System.Collections.Generic.Queue<Transform> aQueue = new System.Collections.Generic.Queue<Transform>();

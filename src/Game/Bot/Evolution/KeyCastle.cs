@@ -3,7 +3,6 @@ using Engine.Common;
 using Engine.Storage;
 using Quavetro.Game.Actors;
 using Quavetro.Game.Buildings;
-using Quavetro.Utils;
 using UnityEngine;
 
 namespace Quavetro.Game.Bot.Evolution

@@ -5,7 +5,6 @@ using Engine.Storage;
 using System.IO;
 using UnityEngine;
 using Quavetro.Game.Items;
-using Quavetro.Utils;
 
 namespace Quavetro.Game.Bot.Evolution
 {
@@ -55,7 +54,7 @@ namespace Quavetro.Game.Bot.Evolution
 		
 		protected void ReadItems(BlockReader theReader) {
 			for (int i=0; i<mItemCount; i++) {
-				mItems.Add(new ItemPack(theReader.ReadString()));
+				mItems.Add(new ItemPack(theReader.ReadString(), 1));
 			}
 		}
 

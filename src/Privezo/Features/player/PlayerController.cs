@@ -24,6 +24,7 @@ using Quavetro.Game.Flora;
 using Quavetro.Game.Settings;
 using Quavetro.Game.Utils.Physics;
 using Quavetro.Game.UI;
+using EntityType = Quavetro.Game.Rpgs.EntityType;
 
 namespace Quavetro.Game.Players
 {
@@ -59,8 +60,8 @@ namespace Quavetro.Game.Players
         protected byte                        mPrevCommandId = NoAction;
         protected byte                        mActionId = NoAction;
         protected byte                        mPrevActionId = NoAction;
-        protected Dictionary<byte, Action>    mActions = new Dictionary<byte, Action>();
-        protected Dictionary<byte, byte>      mCommands = new Dictionary<byte, byte>();
+        protected System.Collections.Generic.Dictionary<byte, Action>    mActions = new System.Collections.Generic.Dictionary<byte, Action>();
+        protected System.Collections.Generic.Dictionary<byte, byte>      mCommands = new System.Collections.Generic.Dictionary<byte, byte>();
         protected GameObject                  mTarget;
         protected float                       mTargetContactRange = 0f;
         protected List<GameObject>            mAvailableTargets = new List<GameObject>();
@@ -289,7 +290,7 @@ namespace Quavetro.Game.Players
                 switch (lHpOwner.EntityType) {
                     case EntityType.Plant:
                         {
-                            var lPlant = (lHpOwner.Entity as Plant);
+                            var lPlant = (lHpOwner.Entity as Flora.Plant);
                             if (lPlant != null) {
                                 switch (lPlant.Type) {
                                     case PlantType.Cutting:   return GetBehaviour<FellingBehaviour>().Interact(lHpOwner.gameObject, theCrucialAction);
@@ -619,7 +620,7 @@ namespace Quavetro.Game.Players
             float dummyDistance = 0;
             return FindNearestTargetByTag(filter, ref dummyDistance, tags);
         }
-        public Tuple<GameObject, float> FindNearestTargetByTagWithDistance(GameObjectFilter filter, string[] tags)
+        public Tuple<GameObject, float> FindNearestTargetByTagWithDistance(GameObjectFilter filter, params string[] tags)
         {
             float lMinMagnitude = float.MaxValue;
             var lGameObject = FindNearestTargetByTag(filter, ref lMinMagnitude, tags);

@@ -571,7 +571,7 @@ namespace Quavetro.Game.Rpgs
             // Damage calculation
             var aDamage = mHitCharacteristics.GetIntValueInRange(CharacteristicType.Damage);
 
-            var aCreature = theTarget.EntityType == EntityType.Creature ? theTarget as Creature : null;
+            var aCreature = theTarget.EntityType == EntityType.Creature ? theTarget as Fauna.Creature : null;
 
             if (aCreature != null)
             {
@@ -652,7 +652,7 @@ namespace Quavetro.Game.Rpgs
 
             var aDamageResistance = mCharacteristics.GetIntValueInRange(CharacteristicType.DamageResistance);
             
-            var aCreature = theHit.EntityType == EntityType.Creature ? theHit.Entity as Creature : null;
+            var aCreature = theHit.EntityType == EntityType.Creature ? theHit.Entity as Fauna.Creature : null;
             if (aCreature != null)
             {
                 var aCreatureClass = aCreature.CreatureClass;

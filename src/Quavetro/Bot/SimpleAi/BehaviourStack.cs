@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using UnityEngine;
 
 using Engine.Common;
-using Engine.Common.Resources;
 using Engine.Storage;
 
 using Quavetro.Game.Rpgs;

@@ -142,7 +142,7 @@ namespace Quavetro.Game.Bot.SimpleAi
 								int c = building_group.Castle.PartCount;
 								for (int i = 1; i < c; i++) {
 										CastlePart b = building_group.Castle.GetPart (i);
-										if (b == null || b.Material == CastlePartMaterial.None || b.State == CastlePartState.Destroyed) {
+										if (b == null || b.Material == CastlePartMaterial.None || b.State == 0) {
 												continue;
 										}
 

@@ -3,7 +3,6 @@ using System;
 using UnityEngine;
 
 using Engine.Common;
-using Engine.Common.Resources;
 
 using Quavetro.Game.Base;
 

@@ -2,7 +2,6 @@ using Engine.Attributes;
 using Quavetro.Game.Chests;
 using Quavetro.Game.Entities;
 using Quavetro.Game.Players;
-using Quavetro.Game.Storage;
 using UnityEngine;
 
 namespace Quavetro.Game.SceneTips

@@ -3,7 +3,6 @@ using Quavetro.Game.Buildings;
 using Quavetro.Game.Chests;
 using Quavetro.Game.Entities;
 using Quavetro.Game.Players;
-using Quavetro.Game.Storage;
 using Quavetro.Game.Session;
 using UnityEngine;
 

@@ -28,7 +28,7 @@ namespace Quavetro.Game.Utils
             bool show;
             Foldout("Random list Safe ingredients", out show);
             if (!show) return;
-            DrawIList(mChests.SafeItemSet, ref mSafeCollectionIndex,
+            DrawIList<ItemPack, byte>(mChests.SafeItemSet, ref mSafeCollectionIndex,
                 DrawSafeCollectionItem,
                 GetSafeCollectionItemName,
                 "Safe", null, CopyItemPack);
@@ -71,7 +71,7 @@ namespace Quavetro.Game.Utils
             bool show;
             Foldout("Random list grave chest items", out show);
             if (!show) return;
-            DrawIList(mChests.GraveItemChanceSet, ref mChestCollectionIndex,
+            DrawIList<ItemChance, int>(mChests.GraveItemChanceSet, ref mChestCollectionIndex,
                 DrawChestItem,
                 GetChestItemName,
                 "Grave", null, CopyItemChance);

@@ -8,6 +8,7 @@ using Quavetro.Game.Session;
 using Quavetro.Game.Storages;
 using Quavetro.Game.Utils;
 using UnityEngine;
+using Variable = Quavetro.Game.Rpgs.Variable;
 
 namespace Quavetro.Game.Buildings
 {

@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.IO;
+using Engine.Common;
 
 using Quavetro.Game.Base;
 using Quavetro.Game.Storages;
@@ -9,6 +10,8 @@ using Quavetro.Game.Actors;
 using Quavetro.Game.Rpgs;
 using Quavetro.Game.Items;
 using Quavetro.Game.Fauna;
+using Actor = Quavetro.Game.Actors.Actor;
+using Variable = Quavetro.Game.Rpgs.Variable;
 
 namespace Quavetro.Game.Buildings
 {
@@ -527,7 +530,7 @@ namespace Quavetro.Game.Buildings
 		/// <summary>
 		/// Эффект на жертве
 		/// </summary>
-		public override Effect GetHitEffect()
+		public override Settings.Effect GetHitEffect()
 		{
 			Ammunition ammunition = GetActiveAmmunition(); if (ammunition == null) return null;
 			return ammunition.Effect;
@@ -1217,11 +1220,11 @@ namespace Quavetro.Game.Buildings
 			Group group = GameSession.Fauna.GetGroup(location);
 			if (group == null) return null;
 
-			foreach (Troop troop in group)
+			foreach (Fauna.Troop troop in group)
 			{
 				if (troop.Borned == false) continue;
 
-				foreach (Creature creature in troop)
+				foreach (Fauna.Creature creature in troop)
 				{
 					switch (creature.TypeAgressive)
 					{

@@ -8,6 +8,9 @@ using Quavetro.Game.Rpgs;
 using Quavetro.Game.Session;
 using Quavetro.Game.Settings;
 using UnityEngine;
+using Actor = Quavetro.Game.Actors.Actor;
+using Entity = Quavetro.Game.Rpgs.Entity;
+using Variable = Quavetro.Game.Rpgs.Variable;
 
 namespace Quavetro.Game.Dungeons
 {
@@ -24,7 +27,7 @@ namespace Quavetro.Game.Dungeons
         public delegate void EventHandler(Rock theRock);
 
         public Rock()
-            : base(EntityType.Rock)
+            : base(Rpgs.EntityType.Rock)
         {
         }
 

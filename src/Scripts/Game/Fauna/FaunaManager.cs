@@ -29,8 +29,8 @@ namespace Quavetro.Game.Fauna
 
         readonly GameSystem mGameSystem = null;
         readonly CoroutineManager mCoroutines = null;
-        readonly Dictionary<int, Creature> mCreatureMap = new Dictionary<int, Creature>();
-        readonly Dictionary<int, Troop> mTroopMap = new Dictionary<int, Troop>();
+        readonly System.Collections.Generic.Dictionary<int, Creature> mCreatureMap = new System.Collections.Generic.Dictionary<int, Creature>();
+        readonly System.Collections.Generic.Dictionary<int, Troop> mTroopMap = new System.Collections.Generic.Dictionary<int, Troop>();
 
         public FaunaGridContainer Grids { get; } = new FaunaGridContainer();
         public FaunaUpdater Updater { get; private set; }

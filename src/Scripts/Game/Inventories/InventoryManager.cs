@@ -16,7 +16,7 @@ namespace Quavetro.Game.Inventories
 		public const string              FileName = "Inventories2.txt";
 		public const uint                FileVersion = 2;
 		private      int                 inventoryCount;
-		private readonly Dictionary<ushort, Inventory> inventories = new Dictionary<ushort, Inventory>();
+		private readonly System.Collections.Generic.Dictionary<ushort, Inventory> inventories = new System.Collections.Generic.Dictionary<ushort, Inventory>();
 
 		public InventoryManager(GameBalance gameBalance)
 		{

@@ -24,7 +24,7 @@ namespace Quavetro.Game.Packs
 
 		protected readonly GameBalance mGameBalance = null;
 
-		protected readonly Dictionary<string, Pack> mPacks = new Dictionary<string, Pack>();
+		protected readonly System.Collections.Generic.Dictionary<string, Pack> mPacks = new System.Collections.Generic.Dictionary<string, Pack>();
 
 		protected Stack<Pack> mPool = new Stack<Pack>();
 	

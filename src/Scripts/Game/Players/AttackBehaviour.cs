@@ -5,6 +5,7 @@ using Quavetro.Game.Rpgs;
 using Quavetro.Game.Settings;
 using System.Linq;
 using UnityEngine;
+using Entity = Quavetro.Game.Rpgs.Entity;
 
 namespace Quavetro.Game.Players
 {

@@ -2,7 +2,6 @@ using System;
 using Quavetro.Game.Base;
 using Engine.Localization;
 using UnityEngine;
-using Engine.Utils;
 using TMPro;
 using Engine;
 
@@ -88,7 +87,7 @@ namespace Quavetro.Game.Scenes
 		{
 			backgroundMesh.material.mainTexture = movie;
 			GetComponent<AudioSource>().clip = movie.audioClip;
-			if (Kernel.GameSystem != null)
+			if (Kernel.GameSettings != null)
 			{
 				GetComponent<AudioSource>().volume = Kernel.GameSettings.musicValue;
 			}

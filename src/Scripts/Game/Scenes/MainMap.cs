@@ -3,7 +3,6 @@ using Quavetro.Game.UI.Forms;
 using Engine;
 using Engine.UI;
 using Engine.UI.Forms;
-using MiniJSON;
 
 namespace Quavetro.Game.Scenes
 {

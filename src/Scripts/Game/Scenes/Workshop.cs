@@ -8,6 +8,7 @@ using UnityEngine;
 using Quavetro.Game.Utils;
 using Quavetro.Game.Settings;
 using Quavetro.Game.Session;
+using Trophy = Quavetro.Game.Entities.Trophy;
 
 
 namespace Quavetro.Game.Scenes

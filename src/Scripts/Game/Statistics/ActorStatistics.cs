@@ -7,7 +7,7 @@ using Quavetro.Game.Utils;
 
 namespace Quavetro.Game.Statistics
 {
-    public class ActorStatistics : Dictionary<int, ActorStatistic>, IChild
+    public class ActorStatistics : Engine.Storage.Collections.Dictionary<int, ActorStatistic>, IChild
     {
         private StatisticManager mParent;
 

@@ -7,6 +7,7 @@ using Quavetro.Game.Players;
 using Quavetro.Game.Base;
 using Quavetro.Game.Utils;
 using Quavetro.Game.Settings;
+using Actor = Quavetro.Game.Actors.Actor;
 
 namespace Quavetro.Game.Statistics
 {
@@ -18,19 +19,19 @@ namespace Quavetro.Game.Statistics
         private bool mDisposed;
         protected GameBalance mGameBalance;
         protected AchievmentCollection mAchievments = new AchievmentCollection();
-        protected readonly Dictionary<ushort, KillData> mKillStats = new Dictionary<ushort, KillData>();
+        protected readonly System.Collections.Generic.Dictionary<ushort, KillData> mKillStats = new System.Collections.Generic.Dictionary<ushort, KillData>();
         protected readonly ActorStatistics mActorStatistics = new ActorStatistics();
 
-        protected readonly Dictionary<ulong, AchievmentCollection> mMultiplayerAchievements = new Dictionary<ulong, AchievmentCollection>();
+        protected readonly System.Collections.Generic.Dictionary<ulong, AchievmentCollection> mMultiplayerAchievements = new System.Collections.Generic.Dictionary<ulong, AchievmentCollection>();
 
         public StatisticManager(GameBalance theGameBalance)
         {
             mGameBalance = theGameBalance;
 
-            mKillStats.Add((ushort)Land.Sunlands, new KillData());
-            mKillStats.Add((ushort)Land.SkyLake, new KillData());
-            mKillStats.Add((ushort)Land.SolarVall, new KillData());
-            mKillStats.Add((ushort)Land.Hollow, new KillData());
+            mKillStats.Add((ushort)Land.Siberia, new KillData());
+            mKillStats.Add((ushort)Land.Stone, new KillData());
+            mKillStats.Add((ushort)Land.Swamp, new KillData());
+            mKillStats.Add((ushort)Land.Forest, new KillData());
         }
 
         public ActorStatistics ActorStatistics { get { return mActorStatistics; } }

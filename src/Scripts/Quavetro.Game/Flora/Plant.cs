@@ -12,6 +12,7 @@ using Quavetro.Game.Session;
 using UnityEngine;
 using Engine;
 using Engine.Attributes;
+using Variable = Quavetro.Game.Rpgs.Variable;
 
 namespace Quavetro.Game.Flora
 {

@@ -3,6 +3,7 @@ using Quavetro.Game.Buildings;
 using Quavetro.Game.Effects;
 using Quavetro.Game.Entities;
 using Quavetro.Game.Gui;
+using BuildingButton = Quavetro.Game.Gui.BuildingButton;
 using Quavetro.Game.Players;
 using Quavetro.Game.Utils;
 using System.Collections;

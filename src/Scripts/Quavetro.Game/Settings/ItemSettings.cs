@@ -3,7 +3,6 @@ using Quavetro.Game.Utils;
 using Engine.Common;
 using Engine.Localization;
 using Engine.Storage;
-using Engine.Utils;
 
 namespace Quavetro.Game.Settings
 {

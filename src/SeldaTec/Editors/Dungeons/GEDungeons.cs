@@ -19,7 +19,7 @@ namespace Quavetro.Game.Utils
 
             mDungeonSettings = Kernel.GameBalance.Dungeons;
             mList = mDungeonSettings;
-            mTitle = "Creatures";
+            mTitle = "Dungeons";
         }
 
         protected override string GetItemName(Quavetro.Game.Settings.Dungeon theDungeon)
@@ -64,7 +64,7 @@ namespace Quavetro.Game.Utils
             theDungeon.FireflyCount = Field("Firefly swarm count", theDungeon.FireflyCount);
 
             bool diggable = false;
-            if (theDungeon.Type == Quavetro.Game.Dungeons.Dungeon.Type.Normal)
+            if (theDungeon.Type == Quavetro.Game.Dungeons.Dungeon.Type.Dig)
             {
                 theDungeon.digExp.Min = Field("min dig exp", theDungeon.digExp.Min);
                 theDungeon.digExp.Max = Field("max dig exp", theDungeon.digExp.Max);

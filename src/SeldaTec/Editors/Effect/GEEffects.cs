@@ -32,7 +32,7 @@ namespace Quavetro.Game.Utils
 
         public override void DrawItem(Effect theEffect, int theIndex)
         {
-            theEffect.Id = Field("ID", theEffect.Id);
+            ((IOwnerId<string>)theEffect).Id = Field("ID", theEffect.Id);
             theEffect.Type = FieldEnum("Type", theEffect.Type, true);
             theEffect.Duration = Field("Duration [Sec]", theEffect.Duration);
             theEffect.NameId = Field("Name Id", theEffect.NameId);

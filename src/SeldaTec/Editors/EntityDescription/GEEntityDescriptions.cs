@@ -29,7 +29,7 @@ namespace Quavetro.Game.Utils
 
         public override void DrawItem(Quavetro.Game.Settings.EntityDescription theEntityDescription, int theIndex)
         {
-            theEntityDescription.Id = (ushort)FieldEnum("ID", theEntityDescription.Type, true);
+            ((IOwnerId<ushort>)theEntityDescription).Id = (ushort)FieldEnum("ID", theEntityDescription.Type, true);
             theEntityDescription.NameId = Field("Name Id", theEntityDescription.NameId);
             
             bool isDraw;
@@ -46,7 +46,7 @@ namespace Quavetro.Game.Utils
 
         private void DrawAttribute(EntityCharacteristic theEntityCharacteristic, int theEntityCharacteristicIndex)
         {
-            theEntityCharacteristic.Id = GERpgCharacteristics.FieldCharacteristic(this, "Characteristic", theEntityCharacteristic.Id);
+            ((IOwnerId<ushort>)theEntityCharacteristic).Id = GERpgCharacteristics.FieldCharacteristic(this, "Characteristic", theEntityCharacteristic.Id);
         }
         
         protected readonly ILocalization mLocalization;

@@ -198,7 +198,7 @@ namespace Quavetro.Game.Dungeons
                 var aPath = Engine.IO.PathEx.Combine(mGameSession.Profiles.DirectoryPath, aDungeonData.Location + ".txt");
 
                 aDungeon.Load(aPath);
-                aDungeon.Id = (ushort)aDungeonData.Location;
+                ((Engine.Common.IOwnerId<ushort>)aDungeon).Id = (ushort)aDungeonData.Location;
 
                 Add(aDungeon);
 
@@ -232,7 +232,7 @@ namespace Quavetro.Game.Dungeons
                 string aPath = Engine.IO.PathEx.Combine(aUserDir, aDungeonData.Location + ".txt");
 
                 aDungeon.Load(aPath);
-                aDungeon.Id = (ushort)aDungeonData.Location;
+                ((Engine.Common.IOwnerId<ushort>)aDungeon).Id = (ushort)aDungeonData.Location;
 
                 Add(aDungeon);
             }
@@ -433,7 +433,7 @@ namespace Quavetro.Game.Dungeons
                 var aDungeon = new Dungeon();
 
                 aDungeon.SetData(aDungeonDatas[anIndex]);
-                aDungeon.Id = (ushort)aDungeonData.Location;
+                ((Engine.Common.IOwnerId<ushort>)aDungeon).Id = (ushort)aDungeonData.Location;
 
                 Add(aDungeon);
             }

@@ -10,6 +10,8 @@ namespace Quavetro.Game.Dungeons
 
     using Actors;
 
+    using Base;
+
     using Entities;
 
     using Fauna;

@@ -289,6 +289,8 @@ namespace Quavetro.Game.Players
             Interact,
 
             Count,
+
+            Use = Interact,
         };
     }
 }

@@ -83,13 +83,13 @@ namespace Quavetro.Game.Players
                 {
                     case Command.BowDown:
                         {
-                            if (aPlayer.IsFixedStateWithRemoveAction && !aPlayer.Sitting)
+                            if (aPlayer.IsFixedStateWithRemoveAction && !aPlayer.Prayed)
                             {
                                 theActionId = aPlayer.ResetFixedStateActionId;
                                 return true;
                             }
 
-                            if (aPlayer.Sitting)
+                            if (aPlayer.Prayed)
                             {
                                 theActionId = GetGlobalActionId((byte)Action.Bow);
                             }

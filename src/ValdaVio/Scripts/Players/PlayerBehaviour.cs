@@ -14,6 +14,7 @@ using Quavetro.Game.UI.Forms;
 using Quavetro.Game.Utils;
 using Quavetro.Game.UI;
 using Quavetro.Game.Entities;
+using Actor = Quavetro.Game.Actors.Actor;
 
 namespace Quavetro.Game.Players
 {

@@ -1,12 +1,15 @@
 using Quavetro.Game.Actors;
 using Quavetro.Game.Rpgs;
 using Quavetro.Game.Settings;
+using Characteristic = Quavetro.Game.Rpgs.Characteristic;
 using Engine.Attributes;
 using Engine.Common;
 using Engine.Components;
 using Engine.UI;
 using UnityEngine;
 using UnityEngine.UI;
+using Actor = Quavetro.Game.Actors.Actor;
+using Entity = Quavetro.Game.Rpgs.Entity;
 
 namespace Quavetro.Game.UI.Game {
   public class PlayerCharacteristics : StateComponent {

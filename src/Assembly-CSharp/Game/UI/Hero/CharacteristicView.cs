@@ -1,12 +1,14 @@
 using Quavetro.Game.Actors;
 using Quavetro.Game.Rpgs;
 using Quavetro.Game.Settings;
+using Characteristic = Quavetro.Game.Rpgs.Characteristic;
 using Engine.Attributes;
 using Engine.Common;
 using Engine.Components;
 using Engine.UI;
 using System.Text;
 using UnityEngine;
+using Actor = Quavetro.Game.Actors.Actor;
 
 namespace Quavetro.Game.UI.Hero {
   public class CharacteristicView : StateComponent {

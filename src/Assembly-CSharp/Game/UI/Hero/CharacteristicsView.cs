@@ -7,6 +7,7 @@ using Engine.Common;
 using Engine.Components;
 using Engine.UI;
 using UnityEngine;
+using Actor = Quavetro.Game.Actors.Actor;
 
 namespace Quavetro.Game.UI.Hero {
   public class CharacteristicsView : StateComponent {

@@ -1,4 +1,3 @@
-using Quavetro.Game.Dungeon;
 using Quavetro.Game.Flora;
 using UnityEngine;
 using UnityEngine.Networking;

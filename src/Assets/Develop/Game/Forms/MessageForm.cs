@@ -13,6 +13,7 @@ using Quavetro.Game.Settings;
 using Quavetro.Game.UI.Message;
 using Quavetro.Game.Stories;
 using TagHandler = Engine.Common.TagProccessor.TagHandler;
+using Actor = Quavetro.Game.Actors.Actor;
 
 namespace Quavetro.Game.UI.Forms
 {

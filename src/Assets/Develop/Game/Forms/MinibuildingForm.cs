@@ -9,9 +9,11 @@ using Engine.Storage.Collections;
 using Quavetro.Game.Actors;
 using Quavetro.Game.Buildings;
 using Quavetro.Game.Settings;
+using Building = Quavetro.Game.Buildings.Building;
 using Quavetro.Game.UI.Minibuilding;
 using Quavetro.Game.Utils;
 using UnityEngine.Serialization;
+using Actor = Quavetro.Game.Actors.Actor;
 
 namespace Quavetro.Game.UI.Forms
 {

@@ -16,6 +16,7 @@ using Quavetro.Game.Input;
 using Quavetro.Game.Settings;
 using Engine.UI;
 using Quavetro.Game.Utils;
+using Actor = Quavetro.Game.Actors.Actor;
 
 namespace Quavetro.Game.UI.Hero
 {

@@ -716,7 +716,7 @@ namespace Quavetro.Game.Actors
             return false;
         }
 
-        public bool IsPlayersSeeCreature(Creature theCreature)
+        public bool IsPlayersSeeCreature(Fauna.Creature theCreature)
         {
             foreach (var anActor in Players)
             {
@@ -732,7 +732,7 @@ namespace Quavetro.Game.Actors
         }
 
 
-        public bool IsPlayersSeePlant(Plant thePlant)
+        public bool IsPlayersSeePlant(Flora.Plant thePlant)
         {
             foreach (var anActor in Players)
             {
@@ -820,14 +820,14 @@ namespace Quavetro.Game.Actors
         {
             var lords = GetActors();
 
-            var usedHairColors = new System.Collections.BitArray((int)Hair.Color.LAST);
+            var usedHairColors = new System.Collections.BitArray((int)Hair.Color.Count);
             var freeColors = usedHairColors.Length;
 
-            for (Location loc = Location.FirstLand; loc <= Location.LastLand; loc++)
+            for (Land loc = Land.Siberia; loc <= Land.Forest; loc++)
             {
                 if (freeColors < GetLandlordCount((int)loc))
                 {
-                    usedHairColors = new System.Collections.BitArray((int)Hair.Color.LAST);
+                    usedHairColors = new System.Collections.BitArray((int)Hair.Color.Count);
                     freeColors = usedHairColors.Length;
                 }
 
@@ -838,7 +838,7 @@ namespace Quavetro.Game.Actors
                         int hairColor = GetRandIndex(usedHairColors);
                         if (hairColor < 0)
                         {
-                            usedHairColors = new System.Collections.BitArray((int)Hair.Color.LAST);
+                            usedHairColors = new System.Collections.BitArray((int)Hair.Color.Count);
                             freeColors = usedHairColors.Length;
                             hairColor = GetRandIndex(usedHairColors);
                         }

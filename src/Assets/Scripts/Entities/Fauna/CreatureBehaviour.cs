@@ -16,6 +16,9 @@ using Quavetro.Game.Utils;
 using Spine.Unity;
 using UnityEngine;
 using UnityEngine.Serialization;
+using Actor = Quavetro.Game.Actors.Actor;
+using Entity = Quavetro.Game.Rpgs.Entity;
+using Variable = Quavetro.Game.Rpgs.Variable;
 
 namespace Quavetro.Game.Fauna
 {

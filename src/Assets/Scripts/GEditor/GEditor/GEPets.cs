@@ -1,6 +1,7 @@
 using Engine.Common;
 using Quavetro.Game.Items;
 using Quavetro.Game.Settings;
+using Quavetro.Game.Utils;
 
 namespace Quavetro.Game.GameEditor
 {

@@ -7,6 +7,7 @@ using Engine.Graphics;
 using Engine.Localization;
 using Quavetro.Game.Settings;
 using Quavetro.Game.Items;
+using Quavetro.Game.Utils;
 
 namespace Quavetro.Game.GameEditor
 {

@@ -11,7 +11,6 @@ using Quavetro.Game.UI;
 using Quavetro.Game.Stories;
 
 using Engine;
-using Engine.Utility;
 using Engine.UI;
 using Engine.Attributes;
 using Engine.Audio;

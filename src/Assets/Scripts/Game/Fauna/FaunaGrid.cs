@@ -144,8 +144,8 @@ namespace Quavetro.Game.Fauna {
         }
         
         public void SetWorldPointLevels() {
-            List<FaunaGridPoint> aLeftPointList = new List<FaunaGridPoint>();
-            List<FaunaGridPoint> aRightPointList = new List<FaunaGridPoint>();
+            System.Collections.Generic.List<FaunaGridPoint> aLeftPointList = new System.Collections.Generic.List<FaunaGridPoint>();
+            System.Collections.Generic.List<FaunaGridPoint> aRightPointList = new System.Collections.Generic.List<FaunaGridPoint>();
             foreach (FaunaGridPoint anItem in this) {
                 if (anItem.Position.x > 0) {
                     aRightPointList.Add(anItem);

@@ -13,11 +13,11 @@ namespace Quavetro.Game.Fauna {
 
         private GameObject mContainer;
         
-        private readonly Dictionary<int, GameObject> mDungeonFloors = new Dictionary<int, GameObject>();
+        private readonly System.Collections.Generic.Dictionary<int, GameObject> mDungeonFloors = new System.Collections.Generic.Dictionary<int, GameObject>();
         
         private float mAsyncUpdateTime;
         
-        private readonly Dictionary<string, GameObject> mPrefabs = new Dictionary<string, GameObject>();
+        private readonly System.Collections.Generic.Dictionary<string, GameObject> mPrefabs = new System.Collections.Generic.Dictionary<string, GameObject>();
 
         private readonly IGameSession mGameSession;
         
@@ -89,7 +89,7 @@ namespace Quavetro.Game.Fauna {
             return aPrefab;
         }
 
-        public GameObject GetPrefab(Creature theCreature) {
+        public GameObject GetPrefab(Settings.Creature theCreature) {
             return theCreature != null ? GetPrefab(theCreature.PrefabName) : null;
         }
 
@@ -254,7 +254,7 @@ namespace Quavetro.Game.Fauna {
             }    
 
             Quavetro.Game.Dungeons.Dungeon aDungeon = theCreature.Group != null ? theCreature.Group.Dungeon : null;
-            if (aDungeon != null && aDungeon.DungeonType == Dungeons.Type.Island) {
+            if (aDungeon != null && aDungeon.DungeonType == Quavetro.Game.Dungeons.Dungeon.Type.Dig) {
                 Engine.Geom2d.Vector2i aTilePos = aDungeon.GetTilePos4X(theCreature.Position);
                 if (aDungeon.GetRock(aTilePos.x, aTilePos.y) != null) {
                     return false;                    

@@ -557,7 +557,7 @@ namespace Quavetro.Game.Fauna
                 return false;
             }
 
-            List<int> restCreatureIndices = new List<int>(mData.Creatures.Count);
+            System.Collections.Generic.List<int> restCreatureIndices = new System.Collections.Generic.List<int>(mData.Creatures.Count);
             
             for (int i = 0; i < mData.Creatures.Count; i++)
             {

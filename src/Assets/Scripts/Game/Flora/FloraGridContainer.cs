@@ -8,7 +8,7 @@ using FloraGroupData = Quavetro.Game.Settings.FloraGroup;
 
 namespace Quavetro.Game.Flora
 {
-    public class FloraGridContainer : Dictionary<int, FloraGrid>, IChild
+    public class FloraGridContainer : Engine.Storage.Collections.Dictionary<int, FloraGrid>, IChild
     {
         object IChild.Parent { get { return mParent; } set { mParent = value as FloraManager; } }
 

@@ -443,7 +443,7 @@ namespace Quavetro.Game.Flora
                 return false;
             }
             
-            List<string> plantIds = mData.GetPlantIds();
+            System.Collections.Generic.List<string> plantIds = mData.GetPlantIds();
             float delta = (float)mGrid.Count / (float)plantIds.Count;
 
             for (int i = 0, index = 0; i < plantIds.Count; i++)

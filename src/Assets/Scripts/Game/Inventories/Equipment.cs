@@ -160,7 +160,7 @@ namespace Quavetro.Game.Inventories
 
 		IEnumerator<Weapon> IEnumerable<Weapon>.GetEnumerator()
 		{
-			return ((IEnumerable<Weapon>)mSlots).GetEnumerator();
+			return System.Linq.Enumerable.OfType<Weapon>(mSlots).GetEnumerator();
 		}
 		IEnumerator IEnumerable.GetEnumerator()
 		{

@@ -5,6 +5,8 @@ using Quavetro.Game.Effects;
 using Quavetro.Game.Rpgs;
 using Quavetro.Game.Statistics;
 using Quavetro.Game.Inventories;
+using Actor = Quavetro.Game.Actors.Actor;
+using Entity = Quavetro.Game.Rpgs.Entity;
 
 namespace Quavetro.Game.Players
 {
@@ -352,7 +354,7 @@ namespace Quavetro.Game.Players
             
             for (int k = 0, count = journal.Count; k < count; k++) {
                 var record = journal.GetByIndex(k);
-                if(record == null || record.Message == null || record.State != Game.Journals.Record.RecordState.Active) {
+                if(record == null || record.Message == null || record.State != Game.Journals.RequestState.Active) {
                     continue;
                 }
             

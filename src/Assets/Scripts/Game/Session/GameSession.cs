@@ -32,6 +32,7 @@ namespace Quavetro.Game.Session
     using UnityEngine;
     using Utils;
     using IChild = Engine.Common.IChild;
+    using EntityType = Quavetro.Game.Rpgs.EntityType;
 
     public class GameSession : IGameSession
     {
@@ -728,7 +729,7 @@ namespace Quavetro.Game.Session
         public bool IsAnyPlayerLandUnderSiege()
         {
             var is_siege = false;
-            for (var land = Land.Siberia; land < Land.MAX; land++)
+            for (var land = Land.Siberia; land < Land.Count; land++)
             {
                 var group = Buildings.GetGroup(land);
                 if(group == null)

@@ -27,7 +27,7 @@ namespace Quavetro.Game.Storages
 		private CellEventHandler	mCellChangeEvent = null;
 		private CellEventHandler	mPackReplacmentEvent = null;
 
-		private readonly Dictionary<ushort, Storage> mStorages = new Dictionary<ushort, Storage>();
+		private readonly System.Collections.Generic.Dictionary<ushort, Storage> mStorages = new System.Collections.Generic.Dictionary<ushort, Storage>();
 
 		public const string	FileName		= "Storages.txt";
 		public const uint	FileVersion		= 1;

@@ -3,6 +3,7 @@ using Engine;
 using Rewired;
 using Quavetro.Game.UI.Forms;
 using Quavetro.Game.Input;
+using InputManager = Quavetro.Game.Input.InputManager;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using TMPro;

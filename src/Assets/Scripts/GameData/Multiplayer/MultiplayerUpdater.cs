@@ -22,6 +22,13 @@ using Quavetro.Game.Scenes;
 using Quavetro.Game.Settings;
 using Quavetro.Game.Traps;
 using Quavetro.Game.UI.Forms;
+using Building = Quavetro.Game.Buildings.Building;
+using Creature = Quavetro.Game.Fauna.Creature;
+using Plant = Quavetro.Game.Flora.Plant;
+using Trap = Quavetro.Game.Traps.Trap;
+using Troop = Quavetro.Game.Fauna.Troop;
+using Workshop = Quavetro.Game.Scenes.Workshop;
+using Actor = Quavetro.Game.Actors.Actor;
 
 namespace Quavetro.Game.Utils
 {

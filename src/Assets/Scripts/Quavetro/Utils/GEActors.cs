@@ -10,6 +10,7 @@ using Engine.Localization;
 using Engine.Storage.Collections;
 using UnityEngine;
 using Array = Engine.Storage.Collections.Array;
+using Actor = Quavetro.Game.Settings.Actor;
 
 namespace Quavetro.Game.Utils
 {
@@ -109,7 +110,7 @@ namespace Quavetro.Game.Utils
 			Foldout("Levels", "Lvls" + theIndex, out levels_foldout);
 			if (levels_foldout == true)
 			{
-				DrawIList(theActor.Levels, ref mLevelIndex,
+				DrawIList<ActorLevel, byte>(theActor.Levels, ref mLevelIndex,
 					DrawLevel, GetLevelName,
 					"Lvls" + theIndex
 					);
@@ -119,7 +120,7 @@ namespace Quavetro.Game.Utils
 			Foldout("Proffesion Levels", "ProfLvls" + theIndex, out levels_foldout);
 			if (levels_foldout == true)
 			{
-				DrawIList(theActor.SkillLevels, ref mLevelIndex,
+				DrawIList<ActorSkillLevel, byte>(theActor.SkillLevels, ref mLevelIndex,
 					DraProfLevel, GetProfLevelName,
 					"ProfLvls" + theIndex
 				);
@@ -163,7 +164,7 @@ namespace Quavetro.Game.Utils
 		}
 
 		// Draw array
-		private void DrawArray(string name, Array<int> theArray)
+		private void DrawArray(string name, Engine.Storage.Collections.Array<int> theArray)
 		{
 			bool foldout = ShowFoldout("Array " + name);
 			if (foldout == true)
@@ -185,7 +186,7 @@ namespace Quavetro.Game.Utils
 			Foldout("Animation sounds", "ass" + theIndex, out animation_sounds_foldout);
 			if(animation_sounds_foldout == true)
 			{
-				DrawIList(
+				DrawIList<AnimationSound, byte>(
 					theList, 
 					ref theItemIndex, 
 					DrawAnimationSound, GetAnimationSoundName,

@@ -3,8 +3,10 @@ using Engine.Attributes;
 using Quavetro.Game.Actors;
 using Quavetro.Game.Buildings;
 using Quavetro.Game.Settings;
+using Building = Quavetro.Game.Buildings.Building;
 using UnityEngine;
 using UnityEngine.Serialization;
+using Actor = Quavetro.Game.Actors.Actor;
 
 namespace Quavetro.Game.UI.Minibuilding
 {

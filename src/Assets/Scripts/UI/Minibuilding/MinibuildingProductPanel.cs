@@ -7,12 +7,14 @@ using Engine.UI.Components;
 using Quavetro.Game.Buildings;
 using Quavetro.Game.Packs;
 using Quavetro.Game.Settings;
+using Building = Quavetro.Game.Buildings.Building;
 using Quavetro.Game.Storages;
 using Quavetro.Game.Actors;
 using Quavetro.Game.UI.Forms;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Serialization;
+using Actor = Quavetro.Game.Actors.Actor;
 
 
 namespace Quavetro.Game.UI.Minibuilding

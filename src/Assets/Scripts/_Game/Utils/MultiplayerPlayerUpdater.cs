@@ -5,7 +5,6 @@ using Quavetro.Game.Actors;
 using Quavetro.Game.Base;
 using Quavetro.Game.Buildings;
 using Quavetro.Game.Dungeons;
-using Quavetro.Game.Inventory;
 using Quavetro.Game.Players;
 using Quavetro.Game.Rpgs;
 using Quavetro.Game.Settings;
@@ -16,6 +15,7 @@ using Quavetro.Game.UI.Forms;
 using Steamworks;
 using UnityEngine;
 using UnityEngine.Networking;
+using Actor = Quavetro.Game.Actors.Actor;
 
 namespace Quavetro.Game.Utils
 {
@@ -179,7 +179,7 @@ namespace Quavetro.Game.Utils
             {
                 return;
             }
-            Effect effect = p.Effects.FindLast(effectId);
+            Rpgs.Effect effect = p.Effects.FindLast(effectId);
             if (effect != null)
             {
                 effect.Stop();

@@ -7,6 +7,7 @@ using Engine.UI;
 using UnityEngine;
 using UnityEngine.UI;
 using Message = Quavetro.Game.Settings.Message;
+using Actor = Quavetro.Game.Actors.Actor;
 
 namespace Quavetro.Game.UI.Hero
 {

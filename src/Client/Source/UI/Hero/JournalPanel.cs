@@ -9,6 +9,7 @@ using Engine.Attributes;
 using Engine.UI.Components;
 using UnityEngine;
 using UnityEngine.Serialization;
+using Actor = Quavetro.Game.Actors.Actor;
 
 namespace Quavetro.Game.UI.Hero
 {

@@ -6,7 +6,6 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using Quavetro.Game.Input;
-using Quavetro.Game.Scene;
 using Quavetro.Game.Utils;
 using Engine.Attributes;
 

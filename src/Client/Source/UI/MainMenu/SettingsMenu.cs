@@ -1,4 +1,3 @@
-using Quavetro.Game.Scene;
 using Engine;
 using UnityEngine;
 using UnityEngine.EventSystems;

@@ -143,7 +143,7 @@ namespace Quavetro.DragonTools
 
         public bool Load()
         {
-            string vFilePath = Application.streamingAssetsPath + "GameData/Version/settings.txt";
+            string vFilePath = Application.streamingAssetsPath + "/GameData/Version/settings.txt";
             if (File.Exists(vFilePath))
             {
                 using (StreamReader reader = new StreamReader(vFilePath))
@@ -165,7 +165,7 @@ namespace Quavetro.DragonTools
 
         public void Save()
         {
-            string vFilePath = Application.streamingAssetsPath + "GameData/Version/settings.txt";
+            string vFilePath = Application.streamingAssetsPath + "/GameData/Version/settings.txt";
             using (StreamWriter outputFile = new StreamWriter(vFilePath))
             {
                 outputFile.WriteLine(projectName);

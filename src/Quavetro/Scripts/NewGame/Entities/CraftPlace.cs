@@ -138,7 +138,7 @@ namespace Quavetro.Game.Entities
 					mCraftForm.RefreshRecipes ();
 			} 
 			else
-				CraftForm.LogMessageId (Kernel.Config.GameLog.PlaceBusyByPlayer);
+				GameForm.LogMessageId (Kernel.Config.GameLog.PlaceBusyByPlayer);
 		}
 
 		private void DoCraft()
@@ -155,7 +155,7 @@ namespace Quavetro.Game.Entities
 				if (aPlayer != null) 
 				{
 					if (aPlayer.CraftRecipe (mRecipe, mCraftItemPlace))
-						CraftForm.LogItemAdded (mRecipe.Id, mRecipe.ProductCount, true);										
+						GameForm.LogItemAdded (mRecipe.Id, mRecipe.ProductCount, true);										
 				}
 			}
 		}

@@ -17,6 +17,7 @@ using Quavetro.Game.Settings;
 using Quavetro.Game.Traps;
 using Quavetro.Game.Utils;
 using Rewired;
+using Player = Quavetro.Game.Players.Player;
 using UniRx;
 using UnityEngine;
 using UnityEngine.UI;
@@ -303,7 +304,7 @@ namespace Quavetro.Game.UI.Game
         {
             if (target != null && target.activeSelf)
             {
-                if (!controller.IsTargetInViewBand(target.transform.position.y, up: 1f, down: 5f)) return false;
+                if (!controller.IsTargetInViewBand(target.transform.position.y, 1f, 5f)) return false;
                 if (!controller.CheckTragetReachable(target, controller.CollectRange)) return false;
             }
 
@@ -315,7 +316,7 @@ namespace Quavetro.Game.UI.Game
             var mono = target.GetComponentInHeirarchy<HpOwner>();
             if (mono != null)
             {
-                var creature = mono.Entity as Creature;
+                var creature = mono.Entity as Fauna.Creature;
                 if (creature != null)
                 {
                     return (creature.TypeAgressive == CreatureBehaviours.AGRESSIVE);
@@ -333,7 +334,7 @@ namespace Quavetro.Game.UI.Game
         {
             if (target != null)
             {
-                if (!controller.IsTargetInViewBand(target.transform.position.y, up: 1f, down: 5f)) return false;
+                if (!controller.IsTargetInViewBand(target.transform.position.y, 1f, 5f)) return false;
 
                 LootBehaviour loot = target.GetComponentInHeirarchy<LootBehaviour>();
                 TrapBehaviour trap = target.GetComponentInHeirarchy<TrapBehaviour>();

@@ -13,7 +13,7 @@ namespace Quavetro.Game.Fauna.SimpleAi
         protected readonly BehaviourStack mBehaviourStack;
         private Creature mCreature;
         private IHpOwner mTarget;
-        protected readonly Dictionary<byte, Action> mActions = new Dictionary<byte, Action>();
+        protected readonly System.Collections.Generic.Dictionary<byte, Action> mActions = new System.Collections.Generic.Dictionary<byte, Action>();
 
         private float mActionDuration;
         private float mActionTime;

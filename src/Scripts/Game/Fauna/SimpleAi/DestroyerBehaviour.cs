@@ -130,7 +130,7 @@ namespace Quavetro.Game.Fauna.SimpleAi
                 for (var i = 1; i < count; ++i)
                 {
                     var tp = group.Castle.GetPart(i);
-                    if (tp == null || tp.Material == CastlePartMaterial.None || tp.State == CastlePartState.Disabled)
+                    if (tp == null || tp.Material == CastlePartMaterial.None || tp.State == 0)
                     {
                         continue;
                     }

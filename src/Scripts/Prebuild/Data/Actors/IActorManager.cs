@@ -14,8 +14,9 @@ using UnityEngine;
 
 namespace Quavetro.Game.Actors
 {
-    public interface IActorManager : IEnumerable<Actor>
+    public interface IActorManager : IEnumerable<Actor>, ISessionChild
     {
+        Vector3 cameraTarget { get; }
         List<Player> Players { get; }
         List<BotPlayer> Bots { get; }
         GameBalance GameBalance { get; }
@@ -86,9 +87,9 @@ namespace Quavetro.Game.Actors
 
         bool IsLandOffline(Land theLand);
 
-        bool IsPlayersSeeCreature(Creature theCreature);
+        bool IsPlayersSeeCreature(Fauna.Creature theCreature);
 
-        bool IsPlayersSeePlant(Plant thePlant);
+        bool IsPlayersSeePlant(Flora.Plant thePlant);
 
         void Load(StreamReader theReader);
 

@@ -13,7 +13,8 @@ namespace Quavetro.Game.Buildings
         None = -1,
         GreenHouse,
         ChickenCoop,
-        SheepFold
+        SheepFold,
+        Mill
     }
 
     public enum CastlePartMaterial
@@ -34,6 +35,8 @@ namespace Quavetro.Game.Buildings
         LeftTower,
         RightTower,
         Count,
+        Length = Count,
+        Door = Count, // the door is no separate part: the parts before it are all the parts
     }
 
     public enum CastlePartType : sbyte
@@ -49,7 +52,8 @@ namespace Quavetro.Game.Buildings
     {
         Left = 0,
         Right,
-        Count
+        Count,
+        Player = Left, // the side of the player's own (not mirrored) prefabs
     }
 
     public enum BuildingSlot

@@ -42,17 +42,31 @@ namespace Quavetro.Game.Dungeons
         StartDoor = 4,
         Doorway = 5,
         FirstCrack = 6,
+        Seed1 = FirstCrack,
         SecondCrack = 7,
         ThirdCrack = 8,
+        Seed3 = ThirdCrack,
         LastCrack = 8,
+        BigDoorLeft = 11,
+        BigDoorRight = 12,
         CraftDoor = 13,
         FloorBegin = 20,
         FloorEnd = 21,
+        // Sigil stones are the tiles 31..55 (Sigil1/Crystal1 .. SigilLast - 1).
         FirstSigil = 31,
+        Sigil1 = FirstSigil,
+        Crystal1 = FirstSigil,
         EndSigil = 56,
+        SigilLast = EndSigil,
+        SigilTower = EndSigil,
         Lamp = 92,
+        // Offset of the sigil item ids: the sigil tile t gives the item "ID_" + (Necklace + t), ID_900..ID_924.
+        Necklace = 869,
+        // Chests are the tiles 201..214 (Chest1 .. ChestLast - 1).
         ChestBegin = 201,
+        Chest1 = ChestBegin,
         ChestEnd = 214,
+        ChestLast = 215,
         Portal = 220,
     }
 

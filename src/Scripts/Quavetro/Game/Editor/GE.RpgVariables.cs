@@ -7,6 +7,7 @@ using Quavetro.Game.Actors;
 using Quavetro.Game.Rpgs;
 using Quavetro.Game.Settings;
 using Quavetro.Game.Utils;
+using Variable = Quavetro.Game.Rpgs.Variable;
 
 namespace Quavetro.Game.GameEditor
 {

@@ -16,6 +16,7 @@ using Quavetro.Game.Settings;
 using Quavetro.Game.Stories;
 using Quavetro.Game.Storages;
 using Quavetro.Game.Utils;
+using Actor = Quavetro.Game.Actors.Actor;
 
 namespace Quavetro.Game.Teams
 {

@@ -10,6 +10,7 @@ using Quavetro.Game.Items;
 using Quavetro.Game.Settings;
 using Quavetro.Game.Utils;
 using Quavetro.Game.Session;
+using Actor = Quavetro.Game.Actors.Actor;
 
 namespace Quavetro.Game.Teams
 {

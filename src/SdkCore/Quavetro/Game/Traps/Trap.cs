@@ -333,7 +333,7 @@ namespace Quavetro.Game.Traps
                 return;
             }
 
-            mData = theBalance.Traps[ItemId];
+            mData = theBalance.Traps.Get(ItemId);
         }
 
         public void UpdatePack()
@@ -347,6 +347,7 @@ namespace Quavetro.Game.Traps
             {
                 mPack.ReleaseRef();
 
+                mPack.ChangeEvent -= OnPackChanged;
                 mPack.DestroyEvent -= OnPackDestroy;
                 mPack = null;
             }

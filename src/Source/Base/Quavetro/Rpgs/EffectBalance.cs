@@ -99,7 +99,7 @@ namespace Quavetro.Game.Rpgs
             if (aCharacteristic == null)
             {
                 aCharacteristic = new Characteristic();
-                aCharacteristic.Id = theId;
+                ((IOwnerId<ushort>)aCharacteristic).Id = theId;
                 Add(aCharacteristic);
             }
 
@@ -124,7 +124,7 @@ namespace Quavetro.Game.Rpgs
             if (aCharacteristic == null)
             {
                 aCharacteristic = new Characteristic();
-                aCharacteristic.Id = theId;
+                ((IOwnerId<ushort>)aCharacteristic).Id = theId;
                 Add(aCharacteristic);
             }
 

@@ -22,6 +22,8 @@ using Spine.Unity;
 using System;
 using UnityEngine;
 using UnityEngine.Serialization;
+using Entity = Quavetro.Game.Rpgs.Entity;
+using Variable = Quavetro.Game.Rpgs.Variable;
 
 namespace Quavetro.Game.Actors {
   public class ActorBehaviour : MonoBehaviour {

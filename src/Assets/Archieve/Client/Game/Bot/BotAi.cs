@@ -29,7 +29,7 @@ namespace Quavetro.Game.Bot
         const float sLookPeriod = 1.0f;
 
         public delegate bool Action();
-        protected Dictionary<byte, Action> mActions = new Dictionary<byte, Action>();
+        protected System.Collections.Generic.Dictionary<byte, Action> mActions = new System.Collections.Generic.Dictionary<byte, Action>();
 
         protected BotBehaviour mBehaviour;
 

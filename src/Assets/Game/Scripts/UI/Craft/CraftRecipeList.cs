@@ -12,6 +12,7 @@ namespace Quavetro.Game.UI.Craft
     using UnityEngine.Serialization;
     using UnityEngine.UI;
     using Object = UnityEngine.Object;
+    using Actor = Quavetro.Game.Actors.Actor;
 
     public class CraftRecipeList : StateComponent
     {
@@ -174,7 +175,7 @@ namespace Quavetro.Game.UI.Craft
         {
             if (mVerticalScroll != null)
             {
-                mVerticalScroll.ScrollLeft();
+                mVerticalScroll.ScrollUp();
             }
         }
 

@@ -6,7 +6,6 @@ namespace Quavetro.Game.UI.Craft
     using Components;
     using Engine.Components.Extenstions;
     using Engine.Attributes;
-    using Engine.Common.TagProccessor;
     using Engine.Components;
     using Engine.UI;
     using Engine.UI.Components;

@@ -1,9 +1,7 @@
 using UnityEngine;
 using Engine;
-using Engine.Animation;
 using Engine.Attributes;
 using Engine.Components;
-using Engine.Utility;
 
 namespace Quavetro.Game.Effects
 {

@@ -12,6 +12,7 @@ namespace Quavetro.Game.Settings
   {
     #region [.fields.]
     private uint mId;
+    public Vector2 Position;
     #endregion
 
     #region [.service.]

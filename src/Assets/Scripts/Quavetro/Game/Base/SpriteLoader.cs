@@ -16,7 +16,7 @@ namespace Quavetro.Game.Base
         {
             get
             {
-                return mSprites.Count > 0;
+                return mSprites.Count == 0;
             }
         }
 

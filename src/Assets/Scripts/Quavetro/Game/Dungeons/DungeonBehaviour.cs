@@ -52,7 +52,7 @@ namespace Quavetro.Game.Dungeons
 		GameObject mDoorPrefab;
 		GameObject mHitPrefab;
 		GameObject[,] mBlocks = null;
-		readonly Dictionary<int, List<GameObject>> mFloors = new Dictionary<int, List<GameObject>>();
+		readonly System.Collections.Generic.Dictionary<int, List<GameObject>> mFloors = new System.Collections.Generic.Dictionary<int, List<GameObject>>();
 		readonly TileContainer<GameObject> mRocks = new TileContainer<GameObject>();
 		readonly TileContainer<GameObject> mTraces = new TileContainer<GameObject>();
 		readonly TileContainer<GameObject> mCaves = new TileContainer<GameObject>();
@@ -64,7 +64,7 @@ namespace Quavetro.Game.Dungeons
 		GameObject playerLight;
 		Quaternion fxRot;
 
-		readonly Dictionary<string, GameObject> resources = new Dictionary<string, GameObject>();
+		readonly System.Collections.Generic.Dictionary<string, GameObject> resources = new System.Collections.Generic.Dictionary<string, GameObject>();
 
 		readonly IGameSession mGameSession;
 		readonly GameBalance mGameBalance;
@@ -207,7 +207,7 @@ namespace Quavetro.Game.Dungeons
 			yield return StartCoroutine(InstallLightSources());
 			yield return StartCoroutine(InstallTraces());
 			yield return StartCoroutine(InstallPortal());
-			if (mDungeon.DungeonType == DungeonLoopEndType.Surface)
+			if (mDungeon.DungeonType == Dungeon.Type.Dig)
 			{
 				yield return StartCoroutine(InstallRockTiles());
 			}
@@ -663,7 +663,7 @@ namespace Quavetro.Game.Dungeons
 
 		private void PlayLeftFX()
 		{
-			Utility.CreateInstance("PLAYER_LIGHT", fxPos, fxRot);
+			Utility.CreateInstance("LeftDigFX", fxPos, fxRot);
 		}
 
 		private void PlayRightFX()

@@ -10,6 +10,7 @@ using Engine.Localization;
 using Engine.UI;
 using UnityEngine;
 using UnityEngine.UI;
+using Actor = Quavetro.Game.Actors.Actor;
 
 namespace Quavetro.Game.UI.Castle
 {
@@ -121,7 +122,7 @@ namespace Quavetro.Game.UI.Castle
             return aLevel;
         }
 
-        public CastlePart GetCastlePart()
+        public Quavetro.Game.Buildings.CastlePart GetCastlePart()
         {
             switch (Type)
             {

@@ -6,6 +6,7 @@ using Engine;
 using Engine.Attributes;
 using Engine.Components;
 using UnityEngine;
+using Actor = Quavetro.Game.Actors.Actor;
 
 namespace Quavetro.Game.UI.Components
 {

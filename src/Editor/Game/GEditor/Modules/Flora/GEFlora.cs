@@ -26,7 +26,7 @@ namespace Quavetro.Game.Utils
 
         public override void DrawItem(FloraGroup theGroup, int theIndex)
         {
-            theGroup.Id = (ushort)FieldEnum("Location", theGroup.Location);
+            ((Engine.Common.IOwnerId<ushort>)theGroup).Id = (ushort)FieldEnum("Location", theGroup.Location);
             theGroup.IsAutoGrid = Field("Auto grid generate", theGroup.IsAutoGrid);
             
             bool folder;

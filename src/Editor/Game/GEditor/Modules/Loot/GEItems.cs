@@ -20,7 +20,7 @@ namespace Quavetro.Game.Utils
         public override void DrawItem(Item theItem, int theIndex)
         {
             ItemImageField(theItem.Id);
-            theItem.Id = Field("Id", theItem.Id);
+            ((Engine.Common.IOwnerId<string>)theItem).Id = Field("Id", theItem.Id);
             
             theItem.Index = Field("Index", theItem.Index);
             theItem.LootName = Field("Loot name", theItem.LootName);

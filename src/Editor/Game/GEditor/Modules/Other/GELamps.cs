@@ -16,7 +16,7 @@ namespace Quavetro.Game.Utils
         public override void DrawItem(Lamp theLamp, int theIndex)
         {
             ItemImageField(theLamp.Id);
-            theLamp.Id = Field("Lamp Id", theLamp.Id);
+            ((Engine.Common.IOwnerId<string>)theLamp).Id = Field("Lamp Id", theLamp.Id);
             theLamp.Radius = Field("Action Radius", theLamp.Radius);
         }
     }

@@ -202,7 +202,7 @@ namespace Quavetro.Game.UI
                 aCost = mOwner.ShowBuyCost ? mGameSession.Actors.Player.GetBuyItemCost(aPack.Item) :
                                                     mGameSession.Actors.Player.GetSellItemCost(aPack.Item);
             }
-            if(aPack != null && aPack.DurabilityType != ItemDurabilityType.None)
+            if(aPack != null && aPack.DurabilityType != DurabilityType.None)
             {
                 sb.Append("{DURABILITY}: ").Append(aPack.Durability).Append(" / ").Append(aPack.Item.Durability).Append("\n");
             }

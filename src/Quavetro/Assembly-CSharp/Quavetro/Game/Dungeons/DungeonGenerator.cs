@@ -71,7 +71,7 @@ namespace Quavetro.Game.Dungeons
 			CheckBlockRules();
 			SetFirstLine();
 			SetTileObjects();
-			if (dungeon.DungeonType == DungeonType.Rock)
+			if (dungeon.DungeonType == Dungeon.Type.Dig)
 			{
 				GenerateRocks();
 			}

@@ -24,7 +24,7 @@ namespace Quavetro.Game.Chests
   {
     #region variables
 
-    private readonly Dictionary<int, Group> mGroups = new Dictionary<int, Group>();
+    private readonly System.Collections.Generic.Dictionary<int, Group> mGroups = new System.Collections.Generic.Dictionary<int, Group>();
     private int mGroupCount = 0;
 
     private readonly GameBalance mGameBalance;

@@ -70,8 +70,8 @@ namespace Quavetro.Game.Chests
     private int mChestCount = 0;
     private Location mLocation = Location.Unknown;
 
-    private readonly Dictionary<ushort, Chest> mChests =
-      new Dictionary<ushort, Chest>();
+    private readonly System.Collections.Generic.Dictionary<ushort, Chest> mChests =
+      new System.Collections.Generic.Dictionary<ushort, Chest>();
     #endregion
 
     #region IOwnerId<Location>

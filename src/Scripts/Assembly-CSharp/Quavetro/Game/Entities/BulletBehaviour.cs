@@ -14,7 +14,7 @@ namespace Quavetro.Game.Entities
         private float mSpeed = 0.1F;
 
         [SerializeField]
-        [FieldName("Speed")]
+        [FieldName("Bullet Sprites")]
         [FormerlySerializedAs("bulletSprites")]
         private Sprite[] mBulletSprites;
 

@@ -33,11 +33,11 @@ namespace Quavetro.Game.Settings
     public ushort StackSize = 5; // Максимальное количество эффектов
     public string SpriteName = string.Empty; //имя спрайта
 
-    public readonly List<string> BeginAddEffects = new List<string>();
-    public readonly List<string> EndAddEffects = new List<string>();
+    public readonly System.Collections.Generic.List<string> BeginAddEffects = new System.Collections.Generic.List<string>();
+    public readonly System.Collections.Generic.List<string> EndAddEffects = new System.Collections.Generic.List<string>();
 
-    public readonly List<string> BeginRemoveEffects = new List<string>();
-    public readonly List<string> EndRemoveEffects = new List<string>();
+    public readonly System.Collections.Generic.List<string> BeginRemoveEffects = new System.Collections.Generic.List<string>();
+    public readonly System.Collections.Generic.List<string> EndRemoveEffects = new System.Collections.Generic.List<string>();
 
     public string Id { get { return mId; } }
 

@@ -9,6 +9,7 @@ using UnityEngine;
 using Quavetro.Game.Items;
 using Quavetro.Game.Rpgs;
 using Quavetro.Game.Dungeons;
+using EntityType = Quavetro.Game.Rpgs.EntityType;
 
 namespace Quavetro.Game.Settings
 {

@@ -7,6 +7,7 @@ namespace Quavetro.Game.Players
     using Quavetro.Game.Settings;
     using System;
     using UnityEngine;
+    using Entity = Quavetro.Game.Rpgs.Entity;
 
     public class FellingBehaviour : InteractBehaviour
     {
@@ -49,7 +50,7 @@ namespace Quavetro.Game.Players
             {
                 return false;
             }
-            Plant plant = theTarget as Plant;
+            Flora.Plant plant = theTarget as Flora.Plant;
             return ((plant != null) && (plant.Type == PlantType.Cutting));
         }
 

@@ -249,7 +249,8 @@ namespace Quavetro.Game.Players
         public enum Command : byte
         {
             Interact = 0,
-            Count = 1
+            Count = 1,
+            InteractCommand = Interact
         }
     }
 }

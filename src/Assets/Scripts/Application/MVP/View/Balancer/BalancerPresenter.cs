@@ -17,6 +17,8 @@ using UnityEngine.UI;
 using Random = UnityEngine.Random;
 using Entity = Quavetro.Game.Rpgs.Entity;
 using Characteristic = Quavetro.Game.Settings.Characteristic;
+using Effect = Quavetro.Game.Settings.Effect;
+using Actor = Quavetro.Game.Settings.Actor;
 
 public class BalancerPresenter: MonoBehaviour
 {

@@ -102,7 +102,7 @@ namespace Quavetro.Game.Fauna
                 return false;
             }
 
-            return ai.StartAction(GetGlobalActionId((byte)Action.Strike), "stand_1");
+            return ai.StartAction(GetGlobalActionId((byte)Action.WaitStrike), "stand_1");
         }
 
     }

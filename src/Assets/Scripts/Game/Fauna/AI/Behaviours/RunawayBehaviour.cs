@@ -17,6 +17,8 @@ namespace Quavetro.Game.Fauna
             // End
             [Description("ID_END_ACTION")]
             End,
+            // Name used by JitteryBehaviour
+            Running = RunAway,
         };
 
         public override byte GetActionCount()

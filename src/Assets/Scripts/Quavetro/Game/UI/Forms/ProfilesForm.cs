@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using Engine.Attributes;
-using Engine.Utils;
 using Engine.UI;
 using Engine.UI.Forms;
 using Engine.Audio;
@@ -44,7 +43,7 @@ namespace Quavetro.Game.UI.Forms
             {
                 GameObject aProfileFieldObject = aProfileTransform.gameObject;
                 var aField = aProfileFieldObject.GetComponent<ProfileField>();
-                aField.Index = aProfileIndex;
+                aField.Index = aProfileIndex - 1;
                 mProfileFields.Add(aField);
                 aProfileTransform = transform.Find(string.Format(ProfileFieldName, aProfileIndex++));
             }

@@ -9,7 +9,6 @@ using Engine;
 using Engine.UI;
 using Engine.UI.Forms;
 using Engine.Attributes;
-using Engine.Utils;
 using Quavetro.Game.Base;
 using Quavetro.Game.UI.Components;
 using Quavetro.Game.Utils;

@@ -3,7 +3,6 @@ using UnityEngine.UI;
 using UnityEngine.EventSystems;
 using TMPro;
 using Engine.UI;
-using Engine.Utils;
 using Engine.Attributes;
 using Engine.UI.Forms;
 

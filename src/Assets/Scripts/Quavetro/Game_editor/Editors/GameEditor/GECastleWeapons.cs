@@ -23,7 +23,7 @@ namespace Quavetro.Game.Utils
         public override void DrawItem(CastleWeapon theWeapon, int theIndex)
         {
             ItemImageField(theWeapon.Id);
-            theWeapon.Id = Field("ID", theWeapon.Id);
+            ((Engine.Common.IOwnerId<string>)theWeapon).Id = Field("ID", theWeapon.Id);
             theWeapon.Range = Field("Destination", theWeapon.Range);
             theWeapon.ReloadTime = Field("Reload time", theWeapon.ReloadTime);
             theWeapon.AmmoType = FieldEnum("Ammo type", theWeapon.AmmoType, true);

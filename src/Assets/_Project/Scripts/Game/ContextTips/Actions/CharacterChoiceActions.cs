@@ -3,7 +3,6 @@ using UnityEngine.UI;
 using UnityEngine.EventSystems;
 using Engine;
 using Engine.Attributes;
-using Engine.Utils;
 using Quavetro.Game.UI;
 using Engine.UI;
 using Quavetro.Game;

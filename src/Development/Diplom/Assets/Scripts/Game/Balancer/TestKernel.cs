@@ -307,7 +307,7 @@ namespace Quavetro.Game.Balancer
 
             gameobject.name = "InputManager";
 
-            var inputmanager = gameobject.GetComponent<InputManager>();
+            var inputmanager = gameobject.GetComponent<Rewired.InputManager>();
             if (inputmanager == null)
             {
                 Destroy(gameobject);

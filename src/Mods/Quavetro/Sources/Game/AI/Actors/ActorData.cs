@@ -1,6 +1,5 @@
 using Quavetro.Game;
 using Quavetro.Game.Base;
-using Quavetro.Game.Inventory;
 using Quavetro.Game.Settings;
 
 namespace Quavetro.Game.Actors

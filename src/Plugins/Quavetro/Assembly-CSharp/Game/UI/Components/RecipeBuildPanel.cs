@@ -3,7 +3,6 @@ using UnityEngine.UI;
 using UnityEngine.Events;
 using System;
 using Engine.Attributes;
-using Engine.Utility;
 using Engine.UI;
 using Engine.Localization;
 using Quavetro.Game.Settings;

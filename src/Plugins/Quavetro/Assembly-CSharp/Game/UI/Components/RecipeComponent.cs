@@ -3,12 +3,12 @@ using UnityEngine.UI;
 using UnityEngine.Events;
 using Engine.Components;
 using Engine.Attributes;
-using Engine.Utility;
 using Engine.UI;
 using Engine.Localization;
 using Quavetro.Game.Settings;
 using Quavetro.Game.Storages;
 using Quavetro.Game.Actors;
+using Actor = Quavetro.Game.Actors.Actor;
 
 namespace Quavetro.Game.UI.Components
 {

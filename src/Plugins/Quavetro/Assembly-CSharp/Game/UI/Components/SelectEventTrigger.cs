@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.Events;
 
-using Engine.Utility;
 
 namespace Quavetro.Game.Utils
 {

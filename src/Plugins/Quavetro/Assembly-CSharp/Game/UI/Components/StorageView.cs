@@ -5,7 +5,6 @@ using UnityEngine.UI;
 
 using Engine.Components;
 using Engine.UI;
-using Engine.Utility;
 using Engine.Localization;
 
 using Quavetro.Game.Settings;

@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using Engine.Attributes;
 using Engine.Components;
 using Engine.UI;
-using Engine.Utility;
 using Engine.Localization;
 using Quavetro.Game.Packs;
 using Quavetro.Game.Actors;

@@ -25,7 +25,7 @@ namespace Quavetro.Game.Loots
         public const float UpdatePeriod = 60;
 
         /////////////////////////////////////////
-        protected Dictionary<int, LootGroup> mGroups = new Dictionary<int, LootGroup>();
+        protected System.Collections.Generic.Dictionary<int, LootGroup> mGroups = new System.Collections.Generic.Dictionary<int, LootGroup>();
         protected GameObject container; 
         private List<Loot> mTempList = new List<Loot>();
         private int mGroupCount;
@@ -514,7 +514,7 @@ namespace Quavetro.Game.Loots
     
     public class LootPack : IEnumerable<KeyValuePair<string, int>>
     {
-        private readonly Dictionary<string, int> mLoots = new Dictionary<string, int>();
+        private readonly System.Collections.Generic.Dictionary<string, int> mLoots = new System.Collections.Generic.Dictionary<string, int>();
 
         public LootPack() { }
         

@@ -9,6 +9,7 @@ using Quavetro.Game.Actors;
 using Quavetro.Game.Settings;
 using Quavetro.Game.UI.Components;
 using Quavetro.Game.UI.Craft;
+using Actor = Quavetro.Game.Actors.Actor;
 
 namespace Quavetro.Game.UI.Forms
 {

@@ -877,7 +877,7 @@ namespace Quavetro.Game.UI.Forms
             var messageForm = GetBigMessageBox();
             if (messageForm == null) return null;
 
-            messageForm.PushText(theText, theDuration, Color.white);
+            messageForm.PushText(theText, theDuration, theColor);
             return messageForm;
         }
 
@@ -888,7 +888,7 @@ namespace Quavetro.Game.UI.Forms
 
         public static MessageBox PushMessage(string theText, Color theColor)
         {
-            return PushMessage(theText, 5f, Color.white);
+            return PushMessage(theText, 5f, theColor);
         }
 
         public static MessageBox PushMessageId(string theTextId, float theDuration, Color theColor)
@@ -907,7 +907,7 @@ namespace Quavetro.Game.UI.Forms
 
         public static MessageBox PushMessageId(string theTextId, Color theColor)
         {
-            return PushMessageId(theTextId, 5f, Color.white);
+            return PushMessageId(theTextId, 5f, theColor);
         }
 
         public static Quavetro.Game.UI.Game.GameLogPanel LogMessage(string theText, TagProccessor.TagHandler theTagHandler = null, bool theCanRepeated = false)

@@ -697,15 +697,15 @@ namespace Quavetro.Game.UI.Forms
             Debug.Log("OnClientLobbyEnter()");
             //  Create temporary profile
             int lNewProfileIndex = 0;
-            Profile lProfile = mProfileManager.GetProfile(ProfileGroup.GroupType.Multiplayer, lNewProfileIndex);
+            Profile lProfile = mProfileManager.GetProfile(ProfileGroup.GroupType.Temporary, lNewProfileIndex);
             if(lProfile == null)
             {
                 Debug.LogWarning("Temporary profile not found!");
                 return;
             }
-            Kernel.Profiles.DestroyProfile(ProfileGroup.GroupType.Multiplayer, lNewProfileIndex);
+            Kernel.Profiles.DestroyProfile(ProfileGroup.GroupType.Temporary, lNewProfileIndex);
             Kernel.Profiles.CreateProfile(ProfileGroup.GroupType.Temporary, lNewProfileIndex, "Multiplayer");
-            Kernel.Profiles.SetActiveProfile(ProfileGroup.GroupType.Multiplayer, lNewProfileIndex);
+            Kernel.Profiles.SetActiveProfile(ProfileGroup.GroupType.Temporary, lNewProfileIndex);
 
             mCoroutineManager.StartAction(() =>
             {

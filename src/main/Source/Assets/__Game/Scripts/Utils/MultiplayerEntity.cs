@@ -12,6 +12,14 @@ using Quavetro.Game.Dungeons;
 using Quavetro.Game.Flora;
 using Quavetro.Game.Buildings;
 using Quavetro.Game.Fauna;
+using Building = Quavetro.Game.Buildings.Building;
+using Castle = Quavetro.Game.Buildings.Castle;
+using Creature = Quavetro.Game.Fauna.Creature;
+using Dungeon = Quavetro.Game.Dungeons.Dungeon;
+using Plant = Quavetro.Game.Flora.Plant;
+using Actor = Quavetro.Game.Actors.Actor;
+using Entity = Quavetro.Game.Rpgs.Entity;
+using EntityType = Quavetro.Game.Rpgs.EntityType;
 
 namespace Quavetro.Game.Utils
 {

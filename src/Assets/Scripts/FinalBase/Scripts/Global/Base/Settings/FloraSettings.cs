@@ -52,7 +52,7 @@ namespace Quavetro.Game.Settings
 
         public string[] GetAllNames()
         {
-            var aNamesList = new List<string>();
+            var aNamesList = new System.Collections.Generic.List<string>();
 
             for (var i = 0; i < Count; i++)
             {

@@ -7,6 +7,8 @@ using Engine.Common;
 using Engine.Storage;
 using UnityEngine;
 using IO = System.IO;
+using Entity = Quavetro.Game.Rpgs.Entity;
+using Variable = Quavetro.Game.Rpgs.Variable;
 namespace Quavetro.Game.Fauna
 {	
 	public class Creature : Entity, IOwnerId<int>

@@ -28,7 +28,7 @@ namespace Quavetro.Game.Utils
 
         public override void DrawItem(Building theBuilding, int theIndex)
         {
-            theBuilding.Id = Field("Id", theBuilding.Id);
+            ((Engine.Common.IOwnerId<string>)theBuilding).Id = Field("Id", theBuilding.Id);
             theBuilding.NameId = Field("Name Id", theBuilding.NameId);
             theBuilding.DescriptionId = Field("Description Id", theBuilding.DescriptionId);
             theBuilding.PefabNamePrefix = Field("Prefab name prefix", theBuilding.PefabNamePrefix);

@@ -14,7 +14,7 @@ namespace Quavetro.Game.Utils
 
         public override void DrawItem(Cave theItem, int theIndex)
         {
-            theItem.Id = Field("Cave Id", theItem.Id);
+            ((Engine.Common.IOwnerId<string>)theItem).Id = Field("Cave Id", theItem.Id);
             theItem.PrefabName = Field("Prefab Name", theItem.PrefabName);
             theItem.PointLevel = Field("Point Level", theItem.PointLevel);
             theItem.IsChest = Field("Is Chest", theItem.IsChest);

@@ -35,7 +35,7 @@ namespace Quavetro.Game.Utils
 
         public override void DrawItem(Characteristic theCharacteristic, int theIndex)
         {
-            theCharacteristic.Id = Field("Id", theCharacteristic.Id);
+            ((Engine.Common.IOwnerId<ushort>)theCharacteristic).Id = Field("Id", theCharacteristic.Id);
             theCharacteristic.Name = Field("Name", theCharacteristic.Name);
             theCharacteristic.ValueType = FieldEnum("Value Type", theCharacteristic.ValueType, true);
             theCharacteristic.Uom = FieldEnum("Unit of measurement", theCharacteristic.Uom, true);

@@ -61,7 +61,7 @@ namespace Quavetro.Game.Players
         {
             theCommandId = Byte.MaxValue;
             // 判断交互按键和有没有范围内最近的物体
-            if (Kernel.InputModule.GetButton(Input.Interact) &&
+            if (Kernel.InputModule.GetButton(RewiredActions.Use) &&
                 IsAvailableTarget())
             {
                 RefreshTarget();        // 刷新目标
@@ -121,7 +121,7 @@ namespace Quavetro.Game.Players
                 return false;
             }
 
-            Plant plant = theTarget as Plant;
+            Flora.Plant plant = theTarget as Flora.Plant;
             if (plant == null || plant.Type == PlantType.Cutting)   // 必须是可拾取的果实
             {
                 return false;
@@ -239,7 +239,7 @@ namespace Quavetro.Game.Players
                 }
             }
 
-            Plant plant = owner.Entity as Plant;
+            Flora.Plant plant = owner.Entity as Flora.Plant;
             if (plant == null || plant.Behaviour == null)
             {
                 return;

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace Quavetro.Game.Fauna.SimpleAi
+{
+    public partial class MoveBehaviour
+    {
+        private Vector2 mTargetPosition;
+    }
+}
