@@ -91,6 +91,7 @@ namespace Rewired
 	}
 
 	// The Rewired root component of the game's "Rewired" prefab; wakes the UserDataStore beside it.
+	[EngineHost.LibraryPrefab("RewiredManager")]
 	public class InputManager : MonoBehaviour
 	{
 		private void Awake()

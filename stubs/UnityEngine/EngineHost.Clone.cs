@@ -217,15 +217,52 @@ namespace UnityEngine
 		}
 
 		/** Placeholder rule: null serialized fields typed GameObject, Transform or a Component get a blank child
-		    named after the field carrying a component of that type (arrays and lists stay empty). */
+		    named after the field carrying a component of that type; null arrays become empty ones, as Unity's
+		    serializer gives;
+		    GUISkin fields get a skin of the default styles. */
 		private static void Fill(Component theComponent, int theDepth)
 		{
-			GameObject aObject = theComponent.gameObject;
-			for (Type aType = theComponent.GetType(); IsUserType(aType); aType = aType.BaseType)
+			FillFields(theComponent, theComponent.GetType(), theComponent.gameObject, theDepth, 0);
+		}
+
+		/** The fields of a component, or of a [Serializable] class in it (Unity's serializer gives those non-null:
+		    a new instance whose fields are filled the same way, the blank children going on the component's object). */
+		private static void FillFields(object theTarget, Type theTargetType, GameObject theObject, int theDepth, int theNesting)
+		{
+			object theComponent = theTarget;
+			GameObject aObject = theObject;
+			for (Type aType = theTargetType; IsUserType(aType); aType = aType.BaseType)
 			{
 				foreach (FieldInfo aField in aType.GetFields(cDeclared))
 				{
 					Type aFieldType = aField.FieldType;
+					if (theNesting < cMaxFillDepth && IsSerialized(aField) && aField.GetValue(theComponent) == null && aFieldType.IsClass
+						&& !typeof(Object).IsAssignableFrom(aFieldType) && !typeof(Delegate).IsAssignableFrom(aFieldType) && !IsSystem(aFieldType) && !IsStandIn(aFieldType)
+						&& aFieldType.IsDefined(typeof(SerializableAttribute), false) && !aFieldType.IsAbstract && !aFieldType.ContainsGenericParameters)
+					{
+						object aInstance;
+						try
+						{
+							aInstance = Activator.CreateInstance(aFieldType, true);
+						}
+						catch (MissingMethodException)
+						{
+							aInstance = RuntimeHelpers.GetUninitializedObject(aFieldType);
+						}
+						FillFields(aInstance, aFieldType, aObject, theDepth, theNesting + 1);
+						aField.SetValue(theComponent, aInstance);
+						continue;
+					}
+					if (aFieldType == typeof(GUISkin) && IsSerialized(aField) && aField.GetValue(theComponent) == null)
+					{
+						aField.SetValue(theComponent, ScriptableObject.CreateInstance(aFieldType));
+						continue;
+					}
+					if (aFieldType.IsArray && aFieldType.GetArrayRank() == 1 && IsSerialized(aField) && aField.GetValue(theComponent) == null)
+					{
+						aField.SetValue(theComponent, Array.CreateInstance(aFieldType.GetElementType(), 0));
+						continue;
+					}
 					if (!IsSerialized(aField) || aField.GetValue(theComponent) != null
 						|| !(aFieldType == typeof(GameObject) || typeof(Component).IsAssignableFrom(aFieldType))
 						|| aFieldType.IsAbstract || aFieldType.ContainsGenericParameters || !IsUserType(aFieldType) && aFieldType != typeof(GameObject))

@@ -75,7 +75,7 @@ namespace UnityEngine
 			}
 		}
 
-		/** Destroys every object and clears all state: time, input, commands, scene, quitting. */
+		/** Destroys every object and clears all state: time, input, commands, scene, quitting, the data paths read. */
 		public static void Reset()
 		{
 			for (int aPass = 0; aPass < 10 && sObjects.Count > 0; aPass++)
@@ -99,6 +99,7 @@ namespace UnityEngine
 			sWaitFrames = 0;
 			Input.Clear();
 			Resources.Clear();
+			Application.ResetPaths();
 			Time.sTime = 0.0;
 			Time.sUnscaledTime = 0.0;
 			Time.sFrameCount = 0;

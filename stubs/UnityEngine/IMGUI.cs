@@ -1,6 +1,7 @@
 // Stand-in for UnityEngine immediate-mode GUI (GUI, GUILayout, GUILayoutUtility, GUIUtility, GUISkin, GUIStyle, GUIContent, Event ...): controls are laid out and answer console input lines, nothing is drawn.
 //
-// Input: a Button or Toggle whose label equals the words of a "gui <label>" line returns true (a Toggle flips);
+// Input: a Button or Toggle whose label equals the words of a "gui <label>" line returns true (a Toggle flips;
+// runs of spaces in a label count as one);
 // the n-th TextField drawn in a frame (counting from 1) returns the value of a "guitext <n> <value>" line.
 // Lines come from EngineHost.TakeCommand. A new frame (Time.frameCount) restarts text field counting, control
 // ids and layout by itself; the host's loop may also call GUI.BeginFrame() before OnGUI.
@@ -253,7 +254,7 @@ namespace UnityEngine
 		internal static bool Pressed(string theLabel)
 		{
 			TakeInput();
-			int anIndex = sPressed.IndexOf(theLabel ?? string.Empty);
+			int anIndex = sPressed.IndexOf(Words(theLabel));
 			if (anIndex < 0) return false;
 			sPressed.RemoveAt(anIndex);
 			return true;
@@ -270,6 +271,12 @@ namespace UnityEngine
 				return aValue;
 			}
 			return theText ?? string.Empty;
+		}
+
+		/** The label as an input line gives it: its words with one space between them. */
+		private static string Words(string theLabel)
+		{
+			return string.Join(" ", (theLabel ?? string.Empty).Split((char[])null, StringSplitOptions.RemoveEmptyEntries));
 		}
 
 		/** Moves this frame's "gui" and "guitext" lines from the host into the pending lists. */

@@ -1,6 +1,6 @@
 // Stand-in for UnityEngine.Resources, ScriptableObject and TextAsset (Unity engine).
 // Text files under dataPath/Resources load as TextAsset; prefabs (engine assets, not written) load as blank
-// placeholder GameObjects; sprites, textures, audio clips and materials as blank instances named after the path.
+// placeholder GameObjects (a library's own prefab with its root component); sprites, textures, audio clips and materials as blank instances named after the path.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -66,6 +66,7 @@ namespace UnityEngine
 		private static readonly string[] sTextExtensions = { ".txt", ".xml", ".json", ".bytes" };
 		private static readonly string[] sBlankTypes = { "Sprite", "Texture", "AudioClip", "Material" };
 		private static Dictionary<string, Object> sCache = new Dictionary<string, Object>();
+		private static List<Type> sLibraryRoots;
 
 		internal static void Clear()
 		{
@@ -155,6 +156,27 @@ namespace UnityEngine
 			{
 				GameObject aPrefab = new GameObject(aName, true, true);
 				aPrefab.mFillDepth = 0;
+				if (sLibraryRoots == null)
+				{
+					sLibraryRoots = new List<Type>();
+					foreach (Type aType in typeof(Object).Assembly.GetTypes())
+					{
+						if (aType.IsDefined(typeof(EngineHost.LibraryPrefabAttribute), false))
+						{
+							sLibraryRoots.Add(aType);
+						}
+					}
+				}
+				foreach (Type aRoot in sLibraryRoots)
+				{
+					foreach (EngineHost.LibraryPrefabAttribute aInfo in aRoot.GetCustomAttributes(typeof(EngineHost.LibraryPrefabAttribute), false))
+					{
+						if (aInfo.Name == aName)
+						{
+							aPrefab.AddComponent(aRoot);
+						}
+					}
+				}
 				return aPrefab;
 			}
 			for (Type aType = theType; aType != null && aType != typeof(Object); aType = aType.BaseType)
@@ -174,6 +196,22 @@ namespace UnityEngine
 				}
 			}
 			return null;
+		}
+	}
+
+	public static partial class EngineHost
+	{
+		/** Marks a library's component as the root of the prefab that library ships (the game keeps a copy
+		    under that file name): the placeholder loaded for a prefab of that name carries the component. */
+		[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
+		public sealed class LibraryPrefabAttribute : Attribute
+		{
+			public LibraryPrefabAttribute(string theName)
+			{
+				Name = theName;
+			}
+
+			public string Name { get; private set; }
 		}
 	}
 }

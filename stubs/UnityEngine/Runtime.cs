@@ -165,6 +165,13 @@ namespace UnityEngine
 			}
 		}
 
+		/** Forgets the paths read so far: the next use reads the environment again (EngineHost.Reset). */
+		internal static void ResetPaths()
+		{
+			sDataPath = null;
+			sPersistentDataPath = null;
+		}
+
 		/** Stops the host loop at the end of the frame (after OnApplicationQuit). */
 		public static void Quit()
 		{

@@ -2,6 +2,7 @@ using UnityEngine;
 
 using DG.Tweening;
 
+[RequireComponent(typeof(CanvasGroup))]
 public class FormFader : MonoBehaviour
 {
     private Tween animationFormOpen;

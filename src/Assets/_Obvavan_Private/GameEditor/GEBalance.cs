@@ -59,6 +59,7 @@ namespace Quavetro.Game.Utils
                 int index = mBalanceData.Balances.IndexOf(mBalanceData.CurrBalanceName);
                 mBalanceData.Balances.RemoveRange(index, 1);
                 mBalanceData.CurrBalanceName = mBalanceData.Balances[0];
+                mBalanceData.CurrBalanceIndex = 0;
                 mBalanceData.Save();
             }
             GUILayout.EndHorizontal();

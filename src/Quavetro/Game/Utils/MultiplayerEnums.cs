@@ -111,7 +111,7 @@ namespace Quavetro.Game.Utils
 	public enum MultiplayerWorldMode
 	{
 		Close,
-		Empty,
+		Empty = Close,
 		Ai,
 		Players,
 	}

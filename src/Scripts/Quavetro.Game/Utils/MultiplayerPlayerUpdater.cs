@@ -47,7 +47,7 @@ public partial class MultiplayerPlayerUpdater : NetworkBehaviour {
 	/// <param name="prizeItemId"></param>
 	/// <param name="prizeItemCount"></param>
 	[Command]public void CmdGivePrize(int playerId, string prizeItemId, int prizeItemCount, int prizeMoney) {
-		RpcGivePrize(playerId, prizeItemId, prizeItemCount, prizeMoney);
+		CallRpcGivePrize(playerId, prizeItemId, prizeItemCount, prizeMoney);
 	}
 
 	[ClientRpc]public void RpcGivePrize(int playerId, string prizeItemId, int prizeItemCount, int prizeMoney) {
@@ -73,7 +73,7 @@ public partial class MultiplayerPlayerUpdater : NetworkBehaviour {
 	/// <param name="land"></param>
 	/// <param name="isVisible"></param>
 	[Command]public void CmdSetRavenVisible(int land, bool isVisible) {
-		RpcSetRavenVisible(land, isVisible);
+		CallRpcSetRavenVisible(land, isVisible);
 	}
 
 	[ClientRpc]private void RpcSetRavenVisible(int land, bool isVisible) {
@@ -86,7 +86,7 @@ public partial class MultiplayerPlayerUpdater : NetworkBehaviour {
 	/// <param name="location"></param>
 	/// <param name="plantId"></param>
 	[Command]public void CmdPlantBorn(int playerId, int location, uint plantId) {
-		RpcPlantBorn(playerId, location, plantId);
+		CallRpcPlantBorn(playerId, location, plantId);
 	}
 
 	[ClientRpc]private void RpcPlantBorn(int playerId, int location, uint plantId) {
@@ -105,7 +105,7 @@ public partial class MultiplayerPlayerUpdater : NetworkBehaviour {
 	}
 
 	[Command]public void CmdPlantRespawn(int playerId, int location, uint plantId, uint gridPointId) {
-		RpcPlantRespawn(playerId, location, plantId, gridPointId);
+		CallRpcPlantRespawn(playerId, location, plantId, gridPointId);
 	}
 
 	[ClientRpc]private void RpcPlantRespawn(int playerId, int location, uint plantId, uint gridPointId) {
@@ -123,7 +123,7 @@ public partial class MultiplayerPlayerUpdater : NetworkBehaviour {
 	}
 
 	[Command]public void CmdDungeonDigRock(int playerId, Vector2i tilePosition) {
-		RpcDungeonDigRock(playerId, tilePosition);
+		CallRpcDungeonDigRock(playerId, tilePosition);
 	}
 
 	[ClientRpc]public void RpcDungeonDigRock(int playerId, Vector2i tilePosition) {
@@ -152,7 +152,7 @@ public partial class MultiplayerPlayerUpdater : NetworkBehaviour {
 	}
 
 	[Command]public void CmdDungeonPlaceLamp(int playerId, Vector2i position, string lampId) {
-		RpcDungeonPlaceLamp(playerId, position, lampId);
+		CallRpcDungeonPlaceLamp(playerId, position, lampId);
 	}
 
 	[ClientRpc]private void RpcDungeonPlaceLamp(int playerId, Vector2i position, string lampId) {
@@ -180,7 +180,7 @@ public partial class MultiplayerPlayerUpdater : NetworkBehaviour {
 	}
 
 	[Command]public void CmdDungeonChestOpen(int chestId, int playerId) {
-		RpcDungeonChestOpen(chestId, playerId);
+		CallRpcDungeonChestOpen(chestId, playerId);
 	}
 
 	[ClientRpc]private void RpcDungeonChestOpen(int chestId, int playerId) {
@@ -204,7 +204,7 @@ public partial class MultiplayerPlayerUpdater : NetworkBehaviour {
 	}
 
 	[Command] public void CmdDungeonCreateFloorCrack(Vector3 position, int playerId) {
-		RpcDungeonCreateFloorCrack(position, playerId);
+		CallRpcDungeonCreateFloorCrack(position, playerId);
 	}
 
 	[ClientRpc] private void RpcDungeonCreateFloorCrack(Vector3 position, int playerId) {
@@ -227,7 +227,7 @@ public partial class MultiplayerPlayerUpdater : NetworkBehaviour {
 	}
 
 	[Command] public void CmdDungeonHitByRock(int playerId, Vector2i tilePosition) {
-		RpcDungeonHitByRock(playerId, tilePosition);
+		CallRpcDungeonHitByRock(playerId, tilePosition);
 	}
 
 	[ClientRpc] private void RpcDungeonHitByRock(int playerId, Vector2i tilePosition) {
@@ -263,7 +263,7 @@ public partial class MultiplayerPlayerUpdater : NetworkBehaviour {
 	}
 
     [Command] public void CmdCreateTemporaryTroops(int location, int pointLevel, string troopId) {
-		RpcCreateTemporaryTroops(location, pointLevel, troopId);
+		CallRpcCreateTemporaryTroops(location, pointLevel, troopId);
 	}
 
 	[ClientRpc] private void RpcCreateTemporaryTroops(int location, int pointLevel, string troopId) {
@@ -281,7 +281,7 @@ public partial class MultiplayerPlayerUpdater : NetworkBehaviour {
         Fauna.Troop troop = Kernel.GameSession.Fauna.CreateTemporaryTroop((Base.Location)location, position, troopId);            
         if (troop != null) {
             Debug.Log("CreateTemporaryTroop [" + troop.GetData() + "]");
-            RpcCreateTemporaryTroop(location, position, troopId, troop.GetData());
+            CallRpcCreateTemporaryTroop(location, position, troopId, troop.GetData());
         }
 	}
 
@@ -303,7 +303,7 @@ public partial class MultiplayerPlayerUpdater : NetworkBehaviour {
     }
 
 	[Command] public void CmdCreatureDie(int playerId, int creatureId) {
-		RpcCreatureDie(playerId, creatureId);
+		CallRpcCreatureDie(playerId, creatureId);
 	}
 
 	[ClientRpc] private void RpcCreatureDie(int playerId, int creatureId) {
@@ -360,7 +360,7 @@ public partial class MultiplayerPlayerUpdater : NetworkBehaviour {
     }
             
     [Command] public void CmdInstantiateCreature(int creatureId, int location, bool ignorePlayers) {
-		RpcInstantiateCreature(creatureId, location, ignorePlayers);
+		CallRpcInstantiateCreature(creatureId, location, ignorePlayers);
 	}
 
 	[ClientRpc] private void RpcInstantiateCreature(int creatureId, int location, bool ignorePlayers) {
@@ -394,7 +394,7 @@ public partial class MultiplayerPlayerUpdater : NetworkBehaviour {
     }
             
     [Command] public void CmdDroughtStart(Base.Land landId) {
-		RpcDroughtStart(landId);
+		CallRpcDroughtStart(landId);
 	}
 	[ClientRpc] public void RpcDroughtStart(Base.Land landId) {
 		if (Kernel.Multiplayers.IsServer()) {
@@ -412,7 +412,7 @@ public partial class MultiplayerPlayerUpdater : NetworkBehaviour {
 	}
 
 	[Command] public void CmdDroughtStop(Base.Land landId) {
-		RpcDroughtStop(landId);
+		CallRpcDroughtStop(landId);
 	}
 
 	[ClientRpc] private void RpcDroughtStop(Base.Land landId) {
@@ -432,7 +432,7 @@ public partial class MultiplayerPlayerUpdater : NetworkBehaviour {
 	/// <param name="playerId"></param>
 	/// <param name="troopId"></param>
 	[Command] public void CmdTroopKill(int playerId, int troopId) {
-		RpcTroopKill(playerId, troopId);
+		CallRpcTroopKill(playerId, troopId);
 	}
 
 	/// <summary>
@@ -460,7 +460,7 @@ public partial class MultiplayerPlayerUpdater : NetworkBehaviour {
 	/// </summary>
 	/// <param name="playerId"></param>
 	[Command] public void CmdTeleportToAsgard(int playerId) {
-		RpcTeleportToAsgard(playerId);
+		CallRpcTeleportToAsgard(playerId);
 	}
 
 	/// <summary>
@@ -494,7 +494,7 @@ public partial class MultiplayerPlayerUpdater : NetworkBehaviour {
 	/// <param name="playerId"></param>
 	/// <param name="troopId"></param>
 	[Command] public void CmdTroopBeBorn(int playerId, int troopId) {
-		RpcTroopBeBorn(playerId, troopId);
+		CallRpcTroopBeBorn(playerId, troopId);
 	}
 
 	[ClientRpc] private void RpcTroopBeBorn(int playerId, int troopId) {
@@ -511,7 +511,7 @@ public partial class MultiplayerPlayerUpdater : NetworkBehaviour {
 	}
 
 	[Command]public void CmdSetCreaturesLevel(int level) {
-		RpcSetCreaturesLevel(level);
+		CallRpcSetCreaturesLevel(level);
 	}
 
 	[ClientRpc] private void RpcSetCreaturesLevel(int level) {
@@ -520,7 +520,7 @@ public partial class MultiplayerPlayerUpdater : NetworkBehaviour {
 
 	[Command]
 	public void CmdCreatureMoveStop(int playerId, int creatureId, Vector2 position, float speed, bool direction, int animationIndex) {
-		RpcCreatureMoveStop(playerId, creatureId, position, speed, direction, animationIndex); 
+		CallRpcCreatureMoveStop(playerId, creatureId, position, speed, direction, animationIndex); 
 	}
 
 	[ClientRpc]
@@ -557,7 +557,7 @@ public partial class MultiplayerPlayerUpdater : NetworkBehaviour {
 
 	[Command]
 	public void CmdCreatureMoveStart(int playerId, int creatureId, Vector2 position, float targetPosition, float speed, bool direction, int animationIndex) {
-        RpcCreatureMoveStart(playerId, creatureId, position, targetPosition, speed, direction, animationIndex);
+        CallRpcCreatureMoveStart(playerId, creatureId, position, targetPosition, speed, direction, animationIndex);
     }
 
 	[ClientRpc]
@@ -597,7 +597,7 @@ public partial class MultiplayerPlayerUpdater : NetworkBehaviour {
 	}
 
 	[Command] public void CmdCreatureMoveStartOffline(int playerId, int creatureId, Vector2 position, float targetPosition, float speed) {
-		RpcCreatureMoveStartOffline(playerId, creatureId, position, targetPosition, speed); 
+		CallRpcCreatureMoveStartOffline(playerId, creatureId, position, targetPosition, speed); 
 	}
 
 	[ClientRpc] public void RpcCreatureMoveStartOffline(int playerId, int creatureId, Vector2 position, float targetPosition, float speed) {
@@ -625,7 +625,7 @@ public partial class MultiplayerPlayerUpdater : NetworkBehaviour {
 	/// <param name="creatureId"></param>
 	/// <param name="animationId"></param>
 	[Command] public void CmdCreatureAnimationStart(int playerId, int creatureId, string animationId, bool animationLoop) {
-		RpcCreatureAnimationStart(playerId, creatureId, animationId, animationLoop);
+		CallRpcCreatureAnimationStart(playerId, creatureId, animationId, animationLoop);
 	}
 
 	[ClientRpc] private void RpcCreatureAnimationStart(int playerId, int creatureId, string animationId, bool animationLoop) {
@@ -663,7 +663,7 @@ public partial class MultiplayerPlayerUpdater : NetworkBehaviour {
 	/// <param name="creatureId"></param>
 	/// <param name="isHidden"></param>
 	[Command] public void CmdCreatureHide(int playerId, int creatureId, bool isHidden) {
-		RpcCreatureHide(playerId, creatureId, isHidden);
+		CallRpcCreatureHide(playerId, creatureId, isHidden);
 	}
 
 	[ClientRpc] private void RpcCreatureHide(int playerId, int creatureId, bool isHidden) {
@@ -707,7 +707,7 @@ public partial class MultiplayerPlayerUpdater : NetworkBehaviour {
 		}
 
 		castleGroup.Castle.Hp = castleGroup.Castle.Hp - force;
-		RpcCastleHit(playerId, landId, entityType, entityId, force, castleGroup.Castle.Hp);
+		CallRpcCastleHit(playerId, landId, entityType, entityId, force, castleGroup.Castle.Hp);
 	}
 
 	[ClientRpc] public void RpcCastleHit(int playerId, int landId, int entityType, int entityId, int force, int castleHp) {
@@ -739,7 +739,7 @@ public partial class MultiplayerPlayerUpdater : NetworkBehaviour {
 	}
 
 	[Command] public void CmdHideCreature(int playerId, int creatureId) {
-		RpcHideCreature(playerId, creatureId);
+		CallRpcHideCreature(playerId, creatureId);
 	}
 
 	[ClientRpc]	private void RpcHideCreature(int playerId, int creatureId) {
@@ -755,7 +755,7 @@ public partial class MultiplayerPlayerUpdater : NetworkBehaviour {
 	}
 
 	[Command] public void CmdDungeonDoorOpen(int playerId, int location, int x, int y, bool open) {
-		RpcDungeonDoorOpen(playerId, location, x, y, open);
+		CallRpcDungeonDoorOpen(playerId, location, x, y, open);
 	}
 }
 }

@@ -60,7 +60,7 @@ namespace Quavetro.Game.Utils
                 Kernel.GameSession.Traps.InstatiateTrap(trap);
             }
 
-            RpcSetTrap(playerId, position, trap.Id, packId, layer);
+            CallRpcSetTrap(playerId, position, trap.Id, packId, layer);
         }
 
         [ClientRpc]
@@ -96,7 +96,7 @@ namespace Quavetro.Game.Utils
                 {
                     trap.IsTaken = true;
 
-                    RpcTakeTrap(playerId, location, trapId);
+                    CallRpcTakeTrap(playerId, location, trapId);
                 }
             }
         }
@@ -150,7 +150,7 @@ namespace Quavetro.Game.Utils
         [Command]
         void CmdRemoveTrap(int playerId, Quavetro.Game.Base.Location location, int trapId)
         {
-            RpcRemoveTrap(playerId, location, trapId);
+            CallRpcRemoveTrap(playerId, location, trapId);
         }
 
         [ClientRpc]
@@ -173,7 +173,7 @@ namespace Quavetro.Game.Utils
         [Command]
         public void CmdRemoveLoot(Quavetro.Game.Base.Location location, int lootId)
         {
-            RpcRemoveLoot(location, lootId);
+            CallRpcRemoveLoot(location, lootId);
         }
 
         [ClientRpc]
@@ -200,7 +200,7 @@ namespace Quavetro.Game.Utils
         {
             bool isTransactionAllowed = Kernel.Multiplayers.OnResourceTransactionRequest(playerId);
 
-            RpcResourceTransaction(playerId, isTransactionAllowed);
+            CallRpcResourceTransaction(playerId, isTransactionAllowed);
         }
 
         [ClientRpc]
@@ -309,7 +309,7 @@ namespace Quavetro.Game.Utils
 
             var player = playerData.player;
 
-            CmdUpdatePlayerData(NetworkID, player.Hp, player.Stamina, player.Satiety);
+            CallCmdUpdatePlayerData(NetworkID, player.Hp, player.Stamina, player.Satiety);
         }
 
         void SendPlayerEffects()
@@ -331,7 +331,7 @@ namespace Quavetro.Game.Utils
 
             if (effects.Count == 0)
             {
-                CmdUpdatePlayerEffects(networkID, null);
+                CallCmdUpdatePlayerEffects(networkID, null);
 
                 return;
             }
@@ -346,7 +346,7 @@ namespace Quavetro.Game.Utils
                 multiplayerEffects[i].iconId = effects[i].IconName;
             }
 
-            CmdUpdatePlayerEffects(networkID, multiplayerEffects);
+            CallCmdUpdatePlayerEffects(networkID, multiplayerEffects);
         }
     }
 

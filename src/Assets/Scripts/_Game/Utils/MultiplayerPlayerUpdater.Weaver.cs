@@ -1741,6 +1741,397 @@ namespace Quavetro.Game.Utils
 			SendRPCInternal(networkWriter, 0, "RpcDropLoot");
 		}
 
+		public void CallRpcActivatePortalFragment(int playerId, ushort teamId, string fragmentId)
+		{
+			if (!NetworkServer.active)
+			{
+				Debug.LogError((object)"RPC Function RpcActivatePortalFragment called on client.");
+				return;
+			}
+			NetworkWriter networkWriter = new NetworkWriter();
+			networkWriter.Write((short)0);
+			networkWriter.Write((short)MsgType.Rpc);
+			networkWriter.WritePackedUInt32((uint)kRpcRpcActivatePortalFragment);
+			networkWriter.Write(GetComponent<NetworkIdentity>().netId);
+			networkWriter.WritePackedUInt32((uint)playerId);
+			networkWriter.WritePackedUInt32((uint)teamId);
+			networkWriter.Write(fragmentId);
+			SendRPCInternal(networkWriter, 0, "RpcActivatePortalFragment");
+		}
+
+		public void CallRpcAddAchievement(int playerId, AchievmentType type, int value)
+		{
+			if (!NetworkServer.active)
+			{
+				Debug.LogError((object)"RPC Function RpcAddAchievement called on client.");
+				return;
+			}
+			NetworkWriter networkWriter = new NetworkWriter();
+			networkWriter.Write((short)0);
+			networkWriter.Write((short)MsgType.Rpc);
+			networkWriter.WritePackedUInt32((uint)kRpcRpcAddAchievement);
+			networkWriter.Write(GetComponent<NetworkIdentity>().netId);
+			networkWriter.WritePackedUInt32((uint)playerId);
+			networkWriter.Write((int)type);
+			networkWriter.WritePackedUInt32((uint)value);
+			SendRPCInternal(networkWriter, 0, "RpcAddAchievement");
+		}
+
+		public void CallRpcAddPlayerStat(int senderId, ulong playerId, ActorStatistic.StatId statId, int value)
+		{
+			if (!NetworkServer.active)
+			{
+				Debug.LogError((object)"RPC Function RpcAddPlayerStat called on client.");
+				return;
+			}
+			NetworkWriter networkWriter = new NetworkWriter();
+			networkWriter.Write((short)0);
+			networkWriter.Write((short)MsgType.Rpc);
+			networkWriter.WritePackedUInt32((uint)kRpcRpcAddPlayerStat);
+			networkWriter.Write(GetComponent<NetworkIdentity>().netId);
+			networkWriter.WritePackedUInt32((uint)senderId);
+			networkWriter.WritePackedUInt64(playerId);
+			networkWriter.Write((int)statId);
+			networkWriter.WritePackedUInt32((uint)value);
+			SendRPCInternal(networkWriter, 0, "RpcAddPlayerStat");
+		}
+
+		public void CallRpcAddSkillExperience(int senderId, ulong playerId, SkillType skillId, int value)
+		{
+			if (!NetworkServer.active)
+			{
+				Debug.LogError((object)"RPC Function RpcAddSkillExperience called on client.");
+				return;
+			}
+			NetworkWriter networkWriter = new NetworkWriter();
+			networkWriter.Write((short)0);
+			networkWriter.Write((short)MsgType.Rpc);
+			networkWriter.WritePackedUInt32((uint)kRpcRpcAddSkillExperience);
+			networkWriter.Write(GetComponent<NetworkIdentity>().netId);
+			networkWriter.WritePackedUInt32((uint)senderId);
+			networkWriter.WritePackedUInt64(playerId);
+			networkWriter.Write((int)skillId);
+			networkWriter.WritePackedUInt32((uint)value);
+			SendRPCInternal(networkWriter, 0, "RpcAddSkillExperience");
+		}
+
+		public void CallRpcCastleRepair(int senderId, Land land)
+		{
+			if (!NetworkServer.active)
+			{
+				Debug.LogError((object)"RPC Function RpcCastleRepair called on client.");
+				return;
+			}
+			NetworkWriter networkWriter = new NetworkWriter();
+			networkWriter.Write((short)0);
+			networkWriter.Write((short)MsgType.Rpc);
+			networkWriter.WritePackedUInt32((uint)kRpcRpcCastleRepair);
+			networkWriter.Write(GetComponent<NetworkIdentity>().netId);
+			networkWriter.WritePackedUInt32((uint)senderId);
+			networkWriter.Write((int)land);
+			SendRPCInternal(networkWriter, 0, "RpcCastleRepair");
+		}
+
+		public void CallRpcCloseMessageDialog(int playerId, string messageId)
+		{
+			if (!NetworkServer.active)
+			{
+				Debug.LogError((object)"RPC Function RpcCloseMessageDialog called on client.");
+				return;
+			}
+			NetworkWriter networkWriter = new NetworkWriter();
+			networkWriter.Write((short)0);
+			networkWriter.Write((short)MsgType.Rpc);
+			networkWriter.WritePackedUInt32((uint)kRpcRpcCloseMessageDialog);
+			networkWriter.Write(GetComponent<NetworkIdentity>().netId);
+			networkWriter.WritePackedUInt32((uint)playerId);
+			networkWriter.Write(messageId);
+			SendRPCInternal(networkWriter, 0, "RpcCloseMessageDialog");
+		}
+
+		public void CallRpcGetRavenTask(int playerId)
+		{
+			if (!NetworkServer.active)
+			{
+				Debug.LogError((object)"RPC Function RpcGetRavenTask called on client.");
+				return;
+			}
+			NetworkWriter networkWriter = new NetworkWriter();
+			networkWriter.Write((short)0);
+			networkWriter.Write((short)MsgType.Rpc);
+			networkWriter.WritePackedUInt32((uint)kRpcRpcGetRavenTask);
+			networkWriter.Write(GetComponent<NetworkIdentity>().netId);
+			networkWriter.WritePackedUInt32((uint)playerId);
+			SendRPCInternal(networkWriter, 0, "RpcGetRavenTask");
+		}
+
+		public void CallRpcGetTeamTask(int playerId, string storyTellerId)
+		{
+			if (!NetworkServer.active)
+			{
+				Debug.LogError((object)"RPC Function RpcGetTeamTask called on client.");
+				return;
+			}
+			NetworkWriter networkWriter = new NetworkWriter();
+			networkWriter.Write((short)0);
+			networkWriter.Write((short)MsgType.Rpc);
+			networkWriter.WritePackedUInt32((uint)kRpcRpcGetTeamTask);
+			networkWriter.Write(GetComponent<NetworkIdentity>().netId);
+			networkWriter.WritePackedUInt32((uint)playerId);
+			networkWriter.Write(storyTellerId);
+			SendRPCInternal(networkWriter, 0, "RpcGetTeamTask");
+		}
+
+		public void CallRpcLogItemAdded(int senderId, int teamId, string itemId, int itemCount)
+		{
+			if (!NetworkServer.active)
+			{
+				Debug.LogError((object)"RPC Function RpcLogItemAdded called on client.");
+				return;
+			}
+			NetworkWriter networkWriter = new NetworkWriter();
+			networkWriter.Write((short)0);
+			networkWriter.Write((short)MsgType.Rpc);
+			networkWriter.WritePackedUInt32((uint)kRpcRpcLogItemAdded);
+			networkWriter.Write(GetComponent<NetworkIdentity>().netId);
+			networkWriter.WritePackedUInt32((uint)senderId);
+			networkWriter.WritePackedUInt32((uint)teamId);
+			networkWriter.Write(itemId);
+			networkWriter.WritePackedUInt32((uint)itemCount);
+			SendRPCInternal(networkWriter, 0, "RpcLogItemAdded");
+		}
+
+		public void CallRpcOnCastleRobbed(int senderId, int teamId)
+		{
+			if (!NetworkServer.active)
+			{
+				Debug.LogError((object)"RPC Function RpcOnCastleRobbed called on client.");
+				return;
+			}
+			NetworkWriter networkWriter = new NetworkWriter();
+			networkWriter.Write((short)0);
+			networkWriter.Write((short)MsgType.Rpc);
+			networkWriter.WritePackedUInt32((uint)kRpcRpcOnCastleRobbed);
+			networkWriter.Write(GetComponent<NetworkIdentity>().netId);
+			networkWriter.WritePackedUInt32((uint)senderId);
+			networkWriter.WritePackedUInt32((uint)teamId);
+			SendRPCInternal(networkWriter, 0, "RpcOnCastleRobbed");
+		}
+
+		public void CallRpcOnPlayerEffectStart(int playerId, string effectId)
+		{
+			if (!NetworkServer.active)
+			{
+				Debug.LogError((object)"RPC Function RpcOnPlayerEffectStart called on client.");
+				return;
+			}
+			NetworkWriter networkWriter = new NetworkWriter();
+			networkWriter.Write((short)0);
+			networkWriter.Write((short)MsgType.Rpc);
+			networkWriter.WritePackedUInt32((uint)kRpcRpcOnPlayerEffectStart);
+			networkWriter.Write(GetComponent<NetworkIdentity>().netId);
+			networkWriter.WritePackedUInt32((uint)playerId);
+			networkWriter.Write(effectId);
+			SendRPCInternal(networkWriter, 0, "RpcOnPlayerEffectStart");
+		}
+
+		public void CallRpcOnPlayerEffectStop(int playerId, string effectId)
+		{
+			if (!NetworkServer.active)
+			{
+				Debug.LogError((object)"RPC Function RpcOnPlayerEffectStop called on client.");
+				return;
+			}
+			NetworkWriter networkWriter = new NetworkWriter();
+			networkWriter.Write((short)0);
+			networkWriter.Write((short)MsgType.Rpc);
+			networkWriter.WritePackedUInt32((uint)kRpcRpcOnPlayerEffectStop);
+			networkWriter.Write(GetComponent<NetworkIdentity>().netId);
+			networkWriter.WritePackedUInt32((uint)playerId);
+			networkWriter.Write(effectId);
+			SendRPCInternal(networkWriter, 0, "RpcOnPlayerEffectStop");
+		}
+
+		public void CallRpcOpenPortal(int playerId, int teamId, Location location, Vector2i position)
+		{
+			if (!NetworkServer.active)
+			{
+				Debug.LogError((object)"RPC Function RpcOpenPortal called on client.");
+				return;
+			}
+			NetworkWriter networkWriter = new NetworkWriter();
+			networkWriter.Write((short)0);
+			networkWriter.Write((short)MsgType.Rpc);
+			networkWriter.WritePackedUInt32((uint)kRpcRpcOpenPortal);
+			networkWriter.Write(GetComponent<NetworkIdentity>().netId);
+			networkWriter.WritePackedUInt32((uint)playerId);
+			networkWriter.WritePackedUInt32((uint)teamId);
+			networkWriter.Write((int)location);
+			GeneratedNetworkCode._WriteVector2i_None(networkWriter, position);
+			SendRPCInternal(networkWriter, 0, "RpcOpenPortal");
+		}
+
+		public void CallRpcRemoveLoot(Location location, int lootId)
+		{
+			if (!NetworkServer.active)
+			{
+				Debug.LogError((object)"RPC Function RpcRemoveLoot called on client.");
+				return;
+			}
+			NetworkWriter networkWriter = new NetworkWriter();
+			networkWriter.Write((short)0);
+			networkWriter.Write((short)MsgType.Rpc);
+			networkWriter.WritePackedUInt32((uint)kRpcRpcRemoveLoot);
+			networkWriter.Write(GetComponent<NetworkIdentity>().netId);
+			networkWriter.Write((int)location);
+			networkWriter.WritePackedUInt32((uint)lootId);
+			SendRPCInternal(networkWriter, 0, "RpcRemoveLoot");
+		}
+
+		public void CallRpcRemoveTrap(int playerId, Location location, int trapId)
+		{
+			if (!NetworkServer.active)
+			{
+				Debug.LogError((object)"RPC Function RpcRemoveTrap called on client.");
+				return;
+			}
+			NetworkWriter networkWriter = new NetworkWriter();
+			networkWriter.Write((short)0);
+			networkWriter.Write((short)MsgType.Rpc);
+			networkWriter.WritePackedUInt32((uint)kRpcRpcRemoveTrap);
+			networkWriter.Write(GetComponent<NetworkIdentity>().netId);
+			networkWriter.WritePackedUInt32((uint)playerId);
+			networkWriter.Write((int)location);
+			networkWriter.WritePackedUInt32((uint)trapId);
+			SendRPCInternal(networkWriter, 0, "RpcRemoveTrap");
+		}
+
+		public void CallRpcResourceTransaction(int playerId, bool isTransactionAllowed)
+		{
+			if (!NetworkServer.active)
+			{
+				Debug.LogError((object)"RPC Function RpcResourceTransaction called on client.");
+				return;
+			}
+			NetworkWriter networkWriter = new NetworkWriter();
+			networkWriter.Write((short)0);
+			networkWriter.Write((short)MsgType.Rpc);
+			networkWriter.WritePackedUInt32((uint)kRpcRpcResourceTransaction);
+			networkWriter.Write(GetComponent<NetworkIdentity>().netId);
+			networkWriter.WritePackedUInt32((uint)playerId);
+			networkWriter.Write(isTransactionAllowed);
+			SendRPCInternal(networkWriter, 0, "RpcResourceTransaction");
+		}
+
+		public void CallRpcSetCastleLevel(int senderId, Land land, CastlePartType partType, int level)
+		{
+			if (!NetworkServer.active)
+			{
+				Debug.LogError((object)"RPC Function RpcSetCastleLevel called on client.");
+				return;
+			}
+			NetworkWriter networkWriter = new NetworkWriter();
+			networkWriter.Write((short)0);
+			networkWriter.Write((short)MsgType.Rpc);
+			networkWriter.WritePackedUInt32((uint)kRpcRpcSetCastleLevel);
+			networkWriter.Write(GetComponent<NetworkIdentity>().netId);
+			networkWriter.WritePackedUInt32((uint)senderId);
+			networkWriter.Write((int)land);
+			networkWriter.Write((int)partType);
+			networkWriter.WritePackedUInt32((uint)level);
+			SendRPCInternal(networkWriter, 0, "RpcSetCastleLevel");
+		}
+
+		public void CallRpcSetTrap(int playerId, Vector2 position, int trapId, string packId, int layer)
+		{
+			if (!NetworkServer.active)
+			{
+				Debug.LogError((object)"RPC Function RpcSetTrap called on client.");
+				return;
+			}
+			NetworkWriter networkWriter = new NetworkWriter();
+			networkWriter.Write((short)0);
+			networkWriter.Write((short)MsgType.Rpc);
+			networkWriter.WritePackedUInt32((uint)kRpcRpcSetTrap);
+			networkWriter.Write(GetComponent<NetworkIdentity>().netId);
+			networkWriter.WritePackedUInt32((uint)playerId);
+			networkWriter.Write(position);
+			networkWriter.WritePackedUInt32((uint)trapId);
+			networkWriter.Write(packId);
+			networkWriter.WritePackedUInt32((uint)layer);
+			SendRPCInternal(networkWriter, 0, "RpcSetTrap");
+		}
+
+		public void CallRpcShowGameStatistics(int playerId)
+		{
+			if (!NetworkServer.active)
+			{
+				Debug.LogError((object)"RPC Function RpcShowGameStatistics called on client.");
+				return;
+			}
+			NetworkWriter networkWriter = new NetworkWriter();
+			networkWriter.Write((short)0);
+			networkWriter.Write((short)MsgType.Rpc);
+			networkWriter.WritePackedUInt32((uint)kRpcRpcShowGameStatistics);
+			networkWriter.Write(GetComponent<NetworkIdentity>().netId);
+			networkWriter.WritePackedUInt32((uint)playerId);
+			SendRPCInternal(networkWriter, 0, "RpcShowGameStatistics");
+		}
+
+		public void CallRpcStartEffect(int playerId, MultiplayerEntity entity, string effectId)
+		{
+			if (!NetworkServer.active)
+			{
+				Debug.LogError((object)"RPC Function RpcStartEffect called on client.");
+				return;
+			}
+			NetworkWriter networkWriter = new NetworkWriter();
+			networkWriter.Write((short)0);
+			networkWriter.Write((short)MsgType.Rpc);
+			networkWriter.WritePackedUInt32((uint)kRpcRpcStartEffect);
+			networkWriter.Write(GetComponent<NetworkIdentity>().netId);
+			networkWriter.WritePackedUInt32((uint)playerId);
+			GeneratedNetworkCode._WriteMultiplayerEntity_None(networkWriter, entity);
+			networkWriter.Write(effectId);
+			SendRPCInternal(networkWriter, 0, "RpcStartEffect");
+		}
+
+		public void CallRpcTakeTrap(int playerId, Location location, int trapId)
+		{
+			if (!NetworkServer.active)
+			{
+				Debug.LogError((object)"RPC Function RpcTakeTrap called on client.");
+				return;
+			}
+			NetworkWriter networkWriter = new NetworkWriter();
+			networkWriter.Write((short)0);
+			networkWriter.Write((short)MsgType.Rpc);
+			networkWriter.WritePackedUInt32((uint)kRpcRpcTakeTrap);
+			networkWriter.Write(GetComponent<NetworkIdentity>().netId);
+			networkWriter.WritePackedUInt32((uint)playerId);
+			networkWriter.Write((int)location);
+			networkWriter.WritePackedUInt32((uint)trapId);
+			SendRPCInternal(networkWriter, 0, "RpcTakeTrap");
+		}
+
+		public void CallRpcUpdateUltimatumTime(uint recordId, int teamId, int time)
+		{
+			if (!NetworkServer.active)
+			{
+				Debug.LogError((object)"RPC Function RpcUpdateUltimatumTime called on client.");
+				return;
+			}
+			NetworkWriter networkWriter = new NetworkWriter();
+			networkWriter.Write((short)0);
+			networkWriter.Write((short)MsgType.Rpc);
+			networkWriter.WritePackedUInt32((uint)kRpcRpcUpdateUltimatumTime);
+			networkWriter.Write(GetComponent<NetworkIdentity>().netId);
+			networkWriter.WritePackedUInt32(recordId);
+			networkWriter.WritePackedUInt32((uint)teamId);
+			networkWriter.WritePackedUInt32((uint)time);
+			SendRPCInternal(networkWriter, 0, "RpcUpdateUltimatumTime");
+		}
+
 		protected static void InvokeCmdCmdOpenPortal(NetworkBehaviour obj, NetworkReader reader)
 		{
 			if (!NetworkServer.active)

@@ -49,7 +49,7 @@ namespace Quavetro.Game.Utils
         [Command]
         public void CmdOpenPortal(int playerId, int teamId, Location location, Vector2i position)
         {
-            RpcOpenPortal(playerId, teamId, location, position);
+            CallRpcOpenPortal(playerId, teamId, location, position);
         }
         
         [ClientRpc]
@@ -80,7 +80,7 @@ namespace Quavetro.Game.Utils
         [Command]
         public void CmdUpdateUltimatumTime(uint recordId, int teamId, int time)
         {
-            RpcUpdateUltimatumTime(recordId, teamId, time);
+            CallRpcUpdateUltimatumTime(recordId, teamId, time);
         }
 
         [ClientRpc]
@@ -122,7 +122,7 @@ namespace Quavetro.Game.Utils
         [Command]
         public void CmdAddAchievement(int playerId, AchievmentType type, int value)
         {
-            RpcAddAchievement(playerId, type, value);
+            CallRpcAddAchievement(playerId, type, value);
         }
 
         [ClientRpc]
@@ -143,7 +143,7 @@ namespace Quavetro.Game.Utils
         [Command]
         public void CmdOnPlayerEffectStart(int playerId, string effectId)
         {
-            RpcOnPlayerEffectStart(playerId, effectId);
+            CallRpcOnPlayerEffectStart(playerId, effectId);
         }
 
         [ClientRpc]
@@ -164,7 +164,7 @@ namespace Quavetro.Game.Utils
         [Command]
         public void CmdOnPlayerEffectStop(int playerId, string effectId)
         {
-            RpcOnPlayerEffectStop(playerId, effectId);
+            CallRpcOnPlayerEffectStop(playerId, effectId);
         }
 
         [ClientRpc]
@@ -189,7 +189,7 @@ namespace Quavetro.Game.Utils
         [Command]
         public void CmdLogItemAdded(int senderId, int teamId, string itemId, int itemCount)
         {
-            RpcLogItemAdded(senderId, teamId, itemId, itemCount);
+            CallRpcLogItemAdded(senderId, teamId, itemId, itemCount);
         }
 
         [ClientRpc]
@@ -209,7 +209,7 @@ namespace Quavetro.Game.Utils
         [Command]
         public void CmdOnCastleRobbed(int senderId, int teamId)
         {
-            RpcOnCastleRobbed(senderId, teamId);
+            CallRpcOnCastleRobbed(senderId, teamId);
         }
 
         [ClientRpc]
@@ -234,7 +234,7 @@ namespace Quavetro.Game.Utils
         [Command]
         public void CmdCastleRepair(int senderId, Land land)
         {
-            RpcCastleRepair(senderId, land);
+            CallRpcCastleRepair(senderId, land);
         }
 
         [ClientRpc]
@@ -256,7 +256,7 @@ namespace Quavetro.Game.Utils
         [Command]
         public void CmdSetCastleLevel(int senderId, Land land, CastlePartType partType, int level)
         {
-            RpcSetCastleLevel(senderId, land, partType, level);
+            CallRpcSetCastleLevel(senderId, land, partType, level);
         }
 
         [ClientRpc]
@@ -288,7 +288,7 @@ namespace Quavetro.Game.Utils
         [Command]
         public void CmdAddSkillExperience(int senderId, ulong playerId, SkillType skillId, int value)
         {
-            RpcAddSkillExperience(senderId, playerId, skillId, value);
+            CallRpcAddSkillExperience(senderId, playerId, skillId, value);
         }
         
         [ClientRpc]
@@ -315,7 +315,7 @@ namespace Quavetro.Game.Utils
         [Command]
         public void CmdAddPlayerStat(int senderId, ulong playerId, ActorStatistic.StatId statId, int value)
         {
-            RpcAddPlayerStat(senderId, playerId, statId, value);
+            CallRpcAddPlayerStat(senderId, playerId, statId, value);
         }
 
         [ClientRpc]
@@ -348,7 +348,7 @@ namespace Quavetro.Game.Utils
         [Command]
         public void CmdShowGameStatistics(int playerId)
         {
-            RpcShowGameStatistics(playerId);
+            CallRpcShowGameStatistics(playerId);
         }
 
         [ClientRpc]
@@ -364,7 +364,7 @@ namespace Quavetro.Game.Utils
         [Command]
         public void CmdCloseMessageDialog(int playerId, string messageId)
         {
-            RpcCloseMessageDialog(playerId, messageId);
+            CallRpcCloseMessageDialog(playerId, messageId);
         }
 
         [ClientRpc]
@@ -384,7 +384,7 @@ namespace Quavetro.Game.Utils
         [Command]
         public void CmdActivatePortalFragment(int playerId, ushort teamId, string fragmentId)
         {
-            RpcActivatePortalFragment(playerId, teamId, fragmentId);
+            CallRpcActivatePortalFragment(playerId, teamId, fragmentId);
         }
 
         [ClientRpc]
@@ -403,7 +403,7 @@ namespace Quavetro.Game.Utils
         [Command]
         public void CmdGetTeamTask(int playerId, string storyTellerId)
         {
-            RpcGetTeamTask(playerId, storyTellerId);
+            CallRpcGetTeamTask(playerId, storyTellerId);
         }
 
         [ClientRpc]
@@ -442,7 +442,7 @@ namespace Quavetro.Game.Utils
         [Command]
         public void CmdGetRavenTask(int playerId)
         {
-            RpcGetRavenTask(playerId);
+            CallRpcGetRavenTask(playerId);
         }
 
         [ClientRpc]
@@ -504,7 +504,7 @@ namespace Quavetro.Game.Utils
         [Command]
         public void CmdStartEffect(int playerId, MultiplayerEntity entity, string effectId)
         {
-            RpcStartEffect(playerId, entity, effectId);
+            CallRpcStartEffect(playerId, entity, effectId);
         }
 
         [ClientRpc]
@@ -526,7 +526,7 @@ namespace Quavetro.Game.Utils
         [Command]
         public void CmdActivateShield(int playerId, bool shieldState)
         {
-            RpcActivateShield(playerId, shieldState);
+            CallRpcActivateShield(playerId, shieldState);
         }
 
         [ClientRpc]
@@ -552,7 +552,7 @@ namespace Quavetro.Game.Utils
         [Command]
         public void CmdHit(int playerId, MultiplayerHit multiplayerHit, MultiplayerEntity multiplayerTarget)
         {
-            RpcHit(playerId, multiplayerHit, multiplayerTarget);
+            CallRpcHit(playerId, multiplayerHit, multiplayerTarget);
         }
     }
 }

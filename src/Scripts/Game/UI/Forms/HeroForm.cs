@@ -11,6 +11,7 @@ namespace Quavetro.Game.UI.Forms
 	/// <summary>
 	/// Hero Form.
 	/// </summary>
+	[RequireComponent(typeof(FormFader))]
 	public class HeroForm : StateForm
 	{
 		#region Enumerations
