@@ -99,6 +99,14 @@ namespace Steamworks
 			return open;
 		}
 
+		// SteamAPI.Shutdown: every session closed, every packet dropped.
+		internal static void Shutdown()
+		{
+			sQueues.Clear();
+			sSessions.Clear();
+			sRequested.Clear();
+		}
+
 		private static int FirstReadable(int theChannel)
 		{
 			CSteamID user = SteamStandIn.CurrentUser;

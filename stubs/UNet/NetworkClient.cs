@@ -207,6 +207,12 @@ namespace UnityEngine.Networking
 			}
 		}
 
+		internal static void Clear()
+		{
+			sReadyConnection = null;
+			sLocalPlayers.Clear();
+		}
+
 		internal static void DestroyAllClientObjects()
 		{
 			NetworkIdentity.DestroyAll();

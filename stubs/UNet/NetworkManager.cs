@@ -53,6 +53,19 @@ namespace UnityEngine.Networking
 			singleton = this;
 		}
 
+		// The manager's object gone (at the latest with the play session): the server and the clients it ran stop with it.
+		private void OnDestroy()
+		{
+			if (singleton != this)
+			{
+				return;
+			}
+			NetworkServer.Shutdown();
+			NetworkClient.ShutdownAll();
+			ClientScene.Clear();
+			singleton = null;
+		}
+
 		public bool StartServer()
 		{
 			singleton = this;

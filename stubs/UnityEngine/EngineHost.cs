@@ -98,6 +98,7 @@ namespace UnityEngine
 			sCommands.Clear();
 			sWaitFrames = 0;
 			Input.Clear();
+			Random.Reset();
 			Resources.Clear();
 			Application.ResetPaths();
 			Time.sTime = 0.0;

@@ -59,9 +59,22 @@ namespace UnityEngine
 		}
 	}
 
+	/** Unity seeds it at start; env QUAVETRO_SEED gives a fixed seed (the same seed, the same world), taken again on a host Reset. */
 	public static class Random
 	{
-		private static readonly System.Random sRandom = new System.Random();
+		private static System.Random sRandom = NewGenerator();
+
+		internal static void Reset()
+		{
+			sRandom = NewGenerator();
+		}
+
+		private static System.Random NewGenerator()
+		{
+			int aSeed;
+			string aText = Environment.GetEnvironmentVariable("QUAVETRO_SEED");
+			return int.TryParse(aText, out aSeed) ? new System.Random(aSeed) : new System.Random();
+		}
 
 		/** Integer in [theMin, theMax), or theMin when the range is empty. */
 		public static int Range(int theMin, int theMax)

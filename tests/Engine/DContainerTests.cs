@@ -3,7 +3,7 @@ using Engine;
 using Engine.Localization;
 using Xunit;
 
-namespace Tests.Engine
+namespace Tests.EngineLibrary
 {
 	[Collection("EngineHost")]
 	public class DContainerTests

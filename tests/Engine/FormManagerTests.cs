@@ -4,7 +4,7 @@ using Xunit;
 using Engine.UI;
 using Engine.UI.Forms;
 
-namespace Tests.Engine
+namespace Tests.EngineLibrary
 {
 	// Forms opened by name from placeholder prefabs of the Unity stand-in.
 	[Collection("EngineHost")]

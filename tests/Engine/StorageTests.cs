@@ -8,7 +8,7 @@ using Engine.Storage.Collections;
 using UnityEngine;
 using Xunit;
 
-namespace Tests.Engine
+namespace Tests.EngineLibrary
 {
 	public class StorageTests
 	{

@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using Engine.Common;
 using Quavetro.Game.Actors;
 using Quavetro.Game.Buildings;
 using Quavetro.Game.Chat;
