@@ -97,6 +97,7 @@ namespace Rewired
 		private void Awake()
 		{
 			Rewired.Data.UserDataStore aStore = GetComponent<Rewired.Data.UserDataStore>();
+			ReInput.userDataStore = aStore;
 			if (aStore != null)
 				aStore.Initialize();
 		}
@@ -121,6 +122,8 @@ namespace Rewired
 		public static event Action<ControllerStatusChangedEventArgs> ControllerConnectedEvent;
 
 		public static bool isReady { get { return true; } }
+		// The UserDataStore beside the InputManager (null when it has none).
+		public static Rewired.Data.UserDataStore userDataStore { get; internal set; }
 		public static PlayerHelper players { get { Init(); return sPlayers; } }
 		public static MappingHelper mapping
 		{

@@ -217,8 +217,8 @@ namespace UnityEngine
 		}
 
 		/** Placeholder rule: null serialized fields typed GameObject, Transform or a Component get a blank child
-		    named after the field carrying a component of that type; null arrays become empty ones, as Unity's
-		    serializer gives;
+		    named after the field carrying a component of that type; null arrays become empty ones and null
+		    [Serializable] class fields new instances, as Unity's serializer gives;
 		    GUISkin fields get a skin of the default styles. */
 		private static void Fill(Component theComponent, int theDepth)
 		{
@@ -226,18 +226,16 @@ namespace UnityEngine
 		}
 
 		/** The fields of a component, or of a [Serializable] class in it (Unity's serializer gives those non-null:
-		    a new instance whose fields are filled the same way, the blank children going on the component's object). */
-		private static void FillFields(object theTarget, Type theTargetType, GameObject theObject, int theDepth, int theNesting)
+		    a new instance, a game class's fields filled the same way, the blank children going on the component's object). */
+		private static void FillFields(object theComponent, Type theType, GameObject theObject, int theDepth, int theNesting)
 		{
-			object theComponent = theTarget;
-			GameObject aObject = theObject;
-			for (Type aType = theTargetType; IsUserType(aType); aType = aType.BaseType)
+			for (Type aType = theType; IsUserType(aType); aType = aType.BaseType)
 			{
 				foreach (FieldInfo aField in aType.GetFields(cDeclared))
 				{
 					Type aFieldType = aField.FieldType;
 					if (theNesting < cMaxFillDepth && IsSerialized(aField) && aField.GetValue(theComponent) == null && aFieldType.IsClass
-						&& !typeof(Object).IsAssignableFrom(aFieldType) && !typeof(Delegate).IsAssignableFrom(aFieldType) && !IsSystem(aFieldType) && !IsStandIn(aFieldType)
+						&& !typeof(Object).IsAssignableFrom(aFieldType) && !typeof(Delegate).IsAssignableFrom(aFieldType) && !IsSystem(aFieldType)
 						&& aFieldType.IsDefined(typeof(SerializableAttribute), false) && !aFieldType.IsAbstract && !aFieldType.ContainsGenericParameters)
 					{
 						object aInstance;
@@ -249,7 +247,10 @@ namespace UnityEngine
 						{
 							aInstance = RuntimeHelpers.GetUninitializedObject(aFieldType);
 						}
-						FillFields(aInstance, aFieldType, aObject, theDepth, theNesting + 1);
+						if (!IsStandIn(aFieldType))
+						{
+							FillFields(aInstance, aFieldType, theObject, theDepth, theNesting + 1);
+						}
 						aField.SetValue(theComponent, aInstance);
 						continue;
 					}
@@ -269,9 +270,9 @@ namespace UnityEngine
 					{
 						continue;
 					}
-					GameObject aChild = new GameObject(aField.Name, aObject.mIsAsset, true);
+					GameObject aChild = new GameObject(aField.Name, theObject.mIsAsset, true);
 					aChild.mFillDepth = theDepth + 1 < cMaxFillDepth ? theDepth + 1 : -1;
-					aChild.transform.Link(aObject.transform);
+					aChild.transform.Link(theObject.transform);
 					object aValue = aChild;
 					if (typeof(Transform).IsAssignableFrom(aFieldType))
 					{

@@ -16,8 +16,8 @@ namespace Quavetro.Game
 	/// given with AddActor (after Reset), then AsyncCreate empties the game
 	/// session, lets each of its managers generate its data in the session's
 	/// order (the actor manager with the given heroes; the dungeons are
-	/// generated into the profile right after the dungeon manager, before
-	/// flora and fauna that read their grids), saves the world into the
+	/// generated into the profile right after the dungeon manager and loaded
+	/// into it, before flora and fauna that read their grids), saves the world into the
 	/// profile directory, empties the session again and calls back. The
 	/// profile is then started (loaded) as any saved game.
 	/// </summary>
@@ -115,6 +115,8 @@ namespace Quavetro.Game
 				if (ReferenceEquals(aChild, mGameSession.Dungeons))
 				{
 					yield return aDungeonGenerator.AsyncGenerator();
+					// the fauna groups of the dungeons place their troops on its floors and cave chests
+					yield return mGameSession.Dungeons.AsyncLoad();
 				}
 			}
 

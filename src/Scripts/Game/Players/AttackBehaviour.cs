@@ -198,6 +198,10 @@ namespace Quavetro.Game.Players
 
 				return controller.Player != null && controller.Player.OwnsLand(Kernel.SceneLoader.CurrentLand);
 
+			// существа - всегда враги
+			case EntityType.Creature:
+				return true;
+
 			// атаковать свои ресурсы запрещено
 			case EntityType.Plant:
 			case EntityType.Rock:

@@ -322,6 +322,7 @@ namespace Quavetro.Game.UI
             }
 
             CancelInput();
+            ReInput.userDataStore.Save();
         }
     }
 }

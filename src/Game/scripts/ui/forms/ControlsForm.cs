@@ -265,6 +265,7 @@ namespace Quavetro.Game.UI.Forms
         public void SaveSettings()
         {
             CancelInput();
+            ReInput.userDataStore.Save();
         }
 
         public void OnStartInput(ControlField controlField)

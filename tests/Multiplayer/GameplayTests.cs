@@ -1,0 +1,195 @@
+using System;
+using UnityEngine;
+using UnityEngine.Networking;
+using Xunit;
+using Unity;
+using Quavetro.Game.Actors;
+using Quavetro.Game.Base;
+using Quavetro.Game.Buildings;
+using Quavetro.Game.Flora;
+using Quavetro.Game.Players;
+using Quavetro.Game.Rpgs;
+using Quavetro.Game.UI.Forms;
+using Quavetro.Game.Utils;
+using Tests.Support;
+
+namespace Tests.Multiplayer
+{
+	using Kernel = Quavetro.Game.Kernel;
+
+	// J131-J133: a joined player's gameplay in the host's game: the event bus, the per-player commands and RPCs, its pawn.
+	[Collection("EngineHost")]
+	public class GameplayTests : IDisposable
+	{
+		public void Dispose()
+		{
+			Game.Shutdown();
+		}
+
+		// J131
+		[Fact]
+		public void EventsGoThroughTheBusToTheReceivingSession()
+		{
+			RemotePeer aBob = HostWithBob(-1);
+			Location aLocation = Game.Player.Location;
+			Plant aPlant = null;
+			for (int i = 0; i < 1000 && aPlant == null; i++)
+			{
+				aPlant = Kernel.GameSession.Flora.GetPlant(aLocation, (ushort)i);
+				aPlant = aPlant != null && aPlant.Level > 1 ? aPlant : null;
+			}
+			int aLevel = aPlant.Level;
+
+			// Bob: a chat line, a farm building built, a plant harvested (asked of the server)
+			aBob.Send((short)NetworkMessageType.EVENT, Event(aBob, MultiplayerEvent.CHAT_MESSAGE, -1, 0, 0, "hello"));
+			aBob.Send((short)NetworkMessageType.EVENT, Event(aBob, MultiplayerEvent.BUILDING_CREATE, (int)Game.Player.HomeLand, (int)BuildingSide.Right, (int)BuildingType.ChickenCoop, string.Empty));
+			aBob.Send((short)NetworkMessageType.SERVER_EVENT, Event(aBob, MultiplayerEvent.PLANT_COLLECT, (int)aLocation, (int)aPlant.Id, 0, string.Empty));
+			Game.Frames(2);
+
+			Assert.Contains("Bob:  hello", Kernel.GameSession.Chat.GetText());
+			Assert.Equal(BuildingType.ChickenCoop, Kernel.GameSession.Buildings.GetGroup(Game.Player.HomeLand).GetMiniBuilding(BuildingSide.Right).Type);
+			Assert.Equal(aLevel - 1, aPlant.Level);
+
+			// The host's chat line to Bob (the chat input of the game form) and the harvest reach Bob's side
+			GameForm aForm = Kernel.FormManager.Get<GameForm>();
+			((TMPro.TMP_InputField)Mp.GetField(aForm, "mChatInput")).text = "Bob: hi";
+			aForm.PressChatSumbit();
+			Game.Frames(2);
+			aBob.Pump();
+			MessageEvent aChat = Received(aBob, MultiplayerEvent.CHAT_MESSAGE, e => e.dataStr == "hi");
+			Assert.Equal(aBob.NetworkId, aChat.data0);
+			Assert.Equal(0, aChat.senderId);
+			MessageEvent aHarvest = Received(aBob, MultiplayerEvent.PLANT_COLLECT, e => true);
+			Assert.Equal((int)aPlant.Id, aHarvest.data1);
+			Assert.Equal(aLevel - 1, aHarvest.data2);
+		}
+
+		// J131: the server lets one player at a time use a chest
+		[Fact]
+		public void AChestIsOpenedByOnePlayerAtATime()
+		{
+			RemotePeer aBob = HostWithBob(-1);
+			aBob.Send((short)NetworkMessageType.SERVER_EVENT, Event(aBob, MultiplayerEvent.CHEST_OPEN, 7, 0, 0, string.Empty));
+			Game.Frames(2);
+			aBob.Pump();
+			MessageEvent aGranted = Received(aBob, MultiplayerEvent.CHEST_OPEN, e => true);
+			Assert.Equal(new int[] { aBob.NetworkId, 7, 1 }, new int[] { aGranted.data0, aGranted.data1, aGranted.data2 });
+
+			bool aOpened = false;
+			bool aRefused = false;
+			Kernel.Multiplayers.OnChestOpen(7, () => aOpened = true, () => aRefused = true);
+			Game.Frames(2);
+			Assert.True(aRefused);
+			Assert.False(aOpened);
+
+			// Bob closes it; now the host may
+			aBob.Send((short)NetworkMessageType.SERVER_EVENT, Event(aBob, MultiplayerEvent.CHEST_CLOSE, 0, 0, 0, string.Empty));
+			Game.Frames(2);
+			Kernel.Multiplayers.OnChestOpen(7, () => aOpened = true, () => aRefused = true);
+			Game.Frames(2);
+			Assert.True(aOpened);
+		}
+
+		// J132
+		[Fact]
+		public void PlayerCommandsAndRpcsAreWrittenAndReadAsBytes()
+		{
+			RemotePeer aBob = HostWithBob(-1);
+			Location aLocation = Game.Player.Location;
+			int aHp = Game.Player.Hp;
+
+			// Bob's game: its hero enters the host's location, stops at (5, 2), hits the host's hero for 7
+			uint aId = (uint)aBob.NetworkId;
+			aBob.Command("CmdSceneEnter", w => { w.WritePackedUInt32(aId); w.WritePackedUInt32((uint)aLocation); w.Write(new Vector2(3, 1)); });
+			aBob.Command("CmdPlayerMoveStop", w => { w.WritePackedUInt32(aId); w.Write(new Vector2(5, 2)); });
+			MultiplayerHit aHit = new MultiplayerHit();
+			aHit.entity.type = EntityType.Actor;
+			aHit.entity.Id = aBob.NetworkId;
+			aHit.entity.subId = (int)EntityActorType.Player;
+			aHit.damage = 7;
+			MultiplayerEntity aTarget = new MultiplayerEntity();
+			aTarget.type = EntityType.Actor;
+			aTarget.Id = 0;
+			aTarget.subId = (int)EntityActorType.Player;
+			aBob.Command("CmdHit", w => { w.WritePackedUInt32(aId); GeneratedNetworkCode._WriteMultiplayerHit_None(w, aHit); GeneratedNetworkCode._WriteMultiplayerEntity_None(w, aTarget); });
+			Game.Frames(2);
+
+			// The host's server ran the commands; their RPCs, read by the host's client, moved Bob's pawn and hit the hero
+			Player aPawn = Kernel.Multiplayers.FindPlayer(aBob.NetworkId).player;
+			Assert.Equal(aLocation, aPawn.Location);
+			Assert.Equal(new Vector2(5, 2), aPawn.Position);
+			Assert.Equal(aHp - 7, Game.Player.Hp);
+
+			// The same RPCs reached Bob as bytes
+			aBob.Pump();
+			NetworkReader aStop = aBob.ReceivedRpcs("RpcPlayerMoveStop")[0];
+			Assert.Equal(aId, aStop.ReadPackedUInt32());
+			Assert.Equal(new Vector2(5, 2), aStop.ReadVector2());
+			NetworkReader aHitRpc = aBob.ReceivedRpcs("RpcHit")[0];
+			Assert.Equal(aId, aHitRpc.ReadPackedUInt32());
+			Assert.Equal(7, GeneratedNetworkCode._ReadMultiplayerHit_None(aHitRpc).damage);
+
+			// The host's hero data every 0.1 s
+			aBob.Messages.Clear();
+			Game.Frames(60);
+			aBob.Pump();
+			Assert.InRange(aBob.ReceivedRpcs("RpcUpdatePlayerData").FindAll(r => r.ReadPackedUInt32() == 0).Count, 9, 11);
+		}
+
+		// J133
+		[Fact]
+		public void RemotePlayerShowsItsHealthAndIsAnEnemyToAttack()
+		{
+			RemotePeer aBob = HostWithBob(1);
+			uint aId = (uint)aBob.NetworkId;
+			aBob.Command("CmdSceneEnter", w => { w.WritePackedUInt32(aId); w.WritePackedUInt32((uint)Game.Player.Location); w.Write(new Vector2(3, 1)); });
+			Game.Frames(2);
+
+			Player aPawn = Kernel.Multiplayers.FindPlayer(aBob.NetworkId).player;
+			MultiplayerPlayerBehaviour aBehaviour = (MultiplayerPlayerBehaviour)aPawn.ActorBehaviour;
+			Assert.Same(aPawn, aBehaviour.Player);
+			Assert.False(Game.Player.IsAlly(aPawn));
+
+			InteractiveElement aClick = aBehaviour.GetComponentInChildren<InteractiveElement>();
+			aClick.OnPointerEnter();
+			Assert.True(Kernel.FormManager.Get<GameForm>().HealthBar.gameObject.activeSelf);
+			Assert.True(aClick.DoPostAction());
+		}
+
+		// The host's game with Bob joined (in theLand if not -1) and his world loaded
+		private static RemotePeer HostWithBob(int theLand)
+		{
+			Mp.Host();
+			RemotePeer aBob = new RemotePeer("Bob");
+			aBob.Join(Kernel.Multiplayers.LobbyID, theLand);
+			aBob.ReceiveWorld();
+			return aBob;
+		}
+
+		private static MessageEvent Event(RemotePeer thePeer, MultiplayerEvent theEvent, int theData0, int theData1, int theData2, string theText)
+		{
+			MessageEvent aEvent = new MessageEvent();
+			aEvent.senderId = thePeer.NetworkId;
+			aEvent.eventId = (int)theEvent;
+			aEvent.data0 = theData0;
+			aEvent.data1 = theData1;
+			aEvent.data2 = theData2;
+			aEvent.dataStr = theText;
+			return aEvent;
+		}
+
+		private static MessageEvent Received(RemotePeer thePeer, MultiplayerEvent theEvent, Predicate<MessageEvent> theMatch)
+		{
+			foreach (NetworkReader aReader in thePeer.Received((short)NetworkMessageType.EVENT))
+			{
+				MessageEvent aEvent = new MessageEvent();
+				aEvent.Deserialize(aReader);
+				if (aEvent.eventId == (int)theEvent && theMatch(aEvent))
+				{
+					return aEvent;
+				}
+			}
+			return null;
+		}
+	}
+}

@@ -1,0 +1,304 @@
+using System;
+using System.IO;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+using Quavetro.Game;
+using Quavetro.Game.Actors;
+using Quavetro.Game.Base;
+using Quavetro.Game.Players;
+using Quavetro.Game.Profiles;
+using Quavetro.Game.Scenes;
+using Quavetro.Game.UI;
+using Quavetro.Game.UI.Forms;
+using Quavetro.Game.Utils;
+
+namespace Tests.Support
+{
+	using Kernel = Quavetro.Game.Kernel;
+
+	// Shared test support: the game booted into its main menu with the profiles in a temp folder,
+	// and a new game started from there as a player would, up to the first location.
+	// Tests using it go in [Collection("EngineHost")] and call Game.Shutdown() in Dispose.
+	public static class Game
+	{
+		private const BindingFlags cFields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+
+		private static string sRoot;
+		private static int sPlaced;
+		private static StringWriter sLog;
+		private static TextWriter sConsole;
+
+		/// <summary>The game's log (Debug output) since Boot.</summary>
+		public static string Log
+		{
+			get { return sLog != null ? sLog.ToString() : string.Empty; }
+		}
+
+		/// <summary>The temp folder standing for Application.persistentDataPath (profiles).</summary>
+		public static string PersistentPath { get; private set; }
+
+		/// <summary>The temp folder standing for Application.dataPath: a copy of src/Assets/StreamingAssets (the game writes its settings there).</summary>
+		public static string DataPath { get; private set; }
+
+		/// <summary>The hero of the running game.</summary>
+		public static Quavetro.Game.Players.Player Player
+		{
+			get { return Kernel.GameSession != null && Kernel.GameSession.Actors != null ? Kernel.GameSession.Actors.Player : null; }
+		}
+
+		/// <summary>The main menu form.</summary>
+		public static MainMenuNewForm MainMenu
+		{
+			get { return Kernel.FormManager.Get<MainMenuNewForm>(); }
+		}
+
+		/// <summary>A fresh host, new temp persistent and data folders (the same ones again if theKeepFiles: a next start), the Kernel; frames through the logo to the main menu.</summary>
+		public static void Boot(bool theKeepFiles = false)
+		{
+			EngineHost.Reset();
+			if (!theKeepFiles || sRoot == null)
+			{
+				DeleteFiles();
+				sRoot = Path.Combine(Path.GetTempPath(), "quavetro-test-" + Guid.NewGuid().ToString("N"));
+				PersistentPath = Path.Combine(sRoot, "Persistent");
+				DataPath = Path.Combine(sRoot, "Assets");
+				CopyFolder(Path.Combine(SourceAssets(), "StreamingAssets"), Path.Combine(DataPath, "StreamingAssets"));
+			}
+			Environment.SetEnvironmentVariable("QUAVETRO_PERSISTENT_PATH", PersistentPath);
+			Environment.SetEnvironmentVariable("QUAVETRO_DATA_PATH", DataPath);
+			if (sConsole == null)
+			{
+				sConsole = Console.Out;
+			}
+			sLog = new StringWriter();
+			Console.SetOut(sLog);
+
+			// The game's copy of Rewired's prefab (Paths.xml "Rewired") carries the bindings store; the Kernel wakes after
+			Directory.CreateDirectory(Path.Combine(DataPath, "Resources"));
+			Resources.Load<GameObject>("Prefabs/Other/RewiredManager").AddComponent<InputDataStore>();
+			GameObject aKernel = new GameObject("Kernel");
+			aKernel.SetActive(false);
+			aKernel.AddComponent<Kernel>();
+			aKernel.SetActive(true);
+			// The multiplayer object of the game's boot: updater, network manager and Steam P2P on the "MP_Manager" prefab
+			GameObject aNet = Prefab("MP_Manager");
+			aNet.AddComponent<SteamNetworkingManager>();
+			aNet.AddComponent<NetworkManagerWrapper>();
+			aNet.AddComponent<MultiplayerUpdater>();
+			Kernel.Multiplayers.CreateObject();
+			LoadScene("Logo");
+			Kernel.FormManager.Get<LogoForm>().LoadMainMenu();
+			LoadScene("MainMenu");
+			Until(() => MainMenu != null && Kernel.FormManager.TopForm == MainMenu.gameObject, "main menu");
+		}
+
+		/// <summary>Host reset and the temp folders deleted.</summary>
+		public static void Shutdown()
+		{
+			EngineHost.Reset();
+			DeleteFiles();
+			if (sConsole != null)
+			{
+				Console.SetOut(sConsole);
+			}
+			Environment.SetEnvironmentVariable("QUAVETRO_PERSISTENT_PATH", null);
+			Environment.SetEnvironmentVariable("QUAVETRO_DATA_PATH", null);
+		}
+
+		public static void Frames(int theCount)
+		{
+			EngineHost.Run(theCount);
+		}
+
+		/// <summary>Runs frames until theCondition holds (at most theMaxFrames), else fails naming theWhat.</summary>
+		public static void Until(Func<bool> theCondition, string theWhat, int theMaxFrames = 1200)
+		{
+			for (int i = 0; i < theMaxFrames && !theCondition(); i++)
+			{
+				EngineHost.Frame();
+			}
+			if (!theCondition())
+			{
+				// The log's end, of each exception its first stack line
+				System.Collections.Generic.List<string> aLines = new System.Collections.Generic.List<string>();
+				foreach (string aLine in Log.Split('\n'))
+				{
+					if (!aLine.StartsWith("   at ") || aLines.Count > 0 && aLines[aLines.Count - 1].StartsWith("[Exception]"))
+					{
+						aLines.Add(aLine);
+					}
+				}
+				Assert.Fail("Not reached: " + theWhat + "\nLog end:\n" + string.Join("\n", aLines.GetRange(Math.Max(0, aLines.Count - 40), Math.Min(40, aLines.Count))));
+			}
+		}
+
+		/// <summary>Frames until the scene is loaded, its SceneSettings placed (scenes are not written; a game location shows the hero), frames until the loader is done.</summary>
+		public static void LoadScene(string theName, bool theShowHero = false)
+		{
+			Until(() => SceneManager.GetActiveScene().name == theName, "scene " + theName);
+			GameObject aObject = new GameObject("SceneSettings");
+			aObject.SetActive(false);
+			aObject.AddComponent<SceneSettings>().showGamePerson = theShowHero;
+			aObject.SetActive(true);
+			Until(() => !Kernel.SceneLoader.IsBusy, "scene " + theName + " faded in");
+		}
+
+		/// <summary>Puts an object holding T into the loaded scene at (x, y), as a scene designer would.</summary>
+		public static T Place<T>(float theX, float theY) where T : Component
+		{
+			string aName = typeof(T).Name + "#" + (++sPlaced);
+			EngineHost.Feed("place " + typeof(T).FullName + " " + theX + " " + theY + " " + aName);
+			EngineHost.Frame();
+			return GameObject.Find(aName).GetComponent<T>();
+		}
+
+		/// <summary>The game's prefab of that name (Prefabs.xml) as the game loads it: a blank engine asset to which a test gives the components the real one holds.</summary>
+		public static GameObject Prefab(string theName)
+		{
+			return Resources.Load<GameObject>(Kernel.PrefabPaths.GetPath(theName));
+		}
+
+		/// <summary>Sets a serialized field the prefab or scene would hold.</summary>
+		public static void SetField(object theTarget, string theField, object theValue)
+		{
+			FindField(theTarget, theField).SetValue(theTarget, theValue);
+		}
+
+		/// <summary>A serialized field's value (a part of a prefab the game holds privately).</summary>
+		public static T Field<T>(object theTarget, string theField)
+		{
+			return (T)FindField(theTarget, theField).GetValue(theTarget);
+		}
+
+		private static FieldInfo FindField(object theTarget, string theField)
+		{
+			for (Type aType = theTarget.GetType(); aType != null; aType = aType.BaseType)
+			{
+				FieldInfo aField = aType.GetField(theField, cFields | BindingFlags.DeclaredOnly);
+				if (aField != null)
+				{
+					return aField;
+				}
+			}
+			throw new ArgumentException(theField);
+		}
+
+		/// <summary>The first profile slot of the single-player profiles panel in the main menu's tabs, as the prefab holds it.</summary>
+		public static ProfileSlot ProfileSlot(out ProfilesPanel thePanel)
+		{
+			GameObject aPanelObject = new GameObject("ProfilesPanel");
+			aPanelObject.SetActive(false);
+			thePanel = aPanelObject.AddComponent<ProfilesPanel>();
+			ProfileSlot aSlot = new GameObject("ProfileSlot").AddComponent<ProfileSlot>();
+			aSlot.transform.SetParent(aPanelObject.transform);
+			SetField(thePanel, "mProfiles", new ProfileSlot[] { aSlot });
+			aPanelObject.SetActive(true);
+			return aSlot;
+		}
+
+		/// <summary>
+		/// From the main menu: new game in the first single-player slot (the slot's new-game button),
+		/// world settings (theWorldSettings: the player's choices in the dialog) OK with the first land, the class chosen in the character choice, OK;
+		/// frames until the world is created, loaded and the session runs in the hero's location.
+		/// </summary>
+		public static void StartNewGame(ActorClass theClass, Action<WorldSettingsDialog> theWorldSettings = null)
+		{
+			ProfilesPanel aPanel;
+			ProfileSlot aSlot = ProfileSlot(out aPanel);
+			aPanel.CreateProfile(aSlot);
+			MainMenu.StartGame(aSlot);
+
+			Until(() => Kernel.FormManager.Get<WorldSettingsDialog>() != null && Kernel.FormManager.TopForm == Kernel.FormManager.Get<WorldSettingsDialog>().gameObject, "world settings");
+			if (theWorldSettings != null)
+			{
+				theWorldSettings(Kernel.FormManager.Get<WorldSettingsDialog>());
+			}
+			Kernel.FormManager.Get<WorldSettingsDialog>().PressOk();
+
+			Until(() => Kernel.FormManager.Get<CharacterChoiceForm>() != null && Kernel.FormManager.TopForm == Kernel.FormManager.Get<CharacterChoiceForm>().gameObject, "character choice");
+			CharacterChoiceForm aChoice = Kernel.FormManager.Get<CharacterChoiceForm>();
+			CharacterView aView = aChoice.GetCharacter((int)theClass % 4);
+			SetField(aView, "mActorClass", theClass);
+			Toggle aToggle = aView.Toggle;
+			if (aToggle == null)
+			{
+				aToggle = aView.gameObject.AddComponent<Toggle>();
+				SetField(aView, "toggle", aToggle);
+			}
+			aToggle.isOn = true;
+			aChoice.OnSelectCharacter(aView);
+			aChoice.OnActivateCharacter(aView);
+			aChoice.PressOk();
+
+			EnterGame();
+		}
+
+		/// <summary>From the main menu: the saved game of the first single-player slot (the slot's button); frames until it is loaded and runs in the hero's location.</summary>
+		public static void StartSavedGame()
+		{
+			ProfilesPanel aPanel;
+			MainMenu.StartGame(ProfileSlot(out aPanel));
+			EnterGame();
+		}
+
+		/// <summary>Back to the main menu as the in-game menu's exit does (the profile is saved and stopped).</summary>
+		public static void ExitToMainMenu()
+		{
+			Kernel.FormManager.Activate<ExitMenuDialog>("ExitMenu").PressYes();
+			LoadScene("MainMenu");
+			Until(() => MainMenu != null && Kernel.FormManager.TopForm == MainMenu.gameObject, "main menu");
+		}
+
+		private static void EnterGame()
+		{
+			// The hero's prefab: body, collider, behaviour, controller, animator, mover and its Spine skeleton
+			GameObject aHero = Prefab("Player");
+			if (aHero.GetComponent<PlayerBehaviour>() == null)
+			{
+				aHero.AddComponent<Rigidbody2D>();
+				aHero.AddComponent<BoxCollider2D>();
+				aHero.AddComponent<PlayerBehaviour>();
+				aHero.AddComponent<PlayerController>();
+				aHero.AddComponent<ActorAnimator>();
+				aHero.AddComponent<ActorMover>();
+				GameObject aSkeleton = new GameObject("Skeleton");
+				aSkeleton.transform.SetParent(aHero.transform);
+				aSkeleton.AddComponent<Spine.Unity.SkeletonAnimation>();
+			}
+			Until(() => Kernel.GameSession.Run && Player != null, "game session started", 3000);
+			LoadScene(Locations.GetSceneName(Player.Location), true);
+		}
+
+		// src/Assets of this checkout (the test binaries may be built in another folder)
+		private static string SourceAssets([CallerFilePath] string theFile = null)
+		{
+			return Path.GetFullPath(Path.Combine(Path.GetDirectoryName(theFile), "..", "..", "src", "Assets"));
+		}
+
+		private static void CopyFolder(string theSource, string theTarget)
+		{
+			Directory.CreateDirectory(theTarget);
+			foreach (string aFile in Directory.GetFiles(theSource))
+			{
+				File.Copy(aFile, Path.Combine(theTarget, Path.GetFileName(aFile)));
+			}
+			foreach (string aFolder in Directory.GetDirectories(theSource))
+			{
+				CopyFolder(aFolder, Path.Combine(theTarget, Path.GetFileName(aFolder)));
+			}
+		}
+
+		private static void DeleteFiles()
+		{
+			if (sRoot != null && Directory.Exists(sRoot))
+			{
+				Directory.Delete(sRoot, true);
+			}
+			sRoot = null;
+		}
+	}
+}
