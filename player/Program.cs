@@ -2,7 +2,6 @@ using System;
 using System.Globalization;
 using UnityEngine;
 using Quavetro.Game;
-using Quavetro.Game.Utils;
 
 namespace Player
 {
@@ -23,14 +22,6 @@ namespace Player
 			}
 
 			new GameObject("Kernel").AddComponent<Kernel>();
-
-			// The multiplayer object of the boot: the "MP_Manager" prefab holds the updater, the network manager and Steam P2P
-			GameObject aNet = Resources.Load<GameObject>(Kernel.PrefabPaths.GetPath("MP_Manager"));
-			aNet.AddComponent<SteamNetworkingManager>();
-			aNet.AddComponent<NetworkManagerWrapper>();
-			aNet.AddComponent<MultiplayerUpdater>();
-			Kernel.Multiplayers.CreateObject();
-
 			EngineHost.Run(aFrames);
 			return 0;
 		}

@@ -259,6 +259,15 @@ namespace UnityEngine
 						aField.SetValue(theComponent, ScriptableObject.CreateInstance(aFieldType));
 						continue;
 					}
+					if (typeof(Object).IsAssignableFrom(aFieldType) && IsSerialized(aField) && aField.GetValue(theComponent) == null)
+					{
+						Object aBlank = Resources.CreateBlank(aFieldType, aField.Name);
+						if (aBlank != null)
+						{
+							aField.SetValue(theComponent, aBlank);
+							continue;
+						}
+					}
 					if (aFieldType.IsArray && aFieldType.GetArrayRank() == 1 && IsSerialized(aField) && aField.GetValue(theComponent) == null)
 					{
 						aField.SetValue(theComponent, Array.CreateInstance(aFieldType.GetElementType(), 0));

@@ -194,7 +194,7 @@ namespace UnityEngine
 		}
 
 		/** By full name first, else by simple name (the game's types before the stand-ins'). */
-		private static Type FindComponentType(string theName)
+		internal static Type FindComponentType(string theName)
 		{
 			Type aBySimpleName = null;
 			foreach (Assembly aAssembly in AppDomain.CurrentDomain.GetAssemblies())

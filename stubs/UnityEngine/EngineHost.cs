@@ -24,7 +24,7 @@ namespace UnityEngine
 		//--------------------------------------------------------------------
 		// The loop
 
-		/** One frame: input lines, Start, FixedUpdate, Update, coroutines, Invoke, LateUpdate, OnGUI,
+		/** One frame: input lines, Start, FixedUpdate, trigger messages, Update, coroutines, Invoke, LateUpdate, OnGUI,
 		    end-of-frame coroutines, destroys, scene switches, quit, then Time advances. */
 		public static void Frame()
 		{
@@ -49,6 +49,7 @@ namespace UnityEngine
 				}
 			}
 			SendAll(aComponents, "FixedUpdate");
+			RunTriggers(aComponents);
 			SendAll(aComponents, "Update");
 			RunCoroutines(false);
 			RunInvokes();
@@ -96,6 +97,7 @@ namespace UnityEngine
 			sSceneLoads.Clear();
 			sPending.Clear();
 			sCommands.Clear();
+			sTouching.Clear();
 			sWaitFrames = 0;
 			Input.Clear();
 			Random.Reset();

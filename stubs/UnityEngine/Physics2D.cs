@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine 2D physics (Physics2D queries, Collider2D, BoxCollider2D, CircleCollider2D, Rigidbody2D, Collision2D ...): queries test the enabled colliders in the scene for real, there are no dynamics.
+// Stand-in for UnityEngine 2D physics (Physics2D queries, Collider2D, BoxCollider2D, CircleCollider2D, Rigidbody2D, Collision2D ...): queries test the enabled colliders in the scene for real; the host sends the trigger messages (EngineHost.Physics.cs); there are no dynamics.
 using System;
 using System.Collections.Generic;
 

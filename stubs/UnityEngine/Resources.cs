@@ -138,6 +138,50 @@ namespace UnityEngine
 			return aOperation;
 		}
 
+		/** A prefab's plain description (the real prefab is an engine asset): a line a component,
+		    "Type" on the prefab's root or "Child/Path: Type" on a child made under it. */
+		private static void AddListedComponents(GameObject thePrefab, string theFile)
+		{
+			if (!File.Exists(theFile))
+			{
+				return;
+			}
+			foreach (string aLine in File.ReadAllLines(theFile))
+			{
+				string aText = aLine.Trim();
+				if (aText.Length == 0 || aText.StartsWith("#"))
+				{
+					continue;
+				}
+				GameObject aObject = thePrefab;
+				int aColon = aText.IndexOf(':');
+				if (aColon >= 0)
+				{
+					foreach (string aChildName in aText.Substring(0, aColon).Trim().Split('/'))
+					{
+						Transform aChild = aObject.transform.Find(aChildName);
+						if (aChild == null)
+						{
+							GameObject aNew = new GameObject(aChildName, true, true);
+							aNew.transform.SetParent(aObject.transform);
+							aChild = aNew.transform;
+						}
+						aObject = aChild.gameObject;
+					}
+					aText = aText.Substring(aColon + 1).Trim();
+				}
+				Type aType = EngineHost.FindComponentType(aText);
+				if (aType == null)
+				{
+					Debug.LogWarning("Prefab " + thePrefab.name + ": no component " + aText);
+				}
+				else if (aObject.GetComponent(aType) == null)
+				{
+					aObject.AddComponent(aType);
+				}
+			}
+		}
+
 		private static Object Create(string thePath, Type theType)
 		{
 			string aName = Path.GetFileName(thePath);
@@ -177,8 +221,15 @@ namespace UnityEngine
 						}
 					}
 				}
+				AddListedComponents(aPrefab, Path.Combine(Application.dataPath, "Resources", thePath + ".prefab"));
 				return aPrefab;
 			}
+			return CreateBlank(theType, aName);
+		}
+
+		/** Missing art (sprites, textures, clips, materials) comes as a blank asset of that name; null for other types. */
+		internal static Object CreateBlank(Type theType, string theName)
+		{
 			for (Type aType = theType; aType != null && aType != typeof(Object); aType = aType.BaseType)
 			{
 				if (Array.IndexOf(sBlankTypes, aType.Name) >= 0 && aType.Namespace == "UnityEngine" && !theType.IsAbstract)
@@ -186,7 +237,7 @@ namespace UnityEngine
 					try
 					{
 						Object aBlank = (Object)Activator.CreateInstance(theType, true);
-						aBlank.name = aName;
+						aBlank.name = theName;
 						return aBlank;
 					}
 					catch (MissingMethodException)

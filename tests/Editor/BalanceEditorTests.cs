@@ -10,6 +10,8 @@ using Quavetro.Game.Utils;
 using Balancer = Quavetro.Game.Balancer;
 using GameKernel = Quavetro.Game.Kernel;
 
+using Tests.Support;
+
 namespace Tests.Editor
 {
 	// The in-game balance editor (GEMain in the DEV scene) driven by input lines, and the balancer tool.
@@ -23,8 +25,6 @@ namespace Tests.Editor
 			"Quests", "Achievements", "Other", "Day Cycle"
 		};
 
-		private readonly string mDataPath;
-		private readonly string mPersistentPath;
 		private readonly string mRoot;
 		private readonly string mAssets;
 		private readonly string mBalances;
@@ -32,38 +32,15 @@ namespace Tests.Editor
 
 		public BalanceEditorTests()
 		{
-			mDataPath = Environment.GetEnvironmentVariable("QUAVETRO_DATA_PATH");
-			mPersistentPath = Environment.GetEnvironmentVariable("QUAVETRO_PERSISTENT_PATH");
-			EngineHost.Reset();
-			mRoot = Path.Combine(Path.GetTempPath(), "quavetro-editor-" + Guid.NewGuid().ToString("N"));
-			mAssets = Path.Combine(mRoot, "Assets");
-			CopyDirectory(Application.streamingAssetsPath, Path.Combine(mAssets, "StreamingAssets"));
+			Game.UseTempData();
+			mAssets = Game.DataPath;
+			mRoot = Path.GetDirectoryName(mAssets);
 			mBalances = Path.Combine(mAssets, "StreamingAssets", "GameData", "Balance");
-			Environment.SetEnvironmentVariable("QUAVETRO_DATA_PATH", mAssets);
-			Environment.SetEnvironmentVariable("QUAVETRO_PERSISTENT_PATH", Path.Combine(mRoot, "Persistent"));
-			EngineHost.Reset();
 		}
 
 		public void Dispose()
 		{
-			EngineHost.Reset();
-			Environment.SetEnvironmentVariable("QUAVETRO_DATA_PATH", mDataPath);
-			Environment.SetEnvironmentVariable("QUAVETRO_PERSISTENT_PATH", mPersistentPath);
-			EngineHost.Reset();
-			Directory.Delete(mRoot, true);
-		}
-
-		private static void CopyDirectory(string theSource, string theDestination)
-		{
-			Directory.CreateDirectory(theDestination);
-			foreach (string aFile in Directory.GetFiles(theSource))
-			{
-				File.Copy(aFile, Path.Combine(theDestination, Path.GetFileName(aFile)));
-			}
-			foreach (string aDirectory in Directory.GetDirectories(theSource))
-			{
-				CopyDirectory(aDirectory, Path.Combine(theDestination, Path.GetFileName(aDirectory)));
-			}
+			Game.Shutdown();
 		}
 
 		// A frame whose output goes to the log
@@ -108,12 +85,14 @@ namespace Tests.Editor
 			Assert.Equal(theName, SceneManager.GetActiveScene().name);
 		}
 
-		// The game starts (its Kernel, the logo), then the DEV scene opens; the scene is not written, its editor is placed
+		// The game starts (its Kernel, the logo, the main menu), then the DEV scene opens; the scene is not written, its editor is placed
 		private void OpenEditor()
 		{
 			new GameObject("Kernel").AddComponent<GameKernel>();
+			// The scenes are not written either: their settings object tells the loader the scene is in
 			RunUntilScene("Logo");
-			// The logo scene is not written either: its settings object tells the loader the scene is in
+			Input("place SceneSettings 0 0");
+			RunUntilScene("MainMenu");
 			Input("place SceneSettings 0 0");
 			for (int i = 0; i < 600 && GameKernel.SceneLoader.IsBusy; i++)
 			{
@@ -318,7 +297,7 @@ namespace Tests.Editor
 		// scene's other scripts); the start points of the bot and the mob are set
 		private Balancer.BalancerKernel OpenBalancer(Func<GameObject> theScreen = null)
 		{
-			CopyDirectory(Path.Combine(mBalances, "test_1"), Path.Combine(mBalances, "balancer"));
+			Game.CopyFolder(Path.Combine(mBalances, "test_1"), Path.Combine(mBalances, "balancer"));
 			File.WriteAllText(Path.Combine(mBalances, "settings.txt"), "test_1 2 test_1 balancer\n");
 
 			GameObject aSettingsObject = new GameObject("SceneSettings");

@@ -56,17 +56,27 @@ namespace Tests.Support
 			get { return Kernel.FormManager.Get<MainMenuNewForm>(); }
 		}
 
+		/// <summary>New temp persistent and data folders (the data a copy of src/Assets' StreamingAssets and Resources: tests never write into src/), set for the stand-in.</summary>
+		public static void UseTempData()
+		{
+			DeleteFiles();
+			sRoot = Path.Combine(Path.GetTempPath(), "quavetro-test-" + Guid.NewGuid().ToString("N"));
+			PersistentPath = Path.Combine(sRoot, "Persistent");
+			DataPath = Path.Combine(sRoot, "Assets");
+			CopyFolder(Path.Combine(SourceAssets(), "StreamingAssets"), Path.Combine(DataPath, "StreamingAssets"));
+			CopyFolder(Path.Combine(SourceAssets(), "Resources"), Path.Combine(DataPath, "Resources"));
+			Environment.SetEnvironmentVariable("QUAVETRO_PERSISTENT_PATH", PersistentPath);
+			Environment.SetEnvironmentVariable("QUAVETRO_DATA_PATH", DataPath);
+			EngineHost.Reset();
+		}
+
 		/// <summary>A fresh host, new temp persistent and data folders (the same ones again if theKeepFiles: a next start), the Kernel; frames through the logo to the main menu.</summary>
 		public static void Boot(bool theKeepFiles = false)
 		{
 			EngineHost.Reset();
 			if (!theKeepFiles || sRoot == null)
 			{
-				DeleteFiles();
-				sRoot = Path.Combine(Path.GetTempPath(), "quavetro-test-" + Guid.NewGuid().ToString("N"));
-				PersistentPath = Path.Combine(sRoot, "Persistent");
-				DataPath = Path.Combine(sRoot, "Assets");
-				CopyFolder(Path.Combine(SourceAssets(), "StreamingAssets"), Path.Combine(DataPath, "StreamingAssets"));
+				UseTempData();
 			}
 			Environment.SetEnvironmentVariable("QUAVETRO_PERSISTENT_PATH", PersistentPath);
 			Environment.SetEnvironmentVariable("QUAVETRO_DATA_PATH", DataPath);
@@ -77,21 +87,10 @@ namespace Tests.Support
 			sLog = new StringWriter();
 			Console.SetOut(sLog);
 
-			// The game's copy of Rewired's prefab (Paths.xml "Rewired") carries the bindings store; the Kernel wakes after
-			Directory.CreateDirectory(Path.Combine(DataPath, "Resources"));
-			Resources.Load<GameObject>("Prefabs/Other/RewiredManager").AddComponent<InputDataStore>();
-			GameObject aKernel = new GameObject("Kernel");
-			aKernel.SetActive(false);
-			aKernel.AddComponent<Kernel>();
-			aKernel.SetActive(true);
-			// The multiplayer object of the game's boot: updater, network manager and Steam P2P on the "MP_Manager" prefab
-			GameObject aNet = Prefab("MP_Manager");
-			aNet.AddComponent<SteamNetworkingManager>();
-			aNet.AddComponent<NetworkManagerWrapper>();
-			aNet.AddComponent<MultiplayerUpdater>();
-			Kernel.Multiplayers.CreateObject();
-			LoadScene("Logo");
-			Kernel.FormManager.Get<LogoForm>().LoadMainMenu();
+			new GameObject("Kernel").AddComponent<Kernel>();
+			// The intro plays, then the logo goes on to the main menu by itself
+			Until(() => SceneManager.GetActiveScene().name == "Logo", "scene Logo");
+			PlaceSceneSettings(false);
 			LoadScene("MainMenu");
 			Until(() => MainMenu != null && Kernel.FormManager.TopForm == MainMenu.gameObject, "main menu");
 		}
@@ -140,11 +139,17 @@ namespace Tests.Support
 		public static void LoadScene(string theName, bool theShowHero = false)
 		{
 			Until(() => SceneManager.GetActiveScene().name == theName, "scene " + theName);
+			PlaceSceneSettings(theShowHero);
+			Until(() => !Kernel.SceneLoader.IsBusy, "scene " + theName + " faded in");
+		}
+
+		// The scene's settings object, as the scene holds it
+		private static void PlaceSceneSettings(bool theShowHero)
+		{
 			GameObject aObject = new GameObject("SceneSettings");
 			aObject.SetActive(false);
 			aObject.AddComponent<SceneSettings>().showGamePerson = theShowHero;
 			aObject.SetActive(true);
-			Until(() => !Kernel.SceneLoader.IsBusy, "scene " + theName + " faded in");
 		}
 
 		/// <summary>Puts an object holding T into the loaded scene at (x, y), as a scene designer would.</summary>
@@ -255,20 +260,6 @@ namespace Tests.Support
 
 		private static void EnterGame()
 		{
-			// The hero's prefab: body, collider, behaviour, controller, animator, mover and its Spine skeleton
-			GameObject aHero = Prefab("Player");
-			if (aHero.GetComponent<PlayerBehaviour>() == null)
-			{
-				aHero.AddComponent<Rigidbody2D>();
-				aHero.AddComponent<BoxCollider2D>();
-				aHero.AddComponent<PlayerBehaviour>();
-				aHero.AddComponent<PlayerController>();
-				aHero.AddComponent<ActorAnimator>();
-				aHero.AddComponent<ActorMover>();
-				GameObject aSkeleton = new GameObject("Skeleton");
-				aSkeleton.transform.SetParent(aHero.transform);
-				aSkeleton.AddComponent<Spine.Unity.SkeletonAnimation>();
-			}
 			Until(() => Kernel.GameSession.Run && Player != null, "game session started", 3000);
 			LoadScene(Locations.GetSceneName(Player.Location), true);
 		}
@@ -279,7 +270,7 @@ namespace Tests.Support
 			return Path.GetFullPath(Path.Combine(Path.GetDirectoryName(theFile), "..", "..", "src", "Assets"));
 		}
 
-		private static void CopyFolder(string theSource, string theTarget)
+		public static void CopyFolder(string theSource, string theTarget)
 		{
 			Directory.CreateDirectory(theTarget);
 			foreach (string aFile in Directory.GetFiles(theSource))

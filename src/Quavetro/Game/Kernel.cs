@@ -132,6 +132,7 @@ namespace Quavetro.Game
 			GameSession.SetProfiles(Profiles);
 			GameSystem.SetGameSession(GameSession);
 			DontDestroyOnLoad(GameSystem.SystemObject);
+			Multiplayers.CreateObject();
 
 			SceneLoader.SwitchToScene(Location.Logo);
 		}
