@@ -169,6 +169,9 @@ namespace Rewired
 			int aFrame = Time.frameCount;
 			if (aFrame == sLastFrame)
 				return;
+			// the host was reset (a new run): no action stays held from the last one
+			if (aFrame < sLastFrame)
+				sHeld.Clear();
 			sLastFrame = aFrame;
 			float aNow = Time.realtimeSinceStartup;
 			string[] aArgs;

@@ -37,13 +37,28 @@ namespace UnityEngine
 		}
 	}
 
-	public class WaitForSecondsRealtime
+	/** Like Unity's (a CustomYieldInstruction): an IEnumerator that keeps waiting until theTime unscaled seconds from its making have passed. */
+	public class WaitForSecondsRealtime : IEnumerator
 	{
-		internal float mSeconds;
+		private readonly float mWaitUntil;
 
 		public WaitForSecondsRealtime(float theTime)
 		{
-			mSeconds = theTime;
+			mWaitUntil = Time.unscaledTime + theTime;
+		}
+
+		public object Current
+		{
+			get { return null; }
+		}
+
+		public bool MoveNext()
+		{
+			return Time.unscaledTime < mWaitUntil;
+		}
+
+		public void Reset()
+		{
 		}
 	}
 

@@ -83,10 +83,6 @@ namespace UnityEngine
 				{
 					theCoroutine.mResumeTime = Time.sTime + ((WaitForSeconds)aYield).mSeconds;
 				}
-				else if (aYield is WaitForSecondsRealtime)
-				{
-					theCoroutine.mResumeTime = Time.sUnscaledTime + ((WaitForSecondsRealtime)aYield).mSeconds;
-				}
 				return;
 			}
 		}
@@ -105,10 +101,6 @@ namespace UnityEngine
 			if (aWait is WaitForSeconds)
 			{
 				return Time.sTime + cEpsilon >= theCoroutine.mResumeTime;
-			}
-			if (aWait is WaitForSecondsRealtime)
-			{
-				return Time.sUnscaledTime + cEpsilon >= theCoroutine.mResumeTime;
 			}
 			if (aWait is Coroutine)
 			{

@@ -23,13 +23,15 @@ namespace Tests.Craft
 			Game.Boot();
 			Prefabs.Craft();
 			Game.StartNewGame(ActorClass.Warrior);
-			// The kitchen cave's boiler, where the scene has it
+			// The kitchen cave's boiler, where the scene has it: beside the hero, a used object
 			mKitchen = Game.Place<KitchenCaveBehaviour>(Game.Player.Position.x, Game.Player.Position.y);
+			mKitchen.boiler.gameObject.AddComponent<BoxCollider2D>();
+			mKitchen.boiler.tag = "use";
+			mKitchen.boiler.transform.position = new Vector3(Game.Player.Position.x + 1.0f, Game.Player.Position.y, 0.0f);
 		}
 
 		public void Dispose()
 		{
-			System.IO.File.WriteAllText("/tmp/hud-game.log", Game.Log);
 			Game.Shutdown();
 		}
 
@@ -53,10 +55,11 @@ namespace Tests.Craft
 			return null;
 		}
 
+		// The hero uses the boiler beside him (the Use key)
 		private static void UseBoiler(KitchenCaveBehaviour theKitchen)
 		{
-			theKitchen.boiler.DoPostAction();
-			Game.Frames(2);
+			EngineHost.Feed("action Use 0.5");
+			Game.Until(() => Form != null, "the craft form", 120);
 		}
 
 		// J44 (and issue 12): the hero uses the boiler, picks a recipe whose ingredients are in the bag and crafts it

@@ -10,6 +10,7 @@ using Quavetro.Game.UI;
 using Quavetro.Game.UI.Forms;
 using Quavetro.Game.UI.Hero;
 using Tests.Support;
+using Assets.Scripts.Quavetro.Game.ContexTip;
 
 namespace Tests.Hud
 {
@@ -27,7 +28,6 @@ namespace Tests.Hud
 
 		public void Dispose()
 		{
-			System.IO.File.WriteAllText("/tmp/hud-game.log", Game.Log);
 			Game.Shutdown();
 		}
 
@@ -62,7 +62,7 @@ namespace Tests.Hud
 				EngineHost.Feed("action " + aKeys[i]);
 				Game.Frames(60);
 				Assert.Same(Hero.gameObject, Kernel.FormManager.TopForm);
-				aGrid = Prefabs.Get<UnityEngine.UI.GridLayoutGroup>(Hero, "mSheetGrid").GetComponent<RectTransform>();
+				aGrid = Game.Field<UnityEngine.UI.GridLayoutGroup>(Hero, "mSheetGrid").GetComponent<RectTransform>();
 				Assert.Equal((int)aSheets[i], Hero.SheetIndex);
 				Assert.InRange(aGrid.anchoredPosition.x, -(int)aSheets[i] * Hero.SheetWidth - 1.0f, -(int)aSheets[i] * Hero.SheetWidth + 1.0f);
 
@@ -119,6 +119,127 @@ namespace Tests.Hud
 			Assert.True(Kernel.CarrierManager.Inactive);
 			Assert.Equal("ID_601", aBagCell.ItemId);
 			Assert.Equal(1, Game.Player.Inventory.GetItemCount("ID_601"));
+		}
+
+		// J35, J32: the inventory sheet shows the hero's packs; the context tip shows the equip key, and the context
+		// actions of the selected cell equip a pack and sort a bag
+		[Fact]
+		public void InventorySheetShowsPacksAndItsContextActionsEquipAndSort()
+		{
+			HeroForm.Show(Game.Player, HeroForm.Sheet.Inventory);
+			Game.Frames(2);
+			ContextAction[] aActions = Hero.GetComponent<ContextActions>().Actions;
+			InventoryActions aInventory = Hero.GetComponent<InventoryActions>();
+			Game.Field<ContextActionEvent>(aActions[0], "mActionEvent").AddListener(aInventory.ItemEquip);
+			Game.Field<ContextActionEvent>(aActions[1], "mActionEvent").AddListener(aInventory.SortByIndex);
+
+			EquipmentView aEquipment = Hero.GetComponentInChildren<EquipmentView>();
+			CellView aSword = aEquipment.GetCellView((int)EquipmentSlot.MeleeWeapon);
+			Assert.Equal("ID_600", aSword.ItemId);
+
+			Game.Player.Inventory.AddItemToBags("ID_601", 1);
+			BagView aWeapons = Hero.GetComponentsInChildren<BagView>(true)[0];
+			Game.Frames(1);
+			EventSystem.current.SetSelectedGameObject(aWeapons.GetCellView(0).gameObject);
+			Game.Frames(2);
+			string aTips = Hero.GetComponent<ContextTipPanel>().TipsText.Text;
+			Assert.Contains("EQUIP", aTips);
+			Assert.Contains("[", aTips);
+
+			EngineHost.Feed("action Equip");
+			Game.Frames(2);
+			Assert.Equal("ID_601", Game.Player.Equipment.GetSlotItemId(EquipmentSlot.RangedWeapon));
+			Assert.Equal("ID_601", aEquipment.GetCellView((int)EquipmentSlot.RangedWeapon).ItemId);
+
+			// A gap in the food bag closes when it is sorted
+			Quavetro.Game.Storages.Storage aFood = Game.Player.Inventory.GetStorage(Inventory.StorageType.FoodBag);
+			aFood.GetCell(3).CreatePack("ID_100", 2);
+			aFood.GetCell(0).RemovePack();
+			Hero.GetComponentInChildren<BagsView>().SelectBag(2);
+			Game.Frames(1);
+			EventSystem.current.SetSelectedGameObject(Hero.GetComponentsInChildren<BagView>(true)[2].GetCellView(1).gameObject);
+			Game.Frames(1);
+			EngineHost.Feed("action Sort");
+			Game.Frames(2);
+			Assert.Equal("ID_100", aFood.GetCell(0).ItemId);
+			Assert.True(aFood.GetCell(3).IsEmpty);
+		}
+
+		// J37: selecting a slot shows the item tooltip with the pack's name, rarity and price; leaving it hides it
+		[Fact]
+		public void ItemTooltipShowsThePackOfTheSelectedSlot()
+		{
+			HeroForm.Show(Game.Player, HeroForm.Sheet.Inventory);
+			Game.Frames(2);
+			PackTooltip aTooltip = Hero.GetComponent<PackTooltipRef>().Tooltip;
+			CellView aSword = Hero.GetComponentInChildren<EquipmentView>().GetCellView((int)EquipmentSlot.MeleeWeapon);
+			EventSystem.current.SetSelectedGameObject(aSword.gameObject);
+			Game.Frames(2);
+
+			Assert.Same(aSword.Pack, aTooltip.Pack);
+			Assert.Equal(aSword.Pack.GetItemName(), Game.Field<Engine.UI.TextLabel>(aTooltip, "mNameLabel").Text);
+			Assert.NotEmpty(Game.Field<Engine.UI.TextLabel>(aTooltip, "mRarityLabel").Text);
+			string aDescription = Game.Field<Engine.UI.TextLabel>(aTooltip, "mDescriptionLabel").Text;
+			Assert.Contains(">" + Game.Player.GetSellItemCost(aSword.Item) + "<", aDescription);
+			Assert.True(aTooltip.gameObject.activeSelf);
+
+			EventSystem.current.SetSelectedGameObject(null);
+			Game.Until(() => !aTooltip.gameObject.activeSelf, "the tooltip faded out", 120);
+		}
+
+		// J39: the journal sheet lists the hero's tasks; a shown task is completed with its Complete button
+		[Fact]
+		public void JournalListsATaskAndCompletesIt()
+		{
+			Quavetro.Game.Journals.Record aRecord = Game.Player.Journal.CreateRecord("ID_8001", (Quavetro.Game.Stories.StoryTeller)null);
+			Game.Player.Inventory.AddItemToBags("ID_20", 5);
+			Game.Player.Inventory.AddItemToBags("ID_600", 1);
+			int aFood = Game.Player.Inventory.GetItemCount("ID_20");
+			HeroForm.Show(Game.Player, HeroForm.Sheet.Journal);
+			Game.Frames(2);
+			JournalPanel aJournal = Hero.GetComponentInChildren<JournalPanel>();
+			JournalRecord aView = aJournal.Get(0);
+			Assert.Same(aRecord, aView.Record);
+			Assert.True(aView.gameObject.activeSelf);
+
+			aJournal.ShowJournalRecord(aView);
+			Game.Field<JournalMessage>(aJournal, "mJournalMessage").PressComplete();
+			Assert.Equal(Quavetro.Game.Journals.RequestState.Complete, aRecord.State);
+			Assert.True(Game.Player.Inventory.GetItemCount("ID_20") < aFood);
+		}
+
+		// J38: the skills sheet shows a bar a skill as long as its level and the selected skill's experience
+		[Fact]
+		public void SkillsSheetShowsTheHerosSkills()
+		{
+			Game.Player.Experience.AddSkillExperience(SkillType.Warrior, 1000);
+			int aLevel = Game.Player.Experience.GetSkillLevel(SkillType.Warrior);
+			Assert.True(aLevel > 0);
+			HeroForm.Show(Game.Player, HeroForm.Sheet.Skills);
+			Game.Frames(2);
+			SkillPanel aSkills = Hero.GetComponentInChildren<SkillPanel>();
+			RectTransform aProgress = (RectTransform)aSkills.transform.Find("Skill" + (int)SkillType.Warrior + "/Progress");
+			Assert.Equal(aLevel / 10.0f * 826.0f, aProgress.sizeDelta.x, 2);
+			Assert.Equal("Experience: " + Game.Player.Experience.GetSkillExperience(SkillType.Warrior) + " / " + Game.Player.Experience.GetSkillNextLevelExperience(SkillType.Warrior),
+				Game.Field<TMPro.TextMeshProUGUI>(aSkills, "labelExperience").text);
+			Assert.StartsWith("Level", Game.Field<TMPro.TextMeshProUGUI>(aSkills, "labelName").text);
+		}
+
+		// J40: the diplomacy sheet shows the four lands' teams, the one with more portal fragments first
+		[Fact]
+		public void DiplomacySheetOrdersTheTeamsByFragments()
+		{
+			Quavetro.Game.Teams.Team aTeam = Game.Player.Team;
+			aTeam.ActivatePortalFragment("ID_950", false);
+			HeroForm.Show(Game.Player, HeroForm.Sheet.Diplomaty);
+			Game.Frames(2);
+			DiplomacyTeam[] aTeams = Hero.GetComponentsInChildren<DiplomacyTeam>(true);
+			Assert.Equal(4, aTeams.Length);
+			DiplomacyTeam aFirst = aTeams[0].transform.parent.GetChild(0).GetComponent<DiplomacyTeam>();
+			Assert.Same(aTeam, aFirst.Team);
+			Assert.Equal(Game.Player.HomeLand, aFirst.Location);
+			Assert.NotNull(aFirst.FindPlayer(Game.Player));
+			Assert.Contains(": 1", aFirst.transform.Find("TeamPortalFragments").GetComponent<Engine.UI.TextLabel>().Text);
 		}
 	}
 }

@@ -320,5 +320,22 @@ namespace Tests.World
 			Assert.Equal(2, Kernel.GameBalance.Stones.GetGrid(Location.Siberia).Count);
 			Assert.Equal(new Vector2(10.0f, 0.0f), Kernel.GameBalance.Stones.GetGrid(Location.Forest).GetPoint(1).Position);
 		}
+
+		// J98: the generator's firefly swarms light the dungeon: their fireflies fly about inside the swarm's area
+		[Fact]
+		public void FirefliesFlyInTheirSwarm()
+		{
+			World.Start();
+			World.EnterDungeon();
+			Quavetro.Game.Fauna.FireflySwarmBehaviour aSwarm = UnityEngine.Object.FindObjectOfType<Quavetro.Game.Fauna.FireflySwarmBehaviour>();
+			Quavetro.Game.Fauna.FireflyBehaviour[] aFireflies = aSwarm.GetComponentsInChildren<Quavetro.Game.Fauna.FireflyBehaviour>();
+			Assert.InRange(aFireflies.Length, Kernel.GameBalance.FaunaOther.FireflySwarm.Count.Min, Kernel.GameBalance.FaunaOther.FireflySwarm.Count.Max);
+			Vector3 aStart = aFireflies[0].transform.position;
+
+			Game.Frames(60);
+
+			Assert.NotEqual(aStart, aFireflies[0].transform.position);
+			Assert.True(aSwarm.GetComponent<Collider2D>().OverlapPoint(aFireflies[0].transform.position));
+		}
 	}
 }

@@ -151,5 +151,20 @@ namespace Tests.World
 			Assert.True(aTroop.Borned);
 			Game.Until(() => aTroop.Instantiated, "the reborn wolf in the scene", 600);
 		}
+
+		// J90: with no hero on the location, a raider's simple AI advances it on the land's castle
+		[Fact]
+		public void OffScreenRaiderAdvancesOnTheCastle()
+		{
+			World.EnterDungeon();
+			Troop aTroop = Kernel.GameSession.Fauna.CreateTemporaryTroop(Game.Player.HomeLocation, new Vector2(-40.0f, 0.0f), "ID_2002", 1, FaunaManager.TempTroopID);
+			Creature aRaider = aTroop.GetCreature(0);
+
+			Game.Frames(300);
+
+			Assert.False(aRaider.Instatiated);
+			Assert.True(aRaider.Ai.Run);
+			Assert.InRange(aRaider.Position.x, -35.0f, -20.0f);
+		}
 	}
 }

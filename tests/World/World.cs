@@ -4,6 +4,7 @@ using Quavetro.Game.Base;
 using Quavetro.Game.Dungeons;
 using Quavetro.Game.Entities;
 using Quavetro.Game.Scenes;
+using Quavetro.Game.Traps;
 using Quavetro.Game.Actors;
 using Quavetro.Game.Fauna;
 using Quavetro.Game.Players;
@@ -15,8 +16,8 @@ namespace Tests.World
 {
 	using Kernel = Quavetro.Game.Kernel;
 
-	// The world tests' start: the prefabs of the creatures and the hero as the game's designers made them
-	// (a body the creatures hit, tagged "Pawn"), then a new game in the hero's first location.
+	// The world tests' start: the prefabs of the creatures, plants' levels, dungeon pieces, the trap and the hero's body
+	// (the one the creatures hit, tagged "Pawn") as the game's designers made them, then a new game in the hero's first location.
 	public static class World
 	{
 		public static void Start()
@@ -27,11 +28,13 @@ namespace Tests.World
 			Creature("Spider");
 			Creature("Rabbit");
 			Creature("SpiderBoss");
+			Creature("Beggar", true);
 			foreach (string aPlant in new string[] { "Tree_1", "Tree_2", "TreeWizen_1", "TreeWizen_2", "Bush_1", "Bush_2", "BushWizen_1", "BushWizen_2" })
 			{
 				PlantLevel(aPlant);
 			}
 			DungeonPrefabs();
+			Game.Prefab("Loot_ID_401").AddComponent<TrapBehaviour>();
 			// the hero's body the creatures find and hit (the rest of his prefab: Game)
 			GameObject aHero = Game.Prefab("Player");
 			aHero.tag = "Pawn";
@@ -58,7 +61,7 @@ namespace Tests.World
 			return Kernel.GameSession.Dungeons.GetDungeon(aLocation);
 		}
 
-		// The dungeon's prefabs that hold components: doors, rocks, caves with their chest
+		// The dungeon's prefabs that hold components: doors, rocks, caves with their chest, firefly swarms (an area) and their fireflies
 		private static void DungeonPrefabs()
 		{
 			GameObject aDoor = Game.Prefab("DOUR_1");
@@ -73,6 +76,11 @@ namespace Tests.World
 			{
 				Game.Prefab("Cave_" + i).AddComponent<CaveBehaviour>();
 			}
+			GameObject aSwarm = Game.Prefab("FireflySwarm");
+			aSwarm.AddComponent<BoxCollider2D>().size = new Vector2(4.0f, 3.0f);
+			aSwarm.AddComponent<FireflySwarmBehaviour>();
+			Game.Prefab("[E]Firefly").AddComponent<Mover2>();
+			Game.Prefab("[E]Firefly").AddComponent<FireflyBehaviour>();
 		}
 
 		/// <summary>The prefab of a plant's level: a collider and its Spine skeleton.</summary>
@@ -86,11 +94,13 @@ namespace Tests.World
 			return aPrefab;
 		}
 
-		/// <summary>The "[E]" prefab of a creature: behaviour, hit body, a Spine skeleton with its bound and trigger, the animations its AI plays.</summary>
-		public static GameObject Creature(string theName)
+		/// <summary>The "[E]" prefab of a creature (an NPC's: its behaviour and talk trigger): body, behaviour, hit body, a Spine skeleton with its bound and trigger, the animations its AI plays.</summary>
+		public static GameObject Creature(string theName, bool theNpc = false)
 		{
 			GameObject aPrefab = Game.Prefab("[E]" + theName);
-			CreatureBehaviour aBehaviour = aPrefab.AddComponent<CreatureBehaviour>();
+			aPrefab.AddComponent<Rigidbody2D>();
+			aPrefab.AddComponent<BoxCollider2D>();
+			CreatureBehaviour aBehaviour = theNpc ? aPrefab.AddComponent<NpcBehaviour>() : aPrefab.AddComponent<CreatureBehaviour>();
 			aPrefab.AddComponent<HpOwner>();
 			GameObject aSkeleton = new GameObject("Skeleton");
 			aSkeleton.transform.SetParent(aPrefab.transform);
@@ -101,7 +111,14 @@ namespace Tests.World
 			GameObject aTrigger = new GameObject("Trigger");
 			aTrigger.transform.SetParent(aSkeleton.transform);
 			aTrigger.AddComponent<CircleCollider2D>();
-			aTrigger.AddComponent<CreatureTrigger>();
+			if (theNpc)
+			{
+				aTrigger.AddComponent<NpcTrigger>();
+			}
+			else
+			{
+				aTrigger.AddComponent<CreatureTrigger>();
+			}
 			aBehaviour.animator.anim = aAnimation;
 			aBehaviour.animator.runAnimaton = new string[] { "run" };
 			aBehaviour.animator.idleAnimaton = new string[] { "idle" };

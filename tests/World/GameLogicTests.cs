@@ -1,0 +1,86 @@
+using System;
+using System.IO;
+using Xunit;
+using Quavetro.Game.Fauna;
+using Quavetro.Game.Settings;
+using Quavetro.Game.Statistics;
+using Quavetro.Game.UI.Forms;
+using Steamworks;
+using Tests.Support;
+using Troop = Quavetro.Game.Fauna.Troop;
+
+namespace Tests.World
+{
+	using Kernel = Quavetro.Game.Kernel;
+
+	// The game's logic over the days: day-start awards to Steam's achievements, the horde of the night
+	[Collection("EngineHost")]
+	public class GameLogicTests : IDisposable
+	{
+		public GameLogicTests()
+		{
+			World.Start();
+		}
+
+		public void Dispose()
+		{
+			Game.Shutdown();
+		}
+
+		// Game time to the start of the theDay's day (theHour)
+		private static void To(int theDay, int theHour)
+		{
+			float aHours = (theDay - Kernel.GameSession.GameTimer.CurrentDay) * Kernel.GameSession.GameTimer.HourCount + theHour - Kernel.GameSession.GameTimer.DayHour;
+			Kernel.GameSession.GameTimer.Update(aHours * Kernel.GameSession.GameTimer.HourLength + 0.01f);
+			Game.Frames(3);
+		}
+
+		// J124: each day's start counts the day statistics into Steam's stats; the achievement is unlocked at its threshold (10)
+		[Fact]
+		public void DayStatisticUnlocksItsAchievementAtTheThreshold()
+		{
+			bool anEarned;
+			To(10, 0);
+			int aDays;
+			Assert.True(SteamUserStats.GetStat("ID_6031s", out aDays));
+			Assert.Equal(9, aDays);
+			Assert.True(SteamUserStats.GetAchievement("ID_6031", out anEarned));
+			Assert.False(anEarned);
+
+			To(11, 0);
+
+			Assert.True(SteamUserStats.GetStat("ID_6031s", out aDays));
+			Assert.Equal(10, aDays);
+			Assert.True(SteamUserStats.GetAchievement("ID_6031", out anEarned));
+			Assert.True(anEarned);
+			Kernel.GameSession.Save();
+			Assert.True(File.Exists(Path.Combine(Kernel.GameSession.DirectoryPath, StatisticManager.FileName)));
+		}
+
+		// J91: the night before a horde day the warning comes; the horde night sends the horde's troop at the land's horde point
+		[Fact]
+		public void HordeWarningComesTheNightBeforeTheHorde()
+		{
+			int aPeriod = Kernel.GameBalance.Different.HordePeriod;
+			To(aPeriod - 1, Kernel.GameSession.GameTimer.DayHourCount);
+			Assert.Contains("Horde warning start", Game.Log);
+			Assert.NotNull(Kernel.FormManager.Get<HordeWarningForm>());
+			Assert.DoesNotContain("Horde start", Game.Log);
+
+			To(aPeriod, Kernel.GameSession.GameTimer.DayHourCount);
+
+			Assert.Contains("Horde start", Game.Log);
+			Troop aHorde = null;
+			foreach (Troop aTroop in Kernel.GameSession.Fauna.GetGroup(Game.Player.HomeLocation))
+			{
+				if (aTroop.DataId == "ID_4000")
+				{
+					aHorde = aTroop;
+				}
+			}
+			Assert.True(aHorde.Temporary);
+			Assert.True(aHorde.Borned);
+			Assert.Equal("ID_2002", aHorde.GetCreature(0).DataId);
+		}
+	}
+}
