@@ -327,6 +327,8 @@ namespace Tests.World
 		{
 			World.Start();
 			World.EnterDungeon();
+			// one of the dungeon's light sources (the generator places them at random)
+			Kernel.GameSession.Dungeons.Behaviour.CreateLightSource(1, 1, "FireflySwarm");
 			Quavetro.Game.Fauna.FireflySwarmBehaviour aSwarm = UnityEngine.Object.FindObjectOfType<Quavetro.Game.Fauna.FireflySwarmBehaviour>();
 			Quavetro.Game.Fauna.FireflyBehaviour[] aFireflies = aSwarm.GetComponentsInChildren<Quavetro.Game.Fauna.FireflyBehaviour>();
 			Assert.InRange(aFireflies.Length, Kernel.GameBalance.FaunaOther.FireflySwarm.Count.Min, Kernel.GameBalance.FaunaOther.FireflySwarm.Count.Max);
