@@ -27,6 +27,7 @@ namespace Spine
 
 		internal float mLastTime = -1f;
 		internal bool mEnded;
+		internal bool mLooped;
 
 		public TrackEntry(int theTrackIndex, Animation theAnimation, bool theLoop)
 		{
@@ -259,12 +260,22 @@ namespace Spine
 			if (!theEntry.Loop)
 			{
 				if (theFrom >= aDuration)
+				{
+					// A looping entry made non-looping holds at its animation's end: it completes once, at the next update
+					if (!theEntry.mLooped)
+						return;
+					theEntry.mLooped = false;
+					FireEvents(theEntry, theFrom % aDuration, aDuration, 0f);
+					if (IsCurrent(theEntry))
+						FireComplete(theEntry);
 					return;
+				}
 				FireEvents(theEntry, theFrom, Math.Min(theTo, aDuration), 0f);
 				if (theTo >= aDuration && IsCurrent(theEntry))
 					FireComplete(theEntry);
 				return;
 			}
+			theEntry.mLooped = true;
 			int aLoop = theFrom < 0f ? 0 : (int)(theFrom / aDuration);
 			int aLastLoop = (int)(theTo / aDuration);
 			for (; aLoop <= aLastLoop && IsCurrent(theEntry); aLoop++)

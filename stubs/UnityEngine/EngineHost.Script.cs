@@ -114,6 +114,9 @@ namespace UnityEngine
 				case "click":
 					Click(theRest);
 					break;
+				case "select":
+					Select(theRest);
+					break;
 				case "place":
 					Place(theArgs[0], float.Parse(theArgs[1], CultureInfo.InvariantCulture), float.Parse(theArgs[2], CultureInfo.InvariantCulture),
 						theArgs.Length > 3 ? string.Join(" ", theArgs, 3, theArgs.Length - 3) : null);
@@ -133,6 +136,20 @@ namespace UnityEngine
 
 		/** Calls OnPointerClick(null) on the handlers of the active object of that name (or path), or of its
 		    nearest parent that has some, like Unity's pointer click. */
+		/** Makes the active object of that name the EventSystem's selected object (what a pad's navigation would select). */
+		private static void Select(string theName)
+		{
+			foreach (GameObject aObject in ActiveObjects())
+			{
+				if (aObject.HasPath(theName) && EventSystems.EventSystem.current != null)
+				{
+					EventSystems.EventSystem.current.SetSelectedGameObject(aObject);
+					return;
+				}
+			}
+			Debug.LogWarning("select: no active object '" + theName + "' or no EventSystem");
+		}
+
 		private static void Click(string theName)
 		{
 			GameObject aTarget = null;

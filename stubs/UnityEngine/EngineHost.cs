@@ -21,6 +21,9 @@ namespace UnityEngine
 		/** True once Application.Quit has run its frame out: Frame and Run do nothing more. */
 		public static bool IsQuitting { get; private set; }
 
+		/** The editor's edit mode (not playing): Application.isPlaying is false and only [ExecuteInEditMode] scripts get messages. Reset ends it. */
+		public static bool EditMode { get; set; }
+
 		//--------------------------------------------------------------------
 		// The loop
 
@@ -111,6 +114,7 @@ namespace UnityEngine
 			SceneManager.sActiveScene = default(Scene);
 			sQuitRequested = false;
 			IsQuitting = false;
+			EditMode = false;
 		}
 
 		internal static void RequestQuit()
@@ -186,6 +190,10 @@ namespace UnityEngine
 		/** Sends a Unity message; exceptions are logged like Unity does. Returns what the method returned. */
 		internal static object Send(Object theTarget, string theMessage)
 		{
+			if (EditMode && theTarget is MonoBehaviour && !theTarget.GetType().IsDefined(typeof(ExecuteInEditMode), true))
+			{
+				return null;
+			}
 			MethodInfo aMethod = FindMessage(theTarget.GetType(), theMessage);
 			return aMethod == null ? null : Call(aMethod, theTarget, null);
 		}

@@ -1,6 +1,6 @@
 // Stand-in for UnityEngine.Resources, ScriptableObject and TextAsset (Unity engine).
 // Text files under dataPath/Resources load as TextAsset; prefabs (engine assets, not written) load as blank
-// placeholder GameObjects (a library's own prefab with its root component); sprites, textures, audio clips and materials as blank instances named after the path.
+// placeholder GameObjects (a library's own prefab with its root component) carrying what their plain description in <path>.prefab lists (see AddListedComponents); sprites, textures, audio clips and materials as blank instances named after the path.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -67,6 +67,7 @@ namespace UnityEngine
 		private static readonly string[] sBlankTypes = { "Sprite", "Texture", "AudioClip", "Material" };
 		private static Dictionary<string, Object> sCache = new Dictionary<string, Object>();
 		private static List<Type> sLibraryRoots;
+		private static Dictionary<string, Type> sTypes = new Dictionary<string, Type>();
 
 		internal static void Clear()
 		{
@@ -138,8 +139,17 @@ namespace UnityEngine
 			return aOperation;
 		}
 
-		/** A prefab's plain description (the real prefab is an engine asset): a line a component,
-		    "Type" on the prefab's root or "Child/Path: Type" on a child made under it. */
+		/** A prefab's plain description (the real prefab is an engine asset), a line each, in order:
+		    "Type" adds a component to the prefab's root, "Child/Path: Type" to a child ("Child/Path:" alone makes
+		    the child; made children are filled like the root; the blank children the placeholder rule made for
+		    null fields can be named too);
+		    "[Child/Path:] Type.member = value" sets a field or property of that component, "GameObject.tag",
+		    "GameObject.layer" or "GameObject.active" of the object itself; "member[i].member" reaches into arrays
+		    and [Serializable] objects (made when missing). The value is read as the member's type: text, number,
+		    bool, enum or static member name (Color's red ...); "x, y" for vectors; "a, b, c" for arrays and lists; for objects and
+		    components a part of this prefab by its path from the line's object ("." that object, "/Path" from the
+		    root) or "@Path" a Resources asset (another prefab, a blank sprite); made [Serializable] objects get
+		    their null [Serializable] fields new, as Unity's serializer gives. */
 		private static void AddListedComponents(GameObject thePrefab, string theFile)
 		{
 			if (!File.Exists(theFile))
@@ -153,33 +163,254 @@ namespace UnityEngine
 				{
 					continue;
 				}
+				string aValue = null;
+				int aEquals = aText.IndexOf('=');
+				if (aEquals >= 0)
+				{
+					aValue = aText.Substring(aEquals + 1).Trim();
+					aText = aText.Substring(0, aEquals).Trim();
+				}
 				GameObject aObject = thePrefab;
 				int aColon = aText.IndexOf(':');
 				if (aColon >= 0)
 				{
-					foreach (string aChildName in aText.Substring(0, aColon).Trim().Split('/'))
-					{
-						Transform aChild = aObject.transform.Find(aChildName);
-						if (aChild == null)
-						{
-							GameObject aNew = new GameObject(aChildName, true, true);
-							aNew.transform.SetParent(aObject.transform);
-							aChild = aNew.transform;
-						}
-						aObject = aChild.gameObject;
-					}
+					aObject = Part(thePrefab, aText.Substring(0, aColon).Trim(), true);
 					aText = aText.Substring(aColon + 1).Trim();
 				}
-				Type aType = EngineHost.FindComponentType(aText);
+				string aMember = null;
+				Type aType = null;
+				for (int aDot = aText.IndexOf('.'); aValue != null && aDot >= 0 && aType == null; aDot = aText.IndexOf('.', aDot + 1))
+				{
+					aMember = aText.Substring(aDot + 1);
+					aType = aText.StartsWith("GameObject.") ? typeof(GameObject) : FindType(aText.Substring(0, aDot));
+				}
+				if (aValue != null && aType != null)
+				{
+					aText = aText.Substring(0, aText.Length - aMember.Length - 1);
+				}
+				if (aText.Length == 0)
+				{
+					continue;
+				}
+				if (aValue != null && aText == "GameObject")
+				{
+					if (aMember == "active")
+					{
+						aObject.SetActive(bool.Parse(aValue));
+					}
+					else
+					{
+						SetMember(aObject, aObject, aMember, aValue);
+					}
+					continue;
+				}
+				aType = FindType(aText);
 				if (aType == null)
 				{
 					Debug.LogWarning("Prefab " + thePrefab.name + ": no component " + aText);
+					continue;
 				}
-				else if (aObject.GetComponent(aType) == null)
+				Component aComponent = aObject.GetComponent(aType);
+				if (aComponent == null)
 				{
-					aObject.AddComponent(aType);
+					aComponent = aObject.AddComponent(aType);
+				}
+				if (aValue != null)
+				{
+					SetMember(aObject, aComponent, aMember, aValue);
 				}
 			}
+		}
+
+		/** The part at that path under theObject ("." itself, "/Path" from the prefab's root); theMake: missing
+		    children are made (blank, filled like the placeholder's root). */
+		private static GameObject Part(GameObject theObject, string thePath, bool theMake)
+		{
+			GameObject aObject = theObject;
+			if (thePath.StartsWith("/"))
+			{
+				while (aObject.transform.parent != null)
+				{
+					aObject = aObject.transform.parent.gameObject;
+				}
+				thePath = thePath.Substring(1);
+			}
+			if (thePath == ".")
+			{
+				return aObject;
+			}
+			foreach (string aChildName in thePath.Split('/'))
+			{
+				Transform aChild = aObject.transform.Find(aChildName);
+				if (aChild == null && !theMake)
+				{
+					return null;
+				}
+				if (aChild == null)
+				{
+					GameObject aNew = new GameObject(aChildName, true, true);
+					aNew.mFillDepth = 0;
+					aNew.transform.SetParent(aObject.transform);
+					aChild = aNew.transform;
+				}
+				aObject = aChild.gameObject;
+			}
+			return aObject;
+		}
+
+		private static Type FindType(string theName)
+		{
+			Type aType;
+			if (!sTypes.TryGetValue(theName, out aType))
+			{
+				aType = EngineHost.FindComponentType(theName);
+				sTypes[theName] = aType;
+			}
+			return aType;
+		}
+
+		private static void SetMember(GameObject theObject, object theTarget, string theMember, string theValue)
+		{
+			string[] aSteps = theMember.Split('.');
+			object aTarget = theTarget;
+			for (int i = 0; i < aSteps.Length; i++)
+			{
+				string aName = aSteps[i];
+				int aIndex = -1;
+				int aBracket = aName.IndexOf('[');
+				if (aBracket >= 0)
+				{
+					aIndex = int.Parse(aName.Substring(aBracket + 1, aName.Length - aBracket - 2), System.Globalization.CultureInfo.InvariantCulture);
+					aName = aName.Substring(0, aBracket);
+				}
+				System.Reflection.FieldInfo aField = null;
+				System.Reflection.PropertyInfo aProperty = null;
+				for (Type aType = aTarget.GetType(); aType != null && aField == null && aProperty == null; aType = aType.BaseType)
+				{
+					aField = aType.GetField(aName, cMembers);
+					aProperty = aField == null ? aType.GetProperty(aName, cMembers) : null;
+				}
+				if (aField == null && aProperty == null)
+				{
+					Debug.LogWarning("Prefab part " + theObject.name + ": no member " + theMember);
+					return;
+				}
+				Type aMemberType = aField != null ? aField.FieldType : aProperty.PropertyType;
+				object aCurrent = aField != null ? aField.GetValue(aTarget) : aProperty.GetValue(aTarget);
+				bool aLast = i == aSteps.Length - 1;
+				if (aIndex >= 0)
+				{
+					Array aArray = (Array)aCurrent;
+					if (aArray == null || aArray.Length <= aIndex)
+					{
+						Array aGrown = Array.CreateInstance(aMemberType.GetElementType(), aIndex + 1);
+						if (aArray != null)
+						{
+							Array.Copy(aArray, aGrown, aArray.Length);
+						}
+						aArray = aGrown;
+						aField.SetValue(aTarget, aArray);
+					}
+					object aElement = aLast ? Parse(theObject, aMemberType.GetElementType(), theValue) : aArray.GetValue(aIndex);
+					if (aElement == null)
+					{
+						aElement = Make(aMemberType.GetElementType());
+					}
+					aArray.SetValue(aElement, aIndex);
+					aTarget = aElement;
+					continue;
+				}
+				if (aLast || aCurrent == null)
+				{
+					aCurrent = aLast ? Parse(theObject, aMemberType, theValue) : Make(aMemberType);
+					if (aField != null)
+					{
+						aField.SetValue(aTarget, aCurrent);
+					}
+					else
+					{
+						aProperty.SetValue(aTarget, aCurrent);
+					}
+				}
+				aTarget = aCurrent;
+			}
+		}
+
+		private const System.Reflection.BindingFlags cMembers = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public
+			| System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly;
+
+		private static object Make(Type theType)
+		{
+			if (typeof(ScriptableObject).IsAssignableFrom(theType))
+			{
+				return ScriptableObject.CreateInstance(theType);
+			}
+			object aObject = Activator.CreateInstance(theType, true);
+			for (Type aType = theType; aType != null && aType.Assembly != typeof(object).Assembly && aType.Assembly != typeof(Object).Assembly; aType = aType.BaseType)
+			{
+				foreach (System.Reflection.FieldInfo aField in aType.GetFields(cMembers))
+				{
+					Type aFieldType = aField.FieldType;
+					if ((aField.IsPublic || aField.IsDefined(typeof(SerializeField), false)) && !aField.IsNotSerialized && aField.GetValue(aObject) == null
+						&& aFieldType.IsClass && !aFieldType.IsArray && aFieldType.Assembly != typeof(object).Assembly && !typeof(Object).IsAssignableFrom(aFieldType)
+						&& aFieldType.IsDefined(typeof(SerializableAttribute), false))
+					{
+						aField.SetValue(aObject, Make(aFieldType));
+					}
+				}
+			}
+			return aObject;
+		}
+
+		private static object Parse(GameObject theObject, Type theType, string theValue)
+		{
+			Type aElementType = theType.IsArray ? theType.GetElementType()
+				: theType.IsGenericType && theType.GetGenericTypeDefinition() == typeof(List<>) ? theType.GetGenericArguments()[0] : null;
+			if (aElementType != null)
+			{
+				string[] aItems = theValue.Length == 0 ? new string[0] : theValue.Split(',');
+				Array aArray = Array.CreateInstance(aElementType, aItems.Length);
+				for (int i = 0; i < aItems.Length; i++)
+				{
+					aArray.SetValue(Parse(theObject, aElementType, aItems[i].Trim()), i);
+				}
+				return theType.IsArray ? aArray : Activator.CreateInstance(theType, aArray);
+			}
+			if (theType == typeof(string))
+			{
+				return theValue;
+			}
+			if (theType.IsEnum)
+			{
+				return Enum.Parse(theType, theValue);
+			}
+			if (typeof(Object).IsAssignableFrom(theType))
+			{
+				Object aAsset = theValue.StartsWith("@") ? Load(theValue.Substring(1), theType == typeof(Transform) || typeof(Component).IsAssignableFrom(theType) ? typeof(GameObject) : theType) : Part(theObject, theValue, false);
+				GameObject aObject = aAsset as GameObject;
+				if (aObject != null && theType == typeof(Transform))
+				{
+					return aObject.transform;
+				}
+				return aObject != null && typeof(Component).IsAssignableFrom(theType) ? aObject.GetComponent(theType) : aAsset;
+			}
+			System.Reflection.PropertyInfo aNamed = theType.GetProperty(theValue, System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Static);
+			if (aNamed != null && aNamed.PropertyType == theType)
+			{
+				return aNamed.GetValue(null);
+			}
+			if (theType.IsValueType && !theType.IsPrimitive)
+			{
+				object aVector = Activator.CreateInstance(theType);
+				string[] aItems = theValue.Split(',');
+				System.Reflection.FieldInfo[] aFields = theType.GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public);
+				for (int i = 0; i < aItems.Length; i++)
+				{
+					aFields[i].SetValue(aVector, Convert.ChangeType(aItems[i].Trim(), aFields[i].FieldType, System.Globalization.CultureInfo.InvariantCulture));
+				}
+				return aVector;
+			}
+			return Convert.ChangeType(theValue, theType, System.Globalization.CultureInfo.InvariantCulture);
 		}
 
 		private static Object Create(string thePath, Type theType)

@@ -106,7 +106,7 @@ namespace UnityEngine
 
 		public static bool isPlaying
 		{
-			get { return true; }
+			get { return !EngineHost.EditMode; }
 		}
 
 		public static SystemLanguage systemLanguage

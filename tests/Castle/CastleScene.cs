@@ -13,20 +13,13 @@ namespace Tests.Castle
 {
 	using Kernel = Quavetro.Game.Kernel;
 
-	// What the ground scene and the form prefabs of the castle and the minibuildings hold (scenes and prefabs
-	// are not written): the castle object with its time bar, its "use" button, doors and adit; a minibuilding's
-	// site with its button and stones; the "Castle" and "Minibuilding" forms with their menu items.
+	// What the ground scene holds (scenes are not written): the castle object with its time bar, its "use" button,
+	// doors and adit; a minibuilding's site with its button and stones; a workshop room (the "Castle" and
+	// "Minibuilding" forms are their plain descriptions under src/Assets/Resources/Prefabs/UI/Forms).
 	public static class CastleScene
 	{
-		private static readonly Type[] sMenuItems =
-		{
-			typeof(CastleTowerMenuItem), typeof(CastleAmmunitionMenuItem), typeof(CastleAmmunitionMenuItem), typeof(CastleHeaderMenuItem),
-			typeof(CastleBuildMenuItem), typeof(CastleBuildMenuItem), typeof(CastleBuildMenuItem), typeof(CastleMenuItem)
-		};
-
 		public static CastleBehaviour Place(float theX)
 		{
-			FormPrefab();
 			GameObject aCastle = new GameObject("Castle");
 			aCastle.SetActive(false);
 			aCastle.transform.position = new Vector3(theX, 0.0f, 0.0f);
@@ -54,31 +47,6 @@ namespace Tests.Castle
 			return aBehaviour;
 		}
 
-		public static void FormPrefab()
-		{
-			string aPath = global::Engine.UI.FormManager.FormPath + "/" + CastleForm.PrefabName;
-			GameObject aPrefab = Resources.Load<GameObject>(aPath);
-			if (aPrefab.GetComponent<CastleForm>() != null)
-			{
-				return;
-			}
-			CastleForm aForm = aPrefab.AddComponent<CastleForm>();
-			CastleMenuItem[] aItems = new CastleMenuItem[sMenuItems.Length];
-			for (int i = 0; i < aItems.Length; i++)
-			{
-				// a nested prefab: its own fields get placeholder parts too
-				GameObject aItem = Resources.Load<GameObject>(aPath + "/" + (CastleForm.MenuItems)i);
-				aItem.transform.SetParent(aPrefab.transform, false);
-				aItems[i] = (CastleMenuItem)aItem.AddComponent(sMenuItems[i]);
-				Game.SetField(aItems[i], "mType", (CastleForm.MenuItems)i);
-				if (aItems[i] is CastleBuildMenuItem)
-				{
-					Game.SetField(aItems[i], "mDescriptionIds", new string[] { "CASTLE_" + ((CastleForm.MenuItems)i).ToString().ToUpperInvariant() + "_DESCRIPTION" });
-				}
-			}
-			Game.SetField(aForm, "mMenuItems", aItems);
-		}
-
 		/// <summary>The hero uses the castle's button (Use key): he walks up, turns to it and the castle form opens.</summary>
 		public static CastleForm Open()
 		{
@@ -87,7 +55,6 @@ namespace Tests.Castle
 
 		public static BuildingBehaviour PlaceMinibuilding(BuildingSide theSide, float theX)
 		{
-			MinibuildingFormPrefab();
 			GameObject aSite = new GameObject("Minibuilding" + theSide);
 			aSite.SetActive(false);
 			aSite.transform.position = new Vector3(theX, 0.0f, 0.0f);
@@ -139,41 +106,6 @@ namespace Tests.Castle
 			aRoom.SetActive(true);
 			Game.Frames(2);
 			return aBehaviour;
-		}
-
-		public static void MinibuildingFormPrefab()
-		{
-			string aPath = global::Engine.UI.FormManager.FormPath + "/" + MinibuildingForm.PrefabName;
-			GameObject aPrefab = Resources.Load<GameObject>(aPath);
-			if (aPrefab.GetComponent<MinibuildingForm>() != null)
-			{
-				return;
-			}
-			MinibuildingForm aForm = aPrefab.AddComponent<MinibuildingForm>();
-			MinibuildingMenuItem[] aItems = new MinibuildingMenuItem[4];
-			for (int i = 0; i < aItems.Length; i++)
-			{
-				MinibuildingForm.MenuItems aType = (MinibuildingForm.MenuItems)i;
-				GameObject aItem = Resources.Load<GameObject>(aPath + "/" + aType);
-				aItem.transform.SetParent(aPrefab.transform, false);
-				aItems[i] = aItem.AddComponent<MinibuildingMenuItem>();
-				aItems[i].Type = aType == MinibuildingForm.MenuItems.Repair ? MinibuildingMenuItem.Types.Repair : MinibuildingMenuItem.Types.Build;
-				aItems[i].Index = i;
-			}
-			Game.SetField(aForm, "mMenuItems", aItems);
-			// the products' list: the template item first, its copies after it
-			GameObject aProducts = Resources.Load<GameObject>(aPath + "/Products");
-			aProducts.transform.SetParent(aPrefab.transform, false);
-			GameObject aProduct = Resources.Load<GameObject>(aPath + "/Products/Product");
-			aProduct.transform.SetParent(aProducts.transform, false);
-			aProduct.AddComponent<MinibuildingProductItem>();
-			Game.SetField(aForm, "mProductMenuObject", aProduct);
-			string[] aTitles = new string[10];
-			for (int i = 0; i < aTitles.Length; i++)
-			{
-				aTitles[i] = "MINIBUILDING_TITLE_" + i;
-			}
-			Game.SetField(aForm, "mTitleIds", aTitles);
 		}
 
 		/// <summary>The hero uses the nearest button (Use key) and the form of type T opens.</summary>

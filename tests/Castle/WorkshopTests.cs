@@ -26,7 +26,7 @@ namespace Tests.Castle
 		[Fact]
 		public void WorkshopIsUpgradedAndProduces()
 		{
-			Player aHero = Hero.Start(Quavetro.Game.Actors.ActorClass.Warrior, () => Tests.Hud.Prefabs.Craft());
+			Player aHero = Hero.Start(Quavetro.Game.Actors.ActorClass.Warrior);
 			JoineryBehaviour aJoinery = CastleScene.PlaceWorkshop<JoineryBehaviour>(3.0f);
 			Workshop aWorkshop = aJoinery.Workshop;
 			Assert.Equal(0, aWorkshop.Level);

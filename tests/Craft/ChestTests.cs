@@ -10,7 +10,6 @@ using Quavetro.Game.Chests;
 using Quavetro.Game.UI;
 using Quavetro.Game.UI.Forms;
 using Quavetro.Game.UI.Hero;
-using Tests.Hud;
 using Tests.Support;
 
 namespace Tests.Craft
@@ -24,7 +23,6 @@ namespace Tests.Craft
 		public ChestTests()
 		{
 			Game.Boot();
-			Prefabs.Chests();
 			Game.StartNewGame(ActorClass.Warrior);
 			mWorkshop = Lands.GetWorkshop(Game.Player.HomeLand);
 		}

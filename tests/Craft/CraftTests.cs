@@ -7,7 +7,6 @@ using Quavetro.Game.Dungeons;
 using Quavetro.Game.Settings;
 using Quavetro.Game.UI.Craft;
 using Quavetro.Game.UI.Forms;
-using Tests.Hud;
 using Tests.Support;
 
 namespace Tests.Craft
@@ -21,7 +20,6 @@ namespace Tests.Craft
 		public CraftTests()
 		{
 			Game.Boot();
-			Prefabs.Craft();
 			Game.StartNewGame(ActorClass.Warrior);
 			// The kitchen cave's boiler, where the scene has it: beside the hero, a used object
 			mKitchen = Game.Place<KitchenCaveBehaviour>(Game.Player.Position.x, Game.Player.Position.y);

@@ -9,7 +9,6 @@ using Quavetro.Game.UI;
 using Quavetro.Game.UI.Forms;
 using Quavetro.Game.UI.Hero;
 using Quavetro.Game.UI.Shop;
-using Tests.Hud;
 using Tests.Support;
 
 namespace Tests.Craft
@@ -21,8 +20,6 @@ namespace Tests.Craft
 		public ShopTests()
 		{
 			Game.Boot();
-			Prefabs.Hero();
-			Prefabs.Shop();
 			Game.StartNewGame(ActorClass.Warrior);
 		}
 

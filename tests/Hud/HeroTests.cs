@@ -21,8 +21,6 @@ namespace Tests.Hud
 		public HeroTests()
 		{
 			Game.Boot();
-			Prefabs.Hud();
-			Prefabs.Hero();
 			Game.StartNewGame(ActorClass.Warrior);
 		}
 

@@ -25,8 +25,6 @@ namespace Tests.Hud
 		public HudTests()
 		{
 			Game.Boot();
-			Prefabs.Hud();
-			Prefabs.Hero();
 			Game.StartNewGame(ActorClass.Warrior);
 			mHud = Kernel.FormManager.Get<GameForm>();
 		}

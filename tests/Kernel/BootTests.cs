@@ -16,6 +16,7 @@ namespace Tests.Boot
 			Game.Shutdown();
 		}
 
+		// J1: the container, the version and tables loaded, frames run the logo on to the main menu
 		[Fact]
 		public void BootsThroughTheLogoToTheMainMenu()
 		{

@@ -55,7 +55,6 @@ namespace Tests.Multiplayer
 		public void ClientJoinsTheLobbyOwnersGame()
 		{
 			Game.Boot();
-			Mp.PlacePlayerPrefab();
 			CSteamID aMe = Kernel.Multiplayers.GetSteamID();
 
 			// Hal's game hosts: its lobby with the data a host's game writes

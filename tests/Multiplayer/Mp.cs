@@ -18,8 +18,8 @@ namespace Tests.Multiplayer
 {
 	using Kernel = Quavetro.Game.Kernel;
 
-	// Multiplayer test support: the prefabs' content the multiplayer needs (engine assets, not written) and the host's
-	// game started from the main menu's multiplayer slot.
+	// Multiplayer test support: the host's game started from the main menu's multiplayer slot (the MP_Player and
+	// PlayerPeople prefabs' contents are their plain descriptions under src/Assets/Resources/Prefabs).
 	public static class Mp
 	{
 		/// <summary>
@@ -29,38 +29,7 @@ namespace Tests.Multiplayer
 		public static void Host(string thePassword = "")
 		{
 			Game.Boot();
-			PlacePlayerPrefab();
-			PlacePeoplePrefab();
 			HostNewGame(ActorClass.Berserk, thePassword, 2);
-		}
-
-		/// <summary>The player prefab of the MP_Manager prefab's network manager: the object UNet spawns for each
-		/// connection holds the per-player updater.</summary>
-		public static void PlacePlayerPrefab()
-		{
-			GameObject aPlayer = Resources.Load<GameObject>("Prefabs/MP_Player");
-			if (aPlayer.GetComponent<MultiplayerPlayerUpdater>() == null)
-			{
-				aPlayer.AddComponent<MultiplayerPlayerUpdater>();
-			}
-			Game.Prefab("MP_Manager").GetComponent<NetworkManagerWrapper>().playerPrefab = aPlayer;
-			Kernel.Multiplayers.networkManager.playerPrefab = aPlayer;
-		}
-
-		/// <summary>The "PlayerPeople" prefab of a remote player's pawn: body, health, the multiplayer behaviour and the
-		/// clickable element a child holds.</summary>
-		public static void PlacePeoplePrefab()
-		{
-			GameObject aPeople = Game.Prefab("PlayerPeople");
-			if (aPeople.GetComponent<MultiplayerPlayerBehaviour>() == null)
-			{
-				aPeople.AddComponent<Rigidbody2D>();
-				aPeople.AddComponent<HpOwner>();
-				aPeople.AddComponent<MultiplayerPlayerBehaviour>();
-				GameObject aClick = new GameObject("Click");
-				aClick.transform.SetParent(aPeople.transform);
-				aClick.AddComponent<InteractiveElement>();
-			}
 		}
 
 		/// <summary>

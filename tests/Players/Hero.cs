@@ -1,4 +1,3 @@
-using System.Reflection;
 using UnityEngine;
 using Spine;
 using Spine.Unity;
@@ -13,9 +12,9 @@ namespace Tests.Players
 {
 	using Animation = Spine.Animation;
 
-	// The pawns as the game's designers made them: the hero's "Player" prefab and the bots' "PlayerComputer"
-	// (body, mover, animator with its Spine animation names, skeleton whose exported strikes fire "hit";
-	// the hero's controller and behaviour, the bot's scene AI); then a new game with the hero in his first location.
+	// The pawns' skeletons as the designers exported them (the prefabs "Player" and "PlayerComputer" are their plain
+	// descriptions under src/Assets/Resources/Prefabs; the Spine data is art): the strikes fire "hit"; then a new game
+	// with the hero in his first location.
 	public static class Hero
 	{
 		// The strikes whose exported animation fires "hit" halfway
@@ -42,7 +41,6 @@ namespace Tests.Players
 		{
 			Game.Boot();
 			Prefab();
-			SoulPrefab();
 			BotPrefab();
 			if (theOtherPrefabs != null)
 			{
@@ -55,84 +53,29 @@ namespace Tests.Players
 		public static GameObject Prefab()
 		{
 			GameObject aPrefab = Game.Prefab("Player");
-			Pawn(aPrefab);
-			Part<PlayerController>(aPrefab);
-			Part<PlayerBehaviour>(aPrefab);
+			Skeleton(aPrefab);
 			return aPrefab;
 		}
 
-		/// <summary>The hero's soul after death: mover, controller and behaviour, a skeleton of its idle and run.</summary>
-		public static GameObject SoulPrefab()
-		{
-			GameObject aPrefab = Game.Prefab("PlayerSoul");
-			if (aPrefab.GetComponent<SoulBehaviour>() == null)
-			{
-				aPrefab.AddComponent<Rigidbody2D>();
-				Child(aPrefab, "Skeleton").AddComponent<SkeletonAnimation>();
-				SoulBehaviour aSoul = aPrefab.AddComponent<SoulBehaviour>();
-				aSoul.SoulMover = aPrefab.AddComponent<SoulMover>();
-				aSoul.controller = aPrefab.AddComponent<SoulController>();
-				aSoul.nameIdleAnimation = "idle";
-				aSoul.nameRunAnimation = "run";
-			}
-			return aPrefab;
-		}
-
-		/// <summary>The bots' prefab: the pawn's body with the scene AI, its trigger, bound and handler.</summary>
+		/// <summary>The bots' prefab.</summary>
 		public static GameObject BotPrefab()
 		{
 			GameObject aPrefab = Game.Prefab("PlayerComputer");
-			Pawn(aPrefab);
-			if (aPrefab.GetComponent<BotBehaviour>() == null)
-			{
-				GameObject aTrigger = Child(aPrefab, "Trigger");
-				aTrigger.AddComponent<CircleCollider2D>();
-				aTrigger.AddComponent<BotTrigger>();
-				Child(aPrefab, "Bound").AddComponent<BotBound>();
-				Child(aPrefab, "Handler").AddComponent<BotHandler>();
-				aPrefab.AddComponent<Quavetro.Game.Bot.BotAi>();
-				aPrefab.AddComponent<BotBehaviour>();
-			}
+			Skeleton(aPrefab);
 			return aPrefab;
 		}
 
-		// A pawn's body (the parts its prefab lacks): collider, health, mover, the animator with its Spine
-		// animation names and the skeleton whose exported strikes fire "hit"
-		private static void Pawn(GameObject thePrefab)
+		// The pawn's skeleton data: its exported strikes fire "hit" halfway
+		private static void Skeleton(GameObject thePrefab)
 		{
-			thePrefab.tag = "Pawn";
-			Part<Rigidbody2D>(thePrefab);
-			if (thePrefab.GetComponent<Collider2D>() == null)
-			{
-				thePrefab.AddComponent<BoxCollider2D>();
-			}
-			Part<HpOwner>(thePrefab);
-			if (thePrefab.GetComponent<ActorMover>() == null)
-			{
-				thePrefab.AddComponent<PlayerMover>();
-			}
-			ActorAnimator aAnimator = Part<ActorAnimator>(thePrefab);
-			foreach (FieldInfo aField in typeof(ActorAnimator).GetFields(BindingFlags.Instance | BindingFlags.NonPublic))
-			{
-				SpineAnimation aName = aField.GetCustomAttribute<SpineAnimation>();
-				if (aName != null)
-				{
-					aField.SetValue(aAnimator, AnimationName(aName.dataField));
-				}
-			}
-
 			SkeletonAnimation aSkeleton = thePrefab.GetComponentInChildren<SkeletonAnimation>(true);
-			if (aSkeleton == null)
-			{
-				aSkeleton = Child(thePrefab, "Skeleton").AddComponent<SkeletonAnimation>();
-			}
 			if (aSkeleton.skeletonDataAsset != null)
 			{
 				return;
 			}
 			SkeletonDataAsset aAsset = ScriptableObject.CreateInstance<SkeletonDataAsset>();
 			SkeletonData aData = aAsset.GetSkeletonData(true);
-			string[] aNames = aAnimator.InitializeAnimationNames();
+			string[] aNames = thePrefab.GetComponent<ActorAnimator>().InitializeAnimationNames();
 			foreach (ActorAnimator.AnimationId aStrike in sStrikes)
 			{
 				EventTimeline aEvents = new EventTimeline(1);
@@ -142,25 +85,6 @@ namespace Tests.Players
 				aData.Animations.Add(new Animation(aNames[(int)aStrike], aTimelines, SkeletonData.DefaultAnimationDuration));
 			}
 			aSkeleton.skeletonDataAsset = aAsset;
-		}
-
-		private static T Part<T>(GameObject theObject) where T : Component
-		{
-			T aPart = theObject.GetComponent<T>();
-			return aPart != null ? aPart : theObject.AddComponent<T>();
-		}
-
-		private static GameObject Child(GameObject theParent, string theName)
-		{
-			GameObject aChild = new GameObject(theName);
-			aChild.transform.SetParent(theParent.transform, false);
-			return aChild;
-		}
-
-		// "Fighting Idle" -> "fighting_idle"
-		private static string AnimationName(string theTitle)
-		{
-			return theTitle.Replace(' ', '_').ToLowerInvariant();
 		}
 	}
 }

@@ -1,0 +1,81 @@
+using System;
+using UnityEngine;
+using Xunit;
+using Spine;
+using Spine.Unity;
+using Quavetro.Game.Actors;
+using Quavetro.Game.Entities;
+using Quavetro.Game.Items;
+using Quavetro.Game.Players;
+using Quavetro.Game.Settings;
+using Tests.Support;
+
+namespace Tests.Players
+{
+	using Kernel = Quavetro.Game.Kernel;
+	using Animation = Spine.Animation;
+	using Creature = Quavetro.Game.Fauna.Creature;
+
+	// J66: the hero with a bow and arrows attacks a creature: the bow shot's Spine events show the arrow, then
+	// let it fly from the skeleton's "gun_l" bone: a bullet runs to the target.
+	[Collection("EngineHost")]
+	public class RangedTests : IDisposable
+	{
+		public void Dispose()
+		{
+			Game.Shutdown();
+		}
+
+		// The hero's view, his exported bow shot (its events) and the bone the arrow leaves from; the creature the hero aims at
+		private static void Prefabs()
+		{
+			GameObject aPrefab = Hero.Prefab();
+			SkeletonAnimation aSkeleton = aPrefab.GetComponentInChildren<SkeletonAnimation>(true);
+			if (aSkeleton.GetComponent<ActorView>() == null)
+			{
+				aSkeleton.gameObject.AddComponent<ActorView>();
+			}
+			SkeletonData aData = aSkeleton.skeletonDataAsset.GetSkeletonData(true);
+			string aName = aPrefab.GetComponent<ActorAnimator>().InitializeAnimationNames()[(int)ActorAnimator.AnimationId.bowAttack];
+			Tests.World.World.Creature("Skeleton").tag = "attack";
+			if (aData.Bones.Exists(theBone => theBone.Name == "gun_l"))
+			{
+				return;
+			}
+			aData.Bones.Add(new BoneData(aData.Bones.Count, "gun_l", null));
+			EventTimeline aEvents = new EventTimeline(2);
+			aEvents.SetFrame(0, new Spine.Event(0.2f, new EventData("show_arrow")));
+			aEvents.SetFrame(1, new Spine.Event(0.5f, new EventData("arrow_fly")));
+			ExposedList<Timeline> aTimelines = new ExposedList<Timeline>();
+			aTimelines.Add(aEvents);
+			aData.Animations.Add(new Animation(aName, aTimelines, SkeletonData.DefaultAnimationDuration));
+		}
+
+		private static bool BulletRuns()
+		{
+			return Array.Exists(UnityEngine.Object.FindObjectsOfType<BulletBehaviour>(), theBullet => theBullet.gameObject.activeInHierarchy && Game.Field<bool>(theBullet, "mRun"));
+		}
+
+		[Fact]
+		public void BowShotLetsAnArrowFly()
+		{
+			Player aHero = Hero.Start(ActorClass.Warrior, Prefabs);
+			aHero.Inventory.AddItemToBags("ID_601", 1);
+			aHero.Inventory.AddItemToBags("ID_700", 10);
+			Assert.True(aHero.UseCell(aHero.Find<Item>(theItem => theItem.Id == "ID_601")));
+			Assert.True(aHero.UseCell(aHero.Find<Item>(theItem => theItem.Id == "ID_700")));
+			foreach (Quavetro.Game.Fauna.Troop aLocal in Kernel.GameSession.Fauna.GetGroup(aHero.Location))
+			{
+				aLocal.Die();
+			}
+			Creature aSkeleton = Kernel.GameSession.Fauna.CreateTemporaryTroop(aHero.Location, new Vector2(aHero.Position.x + 3.0f, 0), "ID_2002", 1, Quavetro.Game.Fauna.FaunaManager.TempTroopID).GetCreature(0);
+			Game.Until(() => aSkeleton.Instatiated, "the skeleton in the scene");
+
+			EngineHost.Feed("action Attack 2");
+			Game.Until(BulletRuns, "the arrow's flight", 300);
+
+			Assert.Equal(ActorAnimator.AnimationId.bowAttack, aHero.Behaviour.Animator.CurrentAnimationId);
+			Assert.Same(aSkeleton.GameObject, aHero.Behaviour.Controller.Target);
+		}
+	}
+}
