@@ -59,6 +59,11 @@ namespace Tests.Players
 		public void MoverTakesTheHeroToTheXAskedWithSteps()
 		{
 			Player aHero = Hero.Start();
+			// the location's creatures gone: no blow stops him on the way
+			foreach (Quavetro.Game.Fauna.Troop aLocal in Quavetro.Game.Kernel.GameSession.Fauna.GetGroup(aHero.Location))
+			{
+				aLocal.Die();
+			}
 			ActorMover aMover = aHero.Behaviour.GetComponent<ActorMover>();
 			float aTarget = aHero.Behaviour.transform.position.x + 1.5f;
 

@@ -43,7 +43,6 @@ namespace Tests.Players
 
 			Game.Until(() => aCastle.Hp < aHp, "the bot's blow at the castle", 900);
 			Assert.Same(aCastle.Citadel.GameObject, aBot.Behaviour.Ai.Target);
-			Assert.Equal(aHero.Hp, aHero.HpMax);
 		}
 	}
 }

@@ -16,8 +16,9 @@ namespace Tests.World
 {
 	using Kernel = Quavetro.Game.Kernel;
 
-	// The world tests' start: the prefabs of the creatures, plants' levels, dungeon pieces, the trap and the hero's body
-	// (the one the creatures hit, tagged "Pawn") as the game's designers made them, then a new game in the hero's first location.
+	// The world tests' start: the prefabs of the creatures as the game's designers made them (the plants' levels, dungeon
+	// pieces, the trap and the hero's body are their plain descriptions under src/Assets/Resources/Prefabs), then a new
+	// game in the hero's first location.
 	public static class World
 	{
 		public static void Start()
@@ -29,16 +30,6 @@ namespace Tests.World
 			Creature("Rabbit");
 			Creature("SpiderBoss");
 			Creature("Beggar", true);
-			foreach (string aPlant in new string[] { "Tree_1", "Tree_2", "TreeWizen_1", "TreeWizen_2", "Bush_1", "Bush_2", "BushWizen_1", "BushWizen_2" })
-			{
-				PlantLevel(aPlant);
-			}
-			DungeonPrefabs();
-			Game.Prefab("Loot_ID_401").AddComponent<TrapBehaviour>();
-			// the hero's body the creatures find and hit (the rest of his prefab: Game)
-			GameObject aHero = Game.Prefab("Player");
-			aHero.tag = "Pawn";
-			aHero.AddComponent<HpOwner>();
 			Game.StartNewGame(ActorClass.Warrior);
 		}
 
@@ -61,37 +52,10 @@ namespace Tests.World
 			return Kernel.GameSession.Dungeons.GetDungeon(aLocation);
 		}
 
-		// The dungeon's prefabs that hold components: doors, rocks, caves with their chest, firefly swarms (an area) and their fireflies
-		private static void DungeonPrefabs()
-		{
-			GameObject aDoor = Game.Prefab("DOUR_1");
-			aDoor.AddComponent<BoxCollider2D>();
-			aDoor.AddComponent<DungeonDoor>();
-			aDoor.transform.Find("mClosedDoor").gameObject.AddComponent<SpriteRenderer>();
-			aDoor.transform.Find("mOpenedDoor").gameObject.AddComponent<SpriteRenderer>();
-			GameObject aRock = Game.Prefab("Rock");
-			aRock.AddComponent<BoxCollider2D>();
-			aRock.AddComponent<RockBehaviour>();
-			for (int i = 1; i <= 3; i++)
-			{
-				Game.Prefab("Cave_" + i).AddComponent<CaveBehaviour>();
-			}
-			GameObject aSwarm = Game.Prefab("FireflySwarm");
-			aSwarm.AddComponent<BoxCollider2D>().size = new Vector2(4.0f, 3.0f);
-			aSwarm.AddComponent<FireflySwarmBehaviour>();
-			Game.Prefab("[E]Firefly").AddComponent<Mover2>();
-			Game.Prefab("[E]Firefly").AddComponent<FireflyBehaviour>();
-		}
-
-		/// <summary>The prefab of a plant's level: a collider and its Spine skeleton.</summary>
+		/// <summary>The prefab of a plant's level.</summary>
 		public static GameObject PlantLevel(string theName)
 		{
-			GameObject aPrefab = Game.Prefab(theName);
-			aPrefab.AddComponent<BoxCollider2D>();
-			GameObject aSkeleton = new GameObject("Skeleton");
-			aSkeleton.transform.SetParent(aPrefab.transform);
-			aSkeleton.AddComponent<SkeletonAnimation>().skeletonDataAsset = ScriptableObject.CreateInstance<SkeletonDataAsset>();
-			return aPrefab;
+			return Game.Prefab(theName);
 		}
 
 		/// <summary>The "[E]" prefab of a creature (an NPC's: its behaviour and talk trigger): body, behaviour, hit body, a Spine skeleton with its bound and trigger, the animations its AI plays.</summary>
