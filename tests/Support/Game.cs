@@ -67,6 +67,11 @@ namespace Tests.Support
 			CopyFolder(Path.Combine(SourceAssets(), "Resources"), Path.Combine(DataPath, "Resources"));
 			Environment.SetEnvironmentVariable("QUAVETRO_PERSISTENT_PATH", PersistentPath);
 			Environment.SetEnvironmentVariable("QUAVETRO_DATA_PATH", DataPath);
+			// The same random numbers in every run (a test may ask for its own seed)
+			if (Environment.GetEnvironmentVariable("QUAVETRO_SEED") == null)
+			{
+				Environment.SetEnvironmentVariable("QUAVETRO_SEED", "1");
+			}
 			EngineHost.Reset();
 		}
 
