@@ -325,8 +325,58 @@ namespace Tests.Editor
 			return aKernel;
 		}
 
-		// The blows of the fight: the behaviours that choose when to strike live on the fighters' prefabs, which the
-		// stand-in doesn't have, so the wolf strikes the bot once, then the bot strikes the wolf until it dies, a blow a frame
+		// The prefabs of the fight with the parts the game's designers gave them: the scene camera's (the creature's
+		// behaviour takes it) and the wolf's "[E]" prefab (as World.Creature does; the balancer loads it by its own prefab
+		// paths); the bot's prefab "PlayerComputer" has its parts in its description
+		private static void FightPrefabs()
+		{
+			GameObject aCamera = Resources.Load<GameObject>(Balancer.BalancerKernel.Paths.Get("SceneCamera"));
+			if (aCamera.GetComponent<Quavetro.Game.Entities.SceneCamera>() == null)
+			{
+				aCamera.AddComponent<Camera>();
+				aCamera.AddComponent<Quavetro.Game.Entities.SceneCamera>();
+			}
+			GameObject aPrefab = Resources.Load<GameObject>(Balancer.BalancerKernel.PrefabPaths.GetPath("[E]Wolf"));
+			if (aPrefab.GetComponent<Quavetro.Game.Fauna.CreatureBehaviour>() != null)
+			{
+				return;
+			}
+			aPrefab.AddComponent<Rigidbody2D>();
+			aPrefab.AddComponent<BoxCollider2D>();
+			Quavetro.Game.Fauna.CreatureBehaviour aBehaviour = aPrefab.AddComponent<Quavetro.Game.Fauna.CreatureBehaviour>();
+			aPrefab.AddComponent<Quavetro.Game.Rpgs.HpOwner>();
+			GameObject aSkeleton = new GameObject("Skeleton");
+			aSkeleton.transform.SetParent(aPrefab.transform);
+			Spine.Unity.SkeletonAnimation aAnimation = aSkeleton.AddComponent<Spine.Unity.SkeletonAnimation>();
+			GameObject aBound = new GameObject("Bound");
+			aBound.transform.SetParent(aSkeleton.transform);
+			aBound.AddComponent<Quavetro.Game.Fauna.CreatureCollisionDetector>();
+			GameObject aTrigger = new GameObject("Trigger");
+			aTrigger.transform.SetParent(aSkeleton.transform);
+			aTrigger.AddComponent<CircleCollider2D>();
+			aTrigger.AddComponent<Quavetro.Game.Fauna.CreatureTrigger>();
+			aBehaviour.animator.anim = aAnimation;
+			aBehaviour.animator.runAnimaton = new string[] { "run" };
+			aBehaviour.animator.idleAnimaton = new string[] { "idle" };
+			aBehaviour.animator.attackAnimation = new string[] { "attack" };
+			aBehaviour.animator.hitAnimation = new string[] { "hit" };
+			aBehaviour.animator.waitAnimation = "wait";
+			aBehaviour.animator.dieAnimation = "death";
+		}
+
+		// The fight runs by itself, frames until its result
+		private void RunFight(Balancer.BalancerKernel theKernel)
+		{
+			for (int i = 0; i < 3000 && !theKernel.model.Finished.Value; i++)
+			{
+				Frame();
+			}
+			Assert.True(theKernel.model.Finished.Value, "the fight ended");
+			Frame();
+		}
+
+		// The blows of the fight dealt by hand (the wolf's prefab left blank, its behaviour that chooses when to strike
+		// missing): the wolf strikes the bot once, then the bot strikes the wolf until it dies, a blow a frame
 		private void Fight()
 		{
 			Quavetro.Game.Bot.BotPlayer aBot = global::Engine.DContainer.Resolve<Quavetro.Game.Actors.IActorManager>().Bots[0];
@@ -349,6 +399,7 @@ namespace Tests.Editor
 		public void BalancerSimulatesABotAgainstAMobGroup()
 		{
 			Balancer.BalancerKernel aKernel = OpenBalancer();
+			FightPrefabs();
 			aKernel.model.Actor = aKernel.GameBalance.Actors.Get("Warrior");
 			aKernel.model.Creature = aKernel.GameBalance.Creatures.Get("ID_2001");
 			aKernel.model.GameSpeed = 2.0f;
@@ -359,13 +410,14 @@ namespace Tests.Editor
 			Assert.Equal(100, anActors.Bots[0].HpMax);
 			Frame();
 
-			Fight();
+			RunFight(aKernel);
 			Assert.True(aKernel.model.Finished.Value);
 			Assert.False(aKernel.model.Started.Value);
 			Assert.Empty(anActors);
 			string aLog = mLog.ToString();
 			Assert.Contains("Action -> Type: StartSession", aLog);
 			Assert.Contains("Action -> Type: Hit  Initiator: Quavetro.Game.Bot.BotPlayer  Object: Quavetro.Game.Fauna.Creature Damage 15", aLog);
+			Assert.Contains("Action -> Type: Hit  Initiator: Quavetro.Game.Fauna.Creature  Object: Quavetro.Game.Bot.BotPlayer Damage 4", aLog);
 			Assert.Contains("Action -> Type: Die", aLog);
 			Assert.Contains("Action -> Type: StopSession", aLog);
 			Assert.DoesNotContain("Type: GetHit", aLog);
@@ -393,6 +445,7 @@ namespace Tests.Editor
 			UnityEngine.UI.Text aResult = null;
 			UnityEngine.UI.InputField aSpeed = null;
 			Balancer.BalancerKernel aKernel = OpenBalancer(() => MakeScreen(out aPanel, out aResult, out aSpeed));
+			FightPrefabs();
 			Frame();
 			// The first actor and creature are chosen
 			Assert.Equal("Warrior", aKernel.model.Actor.Id);
@@ -403,15 +456,18 @@ namespace Tests.Editor
 			Input("click Start");
 			Assert.Equal(3.0f, Time.timeScale);
 			Assert.False(aPanel.activeSelf);
-			Fight();
+			RunFight(aKernel);
 			Assert.True(aPanel.activeSelf);
 			Assert.Contains("Name: Warrior", aResult.text);
 			Assert.Contains("Win: True", aResult.text);
 			Assert.Contains("Hits: 6", aResult.text);
 			Assert.Contains("Total Damage: 30", aResult.text);
-			Assert.Contains("Damage taken : 4", aResult.text);
+			Assert.Contains("Damage taken : 20", aResult.text);
 			Assert.Contains("Name: Wolf", aResult.text);
 			Assert.Contains("Win: False", aResult.text);
+			Assert.Contains("Hits: 5", aResult.text);
+			Assert.Contains("Total Damage: 20", aResult.text);
+			Assert.Contains("Damage taken : 30", aResult.text);
 			Assert.Contains("Drop :", aResult.text);
 			AssertClean();
 		}
