@@ -171,8 +171,11 @@ namespace Tests.World
 			Game.Player.Position = aDoor.transform.position;
 			int aFloor = aScene.GetActorFloor(null);
 
-			Assert.True(aScene.MoveElevator(aDoor, true));
-			Game.Frames(120);
+			// up into the doorway, then down
+			EngineHost.Feed("action MoveUp");
+			Game.Frames(90);
+			EngineHost.Feed("action MoveDown");
+			Game.Frames(240);
 
 			Assert.Equal(aFloor + 1, aScene.GetActorFloor(null));
 			Assert.Equal(aFloor + 1, aDungeon.GetFloor(Game.Player.Position));
