@@ -146,7 +146,7 @@ namespace Quavetro.Game.UI.Forms
 
 		private void Update()
 		{
-			if (mSubtitlesRun && SubtitleKeys.Length > 0)
+			if (mSubtitlesRun)
 			{
 				UpdateSubtitles();
 			}
