@@ -1,5 +1,5 @@
 // The Unity stand-in's own host (no Unity counterpart): input lines fed by player/ and tests.
-// Verbs: key, hold, release, axis, mouse, click, place, wait, quit; any other verb becomes a command
+// Verbs: key, hold, release, axis, mouse, click, select, text, place, set, wait, quit; any other verb becomes a command
 // for this frame that other stand-ins take with TakeCommand (untaken ones expire after the frame).
 using System;
 using System.Collections.Generic;
@@ -20,6 +20,8 @@ namespace UnityEngine
 		private static List<string> sPending = new List<string>();
 		private static List<Command> sCommands = new List<Command>();
 		private static int sWaitFrames;
+		private static GameObject sPlaced;
+		private static bool sPlacedActive;
 
 		/** Queues one input line; it is applied at the start of the next frame (after any pending wait). */
 		public static void Feed(string theLine)
@@ -76,6 +78,10 @@ namespace UnityEngine
 				Array.Copy(aWords, 1, aArgs, 0, aArgs.Length);
 				try
 				{
+					if (aWords[0].ToLowerInvariant() != "set")
+					{
+						FinishPlace();
+					}
 					if (!ApplyLine(aWords[0].ToLowerInvariant(), aArgs, aRest))
 					{
 						return;
@@ -85,6 +91,18 @@ namespace UnityEngine
 				{
 					Debug.LogWarning("Input line '" + aLine + "': " + aException.Message);
 				}
+			}
+			FinishPlace();
+		}
+
+		/** The placed object wakes once the set lines after its place line have given it what the scene holds. */
+		private static void FinishPlace()
+		{
+			GameObject aPlaced = sPlaced;
+			sPlaced = null;
+			if (Object.IsAlive(aPlaced) && sPlacedActive)
+			{
+				aPlaced.SetActive(true);
 			}
 		}
 
@@ -117,6 +135,23 @@ namespace UnityEngine
 				case "select":
 					Select(theRest);
 					break;
+				case "text":
+					TypeText(theArgs[0], theRest.Substring(theArgs[0].Length).Trim());
+					break;
+				case "set":
+					if (!Object.IsAlive(sPlaced))
+					{
+						Debug.LogWarning("set: no object placed before it");
+					}
+					else if (theRest.Replace(" ", "").StartsWith("GameObject.active="))
+					{
+						sPlacedActive = bool.Parse(theRest.Substring(theRest.IndexOf('=') + 1).Trim());
+					}
+					else
+					{
+						Resources.ApplyLine(sPlaced, theRest);
+					}
+					break;
 				case "place":
 					Place(theArgs[0], float.Parse(theArgs[1], CultureInfo.InvariantCulture), float.Parse(theArgs[2], CultureInfo.InvariantCulture),
 						theArgs.Length > 3 ? string.Join(" ", theArgs, 3, theArgs.Length - 3) : null);
@@ -134,8 +169,6 @@ namespace UnityEngine
 			return true;
 		}
 
-		/** Calls OnPointerClick(null) on the handlers of the active object of that name (or path), or of its
-		    nearest parent that has some, like Unity's pointer click. */
 		/** Makes the active object of that name the EventSystem's selected object (what a pad's navigation would select). */
 		private static void Select(string theName)
 		{
@@ -150,6 +183,25 @@ namespace UnityEngine
 			Debug.LogWarning("select: no active object '" + theName + "' or no EventSystem");
 		}
 
+		/** Types the text into the input field (TMP_InputField or InputField) of the active object of that name. */
+		private static void TypeText(string theName, string theText)
+		{
+			foreach (GameObject aObject in ActiveObjects())
+			{
+				foreach (Component aComponent in aObject.HasPath(theName) ? aObject.mComponents.ToArray() : new Component[0])
+				{
+					if (aComponent.GetType().Name.EndsWith("InputField"))
+					{
+						aComponent.GetType().GetProperty("text").SetValue(aComponent, theText);
+						return;
+					}
+				}
+			}
+			Debug.LogWarning("text: no active input field '" + theName + "'");
+		}
+
+		/** Calls OnPointerClick(null) on the handlers of the active object of that name (or path), or of its
+		    nearest parent that has some, like Unity's pointer click. */
 		private static void Click(string theName)
 		{
 			GameObject aTarget = null;
@@ -206,8 +258,11 @@ namespace UnityEngine
 			}
 			GameObject aObject = new GameObject(theObjectName ?? aType.Name, false, true);
 			aObject.mFillDepth = 0;
+			aObject.mActiveSelf = false;
 			aObject.transform.position = new Vector3(theX, theY, 0.0f);
 			AddComponent(aObject, aType);
+			sPlaced = aObject;
+			sPlacedActive = true;
 		}
 
 		/** By full name first, else by simple name (the game's types before the stand-ins'). */

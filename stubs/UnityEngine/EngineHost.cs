@@ -102,6 +102,7 @@ namespace UnityEngine
 			sCommands.Clear();
 			sTouching.Clear();
 			sWaitFrames = 0;
+			sPlaced = null;
 			Input.Clear();
 			Random.Reset();
 			Resources.Clear();

@@ -149,7 +149,9 @@ namespace UnityEngine
 		    bool, enum or static member name (Color's red ...); "x, y" for vectors; "a, b, c" for arrays and lists; for objects and
 		    components a part of this prefab by its path from the line's object ("." that object, "/Path" from the
 		    root) or "@Path" a Resources asset (another prefab, a blank sprite); made [Serializable] objects get
-		    their null [Serializable] fields new, as Unity's serializer gives. */
+		    their null [Serializable] fields new, as Unity's serializer gives; "member[i]" grows an array or a list;
+		    for an event (Button.onClick ...) the value "Path Type.Method" or "Path Type.Method(argument)" wires a
+		    persistent call to that component of the part at Path, as the inspector does. */
 		private static void AddListedComponents(GameObject thePrefab, string theFile)
 		{
 			if (!File.Exists(theFile))
@@ -158,67 +160,73 @@ namespace UnityEngine
 			}
 			foreach (string aLine in File.ReadAllLines(theFile))
 			{
-				string aText = aLine.Trim();
-				if (aText.Length == 0 || aText.StartsWith("#"))
+				ApplyLine(thePrefab, aLine);
+			}
+		}
+
+		/** One line of a description on that object (a prefab's root, or an object placed in the scene). */
+		internal static void ApplyLine(GameObject thePrefab, string theLine)
+		{
+			string aText = theLine.Trim();
+			if (aText.Length == 0 || aText.StartsWith("#"))
+			{
+				return;
+			}
+			string aValue = null;
+			int aEquals = aText.IndexOf('=');
+			if (aEquals >= 0)
+			{
+				aValue = aText.Substring(aEquals + 1).Trim();
+				aText = aText.Substring(0, aEquals).Trim();
+			}
+			GameObject aObject = thePrefab;
+			int aColon = aText.IndexOf(':');
+			if (aColon >= 0)
+			{
+				aObject = Part(thePrefab, aText.Substring(0, aColon).Trim(), true);
+				aText = aText.Substring(aColon + 1).Trim();
+			}
+			string aMember = null;
+			Type aType = null;
+			for (int aDot = aText.IndexOf('.'); aValue != null && aDot >= 0 && aType == null; aDot = aText.IndexOf('.', aDot + 1))
+			{
+				aMember = aText.Substring(aDot + 1);
+				aType = aText.StartsWith("GameObject.") ? typeof(GameObject) : FindType(aText.Substring(0, aDot));
+			}
+			if (aValue != null && aType != null)
+			{
+				aText = aText.Substring(0, aText.Length - aMember.Length - 1);
+			}
+			if (aText.Length == 0)
+			{
+				return;
+			}
+			if (aValue != null && aText == "GameObject")
+			{
+				if (aMember == "active")
 				{
-					continue;
+					aObject.SetActive(bool.Parse(aValue));
 				}
-				string aValue = null;
-				int aEquals = aText.IndexOf('=');
-				if (aEquals >= 0)
+				else
 				{
-					aValue = aText.Substring(aEquals + 1).Trim();
-					aText = aText.Substring(0, aEquals).Trim();
+					SetMember(aObject, aObject, aMember, aValue);
 				}
-				GameObject aObject = thePrefab;
-				int aColon = aText.IndexOf(':');
-				if (aColon >= 0)
-				{
-					aObject = Part(thePrefab, aText.Substring(0, aColon).Trim(), true);
-					aText = aText.Substring(aColon + 1).Trim();
-				}
-				string aMember = null;
-				Type aType = null;
-				for (int aDot = aText.IndexOf('.'); aValue != null && aDot >= 0 && aType == null; aDot = aText.IndexOf('.', aDot + 1))
-				{
-					aMember = aText.Substring(aDot + 1);
-					aType = aText.StartsWith("GameObject.") ? typeof(GameObject) : FindType(aText.Substring(0, aDot));
-				}
-				if (aValue != null && aType != null)
-				{
-					aText = aText.Substring(0, aText.Length - aMember.Length - 1);
-				}
-				if (aText.Length == 0)
-				{
-					continue;
-				}
-				if (aValue != null && aText == "GameObject")
-				{
-					if (aMember == "active")
-					{
-						aObject.SetActive(bool.Parse(aValue));
-					}
-					else
-					{
-						SetMember(aObject, aObject, aMember, aValue);
-					}
-					continue;
-				}
-				aType = FindType(aText);
-				if (aType == null)
-				{
-					Debug.LogWarning("Prefab " + thePrefab.name + ": no component " + aText);
-					continue;
-				}
-				Component aComponent = aObject.GetComponent(aType);
-				if (aComponent == null)
-				{
-					aComponent = aObject.AddComponent(aType);
-				}
-				if (aValue != null)
-				{
-					SetMember(aObject, aComponent, aMember, aValue);
-				}
+				return;
+			}
+			aType = FindType(aText);
+			if (aType == null)
+			{
+				Debug.LogWarning("Prefab " + thePrefab.name + ": no component " + aText);
+				return;
+			}
+			Component aComponent = aObject.GetComponent(aType);
+			if (aComponent == null)
+			{
+				aComponent = aObject.AddComponent(aType);
+			}
+			if (aValue != null)
+			{
+				SetMember(aObject, aComponent, aMember, aValue);
 			}
 		}
 
@@ -248,7 +256,7 @@ namespace UnityEngine
 				}
 				if (aChild == null)
 				{
-					GameObject aNew = new GameObject(aChildName, true, true);
+					GameObject aNew = new GameObject(aChildName, aObject.mIsAsset, true);
 					aNew.mFillDepth = 0;
 					aNew.transform.SetParent(aObject.transform);
 					aChild = aNew.transform;
@@ -298,6 +306,27 @@ namespace UnityEngine
 				Type aMemberType = aField != null ? aField.FieldType : aProperty.PropertyType;
 				object aCurrent = aField != null ? aField.GetValue(aTarget) : aProperty.GetValue(aTarget);
 				bool aLast = i == aSteps.Length - 1;
+				if (aIndex >= 0 && aCurrent is System.Collections.IList && !(aCurrent is Array) || aIndex >= 0 && aCurrent == null && !aMemberType.IsArray)
+				{
+					System.Collections.IList aList = (System.Collections.IList)aCurrent ?? (System.Collections.IList)Activator.CreateInstance(aMemberType);
+					Type aItemType = aMemberType.GetGenericArguments()[0];
+					while (aList.Count <= aIndex)
+					{
+						aList.Add(aItemType.IsValueType ? Activator.CreateInstance(aItemType) : null);
+					}
+					object aItem = aLast ? Parse(theObject, aItemType, theValue) : aList[aIndex] ?? Make(aItemType);
+					aList[aIndex] = aItem;
+					if (aField != null)
+					{
+						aField.SetValue(aTarget, aList);
+					}
+					else
+					{
+						aProperty.SetValue(aTarget, aList);
+					}
+					aTarget = aItem;
+					continue;
+				}
 				if (aIndex >= 0)
 				{
 					Array aArray = (Array)aCurrent;
@@ -320,6 +349,11 @@ namespace UnityEngine
 					aTarget = aElement;
 					continue;
 				}
+				if (aLast && aCurrent is Events.UnityEventBase)
+				{
+					AddCall(theObject, (Events.UnityEventBase)aCurrent, theValue);
+					return;
+				}
 				if (aLast || aCurrent == null)
 				{
 					aCurrent = aLast ? Parse(theObject, aMemberType, theValue) : Make(aMemberType);
@@ -334,6 +368,40 @@ namespace UnityEngine
 				}
 				aTarget = aCurrent;
 			}
+		}
+
+		/** A persistent call of an event: "Path Type.Method", "Path Type.Method(argument)" (the argument read as the
+		    method's parameter type; with none, a method taking one gets the event's own value). */
+		private static void AddCall(GameObject theObject, Events.UnityEventBase theEvent, string theValue)
+		{
+			int aSpace = theValue.LastIndexOf(' ', theValue.IndexOf('(') >= 0 ? theValue.IndexOf('(') : theValue.Length - 1);
+			string aCall = theValue.Substring(aSpace + 1);
+			int aOpen = aCall.IndexOf('(');
+			string aArgument = aOpen >= 0 ? aCall.Substring(aOpen + 1, aCall.LastIndexOf(')') - aOpen - 1).Trim() : null;
+			if (aOpen >= 0)
+			{
+				aCall = aCall.Substring(0, aOpen);
+			}
+			int aDot = aCall.LastIndexOf('.');
+			GameObject aObject = aSpace > 0 ? Part(theObject, theValue.Substring(0, aSpace).Trim(), false) : theObject;
+			Type aType = FindType(aCall.Substring(0, aDot));
+			Component aTarget = aObject != null && aType != null ? aObject.GetComponent(aType) : null;
+			System.Reflection.MethodInfo aMethod = aTarget != null ? Events.PersistentCall.Find(aTarget.GetType(), aCall.Substring(aDot + 1), aArgument != null ? 1 : 0) : null;
+			if (aMethod == null && aTarget != null && aArgument == null)
+			{
+				aMethod = Events.PersistentCall.Find(aTarget.GetType(), aCall.Substring(aDot + 1), 1);
+			}
+			if (aMethod == null)
+			{
+				Debug.LogWarning("Prefab part " + theObject.name + ": no call " + theValue);
+				return;
+			}
+			Events.PersistentCall aPersistent = new Events.PersistentCall();
+			aPersistent.mTarget = aTarget;
+			aPersistent.mMethodName = aMethod.Name;
+			aPersistent.mHasArgument = aArgument != null;
+			aPersistent.mArgument = aArgument != null ? Parse(aObject, aMethod.GetParameters()[0].ParameterType, aArgument) : null;
+			theEvent.AddPersistentCall(aPersistent);
 		}
 
 		private const System.Reflection.BindingFlags cMembers = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public

@@ -12,10 +12,64 @@ namespace UnityEngine.Events
 	/// Holds the calls of an event: the persistent ones (wired in the inspector, kept as serialized data)
 	/// and the runtime ones (added by AddListener). Invoke runs the persistent calls first, as Unity does.
 	/// </summary>
+	/// <summary>
+	/// A call wired in the inspector: a component's method by name, with no argument, a fixed one
+	/// (an object, int, float, string or bool) or, when none is kept and the method takes one, the event's own value.
+	/// </summary>
+	[Serializable]
+	public class PersistentCall
+	{
+		public Object mTarget;
+		public string mMethodName;
+		public bool mHasArgument;
+		public object mArgument;
+
+		internal void Invoke(object[] theEventArgs)
+		{
+			if (!Object.IsAlive(mTarget))
+			{
+				return;
+			}
+			System.Reflection.MethodInfo aMethod = Find(mTarget.GetType(), mMethodName, mHasArgument || theEventArgs.Length > 0 ? 1 : 0)
+				?? Find(mTarget.GetType(), mMethodName, 0);
+			if (aMethod == null)
+			{
+				Debug.LogWarning("Persistent call: no method " + mTarget.GetType().Name + "." + mMethodName);
+				return;
+			}
+			object[] aArgs = aMethod.GetParameters().Length == 0 ? new object[0] : mHasArgument ? new object[] { mArgument } : theEventArgs;
+			try
+			{
+				aMethod.Invoke(mTarget, aArgs);
+			}
+			catch (System.Reflection.TargetInvocationException aException)
+			{
+				System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(aException.InnerException).Throw();
+			}
+		}
+
+		/** The public or private instance method of that name and parameter count, up the type's bases. */
+		public static System.Reflection.MethodInfo Find(Type theType, string theName, int theCount)
+		{
+			for (Type aType = theType; aType != null; aType = aType.BaseType)
+			{
+				foreach (System.Reflection.MethodInfo aMethod in aType.GetMethods(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public
+					| System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly))
+				{
+					if (aMethod.Name == theName && aMethod.GetParameters().Length == theCount && !aMethod.ContainsGenericParameters)
+					{
+						return aMethod;
+					}
+				}
+			}
+			return null;
+		}
+	}
+
 	[Serializable]
 	public abstract class UnityEventBase
 	{
-		private readonly List<Delegate> mPersistentCalls = new List<Delegate>();
+		private List<PersistentCall> mPersistentCalls = new List<PersistentCall>();
 		private readonly List<Delegate> mRuntimeCalls = new List<Delegate>();
 
 		public int GetPersistentEventCount()
@@ -29,7 +83,13 @@ namespace UnityEngine.Events
 			{
 				return null;
 			}
-			return mPersistentCalls[theIndex].Target as Object;
+			return mPersistentCalls[theIndex].mTarget;
+		}
+
+		/** Wires a persistent call (what the inspector keeps; a prefab's description writes it). */
+		public void AddPersistentCall(PersistentCall theCall)
+		{
+			mPersistentCalls.Add(theCall);
 		}
 
 		public void RemoveAllListeners()
@@ -50,12 +110,14 @@ namespace UnityEngine.Events
 			mRuntimeCalls.RemoveAll(delegate(Delegate theItem) { return theItem.Equals(theCall); });
 		}
 
-		protected List<Delegate> GetCalls()
+		/** Runs the persistent calls with the event's values, and returns the runtime ones to run after them. */
+		protected List<Delegate> GetCalls(params object[] theEventArgs)
 		{
-			List<Delegate> aCalls = new List<Delegate>(mPersistentCalls.Count + mRuntimeCalls.Count);
-			aCalls.AddRange(mPersistentCalls);
-			aCalls.AddRange(mRuntimeCalls);
-			return aCalls;
+			foreach (PersistentCall aCall in mPersistentCalls.ToArray())
+			{
+				aCall.Invoke(theEventArgs);
+			}
+			return new List<Delegate>(mRuntimeCalls);
 		}
 	}
 
@@ -96,7 +158,7 @@ namespace UnityEngine.Events
 
 		public void Invoke(T0 theArg0)
 		{
-			foreach (Delegate aCall in GetCalls())
+			foreach (Delegate aCall in GetCalls(theArg0))
 			{
 				((UnityAction<T0>)aCall)(theArg0);
 			}
