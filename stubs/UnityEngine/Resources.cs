@@ -147,7 +147,7 @@ namespace UnityEngine
 		    "GameObject.layer" or "GameObject.active" of the object itself; "member[i].member" reaches into arrays
 		    and [Serializable] objects (made when missing). The value is read as the member's type: text, number,
 		    bool, enum or static member name (Color's red ...); "x, y" for vectors; "a, b, c" for arrays and lists; for objects and
-		    components a part of this prefab by its path from the line's object ("." that object, "/Path" from the
+		    components a part of this prefab by its path from the line's object ("." that object, ".." its parent, "/Path" from the
 		    root) or "@Path" a Resources asset (another prefab, a blank sprite); made [Serializable] objects get
 		    their null [Serializable] fields new, as Unity's serializer gives; "member[i]" grows an array or a list;
 		    for an event (Button.onClick ...) the value "Path Type.Method" or "Path Type.Method(argument)" wires a
@@ -230,7 +230,7 @@ namespace UnityEngine
 			}
 		}
 
-		/** The part at that path under theObject ("." itself, "/Path" from the prefab's root); theMake: missing
+		/** The part at that path under theObject ("." itself, ".." its parent, "/Path" from the prefab's root); theMake: missing
 		    children are made (blank, filled like the placeholder's root). */
 		private static GameObject Part(GameObject theObject, string thePath, bool theMake)
 		{
@@ -243,13 +243,13 @@ namespace UnityEngine
 				}
 				thePath = thePath.Substring(1);
 			}
-			if (thePath == ".")
+			if (thePath == "." || thePath.Length == 0)
 			{
 				return aObject;
 			}
 			foreach (string aChildName in thePath.Split('/'))
 			{
-				Transform aChild = aObject.transform.Find(aChildName);
+				Transform aChild = aChildName == ".." ? aObject.transform.parent : aObject.transform.Find(aChildName);
 				if (aChild == null && !theMake)
 				{
 					return null;
@@ -356,6 +356,7 @@ namespace UnityEngine
 				}
 				if (aLast || aCurrent == null)
 				{
+					object aOld = aCurrent;
 					aCurrent = aLast ? Parse(theObject, aMemberType, theValue) : Make(aMemberType);
 					if (aField != null)
 					{
@@ -364,6 +365,13 @@ namespace UnityEngine
 					else
 					{
 						aProperty.SetValue(aTarget, aCurrent);
+					}
+					// The blank child the placeholder rule made for this field goes when the line gives the field another part
+					GameObject aBlank = aOld is Component ? ((Component)aOld).gameObject : aOld as GameObject;
+					GameObject aNew = aCurrent is Component ? ((Component)aCurrent).gameObject : aCurrent as GameObject;
+					if (!ReferenceEquals(aBlank, null) && aBlank != aNew && aBlank.name == aName && aBlank.transform.parent == theObject.transform)
+					{
+						EngineHost.DestroyNow(aBlank);
 					}
 				}
 				aTarget = aCurrent;
@@ -400,7 +408,7 @@ namespace UnityEngine
 			aPersistent.mTarget = aTarget;
 			aPersistent.mMethodName = aMethod.Name;
 			aPersistent.mHasArgument = aArgument != null;
-			aPersistent.mArgument = aArgument != null ? Parse(aObject, aMethod.GetParameters()[0].ParameterType, aArgument) : null;
+			aPersistent.mArgument = aArgument != null ? Parse(theObject, aMethod.GetParameters()[0].ParameterType, aArgument) : null;
 			theEvent.AddPersistentCall(aPersistent);
 		}
 

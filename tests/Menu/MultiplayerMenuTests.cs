@@ -69,24 +69,13 @@ namespace Tests.Menu
 			Game.Frames(2);
 			Kernel.Multiplayers.InitLobbyData();
 
-			// The menu's server list: its line template is a toggle with name, players and ping labels and lock marks
+			// The menu's server list (multiplayer menu, join) lists it
 			ServerListPanel aList = Game.Field<ServerListPanel>(Game.MainMenu, "mServerListPanel");
-			GameObject aLine = Game.Field<GameObject>(aList, "serverLine");
-			new GameObject("PrivateServer").transform.SetParent(aLine.transform);
-			new GameObject("FriendsOnly").transform.SetParent(aLine.transform);
-			foreach (string aLabel in new string[] { "ServerNameLabel", "CountNameLabel", "PingNameLabel" })
-			{
-				new GameObject(aLabel).AddComponent<TMPro.TextMeshProUGUI>().transform.SetParent(aLine.transform);
-			}
-			aLine.AddComponent<UnityEngine.UI.Toggle>();
-			aLine.AddComponent<Quavetro.Game.UI.Components.ServerLine>();
-
-			aList.PressRefresh();
-			Game.Frames(2);
+			Game.Feed("click Multiplayer", "click Join", "wait 2");
 			Assert.NotNull(aList.SelectedServer);
 			Assert.Equal("Host World", aList.SelectedServer.name);
 
-			aList.PressJoin();
+			Game.Feed("click joinButton");
 			Assert.Same(Kernel.FormManager.Get<MessageBlockForm>().gameObject, Kernel.FormManager.TopForm);
 			Assert.Equal("LOBBY_CONNECTION_WAIT", Kernel.FormManager.Get<MessageBlockForm>().TextId);
 			Assert.Equal(aList.SelectedServer.ownerID, Kernel.Multiplayers.currentLobby.ownerID);

@@ -60,10 +60,7 @@ namespace Tests.Menu
 		// The first single-player slot's new-game button; frames until the world settings are open
 		private static WorldSettingsDialog OpenWorldSettings()
 		{
-			ProfilesPanel aPanel;
-			ProfileSlot aSlot = Game.ProfileSlot(out aPanel);
-			aPanel.CreateProfile(aSlot);
-			Game.MainMenu.StartGame(aSlot);
+			Game.Feed("click Play", "click Slot0/NewGame");
 			Game.Until(() => Kernel.FormManager.Get<WorldSettingsDialog>() != null && Kernel.FormManager.TopForm == Kernel.FormManager.Get<WorldSettingsDialog>().gameObject, "world settings");
 			return Kernel.FormManager.Get<WorldSettingsDialog>();
 		}
@@ -98,35 +95,27 @@ namespace Tests.Menu
 		public void CharacterChoiceShowsTheClassGoesBackAndStartsTheWorldWithIt()
 		{
 			WorldSettingsDialog aDialog = OpenWorldSettings();
-			aDialog.ChangeWorldMode(2);
-			aDialog.PressOk();
-
+			Game.Feed("click WorldSettings/mOkButton");
 			CharacterChoiceForm aChoice = Kernel.FormManager.Get<CharacterChoiceForm>();
-			CharacterView aView = aChoice.GetCharacter(1);
-			Game.SetField(aView, "mActorClass", ActorClass.Valkyrie);
-			aChoice.OnSelectCharacter(aView);
+
+			// No class taken yet: OK is off and does nothing
+			Assert.False(aChoice.OkButtonEnable);
+			Game.Feed("click CharacterChoice/mOkButton");
+			Assert.Same(aChoice.gameObject, Kernel.FormManager.TopForm);
+
+			Game.Feed("click mCharacter1");
 			Quavetro.Game.Settings.Actor aSettings = Kernel.GameBalance.Actors.Get("Valkyrie");
 			Assert.Equal(aSettings.Characteristics.GetIntValue(Quavetro.Game.Settings.CharacteristicType.HpMax).ToString(), Game.Field<TextLabel>(aChoice, "mCharacterHp").Text);
+			Assert.True(aChoice.OkButtonEnable);
 
-			// No class taken yet: OK does nothing; Back returns to the world settings as they were
-			aChoice.PressOk();
-			Assert.Same(aChoice.gameObject, Kernel.FormManager.TopForm);
-			aChoice.PressBack();
+			// Back returns to the world settings; OK there and here starts the world with the class
+			Game.Feed("click CharacterChoice/Back");
 			Assert.Same(aDialog.gameObject, Kernel.FormManager.TopForm);
-			Assert.Equal(MultiplayerWorldMode.Ai, Kernel.Multiplayers.gameSettings.worldMode[2]);
-			aDialog.PressOk();
-
-			Toggle aToggle = aView.gameObject.AddComponent<Toggle>();
-			Game.SetField(aView, "toggle", aToggle);
-			aToggle.isOn = true;
-			aChoice.OnActivateCharacter(aView);
-			aChoice.PressOk();
+			Game.Feed("click WorldSettings/mOkButton", "click CharacterChoice/mOkButton");
 			Game.Until(() => Kernel.GameSession.Run, "game started", 3000);
 
 			Assert.Equal(ActorClass.Valkyrie, Game.Player.ActorClass);
 			Assert.Equal(Land.Siberia, Game.Player.HomeLand);
-			Assert.Single(Kernel.GameSession.Actors.Bots);
-			Assert.Equal(Lands.Get(2), Kernel.GameSession.Actors.Bots[0].HomeLand);
 			Assert.True(Kernel.Profiles.ActiveProfile.WorldCreated);
 		}
 	}

@@ -75,10 +75,9 @@ namespace Tests.Multiplayer
 
 			// The server list shows it; join (no password)
 			ServerListPanel aList = Game.MainMenu.GetComponentInChildren<ServerListPanel>(true);
-			Mp.ServerLinePrefab(aList);
-			aList.PressRefresh();
+			Game.Feed("click Multiplayer", "click Join");
 			Game.Until(() => aList.SelectedServer != null, "Hal's server listed", 10);
-			aList.PressJoin();
+			Game.Feed("click joinButton");
 
 			// In the lobby, whose settings Hal's game updates with the new member in its land: world settings OK, the character
 			Game.Until(() => Kernel.FormManager.Get<WorldSettingsDialog>() != null && Kernel.FormManager.TopForm == Kernel.FormManager.Get<WorldSettingsDialog>().gameObject, "world settings");

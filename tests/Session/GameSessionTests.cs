@@ -74,9 +74,7 @@ namespace Tests.Session
 			string aPawns = Path.Combine(Kernel.Profiles.GetProfile(Quavetro.Game.Profiles.ProfileGroup.GroupType.Begin, 0).DirectoryPath, "Pawns.txt");
 			File.WriteAllText(aPawns, "damaged");
 
-			Quavetro.Game.UI.ProfilesPanel aPanel;
-			Game.MainMenu.StartGame(Game.ProfileSlot(out aPanel));
-			Game.Frames(300);
+			Game.Feed("click Play", "click Slot0/Continue", "wait 300");
 
 			// The broken file is reported, the world is not played, the profile is marked for its backup
 			Assert.Contains("Pawns.txt' is broken", Game.Log);

@@ -148,13 +148,15 @@ namespace Tests.Support
 			Until(() => !Kernel.SceneLoader.IsBusy, "scene " + theName + " faded in");
 		}
 
-		// The scene's settings object, as the scene holds it
+		// The scene's settings object, as the scene holds it (the input lines of a run)
 		private static void PlaceSceneSettings(bool theShowHero)
 		{
-			GameObject aObject = new GameObject("SceneSettings");
-			aObject.SetActive(false);
-			aObject.AddComponent<SceneSettings>().showGamePerson = theShowHero;
-			aObject.SetActive(true);
+			EngineHost.Feed("place SceneSettings 0 0");
+			if (theShowHero)
+			{
+				EngineHost.Feed("set SceneSettings.showGamePerson = true");
+			}
+			EngineHost.Frame();
 		}
 
 		/// <summary>Puts an object holding T into the loaded scene at (x, y), as a scene designer would.</summary>
@@ -197,70 +199,44 @@ namespace Tests.Support
 			throw new ArgumentException(theField);
 		}
 
-		/// <summary>The first profile slot of the single-player profiles panel in the main menu's tabs, as the prefab holds it.</summary>
-		public static ProfileSlot ProfileSlot(out ProfilesPanel thePanel)
-		{
-			GameObject aPanelObject = new GameObject("ProfilesPanel");
-			aPanelObject.SetActive(false);
-			thePanel = aPanelObject.AddComponent<ProfilesPanel>();
-			ProfileSlot aSlot = new GameObject("ProfileSlot").AddComponent<ProfileSlot>();
-			aSlot.transform.SetParent(aPanelObject.transform);
-			SetField(thePanel, "mProfiles", new ProfileSlot[] { aSlot });
-			aPanelObject.SetActive(true);
-			return aSlot;
-		}
-
 		/// <summary>
-		/// From the main menu: new game in the first single-player slot (the slot's new-game button),
+		/// From the main menu, by the player's input lines: new game in the first single-player slot,
 		/// world settings (theWorldSettings: the player's choices in the dialog) OK with the first land, the class chosen in the character choice, OK;
 		/// frames until the world is created, loaded and the session runs in the hero's location.
 		/// </summary>
 		public static void StartNewGame(ActorClass theClass, Action<WorldSettingsDialog> theWorldSettings = null)
 		{
-			ProfilesPanel aPanel;
-			ProfileSlot aSlot = ProfileSlot(out aPanel);
-			aPanel.CreateProfile(aSlot);
-			MainMenu.StartGame(aSlot);
-
+			Feed("click Play", "click Slot0/NewGame");
 			Until(() => Kernel.FormManager.Get<WorldSettingsDialog>() != null && Kernel.FormManager.TopForm == Kernel.FormManager.Get<WorldSettingsDialog>().gameObject, "world settings");
 			if (theWorldSettings != null)
 			{
 				theWorldSettings(Kernel.FormManager.Get<WorldSettingsDialog>());
 			}
-			Kernel.FormManager.Get<WorldSettingsDialog>().PressOk();
-
+			Feed("click WorldSettings/mOkButton");
 			Until(() => Kernel.FormManager.Get<CharacterChoiceForm>() != null && Kernel.FormManager.TopForm == Kernel.FormManager.Get<CharacterChoiceForm>().gameObject, "character choice");
-			CharacterChoiceForm aChoice = Kernel.FormManager.Get<CharacterChoiceForm>();
-			CharacterView aView = aChoice.GetCharacter((int)theClass % 4);
-			SetField(aView, "mActorClass", theClass);
-			Toggle aToggle = aView.Toggle;
-			if (aToggle == null)
-			{
-				aToggle = aView.gameObject.AddComponent<Toggle>();
-				SetField(aView, "toggle", aToggle);
-			}
-			aToggle.isOn = true;
-			aChoice.OnSelectCharacter(aView);
-			aChoice.OnActivateCharacter(aView);
-			aChoice.PressOk();
-
+			Feed("click mCharacter" + (int)theClass, "click CharacterChoice/mOkButton");
 			EnterGame();
 		}
 
-		/// <summary>From the main menu: the saved game of the first single-player slot (the slot's button); frames until it is loaded and runs in the hero's location.</summary>
+		/// <summary>From the main menu: the saved game of the first single-player slot (its continue); frames until it is loaded and runs in the hero's location.</summary>
 		public static void StartSavedGame()
 		{
-			ProfilesPanel aPanel;
-			MainMenu.StartGame(ProfileSlot(out aPanel));
+			Feed("click Play", "click Slot0/Continue");
 			EnterGame();
 		}
 
-		/// <summary>Back to the main menu as the in-game menu's exit does (the profile is saved and stopped).</summary>
+		/// <summary>Back to the main menu by the in-game menu's exit (the profile is saved and stopped).</summary>
 		public static void ExitToMainMenu()
 		{
-			Kernel.FormManager.Activate<ExitMenuDialog>("ExitMenu").PressYes();
+			Feed("action ExitMenu", "wait 2", "click SettingsSheet/Exit", "click ExitMenu/Yes");
 			LoadScene("MainMenu");
 			Until(() => MainMenu != null && Kernel.FormManager.TopForm == MainMenu.gameObject, "main menu");
+		}
+
+		/// <summary>Feeds the input lines and runs frames until they are applied.</summary>
+		public static void Feed(params string[] theLines)
+		{
+			EngineHost.Script(new StringReader(string.Join("\n", theLines)));
 		}
 
 		private static void EnterGame()
