@@ -1,19 +1,14 @@
 using System;
-using UnityEngine;
 using Xunit;
-using Engine.Components;
 using Quavetro.Game.Actors;
 using Quavetro.Game.Base;
-using Quavetro.Game.Entities;
-using Quavetro.Game.Players;
-using Quavetro.Game.UI.Forms;
 using Tests.Support;
 
 namespace Tests.Boot
 {
 	using Kernel = Quavetro.Game.Kernel;
 
-	// J11, J12: the world map's lands, the town's signs to the lands.
+	// J11, J12: the world map from the HUD's teleport, its lands and the town; the town's door and signs.
 	[Collection("EngineHost")]
 	public class TravelTests : IDisposable
 	{
@@ -21,88 +16,53 @@ namespace Tests.Boot
 		{
 			Game.Boot();
 			Game.StartNewGame(ActorClass.Warrior);
+			Game.Feed("action Teleport", "wait 5", "click YesNoDialog/Yes");
+			Game.LoadScene("MainMap");
 		}
 
 		public void Dispose()
 		{
+			Assert.DoesNotContain("[Exception]", Game.Log);
 			Game.Shutdown();
 		}
 
-		// A land that is not the hero's
-		private static Land OtherLand()
-		{
-			return Game.Player.HomeLand == Land.Forest ? Land.Stone : Land.Forest;
-		}
-
-		// J11: on the world map a land is bought for the balance's price, then its button leads to its ground
+		// J11: a land too dear is refused, then bought for the balance's price and entered
 		[Fact]
 		public void WorldMapBuysALandAndGoesThere()
 		{
-			Kernel.SceneLoader.SwitchToScene(Location.MainMap);
-			Game.LoadScene(Locations.GetSceneName(Location.MainMap));
-			MainMapForm aMap = Kernel.FormManager.Get<MainMapForm>();
-			Assert.Same(aMap.gameObject, Kernel.FormManager.TopForm);
+			Assert.NotEqual(Land.Stone, Game.Player.HomeLand);
+			Game.Feed("click Stone/Buy", "wait 5", "click YesNoDialog/Yes", "wait 5");
+			Assert.False(Game.Player.OwnsLand(Land.Stone));
 
-			Player aHero = Game.Player;
-			Land aLand = OtherLand();
-			aHero.Money = aMap.GetLandCost() + 10;
-			aMap.BuyLand(aLand);
-			Kernel.FormManager.Get<YesNoDialog>().PressYes();
-			Assert.True(aHero.OwnsLand(aLand));
-			Assert.Equal(10, aHero.Money);
+			Game.Feed("click YesNoDialog/No", "wait 5");
+			Game.Player.Money = Kernel.GameBalance.Different.WorldCost + 10;
+			Game.Feed("click Stone/Buy", "wait 5", "click YesNoDialog/Yes", "wait 5");
+			Assert.True(Game.Player.OwnsLand(Land.Stone));
+			Assert.Equal(10, Game.Player.Money);
 
-			// the land's button on the map
-			GameObject aButton = new GameObject("Land");
-			aButton.SetActive(false);
-			KeyStringContainer aKeys = aButton.AddComponent<KeyStringContainer>();
-			Game.Field<System.Collections.IList>(aKeys, "mItems").Add(new KeyStringContainer.Entry { Key = "Land", Value = aLand.ToString() });
-			aButton.SetActive(true);
-			aMap.PressLand(aButton);
-			Assert.Equal(Lands.GetGround(aLand), Kernel.SceneLoader.NextLocation);
-			Assert.Equal(Player.LocationAnchor.Center, aHero.StartAnchor);
+			Game.Feed("click Stone", "action UISubmit");
+			Game.LoadScene("Stone", true);
 		}
 
-		// J12: a town's sign opens the locations dialog; the chosen land is switched to, a stranger's at one of its sides
+		// J12: the town for its price; its door up to the shop, the teleport back; a sign's locations dialog to a stranger's land
 		[Fact]
-		public void TownSignLeadsToTheChosenLand()
+		public void TownDoorAndSignLeadToTheirLocations()
 		{
-			// the town's teleport with its wooden signs
-			GameObject aObject = new GameObject("TownTeleport");
-			aObject.SetActive(false);
-			TownTeleport aTeleport = aObject.AddComponent<TownTeleport>();
-			aTeleport.woodButtons = new TownTeleport.ButtonsBlock();
-			aTeleport.woodButtons.siberia = Sign(aObject, "Siberia");
-			aTeleport.woodButtons.stone = Sign(aObject, "Stone");
-			aTeleport.woodButtons.swamp = Sign(aObject, "Swamp");
-			aTeleport.woodButtons.forest = Sign(aObject, "Forest");
-			aObject.SetActive(true);
-			Game.Frames(1);
-
-			Assert.True(aTeleport.woodButtons.forest.DoPostAction());
-			LocationsDialog aDialog = Kernel.FormManager.Get<LocationsDialog>();
-			Assert.Same(aDialog.gameObject, Kernel.FormManager.TopForm);
-			Assert.Equal(Location.Swamp, aDialog.Location0);
-			Assert.Equal(Location.Forest, aDialog.Location1);
-
-			Location aLocation = Game.Player.HomeLand == Land.Forest ? Location.Swamp : Location.Forest;
-			if (aLocation == Location.Forest)
-			{
-				aDialog.PressLocation1();
-			}
-			else
-			{
-				aDialog.PressLocation0();
-			}
-			Game.Until(() => Kernel.SceneLoader.NextLocation == aLocation, "the switch");
-			Assert.Contains("LoadScene " + aLocation, Game.Log);
-			Assert.NotEqual(Player.LocationAnchor.Center, Game.Player.StartAnchor);
-		}
-
-		private static ActiveElement Sign(GameObject theParent, string theName)
-		{
-			GameObject aObject = new GameObject(theName);
-			aObject.transform.SetParent(theParent.transform);
-			return aObject.AddComponent<ActiveElement>();
+			Game.Feed("click Town", "action UISubmit", "wait 5", "click YesNoDialog/Yes");
+			Game.LoadScene("Town", true);
+			Game.Feed("place Door 2 0 ShopDoor", "set GameObject.tag = door", "set GameObject.layer = 9", "set BoxCollider2D", "set Door.UpLocation = Shop",
+				"wait 5", "action MoveUp");
+			Game.LoadScene("Shop", true);
+			Game.Feed("action Teleport");
+			Game.LoadScene("Town", true);
+			Game.Feed("place TownTeleport 0 0", "set Siberia: ActiveElement", "set Stone: ActiveElement", "set Swamp: ActiveElement", "set Forest: ActiveElement",
+				"set Forest: GameObject.tag = use", "set Forest: GameObject.layer = 9", "set Forest: BoxCollider2D", "set Forest: Transform.localPosition = 2, 0",
+				"set TownTeleport.woodButtons.siberia = Siberia", "set TownTeleport.woodButtons.stone = Stone",
+				"set TownTeleport.woodButtons.swamp = Swamp", "set TownTeleport.woodButtons.forest = Forest", "wait 5", "action Use");
+			Game.Until(() => Kernel.FormManager.Get<Quavetro.Game.UI.Forms.LocationsDialog>() != null, "the locations dialog", 300);
+			Game.Feed("click LocationButton1");
+			Game.LoadScene("Forest", true);
+			Assert.NotEqual(Quavetro.Game.Players.Player.LocationAnchor.Center, Game.Player.StartAnchor);
 		}
 	}
 }
