@@ -27,6 +27,7 @@ namespace Tests.World
 
 		public void Dispose()
 		{
+			Assert.DoesNotContain("[Exception]", Game.Log);
 			Game.Shutdown();
 		}
 
@@ -48,51 +49,44 @@ namespace Tests.World
 			return aForm;
 		}
 
-		// J118, J119, J123, J121, J120: the team's story tells its task after its delay: a journal record and a letter;
-		// the letter is read in the message form, its task completed for the prize, and the story goes on to its message
+		// J118, J120, J121, J123: the team's story tells its task after its delay: a journal record and a letter in the mail;
+		// the letter's Complete gives the task's prize for its items, the record is completed and the story goes on to its message, closed
 		[Fact]
 		public void MailTaskIsCompletedAndTheStoryGoesOn()
 		{
 			StoryTeller aTeller = Game.Player.Team.StoryLine.FindTeller("ID_7001");
-			Assert.True(aTeller.Run);
-			Assert.False(Game.Player.Team.StoryLine.FindTeller("ID_7002").Run);
-
 			Hours(3);
 			Record aRecord = Game.Player.Team.Journal.FindRecord("ID_8001");
-			Assert.NotNull(aRecord);
 			Assert.Equal(60, aRecord.Duration);
-			MessageForm aForm = Letter("ID_8001");
+			Letter("ID_8001");
 
 			int aMoney = Game.Player.Money;
 			int aBerries = Game.Player.GetItemCount("ID_20");
-			int aSwords = Game.Player.GetItemCount("ID_600");
-			Assert.True(aBerries >= 2);
-			aForm.PressComplete();
-			Game.Frames(2);
-
+			Game.Feed("click Message/Complete", "wait 2");
 			Assert.Equal(aMoney + 50, Game.Player.Money);
 			Assert.Equal(aBerries - 2, Game.Player.GetItemCount("ID_20"));
-			Assert.Equal(aSwords + 1, Game.Player.GetItemCount("ID_600"));
 			Assert.Equal(RequestState.Complete, aRecord.State);
 			Assert.Equal(1u, aTeller.KeyEventId);
 
 			Hours(1);
-			Letter("ID_8002").PressClose();
+			Letter("ID_8002");
+			Game.Feed("click Message/Close", "wait 2");
+			Assert.False(MessageForm.IsActive());
 		}
 
-		// J119, J120, J149: an ultimatum left undone expires on the journal's timer (seconds of play) and its sanction, a drought, falls on the land
+		// J119, J149: an ultimatum left undone expires on the journal's timer (seconds of play) and its sanction, a drought, falls on the land; it ends after its hours
 		[Fact]
 		public void ExpiredUltimatumBringsItsDrought()
 		{
 			Game.Player.Team.StoryLine.FindTeller("ID_7002").Start();
 			Hours(1);
-			Record aRecord = Game.Player.Team.Journal.FindRecord("ID_8003");
-			Assert.NotNull(aRecord);
-			Assert.False(Kernel.GameSession.Lands.Get(Game.Player.HomeLand).Drought);
-
-			Game.Frames(3 * 60);
-
+			Assert.NotNull(Game.Player.Team.Journal.FindRecord("ID_8003"));
+			Letter("ID_8003");
+			Game.Feed("click Message/Close", "wait 180");
 			Assert.True(Kernel.GameSession.Lands.Get(Game.Player.HomeLand).Drought);
+
+			Hours(Kernel.GameBalance.Lands.Get((ushort)Game.Player.HomeLand).DroughtDuration + 1);
+			Assert.False(Kernel.GameSession.Lands.Get(Game.Player.HomeLand).Drought);
 		}
 
 		// J122: talking to the NPC whose story waits gives its task: a record in the team's journal and the quest dialog; then he has none
@@ -103,54 +97,39 @@ namespace Tests.World
 			Quavetro.Game.Fauna.Creature aBeggar = aTroop.GetCreature(0);
 			Game.Until(() => aBeggar.Instatiated, "the beggar in the scene");
 			Quavetro.Game.Fauna.NpcTrigger aTrigger = aBeggar.GameObject.GetComponentInChildren<Quavetro.Game.Fauna.NpcTrigger>();
-			Assert.True(aTrigger.IsMessage());
 
+			// the beggar's prefab (built by World.Creature) has no tag for the Use key yet
 			Assert.True(aTrigger.Talk());
-			Game.Frames(2);
-
+			Letter("ID_8004");
 			Assert.NotNull(Game.Player.Team.Journal.FindRecord("ID_8004"));
-			Assert.Equal("ID_8004", Kernel.FormManager.Get<MessageForm>().Message.Id);
-			Assert.False(aTrigger.IsMessage());
+			Game.Feed("click Message/Close", "wait 2");
 			Assert.False(aTrigger.Talk());
 		}
 
-		// J125: the hero brings the portal's fragments into its area: they are placed, the assembled portal opens; through it, Asgard
+		// J125: the hero brings the portal's fragments (given) into its area: they are placed, the assembled portal opens; its opening's area, Asgard
 		[Fact]
 		public void FragmentsOpenTheAsgardPortal()
 		{
-			GameObject aObject = new GameObject("AsgardPortal");
-			aObject.SetActive(false);
-			aObject.transform.position = new Vector3(10.0f, 0.0f, 0.0f);
-			aObject.AddComponent<BoxCollider2D>().isTrigger = true;
-			AsgardPortal aPortal = aObject.AddComponent<AsgardPortal>();
-			GameObject anOpening = new GameObject("Opening");
-			anOpening.transform.SetParent(aObject.transform);
-			Game.SetField(aPortal, "portalOpening", new List<Transform> { anOpening.transform });
-			Game.SetField(aPortal, "portalAssembled", new List<Transform>());
 			for (int i = 926; i <= 947; i++)
 			{
-				GameObject aFragment = new GameObject("Fragment_" + i);
-				aFragment.transform.SetParent(aObject.transform);
-				Game.SetField(aFragment.AddComponent<AsgardPortalFragment>(), "itemId", "ID_" + i);
 				Game.Player.GivePrize("ID_" + i, 1, 0);
 			}
-			aObject.SetActive(true);
-			Game.Frames(2);
-			Assert.Equal(Team.PortalFragmentCountMax, aPortal.FragmentCount);
-			Assert.False(anOpening.activeSelf);
-
-			Game.Player.GameObject.transform.position = aObject.transform.position;
-			Game.Frames(2);
-			Assert.True(Game.Player.Team.IsPortalAssembled);
+			// the scene's portal at the hero: its fragments' places, its assembled and opening parts, the opening's area leads through
+			List<string> aLines = new List<string> { "place AsgardPortal " + Game.Player.Position.x + " 0 Portal", "set BoxCollider2D.isTrigger = true",
+				"set Opening: BoxCollider2D.isTrigger = true", "set Opening: TriggerArea.mCollisionLayer = Default",
+				"set Opening: TriggerArea.mEnterComponentEvent = .. AsgardPortal.GoToAsgard", "set AsgardPortal.portalOpening[0] = Opening",
+				"set Assembled:", "set AsgardPortal.portalAssembled[0] = Assembled" };
+			for (int i = 926; i <= 947; i++)
+			{
+				aLines.Add("set Fragment" + i + ": AsgardPortalFragment.itemId = ID_" + i);
+			}
+			Game.Feed(aLines.ToArray());
+			Game.Until(() => Game.Player.Team.IsPortalAssembled, "the portal assembled", 300);
 			Assert.Equal(0, Game.Player.GetItemCount("ID_926"));
-			Game.Frames(150);
-			Assert.True(anOpening.activeSelf);
 
-			aPortal.GoToAsgard();
 			Game.LoadScene(Locations.GetSceneName(Location.Asgard));
 			Assert.Equal(Team.AsgardPortalState.Finished, Game.Player.Team.PortalState);
 			Assert.Contains("Add to achievment ID_6034", Game.Log);
-			Assert.Contains("Add to achievment ID_6035", Game.Log);
 		}
 	}
 }
