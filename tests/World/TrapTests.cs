@@ -5,6 +5,7 @@ using Quavetro.Game.Actors;
 using Quavetro.Game.Fauna;
 using Quavetro.Game.Settings;
 using Quavetro.Game.Traps;
+using Quavetro.Game.Inventories;
 using Tests.Support;
 using Creature = Quavetro.Game.Fauna.Creature;
 using Trap = Quavetro.Game.Traps.Trap;
@@ -25,28 +26,31 @@ namespace Tests.World
 
 		public void Dispose()
 		{
+			Assert.DoesNotContain("[Exception]", Game.Log);
 			Game.Shutdown();
 		}
 
-		// J114, J115: the hero sets a trap; a skeleton coming at him steps on it and is caught; the hero takes the catch
+		// J114, J115: the hero sets the trap of his first hot slot (hot key 1); a skeleton coming at him steps on it and is caught;
+		// the hero turns to it, the Pickup key takes the trap with the catch
 		[Fact]
 		public void TrapCatchesTheCreatureThatStepsOnIt()
 		{
-			Game.Player.GivePrize("ID_401", 1, 0);
-			Assert.True(Game.Player.UseCell(Game.Player.Find<Item>(theItem => theItem.Id == "ID_401")));
+			Game.Player.Equipment.Storage.GetCell((int)EquipmentSlot.Slot1).CreatePack("ID_401", 1);
+			Game.Feed("action HotKey1", "wait 2");
 			TrapBehaviour aTrap = UnityEngine.Object.FindObjectOfType<TrapBehaviour>();
 			Assert.Equal("TrapContainer", aTrap.transform.parent.name);
 			Assert.Equal(0, Game.Player.GetItemCount("ID_401"));
 
+			// a skeleton of the land's fauna comes at the hero (the skeleton's prefab: World.Creature)
 			float aSide = Math.Sign(aTrap.transform.position.x - Game.Player.Position.x);
 			Troop aTroop = Kernel.GameSession.Fauna.CreateTemporaryTroop(Game.Player.Location, new Vector2(aTrap.transform.position.x + aSide * 5.0f, 0.0f), "ID_2002", 1, FaunaManager.TempTroopID);
 			Creature aSkeleton = aTroop.GetCreature(0);
 			Game.Until(() => aSkeleton.Dead, "the skeleton caught", 900);
-
-			Assert.True(aTrap.Trap.IsValidCreature);
 			Assert.Equal("ID_402", aTrap.Trap.CreatureItemId);
-			Assert.True(aTrap.PickUp());
+
+			Game.Feed("action MoveLeft 0.1", "wait 10", "action Pickup 0.5", "wait 30");
 			Assert.Equal(1, Game.Player.GetItemCount("ID_402"));
+			Assert.Equal(1, Game.Player.GetItemCount("ID_401"));
 			Assert.Equal(1, Game.Player.Experience.GetSkillExperience(SkillType.Hunter));
 		}
 	}
