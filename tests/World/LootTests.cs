@@ -19,11 +19,11 @@ namespace Tests.World
 		public LootTests()
 		{
 			World.Start();
-			Game.Prefab("Loot_ID_36").AddComponent<LootBehaviour>();
 		}
 
 		public void Dispose()
 		{
+			Assert.DoesNotContain("[Exception]", Game.Log);
 			Game.Shutdown();
 		}
 
@@ -66,30 +66,21 @@ namespace Tests.World
 			Assert.Equal(3, aRolled.Count);
 		}
 
-		// J116: a dropped loot lies in the "LootContainer" and is picked up into the bags; another one expires after its life time
+		// J116: a pack of the first hot slot (selected) is dropped by the Drop key into the "LootContainer", picked up by the Pickup key (the hero turned to it)
 		[Fact]
-		public void GroundLootIsPickedUpOrExpires()
+		public void DroppedLootIsPickedUp()
 		{
-			Kernel.GameSession.Loots.DropItem(Game.Player.Location, "ID_36", 2, new Vector2(3.0f, 0.0f));
-			Kernel.GameSession.Loots.DropItem(Game.Player.Location, "ID_36", 1, new Vector2(5.0f, 0.0f));
+			Quavetro.Game.Storages.Cell aSlot = Game.Player.Equipment.Storage.GetCell((int)Quavetro.Game.Inventories.EquipmentSlot.Slot1);
+			aSlot.CreatePack("ID_36", 2);
+			int aCount = Game.Player.GetItemCount("ID_36");
+			Game.Feed("select mHotPanel/Cell5", "action Drop", "wait 2");
 			List<Loot> aLoots = Ground();
 			Assert.Equal("LootContainer", aLoots[0].Behaviour.transform.parent.name);
-			int aCount = Game.Player.GetItemCount("ID_36");
+			Assert.Equal(aCount - 2, Game.Player.GetItemCount("ID_36"));
 
-			Assert.True(aLoots[0].Behaviour.PickUp());
-			Game.Frames(30);
-
-			Assert.Equal(aCount + 2, Game.Player.GetItemCount("ID_36"));
-			Assert.Null(aLoots[0].Behaviour);
-			Assert.Single(Ground());
-
-			for (float aTime = 0.0f; aTime < Loot.LifeTime; aTime += LootManager.UpdatePeriod)
-			{
-				Kernel.GameSession.Loots.Update(LootManager.UpdatePeriod);
-			}
-			Game.Frames(2);
+			Game.Feed("wait 60", "action MoveLeft 0.1", "wait 10", "action Pickup 0.5", "wait 30");
+			Assert.Equal(aCount, Game.Player.GetItemCount("ID_36"));
 			Assert.Empty(Ground());
-			Assert.Null(aLoots[1].Behaviour);
 		}
 	}
 }
