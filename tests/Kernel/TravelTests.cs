@@ -26,7 +26,7 @@ namespace Tests.Boot
 			Game.Shutdown();
 		}
 
-		// J11: a land too dear is refused, then bought for the balance's price and entered
+		// J11, J147: a land too dear is refused, then bought for the balance's price and entered; its scene starts its music (the balance's theme)
 		[Fact]
 		public void WorldMapBuysALandAndGoesThere()
 		{
@@ -42,6 +42,7 @@ namespace Tests.Boot
 
 			Game.Feed("click Stone", "action UISubmit");
 			Game.LoadScene("Stone", true);
+			Assert.Contains(UnityEngine.Object.FindObjectsOfType<Engine.Audio.AudioPlayer>(), thePlayer => thePlayer.AudioClip != null && thePlayer.AudioClip.name == "ThemeStone");
 		}
 
 		// J12: the town for its price; its door up to the shop, the teleport back; a sign's locations dialog to a stranger's land

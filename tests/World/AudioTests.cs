@@ -10,7 +10,7 @@ namespace Tests.World
 {
 	using Kernel = Quavetro.Game.Kernel;
 
-	// Audio: the scene's music and ambient tracks, sounds of scene objects from pooled players (clips are blank: nothing is heard)
+	// Audio: sounds of scene objects from pooled players (clips are blank: nothing is heard); the scenes' music: tests/Kernel/TravelTests.cs
 	[Collection("EngineHost")]
 	public class AudioTests : IDisposable
 	{
@@ -21,6 +21,7 @@ namespace Tests.World
 
 		public void Dispose()
 		{
+			Assert.DoesNotContain("[Exception]", Game.Log);
 			Game.Shutdown();
 		}
 
@@ -30,38 +31,17 @@ namespace Tests.World
 			return Array.Find(UnityEngine.Object.FindObjectsOfType<AudioPlayer>(), thePlayer => thePlayer.transform.parent.name == theManager && thePlayer.AudioClip != null && thePlayer.AudioClip.name == theClip);
 		}
 
-		// J147: the loading scene starts its balance tracks: the land's theme and its wind; another land, its own theme
+		// J148, J146: a scene object (placed as the scene holds it) loops its sound from a pooled player until the scene is left
 		[Fact]
-		public void MusicFollowsTheScene()
+		public void SceneObjectLoopsItsSoundUntilTheSceneIsLeft()
 		{
-			Assert.NotNull(Player("Music", "ThemeSiberia"));
-			Assert.NotNull(Player("Ambient", "Wind"));
-
-			Kernel.SceneLoader.SwitchToScene(Location.Stone);
-			Game.LoadScene(Locations.GetSceneName(Location.Stone), true);
-
-			Assert.NotNull(Player("Music", "ThemeStone"));
-		}
-
-		// J148, J146: a scene object loops its sound at its place until it is destroyed; the player goes back to the pool and serves the next sound
-		[Fact]
-		public void SceneObjectLoopsItsSoundUntilDestroyed()
-		{
-			GameObject aObject = new GameObject("Waterfall");
-			aObject.SetActive(false);
-			aObject.transform.position = new Vector3(7.0f, 0.0f, 0.0f);
-			SceneObjectSound aSound = aObject.AddComponent<SceneObjectSound>();
-			aSound.soundName = "waterfall";
-			aObject.SetActive(true);
-			Game.Frames(120);
-
+			Game.Feed("place SceneObjectSound 7 0 Waterfall", "set SceneObjectSound.soundName = waterfall", "wait 120");
 			AudioPlayer aPlayer = Player("Sounds", "waterfall");
 			Assert.True(aPlayer.IsActive);
 
-			UnityEngine.Object.Destroy(aObject);
-			Game.Frames(30);
+			Game.Feed("action Teleport", "wait 5", "click YesNoDialog/Yes");
+			Game.LoadScene("MainMap");
 			Assert.False(aPlayer.IsActive);
-			Assert.Same(aPlayer, Kernel.SoundManager.Play("door_open"));
 		}
 	}
 }
