@@ -29,29 +29,22 @@ namespace Tests.Boot
 			SceneCamera aSceneCamera = DContainer.Resolve<SceneCamera>();
 			Transform aCamera = aSceneCamera.transform;
 			float aStart = aCamera.position.x;
-			Game.Player.Position = new Vector2(aStart + 10.0f, Game.Player.Position.y);
-			Game.Frames(60);
+			Game.Feed("action MoveRight 4", "wait 300");
 			Assert.InRange(aCamera.position.x, aStart + 0.1f, aStart + 10.0f);
 
-			// a scene's element on the door layer under the pointer
-			GameObject aObject = new GameObject("Element");
-			aObject.SetActive(false);
-			aObject.layer = LayerMask.NameToLayer("door");
-			aObject.transform.position = new Vector3(aCamera.position.x + 1.0f, aCamera.position.y, 0.0f);
-			aObject.AddComponent<BoxCollider2D>();
-			ActiveElement aElement = aObject.AddComponent<ActiveElement>();
-			aObject.SetActive(true);
+			// a scene's element on the door layer, with its collider, under the pointer
+			Vector3 aPosition = new Vector3(aCamera.position.x + 1.0f, aCamera.position.y, 0.0f);
+			Game.Feed("place ActiveElement " + aPosition.x + " " + aPosition.y + " Element", "set GameObject.layer = " + LayerMask.NameToLayer("door"), "set BoxCollider2D");
+			ActiveElement aElement = GameObject.Find("Element").GetComponent<ActiveElement>();
 			int aEnters = 0;
 			int aPresses = 0;
 			aElement.PointerEnterEvent += () => aEnters++;
 			aElement.ButtonDownEvent += () => aPresses++;
-			Vector3 aScreen = aSceneCamera.Camera.WorldToScreenPoint(aObject.transform.position);
-			EngineHost.Feed("mouse " + aScreen.x + " " + aScreen.y);
-			Game.Frames(2);
+			Vector3 aScreen = aSceneCamera.Camera.WorldToScreenPoint(aPosition);
+			Game.Feed("mouse " + aScreen.x + " " + aScreen.y, "wait 2");
 			Assert.Equal(1, aEnters);
 
-			EngineHost.Feed("action Mouse0");
-			Game.Frames(2);
+			Game.Feed("action Mouse0", "wait 2");
 			Assert.Equal(1, aPresses);
 		}
 	}

@@ -30,33 +30,6 @@ namespace Tests.Menu
 			Game.Shutdown();
 		}
 
-		// The "WorldSettings" prefab's four totems: selection toggle with its index, mode selector, four player labels
-		private static void GiveTotems()
-		{
-			GameObject aForm = Resources.Load<GameObject>(Engine.UI.FormManager.FormPath + "/" + WorldSettingsDialog.PrefabName);
-			for (int i = 0; i < 4; i++)
-			{
-				GameObject aTotem = new GameObject("Totem" + i);
-				aTotem.transform.SetParent(aForm.transform);
-				GameObject aCheckBox = new GameObject("CheckBoxCircle");
-				aCheckBox.transform.SetParent(aTotem.transform);
-				aCheckBox.AddComponent<Toggle>();
-				KeyIntContainer aIndex = aCheckBox.AddComponent<KeyIntContainer>();
-				Game.Field<System.Collections.Generic.List<KeyIntContainer.Entry>>(aIndex, "mItems").Add(new KeyIntContainer.Entry { Key = WorldTotem.TotemAttributeName, Value = i });
-				new GameObject("ModeSelector").AddComponent<TextSelector>().transform.SetParent(aTotem.transform);
-				TextLabel[] aPlayers = new TextLabel[4];
-				for (int j = 0; j < 4; j++)
-				{
-					GameObject aSlot = new GameObject("Slot" + j);
-					aSlot.transform.SetParent(aTotem.transform);
-					aPlayers[j] = new GameObject("Name").AddComponent<TextLabel>();
-					aPlayers[j].transform.SetParent(aSlot.transform);
-				}
-				WorldTotem aWorldTotem = aTotem.AddComponent<WorldTotem>();
-				Game.SetField(aWorldTotem, "players", aPlayers);
-			}
-		}
-
 		// The first single-player slot's new-game button; frames until the world settings are open
 		private static WorldSettingsDialog OpenWorldSettings()
 		{
@@ -65,30 +38,32 @@ namespace Tests.Menu
 			return Kernel.FormManager.Get<WorldSettingsDialog>();
 		}
 
+		// J18: a land's totem button turns a closed land into a bot land and back; the world is created with the modes
 		[Fact]
-		public void TotemButtonTurnsAClosedLandIntoABotLand()
+		public void TotemButtonTurnsAClosedLandIntoABotLandAndBack()
 		{
-			GiveTotems();
 			WorldSettingsDialog aDialog = OpenWorldSettings();
 			WorldTotem[] aTotems = Game.Field<WorldTotem[]>(aDialog, "mTotems");
-			Game.Frames(1);
 			Assert.Equal(0, aDialog.TotemIndex);
 			Assert.True(aTotems[0].IsSelected);
 			Assert.Equal(MultiplayerWorldMode.Close, aTotems[1].WorldMode);
 
-			aTotems[1].OnModeSelector();
-			Game.Frames(2);
+			Game.Feed("click Totem1/ModeSelector", "wait 2");
 			Assert.Contains("OnModeSelector 1 Close -> Ai", Game.Log);
 			Assert.Equal(MultiplayerWorldMode.Ai, Kernel.Multiplayers.gameSettings.worldMode[1]);
 			Assert.Equal(1, aTotems[1].NumPlayers);
+			Game.Feed("click Totem1/ModeSelector", "wait 2");
+			Assert.Equal(MultiplayerWorldMode.Close, Kernel.Multiplayers.gameSettings.worldMode[1]);
 
 			// Own land can't be given to bots
-			Assert.False(aDialog.CanChangeWorldMode(0));
+			MultiplayerWorldMode aOwn = Kernel.Multiplayers.gameSettings.worldMode[0];
+			Game.Feed("click Totem0/ModeSelector", "wait 2");
+			Assert.Equal(aOwn, Kernel.Multiplayers.gameSettings.worldMode[0]);
 
-			aDialog.PressOk();
-			Assert.True(aDialog.Result);
-			Assert.Equal(Kernel.Multiplayers.GetBotClass(0), Kernel.Multiplayers.gameSettings.bots[0].actorClass);
-			Assert.Same(Kernel.FormManager.Get<CharacterChoiceForm>().gameObject, Kernel.FormManager.TopForm);
+			Game.Feed("click Totem2/ModeSelector", "wait 2", "click WorldSettings/mOkButton", "click mCharacter0", "click CharacterChoice/mOkButton");
+			Game.Until(() => Kernel.GameSession.Run, "game started", 3000);
+			Assert.Single(Kernel.GameSession.Actors.Bots);
+			Assert.Equal(Lands.Get(2), Kernel.GameSession.Actors.Bots[0].HomeLand);
 		}
 
 		[Fact]

@@ -202,9 +202,10 @@ namespace Tests.Support
 		/// <summary>
 		/// From the main menu, by the player's input lines: new game in the first single-player slot,
 		/// world settings (theWorldSettings: the player's choices in the dialog) OK with the first land, the class chosen in the character choice, OK;
-		/// frames until the world is created, loaded and the session runs in the hero's location.
+		/// frames until the world is created, loaded and the session runs in the hero's location (theScene: the lines placing
+		/// what that location's scene holds, else its settings showing the hero).
 		/// </summary>
-		public static void StartNewGame(ActorClass theClass, Action<WorldSettingsDialog> theWorldSettings = null)
+		public static void StartNewGame(ActorClass theClass, Action<WorldSettingsDialog> theWorldSettings = null, params string[] theScene)
 		{
 			Feed("click Play", "click Slot0/NewGame");
 			Until(() => Kernel.FormManager.Get<WorldSettingsDialog>() != null && Kernel.FormManager.TopForm == Kernel.FormManager.Get<WorldSettingsDialog>().gameObject, "world settings");
@@ -215,14 +216,14 @@ namespace Tests.Support
 			Feed("click WorldSettings/mOkButton");
 			Until(() => Kernel.FormManager.Get<CharacterChoiceForm>() != null && Kernel.FormManager.TopForm == Kernel.FormManager.Get<CharacterChoiceForm>().gameObject, "character choice");
 			Feed("click mCharacter" + (int)theClass, "click CharacterChoice/mOkButton");
-			EnterGame();
+			EnterGame(theScene);
 		}
 
 		/// <summary>From the main menu: the saved game of the first single-player slot (its continue); frames until it is loaded and runs in the hero's location.</summary>
 		public static void StartSavedGame()
 		{
 			Feed("click Play", "click Slot0/Continue");
-			EnterGame();
+			EnterGame(null);
 		}
 
 		/// <summary>Back to the main menu by the in-game menu's exit (the profile is saved and stopped).</summary>
@@ -239,10 +240,17 @@ namespace Tests.Support
 			EngineHost.Script(new StringReader(string.Join("\n", theLines)));
 		}
 
-		private static void EnterGame()
+		private static void EnterGame(string[] theScene)
 		{
 			Until(() => Kernel.GameSession.Run && Player != null, "game session started", 3000);
-			LoadScene(Locations.GetSceneName(Player.Location), true);
+			if (theScene == null || theScene.Length == 0)
+			{
+				LoadScene(Locations.GetSceneName(Player.Location), true);
+				return;
+			}
+			Until(() => SceneManager.GetActiveScene().name == Locations.GetSceneName(Player.Location), "scene " + Player.Location);
+			Feed(theScene);
+			Until(() => !Kernel.SceneLoader.IsBusy, "scene " + Player.Location + " faded in");
 		}
 
 		// src/Assets of this checkout (the test binaries may be built in another folder)
