@@ -75,6 +75,17 @@ namespace Tests.Actors
 			Assert.True(mHero.Satiety > 10);
 		}
 
+		// J81: with no satiety left, hunger puts the balance's weak-on-hunger effect on the hero
+		[Fact]
+		public void HungerWeakensTheHero()
+		{
+			int aDamage = mHero.GetDamage();
+			mHero.Satiety = 0;
+			Game.Frames(120);
+			Assert.NotNull(mHero.Effects.FindLast(Kernel.GameBalance.Different.WeakOnHungerEffectName));
+			Assert.True(mHero.GetDamage() < aDamage);
+		}
+
 		[Fact]
 		public void LethalHitKillsTheHeroWhoPaysTheDeathCostAndComesBack()
 		{

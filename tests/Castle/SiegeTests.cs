@@ -33,7 +33,6 @@ namespace Tests.Castle
 
 			Assert.True(aLand.Castle.Hp < aHp);
 			Assert.True(aLand.UnderSiege);
-			Assert.True(Kernel.GameSession.IsAnyPlayerLandUnderSiege());
 			Game.Frames(9 * 60);
 			Assert.True(aLand.UnderSiege);
 			Game.Frames(2 * 60);

@@ -83,5 +83,18 @@ namespace Tests.Craft
 			Assert.True(aWeapons.GetCellView(0).IsEmpty);
 			Assert.Equal(100 - aCost + Game.Player.GetSellItemCost(aEmpty.Item), Game.Player.Money);
 		}
+
+		// J45: the shop gets new goods once the balance's ShopUpdatePeriod game hours have passed, not before
+		[Fact]
+		public void ShopIsRenewedAfterTheBalancePeriod()
+		{
+			Quavetro.Game.Storages.Storage aShop = Game.Player.Inventory.GetStorage(Inventory.StorageType.Shop);
+			Quavetro.Game.Utils.DayCycleManager aTimer = Kernel.GameSession.GameTimer;
+			aShop.RemoveAllItems();
+			aTimer.Update((Kernel.GameBalance.Different.ShopUpdatePeriod - 1) * aTimer.HourLength);
+			Assert.Equal(0, aShop.GetBusyCellCount());
+			aTimer.Update(aTimer.HourLength);
+			Assert.True(aShop.GetBusyCellCount() > 0);
+		}
 	}
 }

@@ -148,7 +148,7 @@ namespace Tests.Editor
 			File.WriteAllText(Path.Combine(mBalances, "test_1", "LandSettings.txt"), "1\nSiberia 77\n");
 			Input("gui Reload");
 			Assert.Equal(1, GameKernel.GameBalance.Lands.Count);
-			Assert.Equal(77, GameKernel.GameBalance.Lands[0].DroughtDuration);
+			Assert.Equal(77, GameKernel.GameBalance.Lands.GetByIndex(0).DroughtDuration);
 			RunUntilScene("DEV");
 			Assert.Null(UnityEngine.Object.FindObjectOfType<GEMain>());
 

@@ -347,7 +347,7 @@ namespace Tests.EngineLibrary
 			aSorted.Add(NewItem(0, "zero"));
 			aSorted.Sort();
 			ItemList aSortedCopy = Load<ItemList>(Save(aSorted));
-			Assert.Equal(new[] { 0, 7 }, new[] { aSortedCopy[0].Id, aSortedCopy[1].Id });
+			Assert.Equal(new[] { 0, 7 }, new[] { aSortedCopy.GetByIndex(0).Id, aSortedCopy.GetByIndex(1).Id });
 			Assert.Equal("seven", aSortedCopy.Get(7).Name);
 			Assert.Equal(1, aSortedCopy.FindId(7));
 			Assert.Equal(1, aSortedCopy.GetUniqueItemId());

@@ -173,7 +173,7 @@ namespace Quavetro.Game.UI.Forms
 
 		private void UpdateButtons()
 		{
-			mOkButton.interactable = mActorClass >= ActorClass.Undefined;
+			mOkButton.interactable = mActorClass > ActorClass.Undefined;
 		}
 
 		public void OnSelectCharacter(CharacterView theCharacter)

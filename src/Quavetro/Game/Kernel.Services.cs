@@ -305,7 +305,6 @@ namespace Quavetro.Game
 				mGameSession.Dispose();
 			}
 
-			mSettingsLoaded = false;
 			mLocalization = null;
 			mInputModule = null;
 			mFormManager = null;

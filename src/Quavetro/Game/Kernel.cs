@@ -24,8 +24,6 @@ namespace Quavetro.Game
 		public const string ItemSpritesName = "ItemSprites";
 		public const string EffectSpritesName = "EffectSprites";
 
-		protected bool mSettingsLoaded;
-
 		protected override void Awake()
 		{
 			base.Awake();
@@ -119,8 +117,6 @@ namespace Quavetro.Game
 
 			//Инициализация баланса
 			GameBalance.Load(null);
-
-			mSettingsLoaded = true;
 		}
 
 		/// <summary>

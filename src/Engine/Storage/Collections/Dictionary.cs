@@ -99,11 +99,6 @@ namespace Engine.Storage.Collections
 			return mIndexedItems[theIndex];
 		}
 
-		public int IndexOf(TItem theItem)
-		{
-			return mIndexedItems.IndexOf(theItem);
-		}
-
 		/// <summary>
 		/// Adds the item under its id (a new one when its id is invalid or taken).
 		/// False when the item already belongs to another parent.

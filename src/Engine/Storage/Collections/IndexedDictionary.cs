@@ -22,6 +22,11 @@ namespace Engine.Storage.Collections
 			set { throw new NotSupportedException("IndexedDictionary: items are placed by id."); }
 		}
 
+		int IList<TItem>.IndexOf(TItem theItem)
+		{
+			return mIndexedItems.IndexOf(theItem);
+		}
+
 		bool ICollection<TItem>.IsReadOnly
 		{
 			get { return false; }

@@ -29,6 +29,11 @@ namespace Engine.Storage.Collections
 
 		#region Methods
 
+		public T this[TKey theId]
+		{
+			get { return Get(theId); }
+		}
+
 		public virtual T Get(TKey theId)
 		{
 			int anIndex = FindId(theId);
@@ -73,16 +78,6 @@ namespace Engine.Storage.Collections
 					return i;
 			}
 			return -1;
-		}
-
-		public static uint GetUniqueItemId<TItem>(SortedList<uint, TItem> theList) where TItem : DataBlock, IComparable<TItem>, IOwnerId<uint>, new()
-		{
-			for (uint i = 0; i < uint.MaxValue; ++i)
-			{
-				if (!theList.ContainsId(i))
-					return i;
-			}
-			return uint.MaxValue;
 		}
 
 		public static ushort GetUniqueItemId<TItem>(SortedList<ushort, TItem> theList) where TItem : DataBlock, IComparable<TItem>, IOwnerId<ushort>, new()

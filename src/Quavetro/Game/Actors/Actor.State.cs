@@ -250,6 +250,7 @@ namespace Quavetro.Game.Actors
 			{
 				var aRate = Locations.IsUnderGround(mLocation) ? aData.DungeonDamageRate : aData.HungerDamageRate;
 				mVariables.AddValue(VariableType.Hp, -aRate * theDelta);
+				Effects.StartEffect(GameBalance.Different.WeakOnHungerEffectName);
 			}
 		}
 

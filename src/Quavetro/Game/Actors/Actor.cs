@@ -79,7 +79,7 @@ namespace Quavetro.Game.Actors
 		private ushort mStoryLineId = InvalidId;
 		private ushort mInventoryId = InvalidId;
 		private int mStatisticId = ActorStatistic.InvalidId;
-		private int mShopDay = -1;
+		private int mShopHours;
 
 		private EventHandler mMoneyChanged;
 		private EventHandler mHpChanged;
@@ -565,7 +565,7 @@ namespace Quavetro.Game.Actors
 			mStoryLineId = InvalidId;
 			mInventoryId = InvalidId;
 			mStatisticId = ActorStatistic.InvalidId;
-			mShopDay = -1;
+			mShopHours = 0;
 		}
 
 		public override void Dispose()
@@ -650,20 +650,20 @@ namespace Quavetro.Game.Actors
 		}
 
 		/// <summary>
-		/// Game hours passed: on a new day the shop gets new goods.
+		/// Game hours passed: every ShopUpdatePeriod hours of the balance the shop gets new goods.
 		/// </summary>
 		public void HourUpdate(int theDelta)
 		{
-			var aGameSession = GameSession;
-			if (aGameSession == null || aGameSession.GameTimer == null || theDelta <= 0) { return; }
+			var aGameBalance = GameBalance;
+			if (aGameBalance == null || theDelta <= 0) { return; }
 
-			var aDay = aGameSession.GameTimer.CurrentDay;
-			if (aDay == mShopDay) { return; }
+			mShopHours += theDelta;
+			if (mShopHours < aGameBalance.Different.ShopUpdatePeriod) { return; }
 
 			var anInventory = Inventory;
 			if (anInventory != null && anInventory.UpdateShop())
 			{
-				mShopDay = aDay;
+				mShopHours = 0;
 			}
 		}
 
@@ -693,7 +693,7 @@ namespace Quavetro.Game.Actors
 			if (mActorType == ActorType.Player)
 			{
 				anInventory.UpdateShop();
-				mShopDay = aGameSession.GameTimer != null ? aGameSession.GameTimer.CurrentDay : -1;
+				mShopHours = 0;
 			}
 
 			return true;
@@ -826,7 +826,7 @@ namespace Quavetro.Game.Actors
 			reader.TryRead(out mStoryLineId);
 			reader.TryRead(out mInventoryId);
 			reader.TryRead(out mStatisticId);
-			reader.TryRead(out mShopDay);
+			reader.TryRead(out mShopHours);
 
 			reader.TryReadEnum(out mPortalLocation);
 			reader.TryRead(out mPortalTile);
@@ -865,7 +865,7 @@ namespace Quavetro.Game.Actors
 			writer.Write(mStoryLineId);
 			writer.Write(mInventoryId);
 			writer.Write(mStatisticId);
-			writer.Write(mShopDay);
+			writer.Write(mShopHours);
 
 			writer.Write(mPortalLocation);
 			writer.Write(mPortalTile);

@@ -22,7 +22,6 @@ using Quavetro.Game.Teams;
 using Quavetro.Game.Traps;
 using Quavetro.Game.Utils;
 using UnityEngine;
-using Effect = Quavetro.Game.Rpgs.Effect;
 using Entity = Quavetro.Game.Rpgs.Entity;
 using EntityType = Quavetro.Game.Rpgs.EntityType;
 using Hit = Quavetro.Game.Rpgs.Hit;
@@ -84,11 +83,6 @@ namespace Quavetro.Game.Balancer
 		public bool Pause { get; private set; }
 
 		public bool IsMultiplayer
-		{
-			get { return false; }
-		}
-
-		public bool IsServer
 		{
 			get { return false; }
 		}
@@ -306,11 +300,6 @@ namespace Quavetro.Game.Balancer
 			return false;
 		}
 
-		public bool IsAnyPlayerLandUnderSiege()
-		{
-			return false;
-		}
-
 		public Entity GetEntity(EntityType theEntityType, int theEntityId, int theEntitySubId)
 		{
 			switch (theEntityType)
@@ -328,17 +317,6 @@ namespace Quavetro.Game.Balancer
 			theTarget.GetHit(theHit);
 
 			if (theHit.Entity != null) theHit.Entity.AfterHitAction(theHit, theTarget);
-		}
-
-		public void Hit(EntityType theTargetType, int theTargetId, int theTargetSubId, Hit theHit)
-		{
-			var target = GetEntity(theTargetType, theTargetId, theTargetSubId);
-			if (target == null) return;
-			Hit(target, theHit);
-		}
-
-		public void OnEffectStart(Entity theEntity, Effect theEffect)
-		{
 		}
 
 		#endregion

@@ -104,11 +104,6 @@ namespace Quavetro.Game.Loots
 			get { return mPosition; }
 		}
 
-		public int ViewSet
-		{
-			get { return mViewSet; }
-		}
-
 		public int Layer
 		{
 			get { return mLayer; }

@@ -22,7 +22,6 @@ namespace Quavetro.Game.Session
 	using Quavetro.Game.Traps;
 	using Quavetro.Game.Utils;
 	using UnityEngine;
-	using Effect = Quavetro.Game.Rpgs.Effect;
 	using Entity = Quavetro.Game.Rpgs.Entity;
 	using EntityType = Quavetro.Game.Rpgs.EntityType;
 	using Hit = Quavetro.Game.Rpgs.Hit;
@@ -38,11 +37,7 @@ namespace Quavetro.Game.Session
 
 		bool Run { get; }
 
-		bool Pause { get; }
-
 		bool IsMultiplayer { get; }
-
-		bool IsServer { get; }
 
 		event GameSession.EventHandler StartEvent;
 
@@ -140,15 +135,9 @@ namespace Quavetro.Game.Session
 
 		bool DeactivateFormOnPlayerMovement(GameObject theFormObject);
 
-		bool IsAnyPlayerLandUnderSiege();
-
 		Entity GetEntity(EntityType theEntityType, int theEntityId, int theEntitySubId);
 
 		void Hit(Entity theTarget, Hit theHit);
-
-		void Hit(EntityType theTargetType, int theTargetId, int theTargetSubId, Hit theHit);
-
-		void OnEffectStart(Entity theEntity, Effect theEffect);
 
 		#endregion
 	}

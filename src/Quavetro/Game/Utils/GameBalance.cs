@@ -227,19 +227,6 @@ namespace Quavetro.Game.Utils
 			}
 		}
 
-		/// <summary>
-		/// Saves every table into the folder of the current balance.
-		/// </summary>
-		public void Save()
-		{
-			string aPath = BalancePath;
-			for (int i = 0; i < mTables.Count; ++i)
-			{
-				mFolderSetters[i](aPath);
-				mTables[i].Save();
-			}
-		}
-
 		#endregion
 
 		#region Lookup

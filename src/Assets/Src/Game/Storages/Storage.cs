@@ -342,7 +342,7 @@ namespace Quavetro.Game.Storages
 			if (balance == null) {
 				return canAdd;
 			}
-			var     item = balance.Items.Get(theItemId);
+			var     item = balance.Items[theItemId];
 			if (item == null) {
 				return canAdd;
 			}

@@ -333,7 +333,7 @@ namespace Quavetro.Game.Traps
                 return;
             }
 
-            mData = theBalance.Traps.Get(ItemId);
+            mData = theBalance.Traps[ItemId];
         }
 
         public void UpdatePack()

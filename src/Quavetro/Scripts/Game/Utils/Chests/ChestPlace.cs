@@ -39,7 +39,7 @@ namespace Quavetro.Game.Chests
 
       if (!string.IsNullOrEmpty(recipeID))
       {
-        recipe = GameBalance.Recipes.Get(recipeID);
+        recipe = GameBalance.Recipes[recipeID];
       }
     }
 
