@@ -63,7 +63,7 @@ namespace Tests.Players
 			Assert.False(Kernel.GameSession.Actors.IsLandlord(Quavetro.Game.Base.Lands.Get(1)));
 		}
 
-		// J81: a hit carrying an effect starts it on the hero (the shipped balance has one, EAT_20: satiety over 5 s; no
+		// J81: a hit carrying an effect starts it on the hero (the shipped balance has EAT_20, satiety over 5 s, and WEAK; no
 		// bleed, poison, burn or stun); the 1 s ticks change the variable over its duration, then it ends
 		[Fact]
 		public void HitEffectChangesItsVariableOverItsDuration()
