@@ -45,7 +45,7 @@ namespace Tests.Boot
 			Assert.Contains(UnityEngine.Object.FindObjectsOfType<Engine.Audio.AudioPlayer>(), thePlayer => thePlayer.AudioClip != null && thePlayer.AudioClip.name == "ThemeStone");
 		}
 
-		// J12: the town for its price; its door up to the shop, the teleport back; a sign's locations dialog to a stranger's land
+		// J12, J155: the town for its price; its door up to the shop, the teleport back; a sign's locations dialog to a stranger's land (by a delayed action of the coroutine manager)
 		[Fact]
 		public void TownDoorAndSignLeadToTheirLocations()
 		{

@@ -11,7 +11,7 @@ namespace Tests.World
 {
 	using Kernel = Quavetro.Game.Kernel;
 
-	// The rest of the world's parts: the effect pool, trigger areas, UI widgets, the developer console, delayed actions
+	// The rest of the world's parts: the effect pool, decor, UI widgets, the developer console (trigger areas: StoryTests J125; delayed actions: TravelTests J12)
 	[Collection("EngineHost")]
 	public class OtherTests : IDisposable
 	{
@@ -22,6 +22,7 @@ namespace Tests.World
 
 		public void Dispose()
 		{
+			Assert.DoesNotContain("[Exception]", Game.Log);
 			Game.Shutdown();
 		}
 
@@ -41,55 +42,33 @@ namespace Tests.World
 			Assert.Same(aEffect, Kernel.Effects.CreateEffect("RightDigFX"));
 		}
 
-		// J151: a trigger area tells when a body of its layer comes in and goes out
+		// J151: the scene's decor (placed as the scene holds it): a cloud of the sky drifts and comes round again from the sky's other end; a prop starts its animation after its delay
 		[Fact]
-		public void TriggerAreaTellsTheHerosEnterAndLeave()
+		public void DecorAnimates()
 		{
-			GameObject aObject = new GameObject("Area");
-			aObject.SetActive(false);
-			aObject.transform.position = new Vector3(10.0f, 0.0f, 0.0f);
-			aObject.AddComponent<BoxCollider2D>().isTrigger = true;
-			TriggerArea anArea = aObject.AddComponent<TriggerArea>();
-			Game.SetField(anArea, "mCollisionLayer", "Default");
-			int anEnters = 0;
-			int aLeaves = 0;
-			Game.Field<TriggerArea.ComponentEvent>(anArea, "mEnterComponentEvent").AddListener(() => anEnters++);
-			Game.Field<TriggerArea.ComponentEvent>(anArea, "mLeaveComponentEvent").AddListener(() => aLeaves++);
-			aObject.SetActive(true);
-			Game.Frames(2);
-			Assert.Equal(0, anEnters);
+			Game.Feed("place CloudAnimation 0 5 Sky", "set Cloud:", "set Cloud: Transform.localPosition = 15.5, 0", "set CloudAnimation.anim[0].obj = Cloud",
+				"set CloudAnimation.anim[0].speed = 0.25", "place SceneObjectAnimation 4 0 Flag", "set Skeleton: SkeletonAnimation",
+				"set SceneObjectAnimation.animationName = wave", "set SceneObjectAnimation.animationLoop = true", "set SceneObjectAnimation.animationDelay = 1", "wait 30");
+			Assert.True(GameObject.Find("Cloud").transform.localPosition.x < 0.0f);
+			Spine.Unity.SkeletonAnimation aFlag = GameObject.Find("Flag").GetComponentInChildren<Spine.Unity.SkeletonAnimation>();
+			Assert.Null(aFlag.state.GetCurrent(0));
 
-			Game.Player.GameObject.transform.position = new Vector3(10.0f, 0.0f, 0.0f);
-			Game.Frames(2);
-			Assert.Equal(1, anEnters);
-
-			Game.Player.GameObject.transform.position = new Vector3(0.0f, 0.0f, 0.0f);
-			Game.Frames(2);
-			Assert.Equal(1, aLeaves);
+			Game.Feed("wait 40");
+			Assert.Equal("wave", aFlag.state.GetCurrent(0).Animation.Name);
 		}
 
-		// J152: a component button takes its hover colour under the pointer, its own after, and bounces on a click
+		// J152: on the world map (the HUD's teleport) a land's buy button bounces on a press and opens its question
 		[Fact]
-		public void ComponentButtonHoversAndBounces()
+		public void ComponentButtonBouncesOnAPress()
 		{
-			GameObject aObject = new GameObject("Button");
-			aObject.SetActive(false);
-			Image anImage = aObject.AddComponent<Image>();
-			ComponentButton aButton = aObject.AddComponent<ComponentButton>();
-			aButton.colorActive = Color.white;
-			aButton.colorActiveHover = Color.yellow;
-			aObject.SetActive(true);
-
-			aButton.OnPointerEnter(null);
-			Assert.Equal(Color.yellow, anImage.color);
-			aButton.OnPointerExit(null);
-			Assert.Equal(Color.white, anImage.color);
-
-			aButton.OnPointerClick(null);
-			Game.Frames(7);
-			Assert.True(aObject.transform.localScale.x < 1.0f);
-			Game.Frames(20);
-			Assert.Equal(1.0f, aObject.transform.localScale.x, 3);
+			Game.Feed("action Teleport", "wait 5", "click YesNoDialog/Yes");
+			Game.LoadScene("MainMap");
+			Transform aButton = GameObject.Find("Stone").transform.Find("Buy");
+			Game.Feed("click Stone/Buy", "wait 7");
+			Assert.True(aButton.localScale.x < 1.0f);
+			Assert.NotNull(Kernel.FormManager.Get<Quavetro.Game.UI.Forms.YesNoDialog>());
+			Game.Feed("wait 20");
+			Assert.Equal(1.0f, aButton.localScale.x, 3);
 		}
 
 		// J154: the BackQuote key shows the developer dashboard, and hides it again
@@ -114,19 +93,6 @@ namespace Tests.World
 			Game.Frames(3);
 			Assert.False(aPanel.showConsole);
 			Assert.Null(GameObject.Find("[Developer_Dashboard]"));
-		}
-
-		// J155: the coroutine manager runs an action after its delay
-		[Fact]
-		public void CoroutineManagerRunsDelayedActions()
-		{
-			int aRuns = 0;
-			Kernel.CoroutineManager.StartAction(() => aRuns++, 1.0f);
-
-			Game.Frames(30);
-			Assert.Equal(0, aRuns);
-			Game.Frames(40);
-			Assert.Equal(1, aRuns);
 		}
 	}
 }

@@ -49,8 +49,8 @@ namespace Tests.World
 			return aForm;
 		}
 
-		// J118, J120, J121, J123: the team's story tells its task after its delay: a journal record and a letter in the mail;
-		// the letter's Complete gives the task's prize for its items, the record is completed and the story goes on to its message, closed
+		// J118, J120, J121, J123, J152: the team's story tells its task after its delay: a journal record and a letter in the mail;
+		// the letter's Complete gives the task's prize for its items, the record is completed and the story goes on to its message, closed by the form's Close hot key
 		[Fact]
 		public void MailTaskIsCompletedAndTheStoryGoesOn()
 		{
@@ -70,7 +70,7 @@ namespace Tests.World
 
 			Hours(1);
 			Letter("ID_8002");
-			Game.Feed("click Message/Close", "wait 2");
+			Game.Feed("action Close", "wait 2");
 			Assert.False(MessageForm.IsActive());
 		}
 
