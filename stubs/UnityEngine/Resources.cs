@@ -1,6 +1,6 @@
 // Stand-in for UnityEngine.Resources, ScriptableObject and TextAsset (Unity engine).
 // Text files under dataPath/Resources load as TextAsset; prefabs (engine assets, not written) load as blank
-// placeholder GameObjects (a library's own prefab with its root component) carrying what their plain description in <path>.prefab lists (see AddListedComponents); sprites, textures, audio clips and materials as blank instances named after the path.
+// placeholder GameObjects (a library's own prefab with its root component) carrying what their plain description in <path>.prefab lists (see AddListedComponents); ScriptableObject assets as instances with the values of their description <path>.asset (see CreateAsset); sprites, textures, audio clips and materials as blank instances named after the path.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -523,7 +523,29 @@ namespace UnityEngine
 				AddListedComponents(aPrefab, Path.Combine(Application.dataPath, "Resources", thePath + ".prefab"));
 				return aPrefab;
 			}
+			string aAsset = Path.Combine(Application.dataPath, "Resources", thePath + ".asset");
+			if (typeof(ScriptableObject).IsAssignableFrom(theType) && !theType.IsAbstract && File.Exists(aAsset))
+			{
+				return CreateAsset(theType, aName, aAsset);
+			}
 			return CreateBlank(theType, aName);
+		}
+
+		/** A ScriptableObject asset (an engine asset) from its plain description <path>.asset: "member = value" lines
+		    read as in a prefab's description ("@Path" another asset); members not listed keep the class's values. */
+		private static Object CreateAsset(Type theType, string theName, string theFile)
+		{
+			ScriptableObject aAsset = ScriptableObject.CreateInstance(theType);
+			aAsset.name = theName;
+			foreach (string aLine in File.ReadAllLines(theFile))
+			{
+				int aEquals = aLine.IndexOf('=');
+				if (aEquals > 0 && !aLine.TrimStart().StartsWith("#"))
+				{
+					SetMember(null, aAsset, aLine.Substring(0, aEquals).Trim(), aLine.Substring(aEquals + 1).Trim());
+				}
+			}
+			return aAsset;
 		}
 
 		/** Missing art (sprites, textures, clips, materials) comes as a blank asset of that name; null for other types. */

@@ -1,9 +1,11 @@
 using System;
 using System.Globalization;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Engine;
 using Engine.Components;
 using Quavetro.Game.Base;
+using Quavetro.Game.Develop;
 using Quavetro.Game.Utils;
 
 namespace Quavetro.Game
@@ -134,7 +136,15 @@ namespace Quavetro.Game
 			DontDestroyOnLoad(GameSystem.SystemObject);
 			Multiplayers.CreateObject();
 
-			SceneLoader.SwitchToScene(Location.Logo);
+			//Игра, начатая в сцене разработчика (первой сцене), открывает её с панелью разработчика; иначе логотип
+			if (SceneManager.GetActiveScene().name == Locations.GetName(Location.DEV))
+			{
+				new DevelopMananager().Initialize();
+			}
+			else
+			{
+				SceneLoader.SwitchToScene(Location.Logo);
+			}
 		}
 
 		/// <summary>

@@ -421,6 +421,10 @@ namespace Quavetro.Game.Balancer
         {
             if (currentBot != null)
             {
+                if (currentBot.Behaviour != null)
+                {
+                    Destroy(currentBot.Behaviour.gameObject);
+                }
                 this.actorManager.RemoveActor(currentBot.Id);
                 currentBot = null;
             }

@@ -6,7 +6,7 @@ namespace Quavetro.Game.Develop
 {
     public class DevelopMananager
     {
-        private void Initialize()
+        public void Initialize()
         {
             var obj = new GameObject("Develop", typeof(DevelopInitializer));
             var devInitialize = obj.GetComponent<DevelopInitializer>();
