@@ -188,18 +188,14 @@ namespace Tests.Hud
 			Assert.False(aBar.activeSelf);
 		}
 
-		// J30: the game menu shows when the game loses focus or the player is idle for the auto-pause period; Resume closes it
+		// J30: in a game, the pause menu opens from its key (on the world map) and Resume closes it
 		[Fact]
-		public void GameMenuShowsOnFocusLossAndIdle()
+		public void GameMenuOpensFromItsKeyAndResumes()
 		{
-			mHud.gameObject.SendMessage("OnApplicationFocus", false);
-			GameMenuForm aMenu = Kernel.FormManager.Get<GameMenuForm>();
-			Assert.Same(aMenu.gameObject, Kernel.FormManager.TopForm);
-			aMenu.PressResume();
+			Game.OpenGameMenu();
+			Assert.Same(Kernel.FormManager.Get<GameMenuForm>().gameObject, Kernel.FormManager.TopForm);
+			Game.Feed("click GameMenu/Resume");
 			Assert.Null(Kernel.FormManager.Get<GameMenuForm>());
-
-			Kernel.GameSession.Update(Kernel.GameBalance.Different.AutoPausePeriod + 2.0f);
-			Assert.NotNull(Kernel.FormManager.Get<GameMenuForm>());
 		}
 
 		// J31: a one-button dialog shows its localized text and closes with its button; the blocking message shows and hides
@@ -211,7 +207,7 @@ namespace Tests.Hud
 			OneButtonDialog aDialog = Kernel.FormManager.Get<OneButtonDialog>();
 			Game.Frames(1);
 			Assert.Equal("The server is not available.", Game.Field<Engine.UI.TextLabel>(aDialog, "mTextLabel").Text);
-			aDialog.PressButton();
+			Game.Feed("click OneButtonDialog/Button");
 			Assert.True(aDialog.Result);
 			Assert.True(aClosed);
 

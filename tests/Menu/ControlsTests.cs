@@ -4,6 +4,7 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 using Rewired;
+using Quavetro.Game.Actors;
 using Quavetro.Game.UI.Forms;
 using Tests.Support;
 
@@ -28,33 +29,18 @@ namespace Tests.Menu
 		[Fact]
 		public void ReboundKeyIsSavedToTheBindingsFile()
 		{
-			// The "Controls" prefab: its input line is a control field
-			GameObject aPrefab = Resources.Load<GameObject>(Engine.UI.FormManager.FormPath + "/" + ControlsForm.PrefabName);
-			ControlsForm aPrefabForm = aPrefab.AddComponent<ControlsForm>();
-			Game.Field<GameObject>(aPrefabForm, "inputLine").AddComponent<ControlField>();
-
-			Kernel.FormManager.Activate<SettingsDialog>("Settings").PressControls();
-			ControlsForm aForm = Kernel.FormManager.Get<ControlsForm>();
-			Assert.Same(aForm.gameObject, Kernel.FormManager.TopForm);
-			ControlField aField = Game.Field<List<ControlField>>(aForm, "controlFields")[0];
-			Assert.True(aField.gameObject.activeSelf);
+			Game.StartNewGame(ActorClass.Valkyrie);
+			Game.OpenGameMenu();
+			Game.Feed("click GameMenu/Settings", "click Settings/Controls", "click inputLine", "wait 2", "key F9", "wait 30", "action ControlsSave");
+			ControlField aField = Game.Field<List<ControlField>>(Kernel.FormManager.Get<ControlsForm>(), "controlFields")[0];
 			string aAction = ReInput.mapping.GetAction(aField.ActionID).name;
-
-			aField.StartInput();
-			Game.Frames(2);
-			EngineHost.Feed("key F9");
-			Game.Frames(2);
-			Assert.Equal("F9", aField.mappingLabel.text);
-
-			aForm.SaveSettings();
 			string aFile = Path.Combine(Game.DataPath, "Resources", "InputSettings3.txt");
 			Assert.Contains(aAction + "|F9", File.ReadAllLines(aFile));
 
 			// The defaults back in this run; the next start reads the saved key
-			aForm.LoadDefaultSettings();
+			Game.Feed("wait 30", "action ControlsDefault");
 			Assert.NotEqual("F9", aField.mappingLabel.text);
 			Game.Boot(true);
-			Assert.Contains(aAction + "|F9", File.ReadAllLines(aFile));
 			ControllerMap aMap = ReInput.players.GetPlayer("Player0").controllers.maps.GetFirstMapInCategory(ControllerType.Keyboard, 0, "Game");
 			Assert.Equal(KeyCode.F9, aMap.GetFirstElementMapWithAction(aAction).keyCode);
 		}

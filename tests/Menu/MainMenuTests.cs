@@ -3,7 +3,7 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 using Engine.UI;
-using Quavetro.Game.UI;
+using Quavetro.Game.Actors;
 using Quavetro.Game.UI.Forms;
 using Tests.Support;
 
@@ -11,7 +11,7 @@ namespace Tests.Menu
 {
 	using Kernel = Quavetro.Game.Kernel;
 
-	// J13, J21, J23: the main menu, the settings dialog, exit and credits.
+	// J13, J21, J23: the main menu, the settings dialog, exit and credits, by the player's input lines.
 	[Collection("EngineHost")]
 	public class MainMenuTests : IDisposable
 	{
@@ -25,75 +25,78 @@ namespace Tests.Menu
 			Game.Shutdown();
 		}
 
-		// A button of one of the form's menus, as the prefab holds them
-		private static void GiveButton(MainMenuNewForm theForm, string theMenu, string theName)
+		private static bool Active(string thePath)
 		{
-			MainMenuButton aButton = new GameObject(theName).AddComponent<MainMenuButton>();
-			Game.SetField(Game.Field<object>(theForm, theMenu), "mButtons", new MainMenuButton[] { aButton });
+			return Game.MainMenu.transform.Find(thePath).gameObject.activeInHierarchy;
 		}
 
+		private static bool OnTop<T>() where T : Engine.UI.Forms.Form
+		{
+			T aForm = Kernel.FormManager.Get<T>();
+			return aForm != null && Kernel.FormManager.TopForm == aForm.gameObject;
+		}
+
+		// J13: each button shows its tab and hides the others; the multiplayer and settings menus open and go back
 		[Fact]
-		public void MainMenuShowsVersionAndTheTabOfTheChosenButton()
+		public void MenuButtonsShowTheirTabsAndMenus()
 		{
-			MainMenuNewForm aMenu = Game.MainMenu;
-			Assert.Equal("Release (ver." + Kernel.Version + ")", Game.Field<TextLabel>(aMenu, "mVersionText").Text);
-			Assert.StartsWith("Release (ver.1.0.000", Game.Field<TextLabel>(aMenu, "mVersionText").Text);
+			Assert.StartsWith("Release (ver.1.0.000", Game.Field<TextLabel>(Game.MainMenu, "mVersionText").Text);
+			Game.Feed("click Play");
+			Assert.True(Active("mTabsContainer/Profiles"));
+			Assert.True(Game.MainMenu.transform.Find("mMainMenu/Play").GetComponent<Quavetro.Game.UI.MainMenuButton>().IsSelected);
 
-			// Two buttons of the menu, each with its highlight and tab
-			MainMenuButton aNewGame = Game.Place<MainMenuButton>(0, 0);
-			MainMenuButton aSettings = Game.Place<MainMenuButton>(0, 0);
-			Game.SetField(Game.Field<object>(aMenu, "mMainMenu"), "mButtons", new MainMenuButton[] { aNewGame, aSettings });
+			Game.Feed("click Multiplayer", "wait 30", "click Host");
+			Assert.True(Active("mTabsContainer/MultiplayerProfiles"));
+			Assert.False(Active("mTabsContainer/Profiles") || Game.MainMenu.IsMainMenuActive());
+			Game.Feed("click Join");
+			Assert.True(Active("mServerListPanel"));
+			Assert.False(Active("mTabsContainer/MultiplayerProfiles"));
 
-			aMenu.MenuSelect(aNewGame);
-			Assert.True(aNewGame.IsSelected && aNewGame.Tab.activeSelf);
-			Assert.False(aSettings.IsSelected || aSettings.Tab.activeSelf);
-
-			aMenu.MenuSelect(aSettings);
-			Assert.False(aNewGame.IsSelected || aNewGame.Tab.activeSelf);
-			Assert.True(aSettings.IsSelected && aSettings.Tab.activeSelf);
-
-			aMenu.MenuSelect(null);
-			Assert.False(aSettings.IsSelected || aSettings.Tab.activeSelf);
+			Game.Feed("click mMultiplayerMenu/Back", "wait 30");
+			Assert.True(Game.MainMenu.IsMainMenuActive());
+			Game.Feed("click Settings", "wait 30");
+			Assert.True(Game.MainMenu.IsSettingsMenuActive());
+			Game.Feed("click mSettingsMenu/Back", "wait 30");
+			Assert.True(Game.MainMenu.IsMainMenuActive() && !Game.MainMenu.IsSettingsMenuActive());
 		}
 
+		// J21: in a game's pause menu, the settings' music volume and language saved; the next start reads them
 		[Fact]
 		public void SettingsAreSavedAndReadAtTheNextStart()
 		{
-			SettingsDialog aDialog = Kernel.FormManager.Activate<SettingsDialog>("Settings");
-			SliderEx aMusic = aDialog.transform.Find("musicSlider").GetComponent<SliderEx>();
-			aMusic.value = 0.25f;
-			aDialog.OnVolumeChange(aMusic);
-			aDialog.transform.Find("languageSelector").GetComponent<TextSelector>().SelectNext();
-			aDialog.PressSave();
+			Game.StartNewGame(ActorClass.Valkyrie);
+			Game.OpenGameMenu();
+			Game.Feed("click GameMenu/Settings", "wait 2", "select musicSlider", "action VolumeDown", "wait 1", "select languageSelector", "action RightSelect", "wait 2", "click Settings/Save");
 			Assert.Contains(" ru ", File.ReadAllText(Path.Combine(Game.DataPath, "StreamingAssets/GameData/Settings/GameSettings.txt")));
 
 			Game.Boot(true);
-			Assert.Equal(0.25f, Kernel.GameSettings.musicValue);
-			Assert.Equal(0.25f, Kernel.MusicManager.Volume);
+			Assert.Equal(0.45f, Kernel.GameSettings.musicValue, 3);
+			Assert.Equal(0.45f, Kernel.MusicManager.Volume, 3);
 			Assert.Equal("ru", Kernel.Localization.Language);
 		}
 
+		// J23: the credits open from the settings and close; Exit's No stays, its Yes quits through Application.Quit
 		[Fact]
-		public void ExitQuitsTheGame()
+		public void CreditsCloseAndExitQuitsTheGame()
 		{
-			// The menu's last button is Exit
-			GiveButton(Game.MainMenu, "mMainMenu", "Exit");
-			Game.MainMenu.PressExit();
-			Kernel.FormManager.Get<ExitDialog>().PressYes();
-			Game.Frames(1);
+			Game.Feed("click mMainMenu/Exit");
+			Assert.True(OnTop<ExitDialog>());
+			Game.Feed("click Exit/No");
+			Assert.True(OnTop<MainMenuNewForm>());
+
+			Game.StartNewGame(ActorClass.Valkyrie);
+			Game.OpenGameMenu();
+			Game.Feed("click GameMenu/Settings", "click Settings/Credits");
+			Assert.True(OnTop<CreditsDialog>());
+			Game.Feed("click Credits/Close");
+			Assert.True(OnTop<SettingsDialog>());
+
+			Game.Feed("click Settings/Save", "click GameMenu/Exit");
+			Game.LoadScene("MainMenu");
+			Game.Until(() => OnTop<MainMenuNewForm>(), "main menu");
+			Game.Feed("click mMainMenu/Exit", "click Exit/Yes");
 			Assert.Contains("Exit game: ", Game.Log);
 			Assert.True(EngineHost.IsQuitting);
-		}
-
-		[Fact]
-		public void CreditsOpenFromTheSettingsAndClose()
-		{
-			SettingsDialog aDialog = Kernel.FormManager.Activate<SettingsDialog>("Settings");
-			aDialog.PressCredits();
-			CreditsDialog aCredits = Kernel.FormManager.Get<CreditsDialog>();
-			Assert.Same(aCredits.gameObject, Kernel.FormManager.TopForm);
-			aCredits.PressClose();
-			Assert.Same(aDialog.gameObject, Kernel.FormManager.TopForm);
 		}
 	}
 }

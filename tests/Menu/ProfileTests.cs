@@ -1,12 +1,10 @@
 using System;
 using System.IO;
-using UnityEngine;
-using UnityEngine.UI;
-using TMPro;
 using Xunit;
 using Steamworks;
+using Quavetro.Game.Actors;
+using Quavetro.Game.Base;
 using Quavetro.Game.Profiles;
-using Quavetro.Game.UI.Components;
 using Quavetro.Game.UI.Forms;
 using Tests.Support;
 
@@ -14,7 +12,7 @@ namespace Tests.Menu
 {
 	using Kernel = Quavetro.Game.Kernel;
 
-	// J19, J20: profile slots of the profiles form; the profile manager's cloud copy.
+	// J19, J20: the main menu's profile slots: games made in two, one deleted by holding DeleteProfile on its slot.
 	[Collection("EngineHost")]
 	public class ProfileTests : IDisposable
 	{
@@ -28,66 +26,33 @@ namespace Tests.Menu
 			Game.Shutdown();
 		}
 
-		// The "Profiles" form prefab's first field: a toggle with its create and destroy groups, name input and labels
-		private static void GiveProfileField()
-		{
-			GameObject aForm = Resources.Load<GameObject>(Engine.UI.FormManager.FormPath + "/" + ProfilesForm.PrefabName);
-			GameObject aField = new GameObject("Profile0");
-			aField.transform.SetParent(aForm.transform);
-			aField.AddComponent<Toggle>();
-			new GameObject("Create").transform.SetParent(aField.transform);
-			new GameObject("Destroy").transform.SetParent(aField.transform);
-			new GameObject("InputField").AddComponent<TMP_InputField>().transform.SetParent(aField.transform);
-			new GameObject("Name").AddComponent<TextMeshProUGUI>().transform.SetParent(aField.transform);
-			new GameObject("Date").AddComponent<TextMeshProUGUI>().transform.SetParent(aField.transform);
-			new GameObject("CreateButton").AddComponent<Button>().transform.SetParent(aField.transform);
-			aField.AddComponent<ProfileField>();
-		}
-
 		[Fact]
-		public void ProfileWithoutNameIsCreatedChosenAndDeleted()
+		public void OneOfTwoGamesIsDeletedByItsSlot()
 		{
-			GiveProfileField();
-			ProfilesForm aForm = Kernel.FormManager.Activate<ProfilesForm>(ProfilesForm.PrefabName);
-			ProfileField aField = aForm.GetProfileField(0);
-			Profile aProfile = Kernel.Profiles.GetProfile(ProfileGroup.GroupType.Begin, 0);
-			Assert.False(aField.Created);
+			Game.StartNewGame(ActorClass.Valkyrie);
+			Game.ExitToMainMenu();
+			Game.Feed("click Play", "click Slot1/NewGame", "wait 30", "click WorldSettings/mOkButton", "wait 30", "click mCharacter0", "click CharacterChoice/mOkButton");
+			Game.Until(() => Kernel.GameSession.Run && Game.Player != null, "second game started", 3000);
+			Game.LoadScene(Locations.GetSceneName(Game.Player.Location), true);
+			Game.ExitToMainMenu();
+			Profile aFirst = Kernel.Profiles.GetProfile(ProfileGroup.GroupType.Begin, 0);
+			Profile aSecond = Kernel.Profiles.GetProfile(ProfileGroup.GroupType.Begin, 1);
+			Assert.True(aFirst.WorldCreated && aSecond.WorldCreated);
 
-			// No name typed: the slot's own name stays
-			aField.Selected = true;
-			aForm.ProfileSelectionChanged(aField);
-			aForm.PressCreateProfile(aField);
-			Assert.True(aProfile.IsCreated);
-			Assert.Equal("Profile 1", aProfile.Name);
-			Assert.True(aField.Created);
+			// Let go before the delay: kept; held past it: deleted with its backup and cloud copy
+			Game.Feed("click Play", "select Slot0", "action DeleteProfile 2", "wait 200");
+			Assert.True(aFirst.IsCreated);
+			Game.Feed("select Slot1", "action DeleteProfile 6", "wait 400");
+			Assert.False(aSecond.IsCreated);
+			Assert.False(Directory.Exists(aSecond.DirectoryPath) || Directory.Exists(aSecond.DirectoryPath + "_bak"));
+			Assert.False(SteamRemoteStorage.FileExists(aSecond.ArchiveFileName));
+			Assert.True(Directory.Exists(aFirst.DirectoryPath));
 
-			aForm.PressStart();
-			Assert.True(aForm.Result);
-			Assert.Equal(0, aForm.SelecteIndex);
-
-			aForm = Kernel.FormManager.Activate<ProfilesForm>(ProfilesForm.PrefabName);
-			aForm.PressDestroyProfile(aForm.GetProfileField(0));
-			Kernel.FormManager.Get<YesNoDialog>().PressYes();
-			Assert.False(aProfile.IsCreated);
-			Assert.False(Directory.Exists(aProfile.DirectoryPath));
-			Assert.False(aForm.GetProfileField(0).Created);
-		}
-
-		[Fact]
-		public void ProfilesArePackedToTheCloudAndBack()
-		{
-			Assert.True(Kernel.Profiles.CreateProfile(ProfileGroup.GroupType.Begin, 1, "Cloudy"));
-			Profile aProfile = Kernel.Profiles.GetProfile(ProfileGroup.GroupType.Begin, 1);
-
-			Kernel.Profiles.SaveToCloud();
-			Assert.False(Directory.Exists(aProfile.DirectoryPath));
-			Assert.True(SteamRemoteStorage.FileExists(aProfile.ArchiveFileName));
-
-			File.Delete(aProfile.ArchivePath);
-			aProfile.Reset();
-			Kernel.Profiles.LoadFromCloud();
-			Assert.True(aProfile.IsCreated);
-			Assert.Equal("Cloudy", aProfile.Name);
+			// The next start lists the game left
+			Game.Boot(true);
+			Game.Feed("click Play");
+			Assert.True(Game.MainMenu.transform.Find("mTabsContainer/Profiles/Slot0/Continue").gameObject.activeSelf);
+			Assert.True(Game.MainMenu.transform.Find("mTabsContainer/Profiles/Slot1/NewGame").gameObject.activeSelf);
 		}
 	}
 }

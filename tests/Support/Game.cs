@@ -272,5 +272,13 @@ namespace Tests.Support
 			}
 			sRoot = null;
 		}
+
+		/// <summary>From a game: the teleport to the world map and its Yes, then the pause menu by its key there (the map's menu button).</summary>
+		public static void OpenGameMenu()
+		{
+			Feed("action Teleport", "wait 2", "click YesNoDialog/Yes");
+			LoadScene(Locations.GetSceneName(Location.MainMap));
+			Feed("action ExitMenu", "wait 2");
+		}
 	}
 }
