@@ -1,6 +1,6 @@
 // Stand-in for UnityEngine.Resources, ScriptableObject and TextAsset (Unity engine).
 // Text files under dataPath/Resources load as TextAsset; prefabs (engine assets, not written) load as blank
-// placeholder GameObjects (a library's own prefab with its root component) carrying what their plain description in <path>.prefab lists (see AddListedComponents); ScriptableObject assets as instances with the values of their description <path>.asset (see CreateAsset); sprites, textures, audio clips and materials as blank instances named after the path.
+// placeholder GameObjects (a library's own prefab with its root component) carrying what their plain description in <path>.prefab lists (see AddListedComponents); ScriptableObject assets as instances with the values of their description <path>.asset (see CreateAsset); sprites, textures, audio clips, materials and fonts as blank instances named after the path.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -64,7 +64,7 @@ namespace UnityEngine
 	public static class Resources
 	{
 		private static readonly string[] sTextExtensions = { ".txt", ".xml", ".json", ".bytes" };
-		private static readonly string[] sBlankTypes = { "Sprite", "Texture", "AudioClip", "Material" };
+		private static readonly string[] sBlankTypes = { "Sprite", "Texture", "AudioClip", "Material", "Font" };
 		private static Dictionary<string, Object> sCache = new Dictionary<string, Object>();
 		private static List<Type> sLibraryRoots;
 		private static Dictionary<string, Type> sTypes = new Dictionary<string, Type>();
@@ -532,6 +532,19 @@ namespace UnityEngine
 				return aPrefab;
 			}
 			string aAsset = Path.Combine(Application.dataPath, "Resources", thePath + ".asset");
+			if (theType == typeof(Object) && File.Exists(aAsset))
+			{
+				// An untyped load: the description's class line names the asset's engine class (a font ...)
+				foreach (string aLine in File.ReadAllLines(aAsset))
+				{
+					string aClass = aLine.Trim();
+					if (aClass.Length > 0 && !aClass.StartsWith("#") && aClass.IndexOf('=') < 0)
+					{
+						theType = typeof(Object).Assembly.GetType("UnityEngine." + aClass) ?? theType;
+						break;
+					}
+				}
+			}
 			if (typeof(ScriptableObject).IsAssignableFrom(theType) && !theType.IsAbstract && File.Exists(aAsset))
 			{
 				return CreateAsset(theType, aName, aAsset);
@@ -540,7 +553,8 @@ namespace UnityEngine
 		}
 
 		/** A ScriptableObject asset (an engine asset) from its plain description <path>.asset: "member = value" lines
-		    read as in a prefab's description ("@Path" another asset); members not listed keep the class's values. */
+		    read as in a prefab's description ("@Path" another asset); members not listed keep the class's values.
+		    For an untyped load a class line ("Font") names the asset's engine class; art comes blank. */
 		private static Object CreateAsset(Type theType, string theName, string theFile)
 		{
 			ScriptableObject aAsset = ScriptableObject.CreateInstance(theType);
@@ -556,7 +570,7 @@ namespace UnityEngine
 			return aAsset;
 		}
 
-		/** Missing art (sprites, textures, clips, materials) comes as a blank asset of that name; null for other types. */
+		/** Missing art (sprites, textures, clips, materials, fonts) comes as a blank asset of that name; null for other types. */
 		internal static Object CreateBlank(Type theType, string theName)
 		{
 			for (Type aType = theType; aType != null && aType != typeof(Object); aType = aType.BaseType)

@@ -1,5 +1,7 @@
 using System;
+using System.IO;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 using Quavetro.Game.Develop;
@@ -15,14 +17,11 @@ namespace Tests.World
 	[Collection("EngineHost")]
 	public class OtherTests : IDisposable
 	{
-		public OtherTests()
-		{
-			World.Start();
-		}
+		private readonly StringWriter mLog = new StringWriter();
 
 		public void Dispose()
 		{
-			Assert.DoesNotContain("[Exception]", Game.Log);
+			Assert.DoesNotContain("[Exception]", Game.Log + mLog);
 			Game.Shutdown();
 		}
 
@@ -30,6 +29,7 @@ namespace Tests.World
 		[Fact]
 		public void EffectsArePooledByName()
 		{
+			World.Start();
 			EffectPlayer aEffect = Kernel.Effects.CreateEffect("RightDigFX");
 			Assert.Equal("Effects", aEffect.transform.parent.name);
 			Assert.True(aEffect.gameObject.activeSelf);
@@ -46,6 +46,7 @@ namespace Tests.World
 		[Fact]
 		public void DecorAnimates()
 		{
+			World.Start();
 			Game.Feed("place CloudAnimation 0 5 Sky", "set Cloud:", "set Cloud: Transform.localPosition = 15.5, 0", "set CloudAnimation.anim[0].obj = Cloud",
 				"set CloudAnimation.anim[0].speed = 0.25", "place SceneObjectAnimation 4 0 Flag", "set Skeleton: SkeletonAnimation",
 				"set SceneObjectAnimation.animationName = wave", "set SceneObjectAnimation.animationLoop = true", "set SceneObjectAnimation.animationDelay = 1", "wait 30");
@@ -61,6 +62,7 @@ namespace Tests.World
 		[Fact]
 		public void ComponentButtonBouncesOnAPress()
 		{
+			World.Start();
 			Game.Feed("action Teleport", "wait 5", "click YesNoDialog/Yes");
 			Game.LoadScene("MainMap");
 			Transform aButton = GameObject.Find("Stone").transform.Find("Buy");
@@ -71,27 +73,24 @@ namespace Tests.World
 			Assert.Equal(1.0f, aButton.localScale.x, 3);
 		}
 
-		// J154: the BackQuote key shows the developer dashboard, and hides it again
+		// J154: the player started with the developer's scene open (DEV: its Kernel hands over to DevelopMananager, which adds the
+		// developer panel): the BackQuote key shows the dashboard with its FPS label; its teleport list jumps to the world map; BackQuote hides it
 		[Fact]
 		public void BackQuoteTogglesTheDeveloperDashboard()
 		{
-			GameObject aObject = new GameObject("Dev");
-			aObject.SetActive(false);
-			DeveloperPanel aPanel = aObject.AddComponent<DeveloperPanel>();
-			GameObject aLabel = new GameObject("NameScene");
-			aLabel.AddComponent<TextMesh>();
-			aLabel.transform.SetParent(aObject.transform);
-			aObject.SetActive(true);
-			Game.Frames(2);
-
-			EngineHost.Feed("key BackQuote");
-			Game.Frames(3);
-			Assert.True(aPanel.showConsole);
+			Game.UseTempData();
+			TextWriter aConsole = Console.Out;
+			Console.SetOut(mLog);
+			SceneManager.LoadScene("DEV");
+			EngineHost.Frame();
+			Game.Feed("place Kernel 0 0", "wait 5", "key BackQuote", "wait 90");
 			Assert.NotNull(GameObject.Find("[Developer_Dashboard]").GetComponent<DevelopConsole>());
+			Assert.Contains(" fps", GameObject.Find("[FPS]").GetComponent<TextMesh>().text);
 
-			EngineHost.Feed("key BackQuote");
-			Game.Frames(3);
-			Assert.False(aPanel.showConsole);
+			Game.Feed("gui ^", "wait 1", "gui Teleport: off", "wait 1", "gui MainMap", "wait 5");
+			Assert.Equal("MainMap", SceneManager.GetActiveScene().name);
+			Game.Feed("key BackQuote", "wait 2");
+			Console.SetOut(aConsole);
 			Assert.Null(GameObject.Find("[Developer_Dashboard]"));
 		}
 	}
