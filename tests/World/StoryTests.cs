@@ -98,7 +98,7 @@ namespace Tests.World
 			Game.Until(() => aBeggar.Instatiated, "the beggar in the scene");
 			Quavetro.Game.Fauna.NpcTrigger aTrigger = aBeggar.GameObject.GetComponentInChildren<Quavetro.Game.Fauna.NpcTrigger>();
 
-			// the beggar's prefab (built by World.Creature) has no tag for the Use key yet
+			// the beggar's prefab (World.Creature) has no tag for the Use key yet: its talk is called
 			Assert.True(aTrigger.Talk());
 			Letter("ID_8004");
 			Assert.NotNull(Game.Player.Team.Journal.FindRecord("ID_8004"));

@@ -41,7 +41,7 @@ namespace Tests.World
 			Assert.Equal("TrapContainer", aTrap.transform.parent.name);
 			Assert.Equal(0, Game.Player.GetItemCount("ID_401"));
 
-			// a skeleton of the land's fauna comes at the hero (the skeleton's prefab: World.Creature)
+			// a skeleton comes at the hero (a temporary troop of the fauna)
 			float aSide = Math.Sign(aTrap.transform.position.x - Game.Player.Position.x);
 			Troop aTroop = Kernel.GameSession.Fauna.CreateTemporaryTroop(Game.Player.Location, new Vector2(aTrap.transform.position.x + aSide * 5.0f, 0.0f), "ID_2002", 1, FaunaManager.TempTroopID);
 			Creature aSkeleton = aTroop.GetCreature(0);
