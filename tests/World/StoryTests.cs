@@ -74,7 +74,8 @@ namespace Tests.World
 			Assert.False(MessageForm.IsActive());
 		}
 
-		// J119, J149: an ultimatum left undone expires on the journal's timer (seconds of play) and its sanction, a drought, falls on the land; it ends after its hours
+		// J119, J149, J150: an ultimatum left undone expires on the journal's timer (seconds of play) and its sanction, a drought, falls on the land,
+		// the scene's colour grading fades to the drought's tint; the drought ends after its hours, the tint fades away
 		[Fact]
 		public void ExpiredUltimatumBringsItsDrought()
 		{
@@ -84,9 +85,14 @@ namespace Tests.World
 			Letter("ID_8003");
 			Game.Feed("click Message/Close", "wait 180");
 			Assert.True(Kernel.GameSession.Lands.Get(Game.Player.HomeLand).Drought);
+			Colorful.ShadowsMidtonesHighlights aGrading = Engine.DContainer.ResolveNamed<UnityEngine.Camera>("SceneCamera").GetComponent<Colorful.ShadowsMidtonesHighlights>();
+			Game.Feed("wait 360");
+			Assert.True(aGrading.Shadows.b < 0.9f);
 
 			Hours(Kernel.GameBalance.Lands.Get((ushort)Game.Player.HomeLand).DroughtDuration + 1);
 			Assert.False(Kernel.GameSession.Lands.Get(Game.Player.HomeLand).Drought);
+			Game.Feed("wait 360");
+			Assert.Equal(1.0f, aGrading.Shadows.b, 2);
 		}
 
 		// J122: talking to the NPC whose story waits gives its task: a record in the team's journal and the quest dialog; then he has none
