@@ -18,10 +18,11 @@ namespace Spine.Unity
 		public string dataField;
 	}
 
-	// The exported skeleton file behind an asset is absent; its SkeletonData starts empty and
-	// learns animations (one second long) as they are asked for, unless filled in beforehand.
+	// Its SkeletonData is read from the skeleton's JSON export (skeletonJSON, a TextAsset); without one it starts
+	// empty. Either way animations the data lacks are learnt (one second long) as they are asked for.
 	public class SkeletonDataAsset : ScriptableObject
 	{
+		public TextAsset skeletonJSON;
 		public float defaultMix;
 
 		[NonSerialized]
@@ -30,7 +31,10 @@ namespace Spine.Unity
 		public SkeletonData GetSkeletonData(bool theQuiet)
 		{
 			if (mSkeletonData == null)
-				mSkeletonData = new SkeletonData { Name = name };
+			{
+				mSkeletonData = skeletonJSON != null ? new SkeletonJson().ReadSkeletonData(new System.IO.StringReader(skeletonJSON.text)) : new SkeletonData();
+				mSkeletonData.Name = name;
+			}
 			return mSkeletonData;
 		}
 	}

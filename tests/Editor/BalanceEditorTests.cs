@@ -462,11 +462,11 @@ namespace Tests.Editor
 			Assert.Contains("Win: True", aResult.text);
 			Assert.Contains("Hits: 6", aResult.text);
 			Assert.Contains("Total Damage: 30", aResult.text);
-			Assert.Contains("Damage taken : 20", aResult.text);
+			Assert.Contains("Damage taken : 12", aResult.text);
 			Assert.Contains("Name: Wolf", aResult.text);
 			Assert.Contains("Win: False", aResult.text);
-			Assert.Contains("Hits: 5", aResult.text);
-			Assert.Contains("Total Damage: 20", aResult.text);
+			Assert.Contains("Hits: 3", aResult.text);
+			Assert.Contains("Total Damage: 12", aResult.text);
 			Assert.Contains("Damage taken : 30", aResult.text);
 			Assert.Contains("Drop :", aResult.text);
 			AssertClean();

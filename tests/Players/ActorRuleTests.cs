@@ -85,7 +85,6 @@ namespace Tests.Players
 		}
 
 		// J71: the hero's blows wear his weapon and cost satiety; the killing blow counts the creature in his statistics
-		// (the shipped items are all unbreakable: the sword is made breakable in the loaded balance, as its editor would)
 		[Fact]
 		public void HitsWearTheHerosGearAndCountTheKill()
 		{
@@ -97,7 +96,6 @@ namespace Tests.Players
 			Quavetro.Game.Fauna.Creature aSkeleton = Kernel.GameSession.Fauna.CreateTemporaryTroop(aHero.Location, new Vector2(aHero.Position.x + 0.8f, 0), "ID_2002", 1, Quavetro.Game.Fauna.FaunaManager.TempTroopID).GetCreature(0);
 			Game.Until(() => aSkeleton.Instatiated, "the skeleton in the scene");
 			Quavetro.Game.Packs.Pack aWeapon = aHero.GetActiveWeaponPack();
-			aWeapon.Item.DurabilityType = DurabilityType.Breakable;
 			int aDurability = aWeapon.Durability;
 			float aSatiety = (float)aHero.SatietyFloat;
 			int aKilled = aHero.Statistic.GetStat(Quavetro.Game.Statistics.ActorStatistic.StatId.CreaturesKilled);

@@ -1,8 +1,6 @@
 using System;
 using UnityEngine;
 using Xunit;
-using Spine;
-using Spine.Unity;
 using Quavetro.Game.Actors;
 using Quavetro.Game.Entities;
 using Quavetro.Game.Items;
@@ -13,11 +11,10 @@ using Tests.Support;
 namespace Tests.Players
 {
 	using Kernel = Quavetro.Game.Kernel;
-	using Animation = Spine.Animation;
 	using Creature = Quavetro.Game.Fauna.Creature;
 
-	// J66: the hero with a bow and arrows attacks a creature: the bow shot's Spine events show the arrow, then
-	// let it fly from the skeleton's "gun_l" bone: a bullet runs to the target.
+	// J66: the hero with a bow and arrows attacks a creature: the bow shot's Spine events (the pawn's export) show the
+	// arrow, then let it fly from the skeleton's "gun_l" bone: a bullet runs to the target.
 	[Collection("EngineHost")]
 	public class RangedTests : IDisposable
 	{
@@ -26,29 +23,10 @@ namespace Tests.Players
 			Game.Shutdown();
 		}
 
-		// The hero's view, his exported bow shot (its events) and the bone the arrow leaves from; the creature the hero aims at
+		// The creature the hero aims at
 		private static void Prefabs()
 		{
-			GameObject aPrefab = Hero.Prefab();
-			SkeletonAnimation aSkeleton = aPrefab.GetComponentInChildren<SkeletonAnimation>(true);
-			if (aSkeleton.GetComponent<ActorView>() == null)
-			{
-				aSkeleton.gameObject.AddComponent<ActorView>();
-			}
-			SkeletonData aData = aSkeleton.skeletonDataAsset.GetSkeletonData(true);
-			string aName = aPrefab.GetComponent<ActorAnimator>().InitializeAnimationNames()[(int)ActorAnimator.AnimationId.bowAttack];
 			Tests.World.World.Creature("Skeleton").tag = "attack";
-			if (aData.Bones.Exists(theBone => theBone.Name == "gun_l"))
-			{
-				return;
-			}
-			aData.Bones.Add(new BoneData(aData.Bones.Count, "gun_l", null));
-			EventTimeline aEvents = new EventTimeline(2);
-			aEvents.SetFrame(0, new Spine.Event(0.2f, new EventData("show_arrow")));
-			aEvents.SetFrame(1, new Spine.Event(0.5f, new EventData("arrow_fly")));
-			ExposedList<Timeline> aTimelines = new ExposedList<Timeline>();
-			aTimelines.Add(aEvents);
-			aData.Animations.Add(new Animation(aName, aTimelines, SkeletonData.DefaultAnimationDuration));
 		}
 
 		private static bool BulletRuns()

@@ -26,20 +26,11 @@ namespace Tests.World
 			Game.Shutdown();
 		}
 
-		// A new game with the HUD, the skeleton's prefab and the dragon's: its Spine art with the attack's "hit" event
+		// A new game with the HUD and the skeleton's prefab
 		private static GameForm Start()
 		{
 			Game.Boot();
 			World.Creature("Skeleton");
-			GameObject aDragon = Game.Prefab("[E]Dragon");
-			SkeletonDataAsset aArt = ScriptableObject.CreateInstance<SkeletonDataAsset>();
-			EventTimeline aEvents = new EventTimeline(1);
-			aEvents.SetFrame(0, new Spine.Event(0.5f, new EventData("hit")));
-			ExposedList<Timeline> aTimelines = new ExposedList<Timeline>();
-			aTimelines.Add(aEvents);
-			aArt.GetSkeletonData(true).Animations.Add(new Spine.Animation(DragonBehaviour.AttackAnimationName, aTimelines, 1.0f));
-			aDragon.AddComponent<SkeletonAnimation>().skeletonDataAsset = aArt;
-			aDragon.AddComponent<DragonBehaviour>();
 			Game.StartNewGame(ActorClass.Warrior);
 			return Kernel.FormManager.Get<GameForm>();
 		}
@@ -59,12 +50,10 @@ namespace Tests.World
 		public void OdinKillsTheLoserTeamsAndShowsTheStatistics()
 		{
 			Start();
-			// Odin: a creature of the balance whose AI is OdinAI (the shipped test balance has none: the skeleton's data given his AI)
-			Kernel.GameBalance.Creatures.Get("ID_2002").AiType = "OdinAI";
 			Kernel.SceneLoader.SwitchToScene(Location.Asgard);
 			Game.LoadScene(Locations.GetSceneName(Location.Asgard), true);
 			Assert.Equal(Location.Asgard, Game.Player.Location);
-			Troop aTroop = Kernel.GameSession.Fauna.CreateTemporaryTroop(Location.Asgard, new Vector2(Game.Player.Position.x + 2.0f, 0), "ID_2002", 1, FaunaManager.TempTroopID);
+			Troop aTroop = Kernel.GameSession.Fauna.CreateTemporaryTroop(Location.Asgard, new Vector2(Game.Player.Position.x + 2.0f, 0), "ID_2006", 1, FaunaManager.TempTroopID);
 			Creature aOdin = aTroop.GetCreature(0);
 			Game.Until(() => aOdin.Instatiated, "Odin in the scene");
 			Assert.IsType<OdinAI>(aOdin.Behaviour.Ai);
@@ -86,12 +75,6 @@ namespace Tests.World
 			Troop aTroop = Kernel.GameSession.Fauna.CreateTemporaryTroop(Game.Player.Location, new Vector2(Game.Player.Position.x, 0), "ID_2002", 1, FaunaManager.TempTroopID);
 			Creature aSkeleton = aTroop.GetCreature(0);
 			Game.Until(() => aSkeleton.Instatiated, "the skeleton in the scene");
-			// the dragon's balance as a designer tunes it (the shipped test balance's is all zeros: it would hang still)
-			Quavetro.Game.Settings.Dragon aData = Kernel.GameBalance.FaunaOther.Dragon;
-			aData.Speed = 20.0f;
-			aData.AttackPower = 100;
-			aData.AttackRange = 3.0f;
-			aData.AttackHeight = 3.0f;
 			Game.Player.SetDragonAvailable(true);
 			Game.Player.DragonChargeTime = Game.Player.DragonChargeDuration;
 
