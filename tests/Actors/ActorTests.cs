@@ -23,6 +23,7 @@ namespace Tests.Actors
 		public ActorTests()
 		{
 			Game.Boot();
+			Tests.World.World.WithoutFauna();
 			Game.StartNewGame(ActorClass.Warrior);
 			mHero = Game.Player;
 			mData = Kernel.GameBalance.Actors.Get("Warrior");

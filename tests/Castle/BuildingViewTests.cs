@@ -96,7 +96,7 @@ namespace Tests.Castle
 		[Fact]
 		public void ArmedCastleFiresAtACreatureInRange()
 		{
-			Player aHero = Hero.Start(Quavetro.Game.Actors.ActorClass.Warrior, () => Tests.World.World.Creature("Skeleton"));
+			Player aHero = Hero.Start();
 			CastleBehaviour aBehaviour = CastleScene.Place(3.0f);
 			Quavetro.Game.Buildings.Castle aCastle = aBehaviour.Castle;
 			aCastle.UpCitadelLevel(aHero);
@@ -106,10 +106,6 @@ namespace Tests.Castle
 			aCastle.AmmunitionCell1.CreatePack(aRecipe.Id, aRecipe.ProductCount);
 			int aAmmo = aCastle.AmmunitionCell1.ItemCount;
 
-			foreach (Quavetro.Game.Fauna.Troop aLocal in Kernel.GameSession.Fauna.GetGroup(aHero.Location))
-			{
-				aLocal.Die();
-			}
 			float aX = aBehaviour.transform.Find("[CastleWeaponLeft]").position.x;
 			Quavetro.Game.Fauna.Creature aSkeleton = Kernel.GameSession.Fauna.CreateTemporaryTroop(aHero.Location, new Vector2(aX, 0), "ID_2002", 1, Quavetro.Game.Fauna.FaunaManager.TempTroopID).GetCreature(0);
 			int aHp = aSkeleton.Hp;

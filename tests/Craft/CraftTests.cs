@@ -20,6 +20,7 @@ namespace Tests.Craft
 		public CraftTests()
 		{
 			Game.Boot();
+			Tests.World.World.WithoutFauna();
 			Game.StartNewGame(ActorClass.Warrior);
 			// The kitchen cave's boiler, where the scene has it: beside the hero, a used object
 			mKitchen = Game.Place<KitchenCaveBehaviour>(Game.Player.Position.x, Game.Player.Position.y);

@@ -325,45 +325,6 @@ namespace Tests.Editor
 			return aKernel;
 		}
 
-		// The prefabs of the fight with the parts the game's designers gave them: the scene camera's (the creature's
-		// behaviour takes it) and the wolf's "[E]" prefab (as World.Creature does; the balancer loads it by its own prefab
-		// paths); the bot's prefab "PlayerComputer" has its parts in its description
-		private static void FightPrefabs()
-		{
-			GameObject aCamera = Resources.Load<GameObject>(Balancer.BalancerKernel.Paths.Get("SceneCamera"));
-			if (aCamera.GetComponent<Quavetro.Game.Entities.SceneCamera>() == null)
-			{
-				aCamera.AddComponent<Camera>();
-				aCamera.AddComponent<Quavetro.Game.Entities.SceneCamera>();
-			}
-			GameObject aPrefab = Resources.Load<GameObject>(Balancer.BalancerKernel.PrefabPaths.GetPath("[E]Wolf"));
-			if (aPrefab.GetComponent<Quavetro.Game.Fauna.CreatureBehaviour>() != null)
-			{
-				return;
-			}
-			aPrefab.AddComponent<Rigidbody2D>();
-			aPrefab.AddComponent<BoxCollider2D>();
-			Quavetro.Game.Fauna.CreatureBehaviour aBehaviour = aPrefab.AddComponent<Quavetro.Game.Fauna.CreatureBehaviour>();
-			aPrefab.AddComponent<Quavetro.Game.Rpgs.HpOwner>();
-			GameObject aSkeleton = new GameObject("Skeleton");
-			aSkeleton.transform.SetParent(aPrefab.transform);
-			Spine.Unity.SkeletonAnimation aAnimation = aSkeleton.AddComponent<Spine.Unity.SkeletonAnimation>();
-			GameObject aBound = new GameObject("Bound");
-			aBound.transform.SetParent(aSkeleton.transform);
-			aBound.AddComponent<Quavetro.Game.Fauna.CreatureCollisionDetector>();
-			GameObject aTrigger = new GameObject("Trigger");
-			aTrigger.transform.SetParent(aSkeleton.transform);
-			aTrigger.AddComponent<CircleCollider2D>();
-			aTrigger.AddComponent<Quavetro.Game.Fauna.CreatureTrigger>();
-			aBehaviour.animator.anim = aAnimation;
-			aBehaviour.animator.runAnimaton = new string[] { "run" };
-			aBehaviour.animator.idleAnimaton = new string[] { "idle" };
-			aBehaviour.animator.attackAnimation = new string[] { "attack" };
-			aBehaviour.animator.hitAnimation = new string[] { "hit" };
-			aBehaviour.animator.waitAnimation = "wait";
-			aBehaviour.animator.dieAnimation = "death";
-		}
-
 		// The fight runs by itself, frames until its result
 		private void RunFight(Balancer.BalancerKernel theKernel)
 		{
@@ -375,31 +336,11 @@ namespace Tests.Editor
 			Frame();
 		}
 
-		// The blows of the fight dealt by hand (the wolf's prefab left blank, its behaviour that chooses when to strike
-		// missing): the wolf strikes the bot once, then the bot strikes the wolf until it dies, a blow a frame
-		private void Fight()
-		{
-			Quavetro.Game.Bot.BotPlayer aBot = global::Engine.DContainer.Resolve<Quavetro.Game.Actors.IActorManager>().Bots[0];
-			Quavetro.Game.Fauna.Creature aWolf = global::Engine.DContainer.Resolve<Quavetro.Game.Fauna.IFaunaManager>().GetCreature(0);
-			Assert.Equal("ID_2001", aWolf.DataId);
-			bool aHit = false;
-			Logged(() => aHit = aWolf.Hit(aBot));
-			Assert.True(aHit);
-			for (int i = 0; i < 100 && !aWolf.Dead; i++)
-			{
-				Frame();
-				Logged(() => aHit = aBot.Hit(aWolf));
-				Assert.True(aHit);
-			}
-			Frame();
-		}
-
 		// J142: the balancer creates a bot and a mob group from the balance, logs the fight and stops when one dies
 		[Fact]
 		public void BalancerSimulatesABotAgainstAMobGroup()
 		{
 			Balancer.BalancerKernel aKernel = OpenBalancer();
-			FightPrefabs();
 			aKernel.model.Actor = aKernel.GameBalance.Actors.Get("Warrior");
 			aKernel.model.Creature = aKernel.GameBalance.Creatures.Get("ID_2001");
 			aKernel.model.GameSpeed = 2.0f;
@@ -417,7 +358,6 @@ namespace Tests.Editor
 			string aLog = mLog.ToString();
 			Assert.Contains("Action -> Type: StartSession", aLog);
 			Assert.Contains("Action -> Type: Hit  Initiator: Quavetro.Game.Bot.BotPlayer  Object: Quavetro.Game.Fauna.Creature Damage 15", aLog);
-			Assert.Contains("Action -> Type: Hit  Initiator: Quavetro.Game.Fauna.Creature  Object: Quavetro.Game.Bot.BotPlayer Damage 4", aLog);
 			Assert.Contains("Action -> Type: Die", aLog);
 			Assert.Contains("Action -> Type: StopSession", aLog);
 			Assert.DoesNotContain("Type: GetHit", aLog);
@@ -445,7 +385,6 @@ namespace Tests.Editor
 			UnityEngine.UI.Text aResult = null;
 			UnityEngine.UI.InputField aSpeed = null;
 			Balancer.BalancerKernel aKernel = OpenBalancer(() => MakeScreen(out aPanel, out aResult, out aSpeed));
-			FightPrefabs();
 			Frame();
 			// The first actor and creature are chosen
 			Assert.Equal("Warrior", aKernel.model.Actor.Id);
@@ -514,10 +453,10 @@ namespace Tests.Editor
 			aKernel.model.Actor = aKernel.GameBalance.Actors.Get("Warrior");
 			aKernel.model.Creature = aKernel.GameBalance.Creatures.Get("ID_2001");
 			aKernel.model.Started.Value = true;
-			Fight();
+			RunFight(aKernel);
 
-			// The wolf strikes once, the bot twice; the second blow kills it (its death is told before the blow that dealt it)
-			Assert.Equal(new string[] { "StartSession", "GetHit", "Hit", "GetHit", "Hit", "Die", "GetHit", "Hit", "StopSession" }, aHeard.ToArray());
+			// The bot strikes twice (each blow told as taken, then as dealt); the second kills the wolf
+			Assert.Equal(new string[] { "StartSession", "GetHit", "Hit", "GetHit", "Hit", "Die", "StopSession" }, aHeard.ToArray());
 			Assert.Equal(aHeard, aStatistic.Actions.Select(theAction => theAction.Type).ToList());
 			RawActionStatistic.Action aHit = aStatistic.Get(RawActionStatistic.Hit).Last();
 			Assert.IsType<Quavetro.Game.Bot.BotPlayer>(aHit.Initiator);

@@ -25,6 +25,7 @@ namespace Tests.Hud
 		public HudTests()
 		{
 			Game.Boot();
+			Tests.World.World.WithoutFauna();
 			Game.StartNewGame(ActorClass.Warrior);
 			mHud = Kernel.FormManager.Get<GameForm>();
 		}

@@ -88,11 +88,7 @@ namespace Tests.Players
 		[Fact]
 		public void HitsWearTheHerosGearAndCountTheKill()
 		{
-			Player aHero = Hero.Start(ActorClass.Warrior, () => Tests.World.World.Creature("Skeleton"));
-			foreach (Quavetro.Game.Fauna.Troop aLocal in Kernel.GameSession.Fauna.GetGroup(aHero.Location))
-			{
-				aLocal.Die();
-			}
+			Player aHero = Hero.Start();
 			Quavetro.Game.Fauna.Creature aSkeleton = Kernel.GameSession.Fauna.CreateTemporaryTroop(aHero.Location, new Vector2(aHero.Position.x + 0.8f, 0), "ID_2002", 1, Quavetro.Game.Fauna.FaunaManager.TempTroopID).GetCreature(0);
 			Game.Until(() => aSkeleton.Instatiated, "the skeleton in the scene");
 			Quavetro.Game.Packs.Pack aWeapon = aHero.GetActiveWeaponPack();

@@ -21,13 +21,9 @@ namespace Tests.Players
 			Game.Shutdown();
 		}
 
-		// A creature of a temporary troop near the hero, the location's own creatures gone
+		// A creature of a temporary troop near the hero
 		private static Creature Spawn(string theCreatureId, float theX)
 		{
-			foreach (Troop aLocal in Kernel.GameSession.Fauna.GetGroup(Game.Player.Location))
-			{
-				aLocal.Die();
-			}
 			Troop aTroop = Kernel.GameSession.Fauna.CreateTemporaryTroop(Game.Player.Location, new Vector2(theX, 0), theCreatureId, 1, FaunaManager.TempTroopID);
 			Creature aCreature = aTroop.GetCreature(0);
 			Game.Until(() => aCreature.Instatiated, theCreatureId + " in the scene");
@@ -37,7 +33,7 @@ namespace Tests.Players
 		[Fact]
 		public void HeroAttacksACreatureAndHurtsIt()
 		{
-			Player aHero = Hero.Start(ActorClass.Warrior, () => Tests.World.World.Creature("Skeleton").tag = "attack");
+			Player aHero = Hero.Start();
 			Creature aSkeleton = Spawn("ID_2002", 0.8f);
 			int aHp = aSkeleton.Hp;
 

@@ -20,10 +20,11 @@ namespace Tests.Players
 			get { return Game.Player.Behaviour.Controller; }
 		}
 
-		/// <summary>Boot (and theOtherPrefabs), a new game in his first location.</summary>
+		/// <summary>Boot (and theOtherPrefabs), a new game without fauna in his first location.</summary>
 		public static Player Start(ActorClass theClass = ActorClass.Warrior, System.Action theOtherPrefabs = null, System.Action<WorldSettingsDialog> theWorldSettings = null)
 		{
 			Game.Boot();
+			Tests.World.World.WithoutFauna();
 			if (theOtherPrefabs != null)
 			{
 				theOtherPrefabs();

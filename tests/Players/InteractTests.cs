@@ -65,18 +65,7 @@ namespace Tests.Players
 		[Fact]
 		public void PressedCreatureIsTargetedAndAttacked()
 		{
-			Player aHero = Hero.Start(ActorClass.Warrior, () =>
-			{
-				GameObject aPrefab = Tests.World.World.Creature("Skeleton");
-				aPrefab.tag = "attack";
-				GameObject aTrigger = aPrefab.GetComponentInChildren<CreatureTrigger>(true).gameObject;
-				aTrigger.tag = "attack";
-				aTrigger.layer = 9;
-			});
-			foreach (Troop aLocal in Kernel.GameSession.Fauna.GetGroup(aHero.Location))
-			{
-				aLocal.Die();
-			}
+			Player aHero = Hero.Start();
 			Creature aSkeleton = Kernel.GameSession.Fauna.CreateTemporaryTroop(aHero.Location, new Vector2(aHero.Position.x + 0.8f, 0), "ID_2002", 1, FaunaManager.TempTroopID).GetCreature(0);
 			Game.Until(() => aSkeleton.Instatiated, "the skeleton in the scene");
 			CreatureTrigger aTrigger = aSkeleton.GameObject.GetComponentInChildren<CreatureTrigger>();

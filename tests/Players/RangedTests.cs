@@ -23,12 +23,6 @@ namespace Tests.Players
 			Game.Shutdown();
 		}
 
-		// The creature the hero aims at
-		private static void Prefabs()
-		{
-			Tests.World.World.Creature("Skeleton").tag = "attack";
-		}
-
 		private static bool BulletRuns()
 		{
 			return Array.Exists(UnityEngine.Object.FindObjectsOfType<BulletBehaviour>(), theBullet => theBullet.gameObject.activeInHierarchy && Game.Field<bool>(theBullet, "mRun"));
@@ -37,15 +31,11 @@ namespace Tests.Players
 		[Fact]
 		public void BowShotLetsAnArrowFly()
 		{
-			Player aHero = Hero.Start(ActorClass.Warrior, Prefabs);
+			Player aHero = Hero.Start();
 			aHero.Inventory.AddItemToBags("ID_601", 1);
 			aHero.Inventory.AddItemToBags("ID_700", 10);
 			Assert.True(aHero.UseCell(aHero.Find<Item>(theItem => theItem.Id == "ID_601")));
 			Assert.True(aHero.UseCell(aHero.Find<Item>(theItem => theItem.Id == "ID_700")));
-			foreach (Quavetro.Game.Fauna.Troop aLocal in Kernel.GameSession.Fauna.GetGroup(aHero.Location))
-			{
-				aLocal.Die();
-			}
 			Creature aSkeleton = Kernel.GameSession.Fauna.CreateTemporaryTroop(aHero.Location, new Vector2(aHero.Position.x + 3.0f, 0), "ID_2002", 1, Quavetro.Game.Fauna.FaunaManager.TempTroopID).GetCreature(0);
 			Game.Until(() => aSkeleton.Instatiated, "the skeleton in the scene");
 

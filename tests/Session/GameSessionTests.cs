@@ -44,6 +44,7 @@ namespace Tests.Session
 		public void SavedGameLoadsTheSameWorld()
 		{
 			Game.Boot();
+			Tests.World.World.WithoutFauna();
 			Game.StartNewGame(ActorClass.Shaman);
 			Game.Player.Money = 1234;
 			Game.Player.Hp = Game.Player.HpMax - 7;

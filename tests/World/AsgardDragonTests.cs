@@ -26,11 +26,11 @@ namespace Tests.World
 			Game.Shutdown();
 		}
 
-		// A new game with the HUD and the skeleton's prefab
+		// A new game with the HUD
 		private static GameForm Start()
 		{
 			Game.Boot();
-			World.Creature("Skeleton");
+			World.WithoutFauna();
 			Game.StartNewGame(ActorClass.Warrior);
 			return Kernel.FormManager.Get<GameForm>();
 		}
@@ -68,10 +68,6 @@ namespace Tests.World
 		public void CalledDragonBurnsTheEnemiesByTheHero()
 		{
 			GameForm aHud = Start();
-			foreach (Troop aLocal in Kernel.GameSession.Fauna.GetGroup(Game.Player.Location))
-			{
-				aLocal.Die();
-			}
 			Troop aTroop = Kernel.GameSession.Fauna.CreateTemporaryTroop(Game.Player.Location, new Vector2(Game.Player.Position.x, 0), "ID_2002", 1, FaunaManager.TempTroopID);
 			Creature aSkeleton = aTroop.GetCreature(0);
 			Game.Until(() => aSkeleton.Instatiated, "the skeleton in the scene");

@@ -16,20 +16,13 @@ namespace Tests.World
 {
 	using Kernel = Quavetro.Game.Kernel;
 
-	// The world tests' start: the prefabs of the creatures as the game's designers made them (the plants' levels, dungeon
-	// pieces, the trap and the hero's body are their plain descriptions under src/Assets/Resources/Prefabs), then a new
-	// game in the hero's first location.
+	// The world tests' start: a new game in the hero's first location (the creatures, plants' levels, dungeon pieces,
+	// the trap and the hero's body are their plain descriptions under src/Assets/Resources/Prefabs).
 	public static class World
 	{
 		public static void Start()
 		{
 			Game.Boot();
-			Creature("Wolf");
-			Creature("Skeleton");
-			Creature("Spider");
-			Creature("Rabbit");
-			Creature("SpiderBoss");
-			Creature("Beggar", true);
 			Game.StartNewGame(ActorClass.Warrior);
 		}
 
@@ -52,45 +45,20 @@ namespace Tests.World
 			return Kernel.GameSession.Dungeons.GetDungeon(aLocation);
 		}
 
+		/// <summary>After the boot, the starting state of a test that the lands' fauna would disturb (the scenes' start points are
+		/// not written: the hero appears on a wolf pack's spawn point): the new world's lands and dungeons get no troops.</summary>
+		public static void WithoutFauna()
+		{
+			foreach (Quavetro.Game.Settings.FaunaGroup aGroup in Kernel.GameBalance.Fauna)
+			{
+				aGroup.Troops.Clear();
+			}
+		}
+
 		/// <summary>The prefab of a plant's level.</summary>
 		public static GameObject PlantLevel(string theName)
 		{
 			return Game.Prefab(theName);
-		}
-
-		/// <summary>The "[E]" prefab of a creature (an NPC's: its behaviour and talk trigger): body, behaviour, hit body, a Spine skeleton with its bound and trigger, the animations its AI plays.</summary>
-		public static GameObject Creature(string theName, bool theNpc = false)
-		{
-			GameObject aPrefab = Game.Prefab("[E]" + theName);
-			aPrefab.AddComponent<Rigidbody2D>();
-			aPrefab.AddComponent<BoxCollider2D>();
-			CreatureBehaviour aBehaviour = theNpc ? aPrefab.AddComponent<NpcBehaviour>() : aPrefab.AddComponent<CreatureBehaviour>();
-			aPrefab.AddComponent<HpOwner>();
-			GameObject aSkeleton = new GameObject("Skeleton");
-			aSkeleton.transform.SetParent(aPrefab.transform);
-			SkeletonAnimation aAnimation = aSkeleton.AddComponent<SkeletonAnimation>();
-			GameObject aBound = new GameObject("Bound");
-			aBound.transform.SetParent(aSkeleton.transform);
-			aBound.AddComponent<CreatureCollisionDetector>();
-			GameObject aTrigger = new GameObject("Trigger");
-			aTrigger.transform.SetParent(aSkeleton.transform);
-			aTrigger.AddComponent<CircleCollider2D>();
-			if (theNpc)
-			{
-				aTrigger.AddComponent<NpcTrigger>();
-			}
-			else
-			{
-				aTrigger.AddComponent<CreatureTrigger>();
-			}
-			aBehaviour.animator.anim = aAnimation;
-			aBehaviour.animator.runAnimaton = new string[] { "run" };
-			aBehaviour.animator.idleAnimaton = new string[] { "idle" };
-			aBehaviour.animator.attackAnimation = new string[] { "attack" };
-			aBehaviour.animator.hitAnimation = new string[] { "hit" };
-			aBehaviour.animator.waitAnimation = "wait";
-			aBehaviour.animator.dieAnimation = "death";
-			return aPrefab;
 		}
 	}
 }
