@@ -114,7 +114,7 @@ namespace Tests.Castle
 		[Fact]
 		public void BuiltCitadelShowsItsPrefab()
 		{
-			Player aHero = Hero.Start(Quavetro.Game.Actors.ActorClass.Warrior, () => Game.Prefab("WC_1_100").AddComponent<Quavetro.Game.Rpgs.HpOwner>());
+			Player aHero = Hero.Start();
 			CastleBehaviour aBehaviour = CastleScene.Place(3.0f);
 			Quavetro.Game.Buildings.Castle aCastle = aBehaviour.Castle;
 			Assert.Null(aCastle.Citadel.GameObject);

@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using Xunit;
 using Spine;
-using Spine.Unity;
 using Engine.Audio;
 using Quavetro.Game.Actors;
 using Quavetro.Game.Players;
@@ -20,16 +19,6 @@ namespace Tests.Players
 			Game.Shutdown();
 		}
 
-		// The view on the hero's skeleton, as the real prefab holds it
-		private static void ViewPrefab()
-		{
-			SkeletonAnimation aSkeleton = Hero.Prefab().GetComponentInChildren<SkeletonAnimation>(true);
-			if (aSkeleton.GetComponent<ActorView>() == null)
-			{
-				aSkeleton.gameObject.AddComponent<ActorView>();
-			}
-		}
-
 		private static string Attachment(Player theHero, string theSlot)
 		{
 			Slot aSlot = theHero.Behaviour.GetComponentInChildren<ActorView>().Skeleton.FindSlot(theSlot);
@@ -40,7 +29,7 @@ namespace Tests.Players
 		[Fact]
 		public void ViewDrawsHairAndTheActiveWeapon()
 		{
-			Player aHero = Hero.Start(ActorClass.Warrior, ViewPrefab);
+			Player aHero = Hero.Start();
 			Game.Frames(2);
 			Assert.Equal("head_" + Quavetro.Game.Hair.GetName(aHero.HairColor), Attachment(aHero, "head"));
 			Assert.Equal(aHero.GetActiveWeapon().Id, Attachment(aHero, "gun_r"));
@@ -59,11 +48,6 @@ namespace Tests.Players
 		public void MoverTakesTheHeroToTheXAskedWithSteps()
 		{
 			Player aHero = Hero.Start();
-			// the location's creatures gone: no blow stops him on the way
-			foreach (Quavetro.Game.Fauna.Troop aLocal in Quavetro.Game.Kernel.GameSession.Fauna.GetGroup(aHero.Location))
-			{
-				aLocal.Die();
-			}
 			ActorMover aMover = aHero.Behaviour.GetComponent<ActorMover>();
 			float aTarget = aHero.Behaviour.transform.position.x + 1.5f;
 

@@ -21,14 +21,6 @@ namespace Tests.Players
 			Game.Shutdown();
 		}
 
-		private static void PlantPrefabs()
-		{
-			foreach (string aName in new string[] { "Tree_1", "Tree_2", "TreeWizen_1", "TreeWizen_2" })
-			{
-				Tests.World.World.PlantLevel(aName).tag = "make";
-			}
-		}
-
 		private static void Place(Player theHero, float theX)
 		{
 			theHero.Position = new Vector2(theX, 0.0f);
@@ -38,7 +30,7 @@ namespace Tests.Players
 		[Fact]
 		public void HeroFellsATreeWithHisCleaver()
 		{
-			Player aHero = Hero.Start(ActorClass.Warrior, PlantPrefabs);
+			Player aHero = Hero.Start();
 			Plant aTree = null;
 			foreach (Plant aPlant in Kernel.GameSession.Flora.Get(aHero.Location))
 			{

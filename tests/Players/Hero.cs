@@ -32,10 +32,5 @@ namespace Tests.Players
 			Game.StartNewGame(theClass, theWorldSettings);
 			return Game.Player;
 		}
-
-		public static GameObject Prefab()
-		{
-			return Game.Prefab("Player");
-		}
 	}
 }

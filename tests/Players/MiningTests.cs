@@ -52,8 +52,6 @@ namespace Tests.Players
 		{
 			Environment.SetEnvironmentVariable("QUAVETRO_SEED", "7");
 			Tests.World.World.Start();
-			Game.Prefab("Rock").tag = "make";
-			Hero.Prefab();
 			Dungeon aDungeon = Tests.World.World.EnterDungeon();
 			Player aHero = Game.Player;
 			int aFloor = aDungeon.Height;

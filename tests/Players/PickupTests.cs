@@ -19,13 +19,7 @@ namespace Tests.Players
 		[Fact]
 		public void HeroPicksADroppedPackUp()
 		{
-			// the loot's prefab: a pack lying on the ground, tagged for the pickup key
-			Player aHero = Hero.Start(Quavetro.Game.Actors.ActorClass.Warrior, () =>
-			{
-				GameObject aLootPrefab = Game.Prefab("Loot_ID_10");
-				aLootPrefab.tag = "pickup";
-				aLootPrefab.AddComponent<LootBehaviour>();
-			});
+			Player aHero = Hero.Start();
 			Assert.True(aHero.Behaviour.DropItem("ID_10", 3));
 			Game.Frames(2);
 			Assert.Equal(0, aHero.Inventory.GetItemCount("ID_10"));

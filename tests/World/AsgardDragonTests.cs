@@ -7,8 +7,6 @@ using Quavetro.Game.Fauna;
 using Quavetro.Game.UI;
 using Quavetro.Game.UI.Forms;
 using Quavetro.Game.UI.Game;
-using Spine;
-using Spine.Unity;
 using Tests.Support;
 using Creature = Quavetro.Game.Fauna.Creature;
 using Troop = Quavetro.Game.Fauna.Troop;

@@ -19,7 +19,6 @@ namespace Tests.World
 		public LootTests()
 		{
 			World.Start();
-			Game.Prefab("Loot_ID_36").AddComponent<LootBehaviour>();
 		}
 
 		public void Dispose()

@@ -2,14 +2,8 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Quavetro.Game.Base;
 using Quavetro.Game.Dungeons;
-using Quavetro.Game.Entities;
 using Quavetro.Game.Scenes;
-using Quavetro.Game.Traps;
 using Quavetro.Game.Actors;
-using Quavetro.Game.Fauna;
-using Quavetro.Game.Players;
-using Quavetro.Game.Rpgs;
-using Spine.Unity;
 using Tests.Support;
 
 namespace Tests.World
@@ -53,12 +47,6 @@ namespace Tests.World
 			{
 				aGroup.Troops.Clear();
 			}
-		}
-
-		/// <summary>The prefab of a plant's level.</summary>
-		public static GameObject PlantLevel(string theName)
-		{
-			return Game.Prefab(theName);
 		}
 	}
 }
