@@ -28,7 +28,6 @@ namespace Tests.World
 		private static GameForm Start()
 		{
 			Game.Boot();
-			World.WithoutFauna();
 			Game.StartNewGame(ActorClass.Warrior);
 			return Kernel.FormManager.Get<GameForm>();
 		}
@@ -51,8 +50,7 @@ namespace Tests.World
 			Kernel.SceneLoader.SwitchToScene(Location.Asgard);
 			Game.LoadScene(Locations.GetSceneName(Location.Asgard), true);
 			Assert.Equal(Location.Asgard, Game.Player.Location);
-			Troop aTroop = Kernel.GameSession.Fauna.CreateTemporaryTroop(Location.Asgard, new Vector2(Game.Player.Position.x + 2.0f, 0), "ID_2006", 1, FaunaManager.TempTroopID);
-			Creature aOdin = aTroop.GetCreature(0);
+			Creature aOdin = Kernel.GameSession.Fauna.GetGroup(Location.Asgard).GetTroop(0).GetCreature(0);
 			Game.Until(() => aOdin.Instatiated, "Odin in the scene");
 			Assert.IsType<OdinAI>(aOdin.Behaviour.Ai);
 
@@ -66,6 +64,10 @@ namespace Tests.World
 		public void CalledDragonBurnsTheEnemiesByTheHero()
 		{
 			GameForm aHud = Start();
+			foreach (Troop aLocal in Kernel.GameSession.Fauna.GetGroup(Game.Player.Location))
+			{
+				aLocal.Die();
+			}
 			Troop aTroop = Kernel.GameSession.Fauna.CreateTemporaryTroop(Game.Player.Location, new Vector2(Game.Player.Position.x, 0), "ID_2002", 1, FaunaManager.TempTroopID);
 			Creature aSkeleton = aTroop.GetCreature(0);
 			Game.Until(() => aSkeleton.Instatiated, "the skeleton in the scene");

@@ -141,7 +141,7 @@ namespace Tests.World
 			aWolf.Die();
 
 			Kernel.GameSession.GameTimer.Update(Kernel.GameSession.GameTimer.HourLength);
-			Game.Frames(10);
+			Game.Frames(60);
 			Assert.False(aTroop.Borned);
 			Assert.Equal(1, aTroop.Count);
 			Assert.False(aTroop.Dead);
