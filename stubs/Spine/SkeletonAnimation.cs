@@ -23,6 +23,7 @@ namespace Spine.Unity
 	public class SkeletonDataAsset : ScriptableObject
 	{
 		public TextAsset skeletonJSON;
+		public float scale = 0.01f;
 		public float defaultMix;
 
 		[NonSerialized]
@@ -32,7 +33,7 @@ namespace Spine.Unity
 		{
 			if (mSkeletonData == null)
 			{
-				mSkeletonData = skeletonJSON != null ? new SkeletonJson().ReadSkeletonData(new System.IO.StringReader(skeletonJSON.text)) : new SkeletonData();
+				mSkeletonData = skeletonJSON != null ? new SkeletonJson { Scale = scale }.ReadSkeletonData(new System.IO.StringReader(skeletonJSON.text)) : new SkeletonData();
 				mSkeletonData.Name = name;
 			}
 			return mSkeletonData;

@@ -1,5 +1,5 @@
 // Stand-in for Spine.SkeletonJson (Spine runtime): reads a skeleton's JSON export ("bones", "events", "animations"):
-// the bones by name with their parent and setup position, the events, and each animation with its event keys; an
+// the bones by name with their parent and setup position (scaled), the events, and each animation with its event keys; an
 // animation lasts until its last key, as in the runtime. Slots, skins, attachments and the other timelines are art
 // that nothing here draws: their keys only count for the duration.
 using System;
@@ -11,6 +11,9 @@ namespace Spine
 {
 	public class SkeletonJson
 	{
+		// The export's units to the world's (SkeletonDataAsset.scale)
+		public float Scale { get; set; } = 1f;
+
 		public SkeletonData ReadSkeletonData(TextReader theReader)
 		{
 			if (theReader == null)
@@ -23,7 +26,7 @@ namespace Spine
 				if (aRoot.TryGetProperty("bones", out aList))
 				{
 					foreach (JsonElement aBone in aList.EnumerateArray())
-						aData.Bones.Add(ReadBone(aData, aBone));
+						aData.Bones.Add(ReadBone(aData, aBone, Scale));
 				}
 				Dictionary<string, EventData> aEvents = new Dictionary<string, EventData>();
 				if (aRoot.TryGetProperty("events", out aList))
@@ -40,7 +43,7 @@ namespace Spine
 			return aData;
 		}
 
-		private static BoneData ReadBone(SkeletonData theData, JsonElement theBone)
+		private static BoneData ReadBone(SkeletonData theData, JsonElement theBone, float theScale)
 		{
 			BoneData aParent = null;
 			JsonElement aValue;
@@ -51,8 +54,8 @@ namespace Spine
 					throw new Exception("Parent bone not found: " + aValue.GetString());
 			}
 			BoneData aBone = new BoneData(theData.Bones.Count, theBone.GetProperty("name").GetString(), aParent);
-			aBone.X = Number(theBone, "x");
-			aBone.Y = Number(theBone, "y");
+			aBone.X = Number(theBone, "x") * theScale;
+			aBone.Y = Number(theBone, "y") * theScale;
 			return aBone;
 		}
 
