@@ -1,11 +1,14 @@
 using System;
+using System.Diagnostics;
 using System.Globalization;
+using System.Threading;
 using UnityEngine;
 using Quavetro.Game;
 
 namespace Player
 {
-	// Unity's part: boots the first scene (its Kernel object), takes the input lines from stdin and runs the frames.
+	// Unity's part: boots the first scene (its Kernel object), takes the input lines from stdin and runs the frames;
+	// with QUAVETRO_REALTIME=1 it runs them at Unity's pace (a frame each 1/60 s, sleeping when ahead), so that two runs meet in time.
 	public static class Program
 	{
 		public static int Main(string[] theArgs)
@@ -22,7 +25,21 @@ namespace Player
 			}
 
 			new GameObject("Kernel").AddComponent<Kernel>();
-			EngineHost.Run(aFrames);
+			if (Environment.GetEnvironmentVariable("QUAVETRO_REALTIME") != "1")
+			{
+				EngineHost.Run(aFrames);
+				return 0;
+			}
+			Stopwatch aClock = Stopwatch.StartNew();
+			for (int i = 1; i <= aFrames && !EngineHost.IsQuitting; i++)
+			{
+				EngineHost.Frame();
+				int aAhead = (int)(i * 1000.0 * EngineHost.FrameStep - aClock.ElapsedMilliseconds);
+				if (aAhead > 0)
+				{
+					Thread.Sleep(aAhead);
+				}
+			}
 			return 0;
 		}
 	}

@@ -1,6 +1,7 @@
 // Stand-in for Steamworks.NET's SteamNetworking (Steam P2P packets): packets go between the local users of this process
 // through in-memory queues per (receiver, channel); a receiver reads a sender's packets once it accepted the session
 // (P2PSessionRequest_t) or sent to that sender itself; sending to an unknown user gives P2PSessionConnectFail_t.
+// Packets to a user signed in by another run of this machine go through the runs' shared folder (SteamShared).
 using System;
 using System.Collections.Generic;
 
@@ -25,7 +26,8 @@ namespace Steamworks
 			{
 				return false;
 			}
-			if (SteamStandIn.Find(theSteamIDRemote) == null)
+			bool local = SteamStandIn.Find(theSteamIDRemote) != null;
+			if (!local && SteamShared.NameOf(theSteamIDRemote) == null)
 			{
 				P2PSessionConnectFail_t fail;
 				fail.m_steamIDRemote = theSteamIDRemote;
@@ -34,6 +36,13 @@ namespace Steamworks
 				return true;
 			}
 			sSessions.Add(Pair(user, theSteamIDRemote));
+			if (!local)
+			{
+				byte[] data = new byte[theDataSize];
+				Array.Copy(theData, data, (int)theDataSize);
+				SteamShared.SendPacket(theSteamIDRemote, user, theChannel, data);
+				return true;
+			}
 			KeyValuePair<ulong, ulong> back = Pair(theSteamIDRemote, user);
 			if (!sSessions.Contains(back) && sRequested.Add(back))
 			{
@@ -97,6 +106,22 @@ namespace Steamworks
 				}
 			}
 			return open;
+		}
+
+		// A packet from another run: the receiver hears of a sender it has no session with, once until it accepts or closes.
+		internal static void Arrive(CSteamID theReceiver, CSteamID theSender, int theChannel, byte[] theData)
+		{
+			KeyValuePair<ulong, ulong> session = Pair(theReceiver, theSender);
+			if (!sSessions.Contains(session) && sRequested.Add(session))
+			{
+				P2PSessionRequest_t request;
+				request.m_steamIDRemote = theSender;
+				SteamDispatch.Post(theReceiver, request);
+			}
+			Packet packet;
+			packet.Sender = theSender;
+			packet.Data = theData;
+			Queue(theReceiver.m_SteamID, theChannel).Add(packet);
 		}
 
 		// SteamAPI.Shutdown: every session closed, every packet dropped.

@@ -52,13 +52,13 @@ namespace Steamworks
 		public static string GetFriendPersonaName(CSteamID theSteamIDFriend)
 		{
 			SteamLocalUser user = SteamStandIn.Find(theSteamIDFriend);
-			return user != null ? user.Name : "[unknown]";
+			return user != null ? user.Name : SteamShared.NameOf(theSteamIDFriend) ?? "[unknown]";
 		}
 
-		// The other local users count as friends.
+		// The other local users, and the users of the other runs that share Steam, count as friends.
 		public static EFriendRelationship GetFriendRelationship(CSteamID theSteamIDFriend)
 		{
-			bool other = theSteamIDFriend != SteamStandIn.CurrentUser && SteamStandIn.Find(theSteamIDFriend) != null;
+			bool other = theSteamIDFriend != SteamStandIn.CurrentUser && (SteamStandIn.Find(theSteamIDFriend) != null || SteamShared.NameOf(theSteamIDFriend) != null);
 			return other ? EFriendRelationship.k_EFriendRelationshipFriend : EFriendRelationship.k_EFriendRelationshipNone;
 		}
 
