@@ -49,6 +49,30 @@ namespace UnityEngine.Networking
 			return sSpawned.TryGetValue(theNetId.Value, out identity) && identity != null ? identity : null;
 		}
 
+		// The server's spawned objects.
+		internal static List<NetworkIdentity> OnServer()
+		{
+			return new List<NetworkIdentity>(sSpawned.Values).FindAll(delegate(NetworkIdentity theIdentity) { return theIdentity != null && theIdentity.mIsServer; });
+		}
+
+		internal static string AssetOf(GameObject theObject)
+		{
+			List<string> types = new List<string>();
+			foreach (NetworkBehaviour behaviour in theObject.GetComponents<NetworkBehaviour>())
+			{
+				types.Add(behaviour.GetType().FullName);
+			}
+			return string.Join(",", types);
+		}
+
+		// A client of another process's server: the object spawned there takes its netId here.
+		internal void StartOnClient(NetworkInstanceId theNetId)
+		{
+			mNetId = theNetId;
+			sSpawned[theNetId.Value] = this;
+			StartOnClient();
+		}
+
 		internal static void StartAllOnClient()
 		{
 			foreach (NetworkIdentity identity in new List<NetworkIdentity>(sSpawned.Values))
@@ -126,6 +150,14 @@ namespace UnityEngine.Networking
 				return;
 			}
 			sSpawned.Remove(mNetId.Value);
+			if (mIsServer && NetworkServer.active)
+			{
+				NetworkWriter writer = new NetworkWriter();
+				writer.StartMessage(MsgType.ObjectDestroy);
+				writer.Write(mNetId);
+				writer.FinishMessage();
+				NetworkServer.SendToRemote(writer);
+			}
 			mNetId = NetworkInstanceId.Zero;
 			foreach (NetworkConnection conn in new NetworkConnection[] { mConnectionToClient, mConnectionToServer })
 			{

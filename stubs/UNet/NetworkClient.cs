@@ -133,12 +133,15 @@ namespace UnityEngine.Networking
 			theConn.SetHandlers(mHandlers);
 			mHandlers[MsgType.Rpc] = ClientScene.OnRpcMessage;
 			mHandlers[MsgType.Owner] = ClientScene.OnOwnerMessage;
+			mHandlers[MsgType.ObjectSpawn] = ClientScene.OnObjectSpawnMessage;
+			mHandlers[MsgType.ObjectDestroy] = ClientScene.OnObjectDestroyMessage;
 		}
 	}
 
 	public class ClientScene
 	{
 		private static readonly List<PlayerController> sLocalPlayers = new List<PlayerController>();
+		private static readonly List<GameObject> sPrefabs = new List<GameObject>();
 		private static NetworkConnection sReadyConnection;
 
 		public static List<PlayerController> localPlayers
@@ -196,6 +199,47 @@ namespace UnityEngine.Networking
 			writer.WriteBytesAndSize(null, 0);
 			writer.FinishMessage();
 			return sReadyConnection.SendWriter(writer, 0);
+		}
+
+		// The prefabs whose objects a server of another process may spawn here.
+		public static void RegisterPrefab(GameObject thePrefab)
+		{
+			if (!sPrefabs.Contains(thePrefab))
+			{
+				sPrefabs.Add(thePrefab);
+			}
+		}
+
+		// [netId][asset][position]: an object the server spawned, made here from the registered prefab of that asset
+		// (unless this process holds that object already, as the server's own).
+		internal static void OnObjectSpawnMessage(NetworkMessage theNetMsg)
+		{
+			NetworkInstanceId netId = theNetMsg.reader.ReadNetworkId();
+			string asset = theNetMsg.reader.ReadString();
+			Vector3 position = theNetMsg.reader.ReadVector3();
+			if (NetworkIdentity.Find(netId) != null)
+			{
+				return;
+			}
+			GameObject prefab = sPrefabs.Find(delegate(GameObject thePrefab) { return thePrefab != null && NetworkIdentity.AssetOf(thePrefab) == asset; });
+			if (prefab == null)
+			{
+				Debug.LogError("Failed to spawn server object, did you forget to add it to the NetworkManager? assetId=" + asset + " netId=" + netId);
+				return;
+			}
+			GameObject spawned = UnityEngine.Object.Instantiate(prefab, position, Quaternion.identity);
+			NetworkIdentity.Of(spawned).StartOnClient(netId);
+		}
+
+		// [netId]: the server's object is gone, so is its copy here.
+		internal static void OnObjectDestroyMessage(NetworkMessage theNetMsg)
+		{
+			NetworkIdentity identity = NetworkIdentity.Find(theNetMsg.reader.ReadNetworkId());
+			if (identity != null && !identity.isServer)
+			{
+				identity.NetworkDestroy();
+				UnityEngine.Object.Destroy(identity.gameObject);
+			}
 		}
 
 		internal static void Forget(NetworkConnection theConn)

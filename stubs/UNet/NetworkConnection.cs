@@ -46,6 +46,12 @@ namespace UnityEngine.Networking
 			theB.mTellPeer = theTellPeer;
 		}
 
+		// A connection to another process (one the game made, e.g. over Steam), not paired in this one.
+		internal bool IsRemote
+		{
+			get { return mPeer == null; }
+		}
+
 		internal void SetHandlers(Dictionary<short, NetworkMessageDelegate> theHandlers)
 		{
 			mHandlers = theHandlers;

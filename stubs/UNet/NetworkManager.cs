@@ -164,6 +164,10 @@ namespace UnityEngine.Networking
 
 		private void RegisterClientMessages(NetworkClient theClient)
 		{
+			if (playerPrefab != null)
+			{
+				ClientScene.RegisterPrefab(playerPrefab);
+			}
 			theClient.RegisterHandler(MsgType.Connect, delegate(NetworkMessage theMsg) { OnClientConnect(theMsg.conn); });
 			theClient.RegisterHandler(MsgType.Disconnect, delegate(NetworkMessage theMsg) { OnClientDisconnect(theMsg.conn); });
 		}

@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine.Networking.NetworkServer (Unity UNet): the server of this process; clients reach it through
 // connections paired in memory (the host's own client, NetworkClient.Connect) or added by the game (AddExternalConnection).
+// A client in another process hears of the spawned objects (ObjectSpawn, once ready) and of their end (ObjectDestroy).
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -118,7 +119,39 @@ namespace UnityEngine.Networking
 
 		public static void SetClientReady(NetworkConnection theConn)
 		{
+			bool wasReady = theConn.isReady;
 			theConn.isReady = true;
+			if (!wasReady && theConn.IsRemote)
+			{
+				foreach (NetworkIdentity identity in NetworkIdentity.OnServer())
+				{
+					theConn.SendWriter(SpawnMessage(identity), 0);
+				}
+			}
+		}
+
+		// [netId][asset][position]; the asset names the object's NetworkBehaviour types (the stand-in's assetId).
+		private static NetworkWriter SpawnMessage(NetworkIdentity theIdentity)
+		{
+			NetworkWriter writer = new NetworkWriter();
+			writer.StartMessage(MsgType.ObjectSpawn);
+			writer.Write(theIdentity.netId);
+			writer.Write(NetworkIdentity.AssetOf(theIdentity.gameObject));
+			writer.Write(theIdentity.transform.position);
+			writer.FinishMessage();
+			return writer;
+		}
+
+		// Sends theWriter to the ready clients of other processes.
+		internal static void SendToRemote(NetworkWriter theWriter)
+		{
+			foreach (NetworkConnection conn in sConnections.ToArray())
+			{
+				if (conn != null && conn.isReady && conn.IsRemote)
+				{
+					conn.SendWriter(theWriter, 0);
+				}
+			}
 		}
 
 		public static bool AddPlayerForConnection(NetworkConnection theConn, GameObject thePlayer, short thePlayerControllerId)
@@ -258,6 +291,7 @@ namespace UnityEngine.Networking
 				{
 					theIdentity.StartOnClient();
 				}
+				SendToRemote(SpawnMessage(theIdentity));
 			}
 		}
 

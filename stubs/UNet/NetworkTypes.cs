@@ -35,7 +35,9 @@ namespace UnityEngine.Networking
 
 	public class MsgType
 	{
+		public const short ObjectDestroy = 1;
 		public const short Rpc = 2;
+		public const short ObjectSpawn = 3;
 		public const short Owner = 4;
 		public const short Command = 5;
 		public const short InternalHighest = 31;

@@ -217,6 +217,9 @@ namespace Tests.Multiplayer
 			{
 				Listen((short)aType);
 			}
+			// The host's objects are not made here: the peer's own game is not in this process
+			Connection.RegisterHandler(MsgType.ObjectSpawn, delegate { });
+			Connection.RegisterHandler(MsgType.ObjectDestroy, delegate { });
 		}
 
 		private void Listen(short theType)
