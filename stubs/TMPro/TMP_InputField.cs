@@ -1,5 +1,7 @@
-// Stand-in for TMPro.TMP_InputField (TextMesh Pro): an editable text field that takes focus while selected.
+// Stand-in for TMPro.TMP_InputField (TextMesh Pro): an editable text field that takes focus while selected; Return submits it.
+using System;
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
@@ -7,7 +9,13 @@ namespace TMPro
 {
 	public class TMP_InputField : Selectable, ISelectHandler, IDeselectHandler
 	{
+		[Serializable]
+		public class SubmitEvent : UnityEvent<string>
+		{
+		}
+
 		private string mText = string.Empty;
+		private SubmitEvent mOnSubmit = new SubmitEvent();
 		private Graphic mPlaceholder;
 		private bool mIsFocused;
 
@@ -28,6 +36,21 @@ namespace TMPro
 		public bool isFocused
 		{
 			get { return mIsFocused; }
+		}
+
+		/// <summary>Fired with the text when Return is pressed in the focused field.</summary>
+		public SubmitEvent onSubmit
+		{
+			get { return mOnSubmit; }
+			set { mOnSubmit = value; }
+		}
+
+		private void Update()
+		{
+			if (mIsFocused && (Input.GetKeyDown(KeyCode.Return) || Input.GetKeyDown(KeyCode.KeypadEnter)))
+			{
+				mOnSubmit.Invoke(mText);
+			}
 		}
 
 		public void ActivateInputField()

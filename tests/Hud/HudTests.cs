@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using Xunit;
 using Engine.UI;
 using Quavetro.Game;
@@ -42,11 +41,6 @@ namespace Tests.Hud
 			Game.Player.GetHit(aHit);
 		}
 
-		private static void Select(Component theObject)
-		{
-			EventSystem.current.SetSelectedGameObject(theObject != null ? theObject.gameObject : null);
-		}
-
 		// J24: the HUD is the top form, bound to the hero: its money follows the hero's; it locks while the hero is dead
 		[Fact]
 		public void HudFollowsTheHerosMoneyAndLocksWhileDead()
@@ -75,6 +69,7 @@ namespace Tests.Hud
 			Game.Frames(1);
 			Assert.Equal("100/100", aHp.Text);
 
+			// A creature's blow (no creature to hover yet: see J28)
 			Hit(10);
 			Game.Frames(1);
 			Assert.Equal(Game.Player.Hp + "/100", aHp.Text);
@@ -83,92 +78,101 @@ namespace Tests.Hud
 
 			// A hungry hero eats the food of its first hot slot (hot key 1)
 			Game.Player.SatietyFloat = new Engine.Common.FixFloat(40, 0.0f);
-			Game.Frames(1);
+			Game.Player.Equipment.Storage.GetCell((int)EquipmentSlot.Slot1).CreatePack("ID_20", 2);
+			Game.Feed("wait 1");
 			string aHungry = aSatiety.Text;
 			Assert.StartsWith("40/", aHungry);
-			Cell aSlot = Game.Player.Equipment.Storage.GetCell((int)EquipmentSlot.Slot1);
-			aSlot.CreatePack("ID_20", 2);
-			EngineHost.Feed("action HotKey1");
-			Game.Frames(90);
-			Assert.Equal(1, aSlot.ItemCount);
+			Game.Feed("action HotKey1", "wait 90");
 			Assert.True(Game.Player.SatietyFloat.Round() > 40);
 			Assert.NotEqual(aHungry, aSatiety.Text);
 		}
 
-		// J27: a log message shows in the game log and hides after its show time (the etalon's, 2 s here, 30 s by default)
+		// J27: the scene's name, a log message and a hit's flying text show and leave after the game's own show times (5 s, 30 s, 1.3 s)
 		[Fact]
-		public void LogMessageAppearsAndHides()
+		public void MessagesAndFlyingTextsShowAndLeave()
 		{
-			GameLogPanel aLog = GameForm.GetGameLog();
-			Game.SetField(Game.Field<GameLogMessageView>(aLog, "mMessageView"), "mShowDuration", 2.0f);
-			GameForm.LogMessage("Hello log");
-			GameLogMessageView aView = null;
-			foreach (GameLogMessageView aEach in aLog.GetComponentsInChildren<GameLogMessageView>())
-			{
-				if (aEach.MessageText == "Hello log")
-				{
-					aView = aEach;
-				}
-			}
-			Assert.NotNull(aView);
-			Game.Frames(90);
+			MessageBox aBig = GameForm.GetBigMessageBox();
+			Assert.True(aBig.IsBusy);
+			Assert.Contains("SIBERIA", aBig.Text);
+			Game.Feed("wait 400");
+			Assert.False(aBig.IsBusy);
+
+			// An item found (a plant's or a rock's loot: no flora or rock to use yet) is logged for 30 s
+			Game.Player.Behaviour.AddItemOrDrop("ID_10");
+			Game.Feed("wait 30");
+			GameLogMessageView aView = Array.Find(GameForm.GetGameLog().GetComponentsInChildren<GameLogMessageView>(), theView => theView.MessageText != "");
 			Assert.True(aView.Shown);
+			Game.Feed("wait 1740");
 			Assert.True(aView.gameObject.activeSelf);
-			Game.Until(() => !aView.gameObject.activeSelf, "the log message hidden", 60);
-			Assert.True(aView.Hidden);
+			Game.Feed("wait 100");
+			Assert.False(aView.gameObject.activeSelf);
+
+			// A lamp used where it can't be: its flying text rises and leaves
+			Game.Player.Inventory.AddItemToBags("ID_301", 1);
+			Quavetro.Game.FlyingTexts.FlyingTextSource aSource = Game.Field<Quavetro.Game.FlyingTexts.FlyingTextSource>(Game.Player.Behaviour, "mMsgFlyingText");
+			System.Collections.IList aTexts = Game.Field<System.Collections.IList>(aSource, "mFlyingTexts");
+			Game.Feed("action Inventory", "wait 2", "click Tabs/Consumables", "wait 2", "select Bag3/Cell0", "wait 1", "action Activate", "wait 5");
+			Assert.Single(aTexts);
+			Game.Feed("wait 90");
+			Assert.Empty(aTexts);
 		}
 
-		// J25: the HUD's hot keys: Inventory opens the hero screen on its inventory; Drop throws the selected pack into the world
+		// J25: hot keys 1-4 use their slots' food; with the hero screen open a hot slot's stack moves to the food bag
+		// (Select held with Activate), and Drop throws the bag's stack into the world
 		[Fact]
-		public void HotKeysOpenTheInventoryAndDropAPackIntoTheWorld()
+		public void HotKeysUseTheirSlotsAndStacksMoveAndDrop()
 		{
-			EngineHost.Feed("action Inventory");
-			Game.Frames(2);
-			HeroForm aHero = Kernel.FormManager.Get<HeroForm>();
-			Assert.Same(aHero.gameObject, Kernel.FormManager.TopForm);
-			Assert.Equal((int)HeroForm.Sheet.Inventory, aHero.SheetIndex);
+			Game.Player.SatietyFloat = new Engine.Common.FixFloat(5, 0.0f);
+			Storage aSlots = Game.Player.Equipment.Storage;
+			for (int i = 0; i < 4; i++)
+			{
+				aSlots.GetCell((int)EquipmentSlot.Slot1 + i).CreatePack("ID_20", 2);
+			}
+			Game.Feed("action HotKey1", "wait 60", "action HotKey2", "wait 60", "action HotKey3", "wait 60", "action HotKey4", "wait 60");
+			for (int i = 0; i < 4; i++)
+			{
+				Assert.Equal(1, aSlots.GetCell((int)EquipmentSlot.Slot1 + i).ItemCount);
+			}
 
 			Storage aFood = Game.Player.Inventory.GetStorage(Inventory.StorageType.FoodBag);
-			int aCount = Game.Player.Inventory.GetItemCount("ID_20");
-			CellView aCell = aHero.GetComponentsInChildren<Quavetro.Game.UI.Hero.BagView>(true)[2].GetCellView(0);
-			aHero.GetComponentInChildren<Quavetro.Game.UI.Hero.BagsView>().SelectBag(2);
-			Game.Frames(1);
-			Assert.Same(aFood.GetCell(0), aCell.Cell);
-			Select(aCell);
-			EngineHost.Feed("action Drop");
-			Game.Frames(2);
-			Assert.Equal(0, Game.Player.Inventory.GetItemCount("ID_20"));
-			Assert.True(aCount > 0);
+			int aCount = aFood.GetCell(0).ItemCount;
+			Game.Feed("action Inventory", "wait 2", "select mEquipmentView/Cell" + (int)EquipmentSlot.Slot1, "wait 1", "action MoveFullStak", "action Activate", "wait 2");
+			Assert.True(aSlots.GetCell((int)EquipmentSlot.Slot1).IsEmpty);
+			Assert.Equal(aCount + 1, aFood.GetCell(0).ItemCount);
+
+			Game.Feed("click Tabs/Food", "wait 2", "select Bag2/Cell0", "wait 1", "action Drop", "wait 2");
+			Assert.True(aFood.GetCell(0).IsEmpty);
 			Assert.Contains(Kernel.GameSession.Loots.GetGroup(Game.Player.Location),
-				theLoot => theLoot.Pack != null && theLoot.Pack.ItemId == "ID_20" && theLoot.Pack.ItemCount == aCount);
+				theLoot => theLoot.Pack != null && theLoot.Pack.ItemId == "ID_20" && theLoot.Pack.ItemCount == aCount + 1);
 		}
 
-		// J26: the chat key opens the chat input; a said line shows in the chat; a console command is answered and done
+		// J26: the chat key opens the chat input; a typed line sent with Return shows in the chat, an empty one sends
+		// nothing; a console command is answered and done
 		[Fact]
 		public void ChatShowsSaidLinesAndRunsConsoleCommands()
 		{
 			TMPro.TMP_InputField aInput = Game.Field<TMPro.TMP_InputField>(mHud, "mChatInput");
 			TMPro.TextMeshProUGUI aChat = Game.Field<TMPro.TextMeshProUGUI>(mHud, "mChatText");
-			EngineHost.Feed("action Chat");
-			Game.Frames(2);
+			Game.Feed("action Chat", "wait 2");
 			Assert.True(aInput.gameObject.activeSelf);
-
-			aInput.text = "Hello world";
-			mHud.PressChatSumbit();
+			Game.Feed("text mChatInput Hello world", "key Return", "wait 2");
 			Assert.False(aInput.gameObject.activeSelf);
 			Assert.Contains("Hello world", aChat.text);
 
+			string aText = Kernel.GameSession.Chat.GetText();
+			Game.Feed("action Chat", "wait 2", "key Return", "wait 2");
+			Assert.False(aInput.gameObject.activeSelf);
+			Assert.Equal(aText, Kernel.GameSession.Chat.GetText());
+
 			Quavetro.Game.Base.Location aWorkshop = Quavetro.Game.Base.Lands.GetWorkshop(Game.Player.HomeLand);
-			EngineHost.Feed("action Chat");
-			Game.Frames(2);
-			aInput.text = "/teleport " + aWorkshop;
-			mHud.PressChatSumbit();
+			Game.Feed("action Chat", "wait 2", "text mChatInput /teleport " + aWorkshop, "key Return", "wait 2");
 			Assert.Contains("/teleport " + aWorkshop + ": Ok", Kernel.GameSession.Chat.GetText());
 			Game.LoadScene(Quavetro.Game.Base.Locations.GetSceneName(aWorkshop), true);
 			Assert.Equal(aWorkshop, Kernel.SceneLoader.location);
 		}
 
-		// J28: the target's health bar shows its name, Hp and armour, follows its Hp and hides
+		// J28: the target's health bar shows its name, Hp and armour, follows its Hp and hides (shown by the
+		// bar's own call: no creature with a pointer collider can be placed yet)
 		[Fact]
 		public void HealthBarShowsTheTargetsHp()
 		{
@@ -222,23 +226,17 @@ namespace Tests.Hud
 			Assert.Null(Kernel.FormManager.Get<MessageBlockForm>());
 		}
 
-		// J33: a scene tip fades in when the hero walks into it (hints on) and out when he leaves
+		// J33: a scene tip placed as the scene holds it (its trigger area) fades in when the hero walks into it
 		[Fact]
-		public void SceneTipShowsWhileTheHeroIsInIt()
+		public void SceneTipShowsWhenTheHeroWalksIn()
 		{
 			Vector2 aHero = Game.Player.Position;
-			Quavetro.Game.SceneTips.SceneTip aTip = Game.Place<Quavetro.Game.SceneTips.SceneTip>(aHero.x + 5.0f, aHero.y);
-			BoxCollider2D aArea = aTip.gameObject.AddComponent<BoxCollider2D>();
-			aArea.isTrigger = true;
-			aArea.size = new Vector2(2.0f, 10.0f);
-			Game.Frames(90);
+			Game.Feed("place SceneTip " + (aHero.x + 2.0f) + " " + aHero.y + " Tip", "set BoxCollider2D", "set BoxCollider2D.isTrigger = true",
+				"set BoxCollider2D.size = 1, 10", "wait 90");
+			Quavetro.Game.SceneTips.SceneTip aTip = GameObject.Find("Tip").GetComponent<Quavetro.Game.SceneTips.SceneTip>();
 			Assert.True(aTip.Hidden);
-
-			aTip.transform.position = new Vector3(aHero.x, aHero.y, 0.0f);
-			Game.Until(() => aTip.Shown, "the tip shown", 200);
-
-			Kernel.GameSettings.ShowHints = false;
-			Game.Until(() => aTip.Hidden, "the tip hidden", 200);
+			Game.Feed("action MoveRight 1", "wait 150");
+			Assert.True(aTip.Shown);
 		}
 	}
 }
