@@ -26,9 +26,9 @@ namespace Tests.Hud
 		}
 
 		// J41: packs go to their bag and raise the bags-full event when they don't fit; a recipe takes its
-		// ingredients; the weapon slot selects the weapon and its ammunition; the inventories are saved
+		// ingredients; the weapon key selects the bow and its arrows, then the sword again
 		[Fact]
-		public void InventoryFillsBagsTakesRecipesSelectsWeaponsAndIsSaved()
+		public void InventoryFillsBagsTakesRecipesAndSelectsWeapons()
 		{
 			Inventory aInventory = Game.Player.Inventory;
 			bool aFull = false;
@@ -45,39 +45,32 @@ namespace Tests.Hud
 			Equipment aEquipment = Game.Player.Equipment;
 			aEquipment.Storage.GetCell((int)EquipmentSlot.RangedWeapon).CreatePack("ID_601", 1);
 			aEquipment.Storage.GetCell((int)EquipmentSlot.Ammunition).CreatePack("ID_700", 20);
-			aEquipment.WeaponSlotId = (ushort)EquipmentSlot.RangedWeapon;
+			Game.Feed("action ChangeWeapon", "wait 2");
 			Assert.Equal("ID_601", aEquipment.Weapon.Id);
 			Assert.True(aEquipment.CanWeaponUseAmmunition);
 			Assert.Equal("ID_700", aEquipment.Ammunition.Id);
-			aEquipment.WeaponSlotId = (ushort)EquipmentSlot.MeleeWeapon;
+			Game.Feed("action ChangeWeapon", "wait 2");
 			Assert.Equal("ID_600", aEquipment.Weapon.Id);
-
-			Assert.True(Kernel.Profiles.SaveProfile());
-			string aSaved = File.ReadAllText(Path.Combine(Kernel.Profiles.ActiveProfile.DirectoryPath, InventoryManager.FileName));
-			Assert.Contains(aInventory.GetStorageId(Inventory.StorageType.Equipment).ToString(), aSaved);
 		}
 
-		// J42: packs are counted by their holders and destroyed with the last one; storages and packs are saved
+		// J42: a pack in a bag is saved with the storages and packs when the player leaves, and read back at the next
+		// start (continue); its last holder's release destroys it
 		[Fact]
-		public void PacksAreRefCountedAndStoragesAndPacksAreSaved()
+		public void StoragesAndPacksAreSavedAndReadBackAtTheNextStart()
 		{
-			PackManager aPacks = Kernel.GameSession.Packs;
-			Pack aPack = aPacks.Create("ID_525", 7);
-			aPack.AddRef();
-			Storage aBag = Game.Player.Inventory.GetStorage(Inventory.StorageType.ResourceBag);
-			Assert.Equal(7, aBag.GetCell(0).AddPack(aPack));
-			Assert.Equal(2, aPack.RefCount);
+			Game.Player.Inventory.GetStorage(Inventory.StorageType.ResourceBag).GetCell(0).CreatePack("ID_525", 7);
+			Game.ExitToMainMenu();
+			Assert.Contains("ID_525", string.Join("", Array.ConvertAll(Directory.GetFiles(Game.PersistentPath, PackManager.FileName, SearchOption.AllDirectories), File.ReadAllText)));
 
-			aPack.ReleaseRef();
-			Assert.Same(aPack, aPacks.Get(aPack.Id));
-			Assert.True(Kernel.Profiles.SaveProfile());
-			string aDirectory = Kernel.Profiles.ActiveProfile.DirectoryPath;
-			Assert.Contains(aPack.Id, File.ReadAllText(Path.Combine(aDirectory, StorageManager.FileName)));
-			Assert.Contains(aPack.Id, File.ReadAllText(Path.Combine(aDirectory, PackManager.FileName)));
-
-			aBag.GetCell(0).RemovePack();
+			Game.Boot(true);
+			Game.StartSavedGame();
+			Cell aCell = Game.Player.Inventory.GetStorage(Inventory.StorageType.ResourceBag).GetCell(0);
+			Assert.Equal("ID_525", aCell.ItemId);
+			Assert.Equal(7, aCell.ItemCount);
+			Pack aPack = aCell.Pack;
+			aCell.RemovePack();
 			Assert.Equal(0, aPack.RefCount);
-			Assert.Null(aPacks.Get(aPack.Id));
+			Assert.Null(Kernel.GameSession.Packs.Get(aPack.Id));
 		}
 	}
 }
