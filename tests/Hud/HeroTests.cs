@@ -99,10 +99,11 @@ namespace Tests.Hud
 			Quavetro.Game.Storages.Storage aFood = Game.Player.Inventory.GetStorage(Inventory.StorageType.FoodBag);
 			aFood.GetCell(3).CreatePack("ID_100", 2);
 			aFood.GetCell(0).RemovePack();
+			// The player's binding of the equip key (the game's data binds no key: Rewired's own maps are not written)
+			Rewired.ControllerMap aUi = Rewired.ReInput.players.GetPlayer(0).controllers.maps.GetFirstMapInCategory(Rewired.ControllerType.Keyboard, 0, "UI");
+			aUi.ReplaceElementMap(aUi.GetFirstElementMapWithAction(RewiredActions.Equip).id, RewiredActions.Equip, Rewired.Pole.Positive, UnityEngine.KeyCode.E, Rewired.ModifierKeyFlags.None);
 			Game.Feed("action Inventory", "wait 2", "select Bag0/Cell0", "wait 2");
-			string aTips = Hero.GetComponent<ContextTipPanel>().TipsText.Text;
-			Assert.Contains("EQUIP", aTips);
-			Assert.Contains("[", aTips);
+			Assert.Contains("[E]</color> EQUIP", Hero.GetComponent<ContextTipPanel>().TipsText.Text);
 
 			Game.Feed("action Equip", "wait 2", "click Tabs/Armors", "wait 2");
 			Game.Feed(Press("Bag1/Cell0", "Equip"));
