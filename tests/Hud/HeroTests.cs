@@ -23,7 +23,10 @@ namespace Tests.Hud
 
 		public void Dispose()
 		{
+			// A job runs with no exception
+			string aLog = Game.Log;
 			Game.Shutdown();
+			Assert.DoesNotContain("[Exception]", aLog);
 		}
 
 		private static HeroForm Hero

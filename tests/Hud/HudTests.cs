@@ -30,7 +30,10 @@ namespace Tests.Hud
 
 		public void Dispose()
 		{
+			// A job runs with no exception
+			string aLog = Game.Log;
 			Game.Shutdown();
+			Assert.DoesNotContain("[Exception]", aLog);
 		}
 
 		private static void Hit(int theDamage)
@@ -59,7 +62,7 @@ namespace Tests.Hud
 			Assert.True(mHud.Lock);
 		}
 
-		// J29 (and issue 11): the Hp and satiety bars and texts change when the hero is hit and when it eats
+		// J29 (and issue 11): the Hp and satiety bars and texts change when the hero is hit and when it eats; the food's effect shows
 		[Fact]
 		public void HpAndSatietyChangeWhenTheHeroIsHitAndEats()
 		{
@@ -85,6 +88,7 @@ namespace Tests.Hud
 			Game.Feed("action HotKey1", "wait 90");
 			Assert.True(Game.Player.SatietyFloat.Round() > 40);
 			Assert.NotEqual(aHungry, aSatiety.Text);
+			Assert.Contains(mHud.GetComponentsInChildren<EffectView>(), theView => theView.LastEffect != null);
 		}
 
 		// J27: the scene's name, a log message and a hit's flying text show and leave after the game's own show times (5 s, 30 s, 1.3 s)

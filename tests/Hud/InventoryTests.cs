@@ -22,7 +22,10 @@ namespace Tests.Hud
 
 		public void Dispose()
 		{
+			// A job runs with no exception
+			string aLog = Game.Log;
 			Game.Shutdown();
+			Assert.DoesNotContain("[Exception]", aLog);
 		}
 
 		// J41: packs go to their bag and raise the bags-full event when they don't fit; a recipe takes its
