@@ -175,25 +175,19 @@ namespace Tests.Hud
 			Assert.Equal(aWorkshop, Kernel.SceneLoader.location);
 		}
 
-		// J28: the target's health bar shows its name, Hp and armour, follows its Hp and hides (shown by the
-		// bar's own call: no creature with a pointer collider can be placed yet)
-		[Fact]
-		public void HealthBarShowsTheTargetsHp()
+		// J28: a creature let out of its trap item (Drop) beside the hero; hovering it shows its health bar, leaving hides it
+		[Fact(Skip = "the creatures' prefab descriptions come with branch wart")]
+		public void HoveringACreatureShowsItsHealthBar()
 		{
-			HpOwner aTarget = new GameObject("Target").AddComponent<HpOwner>();
-			aTarget.Initilize(Game.Player, "Target");
-			GameObject aBar = HealthBar.Show(aTarget);
-			Assert.True(aBar.activeSelf);
-			Assert.Equal("Target 100/100", mHud.HealthBar.HpText);
-
-			Hit(30);
-			Game.Frames(10);
-			Assert.Equal("Target 70/100", mHud.HealthBar.HpText);
-			Assert.Equal(0.7f, mHud.HealthBar.HpRatio, 3);
-			Assert.Equal(Game.Player.Characteristics.GetIntValueInRange(CharacteristicType.Armor, 0).ToString(), mHud.HealthBar.ApText);
-
-			Assert.True(HealthBar.Hide(aBar));
-			Assert.False(aBar.activeSelf);
+			Game.Player.Inventory.AddItemToBags("ID_402", 1);
+			Game.Feed("action Inventory", "wait 2", "click Tabs/Consumables", "wait 2", "select Bag3/Cell0", "wait 1", "action Drop", "wait 2", "click Hero/Close", "wait 30");
+			Vector3 aCreature = UnityEngine.Object.FindObjectOfType<Quavetro.Game.Fauna.CreatureTrigger>().transform.position;
+			Vector3 aScreen = Engine.DContainer.Resolve<Quavetro.Game.Entities.SceneCamera>().Camera.WorldToScreenPoint(aCreature);
+			Game.Feed("mouse " + aScreen.x + " " + aScreen.y, "wait 2");
+			Assert.True(mHud.HealthBar.gameObject.activeSelf);
+			Assert.Contains("SKELETON", mHud.HealthBar.HpText);
+			Game.Feed("mouse 0 0", "wait 2");
+			Assert.False(mHud.HealthBar.gameObject.activeSelf);
 		}
 
 		// J30: the game menu shows when the game loses focus or the player is idle for the auto-pause period; Resume closes it

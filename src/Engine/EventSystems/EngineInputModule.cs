@@ -58,7 +58,8 @@ namespace Engine.EventSystems
 
 			Vector2 aPoint = aCamera.ScreenToWorldPoint(theScreenPosition);
 			Collider2D aCollider = Physics2D.OverlapPoint(aPoint, aCamera.cullingMask, float.NegativeInfinity, float.PositiveInfinity);
-			return aCollider != null ? aCollider.gameObject : null;
+			// Only the forms' UI: the scene camera hovers the scene's own objects (the game takes a hovered object for UI)
+			return aCollider != null && aCollider.GetComponentInParent<Engine.UI.Forms.Form>() != null ? aCollider.gameObject : null;
 		}
 
 		private void UpdateHovered(GameObject theTarget)
