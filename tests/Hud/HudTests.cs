@@ -177,7 +177,7 @@ namespace Tests.Hud
 		}
 
 		// J28: a creature let out of its trap item (Drop) beside the hero; hovering it shows its health bar, leaving hides it
-		[Fact(Skip = "the creatures' prefab descriptions come with branch wart")]
+		[Fact]
 		public void HoveringACreatureShowsItsHealthBar()
 		{
 			Game.Player.Inventory.AddItemToBags("ID_402", 1);
