@@ -172,13 +172,11 @@ namespace UnityEngine
 		/** Makes the active object of that name the EventSystem's selected object (what a pad's navigation would select). */
 		private static void Select(string theName)
 		{
-			foreach (GameObject aObject in ActiveObjects())
+			GameObject aObject = FindActive(theName);
+			if (!ReferenceEquals(aObject, null) && EventSystems.EventSystem.current != null)
 			{
-				if (aObject.HasPath(theName) && EventSystems.EventSystem.current != null)
-				{
-					EventSystems.EventSystem.current.SetSelectedGameObject(aObject);
-					return;
-				}
+				EventSystems.EventSystem.current.SetSelectedGameObject(aObject);
+				return;
 			}
 			Debug.LogWarning("select: no active object '" + theName + "' or no EventSystem");
 		}
@@ -200,19 +198,30 @@ namespace UnityEngine
 			Debug.LogWarning("text: no active input field '" + theName + "'");
 		}
 
+		/** The active object of that name (or path); "Name#n": the n-th of them from 0 in the order they were made (copies of one list item). */
+		private static GameObject FindActive(string theName)
+		{
+			int aHash = theName.LastIndexOf('#');
+			int aIndex = 0;
+			if (aHash > 0 && int.TryParse(theName.Substring(aHash + 1), out aIndex))
+			{
+				theName = theName.Substring(0, aHash);
+			}
+			foreach (GameObject aObject in ActiveObjects())
+			{
+				if (aObject.HasPath(theName) && aIndex-- == 0)
+				{
+					return aObject;
+				}
+			}
+			return null;
+		}
+
 		/** Calls OnPointerClick(null) on the handlers of the active object of that name (or path), or of its
 		    nearest parent that has some, like Unity's pointer click. */
 		private static void Click(string theName)
 		{
-			GameObject aTarget = null;
-			foreach (GameObject aObject in ActiveObjects())
-			{
-				if (aObject.HasPath(theName))
-				{
-					aTarget = aObject;
-					break;
-				}
-			}
+			GameObject aTarget = FindActive(theName);
 			if (ReferenceEquals(aTarget, null))
 			{
 				Debug.LogWarning("click: no active object '" + theName + "'");

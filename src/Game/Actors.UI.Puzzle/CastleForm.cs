@@ -172,6 +172,7 @@ namespace Quavetro.Game.UI.Forms
 		{
 			base.OnActivate();
 			mResult = ActionResult.None;
+			mInvalidMenuState = true;
 			InvalidateMenuItems();
 			UpdateState();
 		}
