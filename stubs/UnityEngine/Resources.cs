@@ -378,7 +378,7 @@ namespace UnityEngine
 			}
 		}
 
-		/** A persistent call of an event: "Path Type.Method", "Path Type.Method(argument)" (the argument read as the
+		/** A persistent call of an event: "Path Type.Method", "Path Type.Method(argument)" (Type a component's or GameObject; the argument read as the
 		    method's parameter type; with none, a method taking one gets the event's own value). */
 		private static void AddCall(GameObject theObject, Events.UnityEventBase theEvent, string theValue)
 		{
@@ -392,8 +392,9 @@ namespace UnityEngine
 			}
 			int aDot = aCall.LastIndexOf('.');
 			GameObject aObject = aSpace > 0 ? Part(theObject, theValue.Substring(0, aSpace).Trim(), false) : theObject;
-			Type aType = FindType(aCall.Substring(0, aDot));
-			Component aTarget = aObject != null && aType != null ? aObject.GetComponent(aType) : null;
+			// "GameObject.Method": the part's object itself (SetActive, as the inspector offers it)
+			Type aType = aCall.Substring(0, aDot) == "GameObject" ? typeof(GameObject) : FindType(aCall.Substring(0, aDot));
+			Object aTarget = aObject == null || aType == null ? null : aType == typeof(GameObject) ? (Object)aObject : aObject.GetComponent(aType);
 			System.Reflection.MethodInfo aMethod = aTarget != null ? Events.PersistentCall.Find(aTarget.GetType(), aCall.Substring(aDot + 1), aArgument != null ? 1 : 0) : null;
 			if (aMethod == null && aTarget != null && aArgument == null)
 			{

@@ -1,126 +1,70 @@
-using System;
+using System.Collections.Generic;
 using UnityEngine;
-using Quavetro.Game;
-using Quavetro.Game.Base;
 using Quavetro.Game.Buildings;
-using Quavetro.Game.UI.Castle;
-using Quavetro.Game.UI.Minibuilding;
-using Quavetro.Game.UI.Forms;
-using Engine.UI.Forms;
 using Tests.Support;
 
 namespace Tests.Castle
 {
-	using Kernel = Quavetro.Game.Kernel;
-
-	// What the ground scene holds (scenes are not written): the castle object with its time bar, its "use" button,
-	// doors and adit; a minibuilding's site with its button and stones; a workshop room (the "Castle" and
-	// "Minibuilding" forms are their plain descriptions under src/Assets/Resources/Prefabs/UI/Forms).
+	// The input lines of a run that place what the ground scene holds (scenes are not written) beside the hero (x 0):
+	// the castle, a minibuilding's site, a workshop room, the kitchen's boiler; and the hero's use of the object before him.
 	public static class CastleScene
 	{
+		/** The castle at x 3: its time bar, its "use" button, the adit's and the castle's doors. */
+		public static readonly string[] Castle =
+		{
+			"place CastleBehaviour 3 0 Castle", "set timeBar: MeshRenderer", "set buttonMain: GameObject.tag = use", "set buttonMain: GameObject.layer = 9",
+			"set buttonMain: BoxCollider2D", "set adit/close_dour: Door", "set dour_close: Door", "wait 5"
+		};
+
+		/** The left minibuilding's site at x 3: its time bar and "use" button; its hint icons (repair and take). */
+		public static readonly string[] Minibuilding =
+		{
+			"place BuildingBehaviour 3 0 MinibuildingLeft", "set timeBar: MeshRenderer", "set buttonMain: GameObject.tag = use", "set buttonMain: GameObject.layer = 9",
+			"set buttonMain: BoxCollider2D", "set Icons/Repair: SpriteRenderer", "set Icons/Take: SpriteRenderer", "set Icons: BuildingPopupIcons",
+			"set Icons: BuildingPopupIcons.buildingBehaviour = ..", "set Icons: BuildingPopupIcons.spriteHits[0].Type = Repair", "set Icons: BuildingPopupIcons.spriteHits[0].Sprite = Repair",
+			"set Icons: BuildingPopupIcons.spriteHits[1].Type = Take", "set Icons: BuildingPopupIcons.spriteHits[1].Sprite = Take", "wait 5"
+		};
+
+		/** The joinery at x 3: its upgrade button with the time bar, its action button at x -4, its craft place. */
+		public static readonly string[] Joinery =
+		{
+			"place JoineryBehaviour 3 0 Joinery", "set JoineryBehaviour.mTitleId = JOINERY", "set mUpgradeButton: GameObject.tag = use", "set mUpgradeButton: GameObject.layer = 9",
+			"set mUpgradeButton: BoxCollider2D", "set mUpgradeButton/[LoadingBar]: LoadingBar", "set mUpgradeButton/[LoadingBar]: MeshRenderer", "set mActionButton: GameObject.tag = use",
+			"set mActionButton: GameObject.layer = 9", "set mActionButton: BoxCollider2D", "set mActionButton: Transform.localPosition = -7, 0", "wait 5"
+		};
+
+		/** The kitchen cave's boiler at x 1. */
+		public static readonly string[] Kitchen =
+		{
+			"place KitchenCaveBehaviour 1 0 Kitchen", "set boiler: BoxCollider2D", "set boiler: GameObject.tag = use", "set boiler: GameObject.layer = 9", "wait 5"
+		};
+
+		/** The Use key at the nearest object, twice: a use whose form stays open leaves that object ignored until the key is pressed again. */
+		public static readonly string[] Use = { "action Use 0.3", "wait 30", "action Use 0.3", "wait 120" };
+
+		/** The castle by its lines at theX (the scene of other jobs). */
 		public static CastleBehaviour Place(float theX)
 		{
-			GameObject aCastle = new GameObject("Castle");
-			aCastle.SetActive(false);
-			aCastle.transform.position = new Vector3(theX, 0.0f, 0.0f);
-			CastleBehaviour aBehaviour = aCastle.AddComponent<CastleBehaviour>();
-
-			GameObject aBar = Child(aCastle, "TimeBar");
-			aBar.AddComponent<MeshRenderer>();
-			GameObject aButton = Child(aCastle, "Button");
-			aButton.tag = "use";
-			aButton.layer = 9;
-			aButton.AddComponent<BoxCollider2D>();
-			GameObject aHilight = Child(aButton, "Hilight");
-			Quavetro.Game.Gui.BuildingButton aMain = aButton.AddComponent<Quavetro.Game.Gui.BuildingButton>();
-			Game.SetField(aMain, "mHilightObject", aHilight.transform);
-			aBehaviour.button = new CastleButton();
-			aBehaviour.button.timeBar = aBar.AddComponent<LoadingBar>();
-			aBehaviour.button.buttonMain = aMain;
-
-			GameObject aAdit = Child(aCastle, "Adit");
-			Child(aAdit, "close_dour").AddComponent<Door>();
-			aBehaviour.adit = aAdit.transform;
-			Child(aCastle, "dour_close").AddComponent<Door>();
-			aCastle.SetActive(true);
-			Game.Frames(2);
-			return aBehaviour;
+			Game.Feed(At(Castle, theX, null));
+			return Object.FindObjectOfType<CastleBehaviour>();
 		}
 
-		/// <summary>The hero uses the castle's button (Use key): he walks up, turns to it and the castle form opens.</summary>
-		public static CastleForm Open()
-		{
-			return Use<CastleForm>();
-		}
-
+		/** A minibuilding's site by its lines at theX. */
 		public static BuildingBehaviour PlaceMinibuilding(BuildingSide theSide, float theX)
 		{
-			GameObject aSite = new GameObject("Minibuilding" + theSide);
-			aSite.SetActive(false);
-			aSite.transform.position = new Vector3(theX, 0.0f, 0.0f);
-			BuildingBehaviour aBehaviour = aSite.AddComponent<BuildingBehaviour>();
-			GameObject aBar = Child(aSite, "TimeBar");
-			aBar.AddComponent<MeshRenderer>();
-			GameObject aButton = Child(aSite, "Button");
-			aButton.tag = "use";
-			aButton.layer = 9;
-			aButton.AddComponent<BoxCollider2D>();
-			Quavetro.Game.Gui.BuildingButton aMain = aButton.AddComponent<Quavetro.Game.Gui.BuildingButton>();
-			Game.SetField(aMain, "mHilightObject", Child(aButton, "Hilight").transform);
-			aBehaviour.button = new BuildingButton();
-			aBehaviour.button.side = theSide;
-			aBehaviour.button.timeBar = aBar.AddComponent<LoadingBar>();
-			aBehaviour.button.buttonMain = aMain;
-			aBehaviour.stone = Child(aSite, "Stones").transform;
-			aSite.SetActive(true);
-			Game.Frames(2);
-			return aBehaviour;
+			Game.Feed(At(Minibuilding, theX, "set BuildingBehaviour.button.side = " + theSide));
+			return Object.FindObjectOfType<BuildingBehaviour>();
 		}
 
-		/// <summary>A workshop room of the land (its kind T): the upgrade button with its time bar, the action button, the craft place.</summary>
-		public static T PlaceWorkshop<T>(float theX) where T : WorkshopBehaviour
+		private static string[] At(string[] theLines, float theX, string theSet)
 		{
-			GameObject aRoom = new GameObject(typeof(T).Name);
-			aRoom.SetActive(false);
-			aRoom.transform.position = new Vector3(theX, 0.0f, 0.0f);
-			T aBehaviour = aRoom.AddComponent<T>();
-			GameObject aUpgrade = Child(aRoom, "UpgradeButton");
-			aUpgrade.tag = "use";
-			aUpgrade.layer = 9;
-			aUpgrade.AddComponent<BoxCollider2D>();
-			Quavetro.Game.Gui.BuildingButton aMain = aUpgrade.AddComponent<Quavetro.Game.Gui.BuildingButton>();
-			Game.SetField(aMain, "mHilightObject", Child(aUpgrade, "Hilight").transform);
-			GameObject aBar = Child(aUpgrade, "[LoadingBar]");
-			aBar.AddComponent<MeshRenderer>();
-			aBar.AddComponent<LoadingBar>();
-			Game.SetField(aBehaviour, "mUpgradeButton", aMain);
-			GameObject aAction = Child(aRoom, "ActionButton");
-			aAction.tag = "use";
-			aAction.layer = 9;
-			aAction.AddComponent<BoxCollider2D>();
-			aAction.transform.localPosition = new Vector3(1.0f, 0.0f, 0.0f);
-			Game.SetField(aBehaviour, "mActionButton", aAction.AddComponent<Quavetro.Game.Gui.BuildingButton>());
-			Game.SetField(aAction.GetComponent<Quavetro.Game.Gui.BuildingButton>(), "mHilightObject", Child(aAction, "Hilight").transform);
-			Game.SetField(aBehaviour, "mCraftPlace", Child(aRoom, "CraftPlace").AddComponent<Quavetro.Game.Entities.CraftPlace>());
-			Game.SetField(aBehaviour, "mTitleId", "JOINERY");
-			aRoom.SetActive(true);
-			Game.Frames(2);
-			return aBehaviour;
-		}
-
-		/// <summary>The hero uses the nearest button (Use key) and the form of type T opens.</summary>
-		public static T Use<T>() where T : Form
-		{
-			EngineHost.Feed("action Use 0.3");
-			Game.Until(() => Kernel.FormManager.Get<T>() != null && Kernel.FormManager.TopForm == Kernel.FormManager.Get<T>().gameObject, typeof(T).Name);
-			return Kernel.FormManager.Get<T>();
-		}
-
-		private static GameObject Child(GameObject theParent, string theName)
-		{
-			GameObject aChild = new GameObject(theName);
-			aChild.transform.SetParent(theParent.transform, false);
-			return aChild;
+			List<string> aLines = new List<string>(theLines);
+			aLines[0] = aLines[0].Replace(" 3 0 ", " " + theX.ToString(System.Globalization.CultureInfo.InvariantCulture) + " 0 ");
+			if (theSet != null)
+			{
+				aLines.Insert(1, theSet);
+			}
+			return aLines.ToArray();
 		}
 	}
 }

@@ -1,80 +1,96 @@
 using System;
-using UnityEngine;
 using Xunit;
+using Quavetro.Game.Actors;
 using Quavetro.Game.Buildings;
 using Quavetro.Game.Players;
 using Quavetro.Game.Settings;
-using Quavetro.Game.UI.Forms;
-using Quavetro.Game.UI.Minibuilding;
-using Tests.Players;
 using Tests.Support;
 
 namespace Tests.Castle
 {
 	using Building = Quavetro.Game.Buildings.Building;
 
-	// J51, J52: a minibuilding's button opens its form; it is built from the hero's bags, then makes its product.
+	// A minibuilding's site of the hero's land, used by its button (scene objects and presses by input lines).
 	[Collection("EngineHost")]
 	public class MinibuildingTests : IDisposable
 	{
+		public MinibuildingTests()
+		{
+			Game.Boot();
+			Game.StartNewGame(ActorClass.Valkyrie);
+			Game.Player.Inventory.AddItemToBags("ID_10", 20);
+			Game.Feed(CastleScene.Minibuilding);
+		}
+
 		public void Dispose()
 		{
 			Game.Shutdown();
 		}
 
-		[Fact]
-		public void MinibuildingIsBuiltFromTheHerosResources()
+		private static Building Building
 		{
-			Player aHero = Hero.Start();
-			Building aBuilding = CastleScene.PlaceMinibuilding(BuildingSide.Left, 3.0f).Building;
-			Assert.Equal(BuildingType.None, aBuilding.Type);
-			Recipe aRecipe = Quavetro.Game.Kernel.GameBalance.Buildings.GetBuildingData(BuildingType.GreenHouse, 1).Recipe;
-			aHero.Inventory.AddItemToBags(aRecipe[0].ItemId, aRecipe[0].ItemCount);
-			int aMoney = aHero.Money;
-
-			MinibuildingForm aForm = CastleScene.Use<MinibuildingForm>();
-			aForm.SelectMenuItem(Game.Field<MinibuildingMenuItem[]>(aForm, "mMenuItems")[(int)MinibuildingForm.MenuItems.Greenhouse]);
-			aForm.PressBuild();
-			Game.Frames(2);
-
-			Assert.Equal(BuildingType.GreenHouse, aBuilding.Type);
-			Assert.Equal(1, aBuilding.Level);
-			Assert.Equal(aBuilding.HpMax, aBuilding.Hp);
-			Assert.Equal(0, aHero.Inventory.GetItemCount(aRecipe[0].ItemId));
-			Assert.Equal(aMoney - aRecipe.Cost, aHero.Money);
+			get { return UnityEngine.Object.FindObjectOfType<BuildingBehaviour>().Building; }
 		}
 
-		[Fact]
-		public void ProductionGivesTheProductToTheHero()
+		// The site's button, the menu item, the panel's button
+		private static void Press(string theItem, string theButton)
 		{
-			Player aHero = Hero.Start();
-			Building aBuilding = CastleScene.PlaceMinibuilding(BuildingSide.Left, 3.0f).Building;
-			aBuilding.CreateBuilding(BuildingType.GreenHouse);
-			BuildingProduct aProduct = aBuilding.Data.Products[0];
+			Game.Feed(CastleScene.Use);
+			Game.Feed("click Minibuilding/" + theItem, "wait 2", "click " + theButton, "wait 200");
+		}
+
+		// J51, J53, J59: a greenhouse built (the site's stones hidden) and upgraded from the bags, repaired when damaged
+		// (the repair hint shown), removed (the stones back)
+		[Fact]
+		public void MinibuildingIsBuiltUpgradedRepairedAndRemoved()
+		{
+			Player aHero = Game.Player;
+			BuildingBehaviour aSite = UnityEngine.Object.FindObjectOfType<BuildingBehaviour>();
+			Press("Greenhouse", "mBuildPanel/mBuildButton");
+			Assert.False(aSite.stone.gameObject.activeSelf);
+			Assert.Equal(BuildingType.GreenHouse, Building.Type);
+			Assert.Equal(1, Building.Level);
+			Assert.Equal(18, aHero.Inventory.GetItemCount("ID_10"));
+			Assert.Equal(90, aHero.Money);
+
+			Press("Greenhouse", "mBuildPanel/mBuildButton");
+			Assert.Equal(2, Building.Level);
+			Assert.Equal(14, aHero.Inventory.GetItemCount("ID_10"));
+
+			Building.Hp = Building.HpMax / 2;
+			Game.Feed("wait 2");
+			Assert.True(aSite.transform.Find("Icons/Repair").gameObject.activeSelf);
+			Assert.False(aSite.transform.Find("Icons/Take").gameObject.activeSelf);
+			Press("Repair", "mRepairPanel/mBuildButton");
+			Assert.Equal(Building.HpMax, Building.Hp);
+
+			Press("Greenhouse", "mBuildPanel/mDestroyButton");
+			Game.Feed("click YesNoDialog/Yes", "wait 60");
+			Assert.Equal(BuildingType.None, Building.Type);
+			Assert.True(aSite.stone.gameObject.activeSelf);
+			Assert.DoesNotContain("[Exception]", Game.Log);
+		}
+
+		// J52: the built greenhouse's product started from the bags' source, made each period, given to the hero when stopped
+		[Fact]
+		public void ProductionStartsAndStops()
+		{
+			Player aHero = Game.Player;
+			Press("Greenhouse", "mBuildPanel/mBuildButton");
+			BuildingProduct aProduct = Building.Data.Products[0];
 			aHero.Inventory.AddItemToBags(aProduct.SourceId, 1);
-
-			MinibuildingForm aForm = CastleScene.Use<MinibuildingForm>();
-			MinibuildingProductItem aItem = null;
-			foreach (MinibuildingProductItem aShown in aForm.GetComponentsInChildren<MinibuildingProductItem>())
-			{
-				if (aShown.Type == MinibuildingMenuItem.Types.Product && aShown.ProductIndex == 0)
-				{
-					aItem = aShown;
-				}
-			}
-			aForm.SelectMenuItem(aItem);
-			MinibuildingProductPanel aPanel = Game.Field<MinibuildingProductPanel>(aForm, "mProductPanel");
-			aPanel.StartButtonPress();
-			Assert.Equal(aProduct.SourceId, aBuilding.SourceCell.ItemId);
-			Assert.Equal(0, aHero.Inventory.GetItemCount(aProduct.SourceId));
-
-			Game.Until(() => aBuilding.ProductCell.ItemCount == 1, "the first product", (int)(aBuilding.LevelData.ManufactureDuration * 60) + 30);
-			Assert.Equal(aProduct.ProductId, aBuilding.ProductCell.ItemId);
 			int aHad = aHero.Inventory.GetItemCount(aProduct.ProductId);
-			aPanel.StopButtonPress();
 
+			Game.Feed(CastleScene.Use);
+			Game.Feed("click Product(Clone)", "wait 2", "click mStartButton", "wait 2");
+			Assert.Equal(aProduct.SourceId, Building.SourceCell.ItemId);
+			Assert.Equal(0, aHero.Inventory.GetItemCount(aProduct.SourceId));
+			Game.Until(() => Building.ProductCell.ItemCount == 1, "the first product", (int)(Building.LevelData.ManufactureDuration * 60) + 30);
+
+			Game.Feed("click mStopButton", "wait 2");
 			Assert.Equal(aHad + 1, aHero.Inventory.GetItemCount(aProduct.ProductId));
-			Assert.True(aBuilding.ProductCell.IsEmpty);
+			Assert.True(Building.ProductCell.IsEmpty);
+			Assert.DoesNotContain("[Exception]", Game.Log);
 		}
 	}
 }

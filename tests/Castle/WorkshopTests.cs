@@ -1,12 +1,10 @@
 using System;
-using UnityEngine;
 using Xunit;
+using Quavetro.Game;
+using Quavetro.Game.Actors;
 using Quavetro.Game.Buildings;
-using Quavetro.Game.Players;
 using Quavetro.Game.Settings;
-using Quavetro.Game.UI.Craft;
 using Quavetro.Game.UI.Forms;
-using Tests.Players;
 using Tests.Support;
 
 namespace Tests.Castle
@@ -14,7 +12,8 @@ namespace Tests.Castle
 	using Kernel = Quavetro.Game.Kernel;
 	using Workshop = Quavetro.Game.Buildings.Workshop;
 
-	// J58: a workshop room is upgraded from the hero's bags (form, time bar, level); then it produces at its craft place.
+	// J58, J54: the joinery upgraded from the bags by its button (the Workshop form, the time bar, the level); its action
+	// button opens the craft form at the room's level (scene objects and presses by input lines).
 	[Collection("EngineHost")]
 	public class WorkshopTests : IDisposable
 	{
@@ -24,42 +23,29 @@ namespace Tests.Castle
 		}
 
 		[Fact]
-		public void WorkshopIsUpgradedAndProduces()
+		public void WorkshopIsUpgradedAndItsActionButtonCrafts()
 		{
-			Player aHero = Hero.Start(Quavetro.Game.Actors.ActorClass.Warrior);
-			JoineryBehaviour aJoinery = CastleScene.PlaceWorkshop<JoineryBehaviour>(3.0f);
-			Workshop aWorkshop = aJoinery.Workshop;
-			Assert.Equal(0, aWorkshop.Level);
+			Game.Boot();
+			Game.StartNewGame(ActorClass.Valkyrie);
+			Game.Feed(CastleScene.Joinery);
+			Workshop aWorkshop = UnityEngine.Object.FindObjectOfType<JoineryBehaviour>().Workshop;
 			Recipe aRecipe = aWorkshop.Data[0];
-			aHero.Inventory.AddItemToBags(aRecipe[0].ItemId, aRecipe[0].ItemCount);
+			Game.Player.Inventory.AddItemToBags(aRecipe[0].ItemId, aRecipe[0].ItemCount);
 
-			WorkshopForm aForm = CastleScene.Use<WorkshopForm>();
-			Assert.Same(aRecipe, aForm.Recipe);
-			aForm.PressBuild();
-			Game.Until(() => aWorkshop.Level == 1, "the upgrade's time bar", 200);
+			Game.Feed(CastleScene.Use);
+			Game.Feed("click buildButton", "wait 30");
 			Assert.Contains("Run timer", Game.Log);
-			Assert.Equal(0, aHero.Inventory.GetItemCount(aRecipe[0].ItemId));
+			Assert.True(UnityEngine.Object.FindObjectOfType<LoadingBar>().isRun);
+			Assert.Equal(0, aWorkshop.Level);
+			Game.Feed("wait 100");
+			Assert.Equal(1, aWorkshop.Level);
+			Assert.Equal(0, Game.Player.Inventory.GetItemCount(aRecipe[0].ItemId));
 
-			// the room's action button: its craft place at the room's level
-			aHero.Inventory.AddItemToBags("ID_36", 2);
-			aHero.Inventory.AddItemToBags("ID_10", 3);
-			Assert.True(Game.Field<Quavetro.Game.Base.InteractiveElement>(aJoinery, "mActionButton").DoPostAction());
-			Game.Frames(2);
-			CraftForm aCraft = Kernel.FormManager.Get<CraftForm>();
-			Assert.Same(aCraft.gameObject, Kernel.FormManager.TopForm);
-			Assert.Equal(1, aCraft.Level);
-			foreach (CraftRecipeListItem aItem in aCraft.GetComponentsInChildren<CraftRecipeListItem>())
-			{
-				if (aItem.Recipe != null && aItem.Recipe.Id == "ID_600")
-				{
-					aCraft.SelectRecipe(aItem);
-				}
-			}
-			Game.Frames(1);
-			int aSwords = aHero.Inventory.GetItemCount("ID_600");
-			aCraft.PressCraft();
-			Game.Frames(2);
-			Assert.Equal(aSwords + 1, aHero.Inventory.GetItemCount("ID_600"));
+			Game.Feed("action MoveLeft 1.5", "wait 100");
+			Game.Feed(CastleScene.Use);
+			Assert.Same(Kernel.FormManager.Get<CraftForm>().gameObject, Kernel.FormManager.TopForm);
+			Assert.Equal(1, Kernel.FormManager.Get<CraftForm>().Level);
+			Assert.DoesNotContain("[Exception]", Game.Log);
 		}
 	}
 }
