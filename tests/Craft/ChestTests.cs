@@ -1,20 +1,17 @@
 using System;
 using System.IO;
-using UnityEngine;
-using UnityEngine.EventSystems;
 using Xunit;
 using Quavetro.Game;
 using Quavetro.Game.Actors;
 using Quavetro.Game.Base;
 using Quavetro.Game.Chests;
-using Quavetro.Game.UI;
 using Quavetro.Game.UI.Forms;
-using Quavetro.Game.UI.Hero;
+using Tests.Castle;
 using Tests.Support;
 
 namespace Tests.Craft
 {
-	// The chests of the hero's workshop in a started game.
+	// The chests of the hero's workshop, reached by its door (scene objects and presses by input lines).
 	[Collection("EngineHost")]
 	public class ChestTests : IDisposable
 	{
@@ -23,8 +20,9 @@ namespace Tests.Craft
 		public ChestTests()
 		{
 			Game.Boot();
-			Game.StartNewGame(ActorClass.Warrior);
+			Game.StartNewGame(ActorClass.Valkyrie);
 			mWorkshop = Lands.GetWorkshop(Game.Player.HomeLand);
+			Game.Feed(CastleScene.ToWorkshop);
 		}
 
 		public void Dispose()
@@ -32,111 +30,73 @@ namespace Tests.Craft
 			Game.Shutdown();
 		}
 
-		private static void Press(CellView theCell, string theAction)
+		// A pack carried by the pad's take-and-drop from one cell of the chest form to another
+		private static void Move(string theFrom, string theTo)
 		{
-			EventSystem.current.SetSelectedGameObject(theCell.gameObject);
-			Game.Frames(1);
-			EngineHost.Feed("action " + theAction);
-			Game.Frames(2);
+			Game.Feed("select Chest_0/" + theFrom, "wait 1", "action TakeAndDrop", "wait 2", "select Chest_0/" + theTo, "wait 1", "action TakeAndDrop", "wait 2");
 		}
 
-		// The workshop scene with one of its chests, as the scene holds it
-		private ChestBehaviour EnterWorkshop(ushort theChestId)
-		{
-			Kernel.SceneLoader.SwitchToScene(mWorkshop);
-			Game.LoadScene(Locations.GetSceneName(mWorkshop), true);
-			ChestBehaviour aChest = Game.Place<ChestBehaviour>(Game.Player.Position.x, Game.Player.Position.y);
-			aChest.Initialize(mWorkshop, theChestId);
-			aChest.UpdateState();
-			return aChest;
-		}
-
-		// J46, J48 (and issue 12): the hero opens a chest, carries a pack from it to the bags and one from the
-		// bags into it; the chest's content is saved with the world and loads with it
+		// J46, J48: the big chest opened; food and wood put in, the food taken out; the chest closes as the hero walks away;
+		// its content is saved with the world and read back at the next start
 		[Fact]
 		public void ChestOpensPacksMoveAndItsContentIsSaved()
 		{
-			ChestBehaviour aChest = EnterWorkshop((ushort)Group.WorkshopChest.Big);
-			aChest.ChestStorage.AddItem("ID_525", 5);
+			Game.Player.Inventory.AddItemToBags("ID_10", 5);
 			int aFood = Game.Player.Inventory.GetItemCount("ID_20");
-			Assert.True(aFood > 0);
+			Game.Feed(CastleScene.BigChest);
+			Game.Feed("action Use 0.3", "wait 120");
+			Chest aChest = Kernel.FormManager.Get<ChestsForm>().Chest;
+			Assert.Same(Kernel.GameSession.Chests.GetChest(mWorkshop, 0), aChest);
+			Assert.False(aChest.Closed);
 
-			aChest.chest.DoPostAction();
-			Game.Frames(2);
-			ChestsForm aForm = Kernel.FormManager.Get<ChestsForm>();
-			Assert.Same(aForm.gameObject, Kernel.FormManager.TopForm);
-			Assert.Same(aChest.Chest, aForm.Chest);
-			Assert.False(aChest.Chest.Closed);
-			StorageView aChestView = Game.Field<StorageView>(aForm, "mStorageComponent");
-			BagView[] aBags = aForm.GetComponentsInChildren<BagView>(true);
-
-			// The resource goes to the resources bag, which the bags view turns to when it is taken
-			Press(aChestView.GetCellView(0), "TakeAndDrop");
-			Press(aBags[4].GetCellView(0), "TakeAndDrop");
-			Assert.Equal(5, Game.Player.Inventory.GetItemCount("ID_525"));
-			Assert.Equal(0, aChest.ChestStorage.GetItemCount("ID_525"));
-
-			aForm.GetComponentInChildren<BagsView>().SelectBag(2);
-			Game.Frames(1);
-			Press(aBags[2].GetCellView(0), "TakeAndDrop");
-			Press(aChestView.GetCellView(1), "TakeAndDrop");
-			Assert.Equal(aFood, aChest.ChestStorage.GetItemCount("ID_20"));
-
-			aForm.DeactivateSelf();
-			Game.Frames(2);
-			Assert.True(aChest.Chest.Closed);
+			Game.Feed("click Chest_0/mBagsView/Tabs/Food", "wait 2");
+			Move("mBagsView/Bag2/Cell0", "mStorageComponent/Cell0");
+			Assert.Equal(aFood, aChest.Storage.GetItemCount("ID_20"));
+			Game.Feed("click Chest_0/mBagsView/Tabs/Resources", "wait 2");
+			Move("mBagsView/Bag4/Cell0", "mStorageComponent/Cell1");
+			Game.Feed("click Chest_0/mBagsView/Tabs/Food", "wait 2");
+			Move("mStorageComponent/Cell0", "mBagsView/Bag2/Cell0");
+			Assert.Equal(aFood, Game.Player.Inventory.GetItemCount("ID_20"));
+			Assert.Equal(0, Game.Player.Inventory.GetItemCount("ID_10"));
+			Game.Feed("action MoveLeft 3", "wait 200");
+			Assert.True(aChest.Closed);
 
 			string aDirectory = Kernel.Profiles.ActiveProfile.DirectoryPath;
 			Game.ExitToMainMenu();
 			Assert.True(File.Exists(Path.Combine(aDirectory, "Chests.txt")));
 			Game.Boot(true);
 			Game.StartSavedGame();
-			Chest aLoaded = Kernel.GameSession.Chests.GetChest(mWorkshop, (ushort)Group.WorkshopChest.Big);
-			Assert.Equal(aFood, aLoaded.Storage.GetItemCount("ID_20"));
-			Assert.Equal(0, aLoaded.Storage.GetItemCount("ID_525"));
-			Assert.Equal(5, Game.Player.Inventory.GetItemCount("ID_525"));
+			Chest aLoaded = Kernel.GameSession.Chests.GetChest(mWorkshop, 0);
+			Assert.Equal(5, aLoaded.Storage.GetItemCount("ID_10"));
+			Assert.Equal(0, aLoaded.Storage.GetItemCount("ID_20"));
+			Assert.Equal(aFood, Game.Player.Inventory.GetItemCount("ID_20"));
+			Assert.DoesNotContain("[Exception]", Game.Log);
 		}
 
-		// J47: at an empty chest place the hero builds the chest from its recipe: the Build form, 2 s of crafting,
-		// the ingredients taken, the chest created and the craftsman's experience gained
+		// J47: at the empty chest place the hero builds the chest from its recipe: the Build form, 2 s of crafting,
+		// the ingredients taken, the chest created, the craftsman's experience gained
 		[Fact]
 		public void ChestPlaceBuildsTheChest()
 		{
-			ushort aId = (ushort)Group.WorkshopChest.Chest1;
-			EnterWorkshop(aId);
-			GameObject aObject = new GameObject("ChestPlace");
-			aObject.SetActive(false);
-			ChestPlace aPlace = aObject.AddComponent<ChestPlace>();
-			aPlace.chest = new GameObject("Chest").AddComponent<Quavetro.Game.Entities.ChestObject>();
-			aPlace.craftPointer = new GameObject("CraftPointer", typeof(BoxCollider2D)).AddComponent<Quavetro.Game.Base.ActiveElement>();
-			aPlace.craftPointer.tag = "use";
-			aPlace.craftPointer.transform.position = new Vector3(Game.Player.Position.x + 1.0f, Game.Player.Position.y, 0.0f);
-			aPlace.recipeID = "ID_800";
-			Game.SetField(aPlace, "mChestId", aId);
-			aObject.SetActive(true);
-			Game.Frames(2);
-			Assert.False(aPlace.Chest.Created);
-			Assert.True(aPlace.craftPointer.gameObject.activeSelf);
-
 			Game.Player.Inventory.AddItemToBags("ID_525", 3);
 			int aExperience = Game.Player.Experience.GetSkillExperience(SkillType.Craftsman);
-			EngineHost.Feed("action Use 0.5");
-			Game.Until(() => Kernel.FormManager.Get<BuildForm>() != null, "the Build form", 120);
-			BuildForm aForm = Kernel.FormManager.Get<BuildForm>();
-			Assert.Equal("ID_800", ((Quavetro.Game.Settings.ItemRecipe)aForm.Recipe).Id);
-			aForm.PressBuild();
-			Game.Frames(60);
+			Game.Feed(CastleScene.ChestPlace);
+			ChestPlace aPlace = UnityEngine.Object.FindObjectOfType<ChestPlace>();
 			Assert.False(aPlace.Chest.Created);
-			Game.Until(() => aPlace.Chest.Created, "the chest built", 300);
+
+			Game.Feed("action Use 0.3", "wait 120", "click buildButton", "wait 60");
+			Assert.False(aPlace.Chest.Created);
+			Game.Feed("wait 200");
+			Assert.True(aPlace.Chest.Created);
 			Assert.Equal(1, Game.Player.Inventory.GetItemCount("ID_525"));
 			Assert.True(Game.Player.Experience.GetSkillExperience(SkillType.Craftsman) > aExperience);
-			Game.Frames(1);
 			Assert.False(aPlace.craftPointer.gameObject.activeSelf);
 			Assert.True(aPlace.chest.gameObject.activeSelf);
+			Assert.DoesNotContain("[Exception]", Game.Log);
 		}
 
-		// J48, J49: a new world's workshop has its chests (the big one and the safe built, the safe locked with a
-		// code); the skeleton room's letter gives the code; the safe's valve opens its door and the chest form
+		// J48, J49: the new world's workshop has its chests (the big one and the locked safe built); the safe's valve opens
+		// its door and the chest form; the skeleton room's handle shows the letter, which tells the safe's code
 		[Fact]
 		public void SafeOpensWithItsValveAndTheLetterTellsItsCode()
 		{
@@ -145,31 +105,20 @@ namespace Tests.Craft
 			Chest aSafe = aGroup.GetChest((ushort)Group.WorkshopChest.Safe);
 			Assert.True(aSafe.Created && aSafe.Locked);
 			Assert.True(aGroup.GetChest((ushort)Group.WorkshopChest.Big).Created);
-			Assert.False(aGroup.GetChest((ushort)Group.WorkshopChest.Chest1).Created);
 
-			EnterWorkshop((ushort)Group.WorkshopChest.Big);
-			SkeletonRoom aRoom = Game.Place<SkeletonRoom>(0.0f, 0.0f);
-			string aCode;
-			Assert.True(aRoom.EvalTag("SAFE_NUMBER", out aCode));
-			Assert.Equal(aSafe.Code[0].ToString() + aSafe.Code[1], aCode);
-
-			GameObject aObject = new GameObject("SafeRoom");
-			aObject.SetActive(false);
-			SafeRoom aRoomSafe = aObject.AddComponent<SafeRoom>();
-			aRoomSafe.valve = new GameObject("Valve", typeof(BoxCollider2D), typeof(Quavetro.Game.Base.InteractiveElement)).transform;
-			aRoomSafe.objDour = new GameObject("Door", typeof(BoxCollider2D), typeof(Quavetro.Game.Base.InteractiveElement)).transform;
-			aRoomSafe.dour = new GameObject("DoorSprite").AddComponent<SpriteRenderer>();
-			aRoomSafe.rotateTime = 0.5f;
-			aRoomSafe.openTime = 0.5f;
-			Game.SetField(aRoomSafe, "mChestId", (ushort)Group.WorkshopChest.Safe);
-			aObject.SetActive(true);
-			Assert.Same(aSafe, aRoomSafe.Chest);
-
-			Assert.True(aRoomSafe.valveScript.DoPostAction());
-			Game.Until(() => Kernel.FormManager.Get<ChestsForm>() != null, "the safe's chest form", 120);
+			Game.Feed(CastleScene.SafeAndSkeletonRooms);
+			Game.Feed("action Use 0.3", "wait 180");
+			Assert.Contains("Safe door open", Game.Log);
 			Assert.Same(aSafe, Kernel.FormManager.Get<ChestsForm>().Chest);
 			Assert.False(aSafe.Closed);
-			Assert.True(aRoomSafe.objDour.GetComponent<Collider2D>().enabled);
+
+			Game.Feed("action MoveLeft 3", "wait 200");
+			Game.Feed(CastleScene.Use);
+			Game.Feed("wait 120");
+			Game.Feed(CastleScene.Use);
+			MessageDialog aLetter = Kernel.FormManager.Get<MessageDialog>();
+			Assert.Contains(aSafe.Code[0].ToString() + aSafe.Code[1], aLetter.Text);
+			Assert.DoesNotContain("[Exception]", Game.Log);
 		}
 	}
 }

@@ -1,31 +1,23 @@
 using System;
-using UnityEngine;
 using Xunit;
 using Quavetro.Game;
 using Quavetro.Game.Actors;
-using Quavetro.Game.Dungeons;
-using Quavetro.Game.Settings;
 using Quavetro.Game.UI.Craft;
 using Quavetro.Game.UI.Forms;
+using Tests.Castle;
 using Tests.Support;
 
 namespace Tests.Craft
 {
-	// Crafting at a station of a started game (section 5 of the jobs).
+	// Crafting at the kitchen's boiler (scene objects and presses by input lines): the recipes' items in the order of the
+	// shipped balance (ID_600 sword, ID_100 food, ID_701 arrows, ID_800 above the station's level).
 	[Collection("EngineHost")]
 	public class CraftTests : IDisposable
 	{
-		private KitchenCaveBehaviour mKitchen;
-
 		public CraftTests()
 		{
 			Game.Boot();
-			Game.StartNewGame(ActorClass.Warrior);
-			// The kitchen cave's boiler, where the scene has it: beside the hero, a used object
-			mKitchen = Game.Place<KitchenCaveBehaviour>(Game.Player.Position.x, Game.Player.Position.y);
-			mKitchen.boiler.gameObject.AddComponent<BoxCollider2D>();
-			mKitchen.boiler.tag = "use";
-			mKitchen.boiler.transform.position = new Vector3(Game.Player.Position.x + 1.0f, Game.Player.Position.y, 0.0f);
+			Game.StartNewGame(ActorClass.Valkyrie);
 		}
 
 		public void Dispose()
@@ -38,76 +30,46 @@ namespace Tests.Craft
 			get { return Kernel.FormManager.Get<CraftForm>(); }
 		}
 
-		// The form's list item of a recipe, selected as the pointer or the gamepad selects it
-		private static CraftRecipeListItem Select(string theRecipeId)
-		{
-			foreach (CraftRecipeListItem aItem in Form.GetComponentsInChildren<CraftRecipeListItem>())
-			{
-				if (aItem.Recipe != null && aItem.Recipe.Id == theRecipeId)
-				{
-					Form.SelectRecipe(aItem);
-					Game.Frames(1);
-					return aItem;
-				}
-			}
-			return null;
-		}
-
-		// The hero uses the boiler beside him (the Use key)
-		private static void UseBoiler(KitchenCaveBehaviour theKitchen)
-		{
-			EngineHost.Feed("action Use 0.5");
-			Game.Until(() => Form != null, "the craft form", 120);
-		}
-
-		// J44 (and issue 12): the hero uses the boiler, picks a recipe whose ingredients are in the bag and crafts it
+		// J44: at the boiler the sword and then the food are crafted: their ingredients leave the bags, the products arrive
 		[Fact]
-		public void StationCraftsARecipeFromTheBag()
+		public void StationCraftsTwoRecipesOneAfterTheOther()
 		{
 			Game.Player.Inventory.AddItemToBags("ID_36", 2);
 			Game.Player.Inventory.AddItemToBags("ID_10", 5);
-			UseBoiler(mKitchen);
-			Assert.Same(Form.gameObject, Kernel.FormManager.TopForm);
-
-			Assert.True(Select("ID_600").Enabled);
-			int aSwords = Game.Player.Inventory.GetItemCount("ID_600");
-			Form.PressCraft();
-			Game.Frames(2);
+			int aFood = Game.Player.Inventory.GetItemCount("ID_20");
+			Game.Feed(CastleScene.Kitchen);
+			Game.Feed("action Use 0.5", "wait 120", "click mEtalon(Clone)#0", "wait 2", "click mCreateButton", "wait 60",
+				"click mEtalon(Clone)#1", "wait 2", "click mCreateButton", "wait 60");
 
 			Assert.Equal(0, Game.Player.Inventory.GetItemCount("ID_36"));
 			Assert.Equal(2, Game.Player.Inventory.GetItemCount("ID_10"));
-			Assert.Equal(aSwords + 1, Game.Player.Inventory.GetItemCount("ID_600"));
+			Assert.Equal(1, Game.Player.Inventory.GetItemCount("ID_600"));
+			Assert.Equal(aFood - 1, Game.Player.Inventory.GetItemCount("ID_20"));
+			Assert.Equal(1, Game.Player.Inventory.GetItemCount("ID_100"));
 			Assert.Contains("Craft ID_600", Game.Log);
+			Assert.Contains("Craft ID_100", Game.Log);
+			Assert.DoesNotContain("[Exception]", Game.Log);
 		}
 
-		// J43: a recipe whose ingredients are missing is disabled, one above the station's level locked:
-		// neither crafts; an enabled one raises the form's craft event
+		// J43: a recipe whose ingredients are missing is disabled, one above the station's level locked: the create button
+		// is hidden for both and nothing is crafted
 		[Fact]
-		public void RecipesAreLockedOrDisabledAndOnlyEnabledOnesCraft()
+		public void RecipesAreLockedOrDisabledAndNotCrafted()
 		{
-			UseBoiler(mKitchen);
-			ItemRecipe aCrafted = null;
-			Form.CraftEvent += theRecipe => aCrafted = theRecipe;
-
-			CraftRecipeListItem aSword = Select("ID_600");
+			Game.Feed(CastleScene.Kitchen);
+			Game.Feed("action Use 0.5", "wait 120", "click mEtalon(Clone)#0", "wait 2");
+			Assert.Same(Form.gameObject, Kernel.FormManager.TopForm);
+			CraftRecipeListItem aSword = Array.Find(Form.GetComponentsInChildren<CraftRecipeListItem>(), theItem => theItem.Recipe.Id == "ID_600");
+			CraftRecipeListItem aHelmet = Array.Find(Form.GetComponentsInChildren<CraftRecipeListItem>(), theItem => theItem.Recipe.Id == "ID_800");
 			Assert.False(aSword.Enabled);
-			Assert.False(aSword.IsLocked);
 			Assert.True(aSword.transform.Find("Disable").gameObject.activeSelf);
-			Form.PressCraft();
-			Assert.Null(aCrafted);
+			Assert.False(Form.transform.Find("mCreateButton").gameObject.activeSelf);
 
-			CraftRecipeListItem aHelmet = Select("ID_800");
+			Game.Feed("click mEtalon(Clone)#3", "wait 2", "click mCreateButton", "wait 2");
 			Assert.True(aHelmet.IsLocked);
 			Assert.True(aHelmet.transform.Find("Lock").gameObject.activeSelf);
-			Form.PressCraft();
-			Assert.Null(aCrafted);
-			Assert.Equal(0, Game.Player.Inventory.GetItemCount("ID_800"));
-
-			int aFood = Game.Player.Inventory.GetItemCount("ID_20");
-			Assert.True(Select("ID_100").Enabled);
-			Form.PressCraft();
-			Assert.Equal("ID_100", aCrafted.Id);
-			Assert.Equal(aFood - 1, Game.Player.Inventory.GetItemCount("ID_20"));
+			Assert.Equal(0, Game.Player.Inventory.GetItemCount("ID_600") + Game.Player.Inventory.GetItemCount("ID_800"));
+			Assert.DoesNotContain("Craft ", Game.Log);
 		}
 	}
 }

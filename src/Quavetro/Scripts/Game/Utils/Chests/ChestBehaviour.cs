@@ -73,6 +73,8 @@ namespace Quavetro.Game.Chests
 
     protected virtual void Start()
     {
+      // a scene's chest (a workshop's) is bound by its own id, as a chest place is
+      if (mChest == null) Initialize(SceneLoader.location, mChestId);
       UpdateState();
     }
 
