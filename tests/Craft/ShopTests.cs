@@ -13,7 +13,8 @@ using Tests.Support;
 
 namespace Tests.Craft
 {
-	// The shop of a started game: packs carried between the shop's stock and the hero's bags.
+	// The shop of a started game: packs carried between the shop's stock and the hero's bags. Nothing in the game's code
+	// opens the "Shop" form (README "Craft and castle jobs"): the test opens it to check the buying and selling rules.
 	[Collection("EngineHost")]
 	public class ShopTests : IDisposable
 	{
@@ -48,15 +49,14 @@ namespace Tests.Craft
 			return null;
 		}
 
-		// J45 (and issue 12): a pack carried out of the shop is bought for its cost, one carried in is sold for
+		// J45: a pack carried out of the shop is bought for its cost, one carried in is sold for
 		// its sell cost; a pack the hero can't pay for can't be taken
 		[Fact]
 		public void HeroBuysAndSellsAndCantBuyWithoutMoney()
 		{
 			Kernel.FormManager.Activate("Shop");
 			Shopfront aShop = Kernel.FormManager.Get<ShopForm>().GetComponentInChildren<Shopfront>();
-			HeroForm.Show(Game.Player, HeroForm.Sheet.Inventory);
-			Game.Frames(2);
+			Game.Feed("action Inventory", "wait 2");
 			BagView aWeapons = Kernel.FormManager.Get<HeroForm>().GetComponentsInChildren<BagView>(true)[0];
 
 			Game.Player.Money = 100;
