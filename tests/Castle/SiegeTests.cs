@@ -23,7 +23,7 @@ namespace Tests.Castle
 		[Fact]
 		public void HitCastleIsUnderSiegeForTenSeconds()
 		{
-			Hero.Start(ActorClass.Warrior, null, theDialog => theDialog.ChangeWorldMode(1));
+			Hero.Start(ActorClass.Warrior, "click Totem1/ModeSelector", "wait 2");
 			Assert.True(File.Exists(Path.Combine(Kernel.GameSession.DirectoryPath, "Buildings.txt")));
 			BotPlayer aBot = (BotPlayer)Kernel.GameSession.Actors.Bots[0];
 			BuildingGroup aLand = Kernel.GameSession.Buildings.GetGroup(Game.Player.HomeLand);

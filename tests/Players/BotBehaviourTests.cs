@@ -25,7 +25,7 @@ namespace Tests.Players
 		[Fact]
 		public void RaidingBotHitsTheCastle()
 		{
-			Hero.Start(ActorClass.Warrior, null, theDialog => theDialog.ChangeWorldMode(1));
+			Hero.Start(ActorClass.Warrior, "click Totem1/ModeSelector", "wait 2");
 			Player aHero = Game.Player;
 			BotPlayer aBot = (BotPlayer)Kernel.GameSession.Actors.Bots[0];
 			CastleBehaviour aBehaviour = CastleScene.Place(3.0f);

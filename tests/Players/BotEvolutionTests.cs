@@ -22,7 +22,7 @@ namespace Tests.Players
 		[Fact]
 		public void StartedBotGetsItsTimelineKeysOverTheHours()
 		{
-			Hero.Start(ActorClass.Warrior, null, theDialog => theDialog.ChangeWorldMode(1));
+			Hero.Start(ActorClass.Warrior, "click Totem1/ModeSelector", "wait 2");
 			BotPlayer aBot = (BotPlayer)Kernel.GameSession.Actors.Bots[0];
 			int aMoney = aBot.Money;
 			int aXp = aBot.Experience.GetSkillExperience(SkillType.Warrior);

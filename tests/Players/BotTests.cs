@@ -22,7 +22,7 @@ namespace Tests.Players
 
 		private static BotPlayer StartWithBot()
 		{
-			Hero.Start(ActorClass.Warrior, null, theDialog => theDialog.ChangeWorldMode(1));
+			Hero.Start(ActorClass.Warrior, "click Totem1/ModeSelector", "wait 2");
 			Assert.Single(Kernel.GameSession.Actors.Bots);
 			return (BotPlayer)Kernel.GameSession.Actors.Bots[0];
 		}

@@ -20,15 +20,11 @@ namespace Tests.Players
 			get { return Game.Player.Behaviour.Controller; }
 		}
 
-		/// <summary>Boot (and theOtherPrefabs), a new game without fauna in his first location.</summary>
-		public static Player Start(ActorClass theClass = ActorClass.Warrior, System.Action theOtherPrefabs = null, System.Action<WorldSettingsDialog> theWorldSettings = null)
+		/// <summary>Boot, a new game without fauna in his first location (theWorldSettings: the lines of the choices in the world settings).</summary>
+		public static Player Start(ActorClass theClass = ActorClass.Warrior, params string[] theWorldSettings)
 		{
 			Game.Boot();
 			Tests.World.World.WithoutFauna();
-			if (theOtherPrefabs != null)
-			{
-				theOtherPrefabs();
-			}
 			Game.StartNewGame(theClass, theWorldSettings);
 			return Game.Player;
 		}

@@ -201,17 +201,17 @@ namespace Tests.Support
 
 		/// <summary>
 		/// From the main menu, by the player's input lines: new game in the first single-player slot,
-		/// world settings (theWorldSettings: the player's choices in the dialog) OK with the first land, the class chosen in the character choice, OK;
+		/// world settings (theWorldSettings: the lines of the player's choices in the dialog) OK with the first land, the class chosen in the character choice, OK;
 		/// frames until the world is created, loaded and the session runs in the hero's location (theScene: the lines placing
 		/// what that location's scene holds, else its settings showing the hero).
 		/// </summary>
-		public static void StartNewGame(ActorClass theClass, Action<WorldSettingsDialog> theWorldSettings = null, params string[] theScene)
+		public static void StartNewGame(ActorClass theClass, string[] theWorldSettings = null, params string[] theScene)
 		{
 			Feed("click Play", "click Slot0/NewGame");
 			Until(() => Kernel.FormManager.Get<WorldSettingsDialog>() != null && Kernel.FormManager.TopForm == Kernel.FormManager.Get<WorldSettingsDialog>().gameObject, "world settings");
 			if (theWorldSettings != null)
 			{
-				theWorldSettings(Kernel.FormManager.Get<WorldSettingsDialog>());
+				Feed(theWorldSettings);
 			}
 			Feed("click WorldSettings/mOkButton");
 			Until(() => Kernel.FormManager.Get<CharacterChoiceForm>() != null && Kernel.FormManager.TopForm == Kernel.FormManager.Get<CharacterChoiceForm>().gameObject, "character choice");
