@@ -1,12 +1,15 @@
 using System;
+using System.Diagnostics;
 using System.Globalization;
+using System.Threading;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Quavetro.Game;
 
 namespace Player
 {
-	// Unity's part: boots the first scene (its Kernel object), takes the input lines from stdin and runs the frames.
+	// Unity's part: boots the first scene (its Kernel object), takes the input lines from stdin and runs the frames;
+	// with QUAVETRO_REALTIME=1 it runs them at Unity's pace (a frame each 1/60 s, sleeping when ahead), so that two runs meet in time.
 	// A scene name after the frame count starts with that scene open instead, as the editor plays the open scene:
 	// nothing is created, the scene's objects come from the input lines.
 	public static class Program
@@ -33,7 +36,21 @@ namespace Player
 			{
 				new GameObject("Kernel").AddComponent<Kernel>();
 			}
-			EngineHost.Run(aFrames);
+			if (Environment.GetEnvironmentVariable("QUAVETRO_REALTIME") != "1")
+			{
+				EngineHost.Run(aFrames);
+				return 0;
+			}
+			Stopwatch aClock = Stopwatch.StartNew();
+			for (int i = 1; i <= aFrames && !EngineHost.IsQuitting; i++)
+			{
+				EngineHost.Frame();
+				int aAhead = (int)(i * 1000.0 * EngineHost.FrameStep - aClock.ElapsedMilliseconds);
+				if (aAhead > 0)
+				{
+					Thread.Sleep(aAhead);
+				}
+			}
 			return 0;
 		}
 	}
