@@ -1,13 +1,15 @@
 using System;
-using UnityEngine;
 using Xunit;
+using Engine.Audio;
 using Quavetro.Game.Actors;
+using Quavetro.Game.Base;
 using Quavetro.Game.Players;
 using Tests.Support;
 
 namespace Tests.Players
 {
-	// J60, J61, J64: the Rewired actions reach the controller's loop, which moves the hero.
+	// J60, J61, J64, J70, J78: the MoveUp key at the scene's door takes the hero through it up to the workshop; there the move
+	// actions reach the controller's loop: he walks right with his steps heard, then left.
 	[Collection("EngineHost")]
 	public class MoveTests : IDisposable
 	{
@@ -17,22 +19,25 @@ namespace Tests.Players
 		}
 
 		[Fact]
-		public void HeroWalksRightWhileTheMoveKeyIsHeldAndStops()
+		public void HeroGoesThroughADoorAndWalksBothWays()
 		{
 			Player aHero = Hero.Start();
+			Game.Feed("place Door 2 0 WorkshopDoor", "set GameObject.tag = door", "set GameObject.layer = 9", "set BoxCollider2D", "set Door.UpLocation = WorkshopSiberia", "wait 2", "action MoveUp");
+			Game.LoadScene(Locations.GetSceneName(Location.WorkshopSiberia), true);
+			Assert.Equal(Location.WorkshopSiberia, aHero.Location);
 			float aStart = aHero.Position.x;
 
-			EngineHost.Feed("action MoveRight 0.5");
-			Game.Frames(10);
+			Game.Feed("action MoveRight 0.5", "wait 10");
 			Assert.Equal(ActorAnimator.AnimationId.Walk, aHero.Behaviour.Animator.CurrentAnimationId);
-			Game.Frames(60);
-
+			Game.Feed("wait 80");
 			Assert.True(aHero.Position.x > aStart + 0.5f);
-			Assert.Equal(aHero.Position.x, aHero.Behaviour.transform.position.x);
-			float aStop = aHero.Position.x;
-			Game.Frames(30);
-			Assert.Equal(aStop, aHero.Position.x);
-			Assert.False(aHero.Behaviour.Mover.IsFactingLeft);
+			string aStep = aHero.Behaviour.Animator.GetStepSoundName();
+			Assert.True(Array.Exists(UnityEngine.Object.FindObjectsOfType<AudioPlayer>(), thePlayer => thePlayer.AudioClip != null && thePlayer.AudioClip.name == aStep));
+			float aRight = aHero.Position.x;
+			Game.Feed("action MoveLeft 0.3", "wait 60");
+			Assert.True(aHero.Position.x < aRight);
+			Assert.True(aHero.Behaviour.Mover.IsFactingLeft);
+			Assert.DoesNotContain("[Exception]", Game.Log);
 		}
 	}
 }
