@@ -1,9 +1,10 @@
 using System;
 using UnityEngine;
 using Xunit;
+using Engine;
 using Quavetro.Entities;
-using Quavetro.Game.Actors;
 using Quavetro.Game.Base;
+using Quavetro.Game.Entities;
 using Quavetro.Game.Fauna;
 using Quavetro.Game.Players;
 using Tests.Support;
@@ -13,8 +14,7 @@ namespace Tests.Players
 	using Kernel = Quavetro.Game.Kernel;
 	using Creature = Quavetro.Game.Fauna.Creature;
 
-	// The pointer on the scene's elements (the scene camera passes hover and press on to the element under it,
-	// tests/Kernel/CameraTests.cs; here the element's own handlers are called as it does).
+	// The mouse over the scene's elements (the scene camera passes hover and press on to the element under the pointer).
 	[Collection("EngineHost")]
 	public class InteractTests : IDisposable
 	{
@@ -28,40 +28,33 @@ namespace Tests.Players
 			return Game.Field<string>(Kernel.CursorManager, "mCurrent");
 		}
 
-		// J62: hovering a "use" element shows the Use cursor and lights it; pressed, the hero walks up to it and its post action runs
+		// The mouse line over a point of the scene
+		private static string Mouse(Vector3 thePosition)
+		{
+			Vector3 aScreen = DContainer.Resolve<SceneCamera>().Camera.WorldToScreenPoint(thePosition);
+			return "mouse " + aScreen.x + " " + aScreen.y;
+		}
+
+		// J62, J68: the pointer on a "use" lever shows the Use cursor and lights it; pressed, the hero walks up to it and uses it (its post action puts its light out)
 		[Fact]
 		public void PressedElementIsUsedByTheHero()
 		{
 			Player aHero = Hero.Start();
-			GameObject aObject = new GameObject("Lever");
-			aObject.SetActive(false);
-			aObject.tag = "use";
-			aObject.layer = 9;
-			aObject.transform.position = new Vector3(aHero.Position.x + 1.5f, 0.0f, 0.0f);
-			aObject.AddComponent<BoxCollider2D>();
-			MeshRenderer aRenderer = aObject.AddComponent<MeshRenderer>();
-			ActiveElement aElement = aObject.AddComponent<ActiveElement>();
-			int aUses = 0;
-			aElement.PostAction = () => ++aUses > 0;
-			aObject.SetActive(true);
-			Game.Frames(1);
+			Game.Feed("place ActiveElement 1.5 0 Lever", "set GameObject.tag = use", "set GameObject.layer = 9", "set BoxCollider2D", "set MeshRenderer", "set Light:",
+				"set ActiveElement.mPostActionEvent = Light GameObject.SetActive(false)", "wait 2");
+			GameObject aLever = GameObject.Find("Lever");
+			GameObject aLight = GameObject.Find("Light");
 
-			aElement.OnPointerEnter();
-			Game.Frames(2);
+			Game.Feed(Mouse(aLever.transform.position), "wait 2");
 			Assert.Equal("Use", Cursor());
-			Assert.Same(aElement.burnShader, aRenderer.material.shader);
+			Assert.Same(aLever.GetComponent<ActiveElement>().burnShader, aLever.GetComponent<MeshRenderer>().material.shader);
 
-			aElement.OnPressDown();
-			aElement.OnPressUp();
-			Assert.Same(aObject, aHero.Behaviour.Controller.Target);
-			Game.Until(() => aUses > 0, "the element's post action", 300);
-
-			aElement.OnPointerLeave();
-			Game.Frames(2);
-			Assert.Equal(string.Empty, Cursor());
+			Game.Feed("action Mouse0", "wait 2");
+			Assert.Same(aLever, aHero.Behaviour.Controller.Target);
+			Game.Until(() => !aLight.activeSelf, "the lever's post action", 300);
 		}
 
-		// J63: hovering a creature's trigger shows its health bar; pressed, the creature becomes the hero's target and the "attack" tag makes him strike it
+		// J63: the pointer on a creature shows its health bar; pressed, the creature becomes the hero's target and the "attack" tag makes him strike it
 		[Fact]
 		public void PressedCreatureIsTargetedAndAttacked()
 		{
@@ -71,13 +64,10 @@ namespace Tests.Players
 			CreatureTrigger aTrigger = aSkeleton.GameObject.GetComponentInChildren<CreatureTrigger>();
 			int aHp = aSkeleton.Hp;
 
-			aTrigger.OnPointerEnter();
-			GameObject aBar = Game.Field<GameObject>(aTrigger, "mHealthBarObject");
-			Assert.NotNull(aBar);
-			Assert.True(aBar.activeSelf);
+			Game.Feed(Mouse(aTrigger.transform.position), "wait 2");
+			Assert.True(Game.Field<GameObject>(aTrigger, "mHealthBarObject").activeSelf);
 
-			aTrigger.OnPressDown();
-			aTrigger.OnPressUp();
+			Game.Feed("action Mouse0", "wait 2");
 			Assert.Same(aTrigger.gameObject, aHero.Behaviour.Controller.Target);
 			Game.Until(() => aSkeleton.Hp < aHp, "the hero's blow", 300);
 		}

@@ -1,5 +1,4 @@
 using System;
-using UnityEngine;
 using Xunit;
 using Quavetro.Game.Actors;
 using Quavetro.Game.Entities;
@@ -21,23 +20,15 @@ namespace Tests.Players
 		public void HeroSitsOnAChairAndStandsUp()
 		{
 			Player aHero = Hero.Start();
-			GameObject aChair = new GameObject("Chair");
-			aChair.SetActive(false);
-			aChair.tag = "use";
-			aChair.layer = 9;
-			aChair.transform.position = new Vector3(2.5f, 0.0f, 0.0f);
-			aChair.AddComponent<BoxCollider2D>();
-			aChair.AddComponent<ChairTrigger>();
-			aChair.SetActive(true);
-			Game.Frames(2);
+			Game.Feed("place ChairTrigger 2.5 0 Chair", "set GameObject.tag = use", "set GameObject.layer = 9", "set BoxCollider2D", "wait 2");
 
-			EngineHost.Feed("action Use 0.3");
+			Game.Feed("action Use 0.3");
 			Game.Until(() => aHero.Behaviour.Controller.Sitting, "the hero sitting", 300);
 			Game.Frames(30);
 			Assert.Equal(PlayerController.State.Sitting, aHero.Behaviour.Controller.FixedState);
 			Assert.Equal(ActorAnimator.AnimationId.sit, aHero.Behaviour.Animator.CurrentAnimationId);
 
-			EngineHost.Feed("action MoveRight 0.5");
+			Game.Feed("action MoveRight 0.5");
 			Game.Until(() => !aHero.Behaviour.Controller.Sitting, "the hero standing up", 300);
 		}
 	}
