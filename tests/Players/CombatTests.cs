@@ -4,15 +4,16 @@ using Xunit;
 using Quavetro.Game.Actors;
 using Quavetro.Game.Fauna;
 using Quavetro.Game.Players;
+using Quavetro.Game.Statistics;
 using Tests.Support;
 using Creature = Quavetro.Game.Fauna.Creature;
-using Troop = Quavetro.Game.Fauna.Troop;
 
 namespace Tests.Players
 {
 	using Kernel = Quavetro.Game.Kernel;
 
-	// J65, J80: the Attack key takes the creature in range as the target; the strike's "hit" event hurts it.
+	// J65, J71, J80: the held Attack key takes the creature in range as the target; each strike's "hit" event hurts it until it dies;
+	// each blow wears the sword and costs satiety, the kill is counted.
 	[Collection("EngineHost")]
 	public class CombatTests : IDisposable
 	{
@@ -21,8 +22,8 @@ namespace Tests.Players
 			Game.Shutdown();
 		}
 
-		// A creature of a temporary troop near the hero
-		private static Creature Spawn(string theCreatureId, float theX)
+		// A creature of a temporary troop near the hero (the game's spawning; the start state of a fight)
+		public static Creature Spawn(string theCreatureId, float theX)
 		{
 			Troop aTroop = Kernel.GameSession.Fauna.CreateTemporaryTroop(Game.Player.Location, new Vector2(theX, 0), theCreatureId, 1, FaunaManager.TempTroopID);
 			Creature aCreature = aTroop.GetCreature(0);
@@ -31,17 +32,27 @@ namespace Tests.Players
 		}
 
 		[Fact]
-		public void HeroAttacksACreatureAndHurtsIt()
+		public void HeroStrikesACreatureUntilItDies()
 		{
 			Player aHero = Hero.Start();
 			Creature aSkeleton = Spawn("ID_2002", 0.8f);
 			int aHp = aSkeleton.Hp;
+			Quavetro.Game.Packs.Pack aSword = aHero.GetActiveWeaponPack();
+			int aDurability = aSword.Durability;
+			float aSatiety = (float)aHero.SatietyFloat;
+			int aKilled = aHero.Statistic.GetStat(ActorStatistic.StatId.CreaturesKilled);
 
-			EngineHost.Feed("action Attack 2");
+			Game.Feed("action Attack 2");
 			Game.Until(() => aSkeleton.Hp < aHp, "the hero's blow", 300);
-
 			Assert.Same(aSkeleton.GameObject, aHero.Behaviour.Controller.Target);
 			Assert.Contains(aHero.Behaviour.Animator.CurrentAnimationId, ActorAnimator.SwordAttackAnimations);
+			Game.Feed("action Attack 20");
+			Game.Until(() => aSkeleton.Hp <= 0, "the creature's death", 1200);
+
+			Assert.True(aSword.Durability < aDurability);
+			Assert.True((float)aHero.SatietyFloat < aSatiety);
+			Assert.Equal(aKilled + 1, aHero.Statistic.GetStat(ActorStatistic.StatId.CreaturesKilled));
+			Assert.DoesNotContain("[Exception]", Game.Log);
 		}
 	}
 }

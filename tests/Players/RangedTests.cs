@@ -13,8 +13,8 @@ namespace Tests.Players
 	using Kernel = Quavetro.Game.Kernel;
 	using Creature = Quavetro.Game.Fauna.Creature;
 
-	// J66: the hero with a bow and arrows attacks a creature: the bow shot's Spine events (the pawn's export) show the
-	// arrow, then let it fly from the skeleton's "gun_l" bone: a bullet runs to the target.
+	// J66: the Valkyrie takes up her bow (the ChangeWeapon key) and attacks a creature: the bow shot's Spine events (the pawn's export) show the
+	// arrow, then let it fly from the skeleton's "gun_l" bone: a bullet runs to the target and hurts it.
 	[Collection("EngineHost")]
 	public class RangedTests : IDisposable
 	{
@@ -31,19 +31,18 @@ namespace Tests.Players
 		[Fact]
 		public void BowShotLetsAnArrowFly()
 		{
-			Player aHero = Hero.Start();
-			aHero.Inventory.AddItemToBags("ID_601", 1);
-			aHero.Inventory.AddItemToBags("ID_700", 10);
-			Assert.True(aHero.UseCell(aHero.Find<Item>(theItem => theItem.Id == "ID_601")));
-			Assert.True(aHero.UseCell(aHero.Find<Item>(theItem => theItem.Id == "ID_700")));
-			Creature aSkeleton = Kernel.GameSession.Fauna.CreateTemporaryTroop(aHero.Location, new Vector2(aHero.Position.x + 3.0f, 0), "ID_2002", 1, Quavetro.Game.Fauna.FaunaManager.TempTroopID).GetCreature(0);
-			Game.Until(() => aSkeleton.Instatiated, "the skeleton in the scene");
+			Player aHero = Hero.Start(ActorClass.Valkyrie);
+			Creature aSkeleton = CombatTests.Spawn("ID_2002", aHero.Position.x + 3.0f);
+			int aHp = aSkeleton.Hp;
+			int aArrows = aHero.GetItemCount("ID_700");
 
-			EngineHost.Feed("action Attack 2");
+			Game.Feed("action ChangeWeapon", "wait 2", "action Attack 2");
 			Game.Until(BulletRuns, "the arrow's flight", 300);
 
 			Assert.Equal(ActorAnimator.AnimationId.bowAttack, aHero.Behaviour.Animator.CurrentAnimationId);
 			Assert.Same(aSkeleton.GameObject, aHero.Behaviour.Controller.Target);
+			Game.Until(() => aSkeleton.Hp < aHp, "the arrow's hit", 300);
+			Assert.True(aHero.GetItemCount("ID_700") < aArrows);
 		}
 	}
 }
