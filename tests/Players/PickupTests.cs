@@ -1,13 +1,13 @@
 using System;
-using UnityEngine;
 using Xunit;
-using Quavetro.Game.Loots;
+using Quavetro.Game.Inventories;
 using Quavetro.Game.Players;
 using Tests.Support;
 
 namespace Tests.Players
 {
-	// J68, J77: the hero drops a pack behind him; he turns, and holding the Pickup key picks the nearest loot up.
+	// J68, J77: the hero drops two packs of his hot slots and sets the trap of another (hot key 3); held, the Pickup key takes
+	// the loot and the trap back, the nearest first.
 	[Collection("EngineHost")]
 	public class PickupTests : IDisposable
 	{
@@ -17,22 +17,21 @@ namespace Tests.Players
 		}
 
 		[Fact]
-		public void HeroPicksADroppedPackUp()
+		public void HeroPicksTwoLootsAndATrapUp()
 		{
 			Player aHero = Hero.Start();
-			Assert.True(aHero.Behaviour.DropItem("ID_10", 3));
-			Game.Frames(2);
-			Assert.Equal(0, aHero.Inventory.GetItemCount("ID_10"));
-			LootBehaviour aLoot = UnityEngine.Object.FindObjectOfType<LootBehaviour>();
-			Assert.NotNull(aLoot);
+			aHero.Equipment.Storage.GetCell((int)EquipmentSlot.Slot1).CreatePack("ID_10", 3);
+			aHero.Equipment.Storage.GetCell((int)EquipmentSlot.Slot2).CreatePack("ID_36", 1);
+			aHero.Equipment.Storage.GetCell((int)EquipmentSlot.Slot3).CreatePack("ID_401", 1);
 
-			// it lies behind him: he turns to it
-			EngineHost.Feed("action MoveLeft 0.1");
-			Game.Frames(10);
-			Assert.True(aHero.Behaviour.Mover.IsFactingLeft);
-			EngineHost.Feed("action Pickup 1");
-			Game.Until(() => aHero.Inventory.GetItemCount("ID_10") == 3, "the pack picked up", 120);
-			Assert.True(aLoot.IsFly);
+			Game.Feed("select mHotPanel/Cell5", "wait 1", "action Drop", "wait 2", "select mHotPanel/Cell6", "wait 1", "action Drop", "wait 2", "action HotKey3", "wait 30");
+			Assert.Equal(0, aHero.GetItemCount("ID_10") + aHero.GetItemCount("ID_36") + aHero.GetItemCount("ID_401"));
+
+			Game.Feed("action MoveLeft 0.5", "wait 10", "action Pickup 0.3", "wait 30", "action Pickup 0.3", "wait 30", "action Pickup 0.3", "wait 30");
+			Assert.Equal(3, aHero.GetItemCount("ID_10"));
+			Assert.Equal(1, aHero.GetItemCount("ID_36"));
+			Assert.Equal(1, aHero.GetItemCount("ID_401"));
+			Assert.DoesNotContain("[Exception]", Game.Log);
 		}
 	}
 }
