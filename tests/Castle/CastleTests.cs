@@ -70,5 +70,30 @@ namespace Tests.Castle
 			Assert.Equal(aCastle.HpMax, aCastle.Hp);
 			Assert.DoesNotContain("[Exception]", Game.Log);
 		}
+
+		// J56, J70: the citadel is built with the hero's timed "collect" action; with its tower armed, a creature raiding the land
+		// within the tower's range is shot at, an ammunition spent a shot
+		[Fact]
+		public void CastleDefenceFiresAtARaider()
+		{
+			Game.Boot();
+			Game.StartNewGame(ActorClass.Valkyrie);
+			Game.Player.Inventory.AddItemToBags("ID_10", 30);
+			Game.Feed(CastleScene.Castle);
+			Quavetro.Game.Buildings.Castle aCastle = UnityEngine.Object.FindObjectOfType<CastleBehaviour>().Castle;
+			Game.Feed(CastleScene.Use);
+			Game.Feed("click Castle/Citadel", "wait 2", "click mBuildPanel/mBuildButton", "wait 30");
+			Assert.Equal(Quavetro.Game.Actors.ActorAnimator.AnimationId.collect, Game.Player.Behaviour.Animator.CurrentAnimationId);
+			Game.Feed("wait 170");
+			Build("Wall");
+			Build("Tower");
+			Game.Feed(CastleScene.Use);
+			Game.Feed("click Castle/Ammunition1", "wait 2", "click mAmmunitionPanel/mCraftButton", "wait 2", "action MoveLeft 3", "wait 200");
+			int aAmmunition = aCastle.AmmunitionCell1.ItemCount;
+
+			Tests.Players.CombatTests.Spawn("ID_2002", 5.0f);
+			Game.Until(() => aCastle.AmmunitionCell1.ItemCount < aAmmunition, "the tower's shot", 600);
+			Assert.DoesNotContain("[Exception]", Game.Log);
+		}
 	}
 }
