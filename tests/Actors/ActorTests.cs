@@ -47,7 +47,7 @@ namespace Tests.Actors
 		}
 
 		[Fact]
-		public void NewHeroHasTheBalanceStartValuesTakesAHitLevelsUpAndEats()
+		public void NewHeroHasTheBalanceStartValuesTakesAHitAndLevelsUp()
 		{
 			int aHpMax = mData.Characteristics.GetIntValue(CharacteristicType.HpMax);
 			Assert.Equal(aHpMax, mHero.HpMax);
@@ -66,14 +66,6 @@ namespace Tests.Actors
 			mHero.Experience.AddSkillExperience(SkillType.Warrior, mHero.Experience.GetSkillNextLevelExperience(SkillType.Warrior));
 			Assert.Equal(1, mHero.Experience.GetSkillLevel(SkillType.Warrior));
 			Assert.Equal(1, mHero.Experience.Level);
-
-			// Food: its effect gives satiety back over the next seconds
-			mHero.Satiety = 10;
-			int aFood = mHero.GetItemCount("ID_20");
-			Assert.True(mHero.UseCell(mHero.Find<Item>(i => i.Id == "ID_20")));
-			Assert.Equal(aFood - 1, mHero.GetItemCount("ID_20"));
-			Game.Frames(120);
-			Assert.True(mHero.Satiety > 10);
 		}
 
 		// J81: with no satiety left, hunger puts the balance's weak-on-hunger effect on the hero

@@ -10,7 +10,7 @@ namespace Tests.Players
 {
 	using Kernel = Quavetro.Game.Kernel;
 
-	// J73, J85: a land left to the AI in the world settings gets a bot player; away from the hero the
+	// J73, J85: a land left to the AI in the world settings gets a bot player, saved with the world; away from the hero the
 	// off-screen AI moves it about its location over the frames.
 	[Collection("EngineHost")]
 	public class BotTests : IDisposable
@@ -35,6 +35,7 @@ namespace Tests.Players
 			Assert.NotEqual(Game.Player.Location, aBot.Location);
 			Assert.True(aBot.IsActive);
 			Assert.NotNull(aBot.Mind);
+			Assert.True(System.IO.File.Exists(System.IO.Path.Combine(Kernel.GameSession.DirectoryPath, "Pawns.txt")));
 
 			Vector2 aStart = aBot.Position;
 			Game.Frames(300);
