@@ -26,7 +26,7 @@ namespace Tests.Players
 			Game.Shutdown();
 		}
 
-		// The hero takes the elevators down until he is on theFloor
+		// The hero takes the elevators down (the MoveDown key at each) until he is on theFloor
 		private static void DownTo(Dungeon theDungeon, int theFloor)
 		{
 			DungeonScene aScene = theDungeon.Behaviour.scene;
@@ -40,8 +40,9 @@ namespace Tests.Players
 						aDoor = aNext;
 					}
 				}
+				// he stands at the elevator's door: up into the doorway, the MoveDown key takes him down
 				Game.Player.Position = aDoor.transform.position;
-				Assert.True(aScene.MoveElevator(aDoor, true));
+				Game.Feed("action MoveUp", "wait 90", "action MoveDown");
 				Game.Until(() => aScene.GetActorFloor(null) == aDoor.TileY + 1, "the next floor");
 				Game.Frames(10);
 			}
@@ -81,7 +82,7 @@ namespace Tests.Players
 			int aOre = aHero.GetItemCount("ID_525") + aHero.GetItemCount("ID_526");
 			int aHp = aTarget.Hp;
 
-			EngineHost.Feed("action Make 60");
+			Game.Feed("action Make 60");
 			Game.Until(() => aTarget.Hp < aHp, "the pick's blow", 300);
 			Assert.Equal("ID_603", aHero.Equipment.GetWeapon(Quavetro.Game.Inventories.EquipmentSlot.Pick).Id);
 			Game.Until(() => aTarget.Hp <= 0, "the rock's fall", 3600);
