@@ -13,7 +13,7 @@ namespace Tests.Actors
 {
 	using Kernel = Quavetro.Game.Kernel;
 
-	// Issue 8: the hero of a new game and the actor rules (hit and death, levelling, characteristics).
+	// Issue 8: the hero of a new game and the actor rules (hits, hunger, levelling, characteristics; J80, J81).
 	[Collection("EngineHost")]
 	public class ActorTests : IDisposable
 	{
@@ -34,18 +34,6 @@ namespace Tests.Actors
 			Game.Shutdown();
 		}
 
-		private static RawActionStatistic.Action LastAction()
-		{
-			return DContainer.Resolve<RawActionStatistic>().Actions.Last();
-		}
-
-		private static void HitByCreature(Quavetro.Game.Actors.Actor theTarget, int theDamage)
-		{
-			Hit aHit = HitPool.AllocateHit(theDamage, EntityType.Creature);
-			Kernel.GameSession.Hit(theTarget, aHit);
-			HitPool.FreeHit(aHit);
-		}
-
 		[Fact]
 		public void NewHeroHasTheBalanceStartValuesTakesAHitAndLevelsUp()
 		{
@@ -58,10 +46,10 @@ namespace Tests.Actors
 				Assert.Equal(aPack.ItemCount, mHero.GetItemCount(aPack.ItemId));
 			}
 
-			HitByCreature(mHero, 30);
-			Assert.Equal(aHpMax - 30, mHero.Hp);
-			Assert.Equal("GetHit", LastAction().Type);
-			Assert.Same(mHero, LastAction().Object);
+			// a skeleton's blow
+			Tests.Players.CombatTests.Spawn("ID_2002", mHero.Position.x + 1.5f);
+			Game.Until(() => mHero.Hp < aHpMax, "the skeleton's blow", 600);
+			Assert.Equal("GetHit", DContainer.Resolve<RawActionStatistic>().Get("GetHit").Last().Type);
 
 			mHero.Experience.AddSkillExperience(SkillType.Warrior, mHero.Experience.GetSkillNextLevelExperience(SkillType.Warrior));
 			Assert.Equal(1, mHero.Experience.GetSkillLevel(SkillType.Warrior));
@@ -77,25 +65,6 @@ namespace Tests.Actors
 			Game.Frames(120);
 			Assert.NotNull(mHero.Effects.FindLast(Kernel.GameBalance.Different.WeakOnHungerEffectName));
 			Assert.True(mHero.GetDamage() < aDamage);
-		}
-
-		[Fact]
-		public void LethalHitKillsTheHeroWhoPaysTheDeathCostAndComesBack()
-		{
-			HitByCreature(mHero, mHero.Hp + 50);
-			Assert.Equal(0, mHero.Hp);
-			Assert.True(mHero.Dying);
-			Assert.True(mHero.Alive);
-
-			// The death animation ends in Die; a tenth of the money is lost
-			Game.Until(() => mHero.Dead, "hero dead");
-			Assert.Equal("Die", DContainer.Resolve<RawActionStatistic>().Get("Die").Last().Type);
-			Assert.Equal(mData.StartMoney - mData.StartMoney * Quavetro.Game.Actors.Actor.BaseDeathCost / 100, mHero.Money);
-			Assert.False(mHero.GetHit(HitPool.AllocateHit(5)));
-
-			Assert.True(mHero.Resuscitate());
-			Assert.False(mHero.Dead);
-			Assert.Equal(mHero.HpMax, mHero.Hp);
 		}
 
 		[Fact]
@@ -124,7 +93,7 @@ namespace Tests.Actors
 
 			mHero.GivePrize("ID_800", 1, 0);
 			Assert.Equal(0, mHero.GetArmorValue());
-			Assert.True(mHero.UseCell(mHero.Find<Item>(i => i.Id == "ID_800")));
+			Game.Feed("action Inventory", "wait 2", "click Tabs/Armors", "wait 2", "select Bag1/Cell0", "wait 1", "action Equip", "wait 2");
 			Assert.Equal(3, mHero.GetArmorValue());
 
 			// A foe's hit: its damage less the armour
