@@ -54,5 +54,27 @@ namespace Tests.Players
 			Assert.Equal(aKilled + 1, aHero.Statistic.GetStat(ActorStatistic.StatId.CreaturesKilled));
 			Assert.DoesNotContain("[Exception]", Game.Log);
 		}
+
+		// J65, J71: a shield from the bags equipped by the hero screen; a skeleton's blow wears it only while the Defence key holds it up
+		[Fact]
+		public void RaisedShieldTakesTheBlow()
+		{
+			Player aHero = Hero.Start();
+			aHero.GivePrize("ID_801", 1, 0);
+			Game.Feed("action Inventory", "wait 2", "click Tabs/Armors", "wait 2", "select Bag1/Cell0", "wait 1", "action Equip", "wait 2", "click Hero/Close", "wait 2");
+			Quavetro.Game.Packs.Pack aShield = aHero.Armors.GetPack(Quavetro.Game.Inventories.ArmorSlot.Shield);
+			int aDurability = aShield.Durability;
+
+			Spawn("ID_2002", aHero.Position.x + 1.5f);
+			int aHp = aHero.Hp;
+			Game.Until(() => aHero.Hp < aHp, "a blow on the lowered shield", 600);
+			Assert.Equal(aDurability, aShield.Durability);
+
+			Game.Feed("action Defence 20");
+			Game.Until(() => Hero.Controller.ShieldActivated, "the shield up", 300);
+			Game.Until(() => aShield.Durability < aDurability, "a blow on the raised shield", 600);
+			Assert.Equal(aDurability - 1, aShield.Durability);
+			Assert.DoesNotContain("[Exception]", Game.Log);
+		}
 	}
 }
