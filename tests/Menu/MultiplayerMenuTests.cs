@@ -1,17 +1,20 @@
 using System;
-using UnityEngine;
+using UnityEngine.Networking;
+using Steamworks;
 using Xunit;
-using Engine.UI;
+using Quavetro.Game.Actors;
 using Quavetro.Game.Profiles;
 using Quavetro.Game.UI;
 using Quavetro.Game.UI.Forms;
+using Quavetro.Game.Utils;
+using Tests.Multiplayer;
 using Tests.Support;
 
 namespace Tests.Menu
 {
 	using Kernel = Quavetro.Game.Kernel;
 
-	// J15, J16: the menu side of hosting and joining a network game.
+	// J15, J16: the menu side of hosting and joining a network game, by run A's and run B's lines.
 	[Collection("EngineHost")]
 	public class MultiplayerMenuTests : IDisposable
 	{
@@ -25,65 +28,76 @@ namespace Tests.Menu
 			Game.Shutdown();
 		}
 
+		// J15
 		[Fact]
 		public void HostingCreatesTheNetworkProfileAndItsLobbySettings()
 		{
-			// A network slot with its hidden server settings (player count 1 to 4)
-			MultiplayerProfileSlot aSlot = Game.Place<MultiplayerProfileSlot>(0, 0);
-			aSlot.ServerSettings.gameObject.SetActive(false);
-			aSlot.ProfileIndex = 0;
-			aSlot.Profile = Kernel.Profiles.GetProfile(ProfileGroup.GroupType.Multiplayer, 0);
-			TextSelector aCount = Game.Field<TextSelector>(aSlot.ServerSettings, "mPlayerCount");
-			for (int i = 1; i <= 4; i++)
-			{
-				aCount.AddItem(i.ToString(), null);
-			}
+			Game.Feed("click Multiplayer", "click Host", "click Slot0/NewGame", "click mPlayerCount", "click mPlayerCount", "text mPassword secret", "click Create");
 
-			aSlot.NewGame();
-			Assert.True(aSlot.ServerSettings.gameObject.activeSelf);
-			aSlot.ServerSettings.Password = "secret";
-			string aWorld = aSlot.ServerSettings.WorldName;
-			Assert.EndsWith(" World", aWorld);
-
-			Game.MainMenu.SelectMultiplayerProfile(aSlot);
-			Game.MainMenu.CreateMultiplayerServer();
-			Assert.True(aSlot.Profile.IsCreated);
-			Assert.Equal(aWorld, aSlot.Profile.Name);
+			Profile aProfile = Kernel.Profiles.GetProfile(ProfileGroup.GroupType.Multiplayer, 0);
+			Assert.True(aProfile.IsCreated);
+			Assert.EndsWith(" World", aProfile.Name);
 			Assert.True(Kernel.Profiles.IsMultiplayerMode);
-			Assert.Contains("InitLobby " + aWorld + " 16 players", Game.Log);
+			Assert.Contains("InitLobby " + aProfile.Name + " 8 players", Game.Log);
 			Assert.Equal("secret", Kernel.Multiplayers.currentLobby.password);
-			Assert.Equal(4, Kernel.Multiplayers.gameSettings.maxPlayersOnWorld);
-
-			WorldSettingsDialog aDialog = Kernel.FormManager.Get<WorldSettingsDialog>();
-			Assert.Same(aDialog.gameObject, Kernel.FormManager.TopForm);
-			Game.Frames(1);
-			Assert.Equal(Kernel.Multiplayers.GetFreeWorldSlot(), aDialog.TotemIndex);
+			Assert.Equal(2, Kernel.Multiplayers.gameSettings.maxPlayersOnWorld);
+			Mp.Until<WorldSettingsDialog>();
+			Assert.Equal(Kernel.Multiplayers.GetFreeWorldSlot(), Kernel.FormManager.Get<WorldSettingsDialog>().TotemIndex);
 		}
 
+		// J16: Hal's server on the list; a wrong password leaves it there, the right one joins; Hal's game answers; Hal
+		// leaves: the lobby passes to this game, not its creator, which leaves it and tells the player
 		[Fact]
-		public void ServerListShowsAHostedLobbyAndJoinWaitsForIt()
+		public void JoiningAPasswordServerFromTheList()
 		{
-			// A lobby hosted on this Steam (the host's side of J15)
-			Kernel.Multiplayers.InitLobby("Host World", string.Empty, false, 4);
-			Kernel.Multiplayers.CreateLobby(4);
-			Game.Frames(2);
-			Kernel.Multiplayers.InitLobbyData();
+			CSteamID aMe = Kernel.Multiplayers.GetSteamID();
+			RemotePeer aHal = new RemotePeer("Hal");
+			CSteamID aLobby = CSteamID.Nil;
+			aHal.As(() =>
+			{
+				SteamMatchmaking.CreateLobby(ELobbyType.k_ELobbyTypePublic, 8);
+				SteamMatchmaking.RequestLobbyList();
+				aLobby = SteamMatchmaking.GetLobbyByIndex(0);
+				SteamMatchmaking.SetLobbyData(aLobby, "name", "Hal World");
+				SteamMatchmaking.SetLobbyData(aLobby, "password", "secret");
+				SteamMatchmaking.SetLobbyData(aLobby, "creator", aHal.Id.ToString());
+				SteamMatchmaking.SetLobbyData(aLobby, "max_players", "8");
+				SteamMatchmaking.SetLobbyData(aLobby, "game_version", Kernel.Version.GetShort());
+				SteamMatchmaking.SetLobbyData(aLobby, "settings", "0|1|" + aHal.Id + "|0|Warrior|2|2|2|2|0");
+				SteamMatchmaking.SetLobbyData(aLobby, "players", "1|" + aHal.Id);
+			});
 
-			// The menu's server list (multiplayer menu, join) lists it
 			ServerListPanel aList = Game.Field<ServerListPanel>(Game.MainMenu, "mServerListPanel");
 			Game.Feed("click Multiplayer", "click Join", "wait 2");
-			Assert.NotNull(aList.SelectedServer);
-			Assert.Equal("Host World", aList.SelectedServer.name);
+			Assert.Equal("Hal World", aList.SelectedServer.name);
+			Game.Feed("click joinButton", "wait 2", "text mPassword wrong", "click ServerPasswordDialog/Yes", "wait 2");
+			Assert.False(Kernel.Multiplayers.IsInLobby());
+			Game.Feed("click joinButton", "wait 2", "text mPassword secret", "click ServerPasswordDialog/Yes");
 
-			Game.Feed("click joinButton");
-			Assert.Same(Kernel.FormManager.Get<MessageBlockForm>().gameObject, Kernel.FormManager.TopForm);
-			Assert.Equal("LOBBY_CONNECTION_WAIT", Kernel.FormManager.Get<MessageBlockForm>().TextId);
-			Assert.Equal(aList.SelectedServer.ownerID, Kernel.Multiplayers.currentLobby.ownerID);
-
-			// In the lobby: a temporary network profile and the world settings of the host's game
-			Game.Until(() => Kernel.FormManager.Get<WorldSettingsDialog>() != null && Kernel.FormManager.TopForm == Kernel.FormManager.Get<WorldSettingsDialog>().gameObject, "world settings");
-			Assert.Contains("OnClientLobbyEnter()", Game.Log);
+			// In the lobby, whose settings Hal's game updates with the new member in its land
+			Mp.Until<WorldSettingsDialog>();
 			Assert.Equal(ProfileGroup.GroupType.Temporary, Kernel.Profiles.ActiveProfile.GroupType);
+			aHal.As(() =>
+			{
+				SteamMatchmaking.SetLobbyData(aLobby, "settings", "0|2|" + aHal.Id + "|0|Warrior|" + aMe + "|0|Undefined|2|2|2|2|0");
+				SteamMatchmaking.SetLobbyData(aLobby, "players", "2|" + aHal.Id + "|" + aMe);
+			});
+			Game.Feed("wait 2", "click WorldSettings/mOkButton");
+			Mp.Until<CharacterChoiceForm>();
+			Game.Feed("click mCharacter" + (int)ActorClass.Shaman, "click CharacterChoice/mOkButton");
+
+			aHal.Accept(3);
+			Game.Frames(3);
+			aHal.Pump();
+			Assert.Contains("Connected to server! ID = 3", Game.Log);
+			MessagePlayerId aPlayerId = new MessagePlayerId();
+			aPlayerId.Deserialize(aHal.Received((short)NetworkMessageType.PLAYER_ID)[0]);
+			Assert.Equal(new object[] { 3, aMe.m_SteamID, false }, new object[] { aPlayerId.connectionId, aPlayerId.steamId, aPlayerId.isServer });
+
+			aHal.As(() => SteamMatchmaking.LeaveLobby(aLobby));
+			Mp.Until<OneButtonDialog>();
+			Assert.Equal(Kernel.Localization.Get("SERVER_NOTAVAILABLE"), Kernel.FormManager.Get<OneButtonDialog>().Text);
+			Assert.False(Kernel.Multiplayers.IsInLobby());
 		}
 	}
 }

@@ -3,9 +3,6 @@ using UnityEngine;
 using UnityEngine.Networking;
 using Steamworks;
 using Xunit;
-using Quavetro.Game.Actors;
-using Quavetro.Game.UI;
-using Quavetro.Game.UI.Forms;
 using Quavetro.Game.Utils;
 using Tests.Support;
 
@@ -13,7 +10,7 @@ namespace Tests.Multiplayer
 {
 	using Kernel = Quavetro.Game.Kernel;
 
-	// J127-J129: the host's game and its own client, another game connecting over Steam P2P, UNet's player objects and ids.
+	// J127-J129: the host's game (run A's lines) and its own client, another game connecting over Steam P2P, UNet's player objects and ids (the joining side: tests/Menu/MultiplayerMenuTests).
 	[Collection("EngineHost")]
 	public class ConnectionTests : IDisposable
 	{
@@ -48,69 +45,6 @@ namespace Tests.Multiplayer
 			Assert.Contains("Client connecting " + aBob.Id + " networkID " + aBob.NetworkId + " OK", Game.Log);
 			SteamConnection aConnection = (SteamConnection)NetworkServer.connections[aBob.NetworkId];
 			Assert.Equal(aBob.Id, aConnection.SteamId);
-		}
-
-		// J127: the joining side, from the main menu's server list to the host's answer
-		[Fact]
-		public void ClientJoinsTheLobbyOwnersGame()
-		{
-			Game.Boot();
-			CSteamID aMe = Kernel.Multiplayers.GetSteamID();
-
-			// Hal's game hosts: its lobby with the data a host's game writes
-			RemotePeer aHal = new RemotePeer("Hal");
-			CSteamID aLobby = CSteamID.Nil;
-			aHal.As(() =>
-			{
-				SteamMatchmaking.CreateLobby(ELobbyType.k_ELobbyTypePublic, 8);
-				SteamMatchmaking.RequestLobbyList();
-				aLobby = SteamMatchmaking.GetLobbyByIndex(0);
-				SteamMatchmaking.SetLobbyData(aLobby, "name", "Hal World");
-				SteamMatchmaking.SetLobbyData(aLobby, "creator", aHal.Id.ToString());
-				SteamMatchmaking.SetLobbyData(aLobby, "max_players", "8");
-				SteamMatchmaking.SetLobbyData(aLobby, "game_version", Kernel.Version.GetShort());
-				SteamMatchmaking.SetLobbyData(aLobby, "settings", "0|1|" + aHal.Id + "|0|Warrior|2|2|2|2|0");
-				SteamMatchmaking.SetLobbyData(aLobby, "players", "1|" + aHal.Id);
-			});
-
-			// The server list shows it; join (no password)
-			ServerListPanel aList = Game.MainMenu.GetComponentInChildren<ServerListPanel>(true);
-			Game.Feed("click Multiplayer", "click Join");
-			Game.Until(() => aList.SelectedServer != null, "Hal's server listed", 10);
-			Game.Feed("click joinButton");
-
-			// In the lobby, whose settings Hal's game updates with the new member in its land: world settings OK, the character
-			Game.Until(() => Kernel.FormManager.Get<WorldSettingsDialog>() != null && Kernel.FormManager.TopForm == Kernel.FormManager.Get<WorldSettingsDialog>().gameObject, "world settings");
-			aHal.As(() =>
-			{
-				SteamMatchmaking.SetLobbyData(aLobby, "settings", "0|2|" + aHal.Id + "|0|Warrior|" + aMe + "|0|Undefined|2|2|2|2|0");
-				SteamMatchmaking.SetLobbyData(aLobby, "players", "2|" + aHal.Id + "|" + aMe);
-			});
-			Game.Frames(2);
-			Kernel.FormManager.Get<WorldSettingsDialog>().PressOk();
-			Mp.ChooseCharacter(ActorClass.Shaman);
-
-			// Hal's game answers the P2P connect; this game's client then introduces itself
-			aHal.Accept(3);
-			Game.Frames(3);
-			aHal.Pump();
-
-			Assert.Contains("Connected to server! ID = 3", Game.Log);
-			Assert.Equal(3, Kernel.Multiplayers.GetNetworkID());
-			Assert.Single(aHal.Received(MsgType.Ready));
-			Assert.Single(aHal.Received(MsgType.AddPlayer));
-			MessagePlayerId aPlayerId = new MessagePlayerId();
-			aPlayerId.Deserialize(aHal.Received((short)NetworkMessageType.PLAYER_ID)[0]);
-			Assert.Equal(3, aPlayerId.connectionId);
-			Assert.Equal(aMe.m_SteamID, aPlayerId.steamId);
-			Assert.False(aPlayerId.isServer);
-
-			// Hal's game goes away: the lobby passes to this game, not its creator; it leaves it and tells the player
-			aHal.As(() => SteamMatchmaking.LeaveLobby(aLobby));
-			Game.Until(() => Kernel.FormManager.Get<OneButtonDialog>() != null && Kernel.FormManager.TopForm == Kernel.FormManager.Get<OneButtonDialog>().gameObject, "error dialog", 10);
-			Assert.Equal(Kernel.Localization.Get("SERVER_NOTAVAILABLE"), Kernel.FormManager.Get<OneButtonDialog>().Text);
-			Assert.False(Kernel.Multiplayers.IsInLobby());
-			Assert.Equal(MultiplayerUpdater.ServerStateID.NONE, Kernel.Multiplayers.updater.ServerState);
 		}
 
 		// J128: what the host sends while the joining game is still connecting waits in its transport

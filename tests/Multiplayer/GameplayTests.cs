@@ -50,11 +50,8 @@ namespace Tests.Multiplayer
 			Assert.Equal(BuildingType.ChickenCoop, Kernel.GameSession.Buildings.GetGroup(Game.Player.HomeLand).GetMiniBuilding(BuildingSide.Right).Type);
 			Assert.Equal(aLevel - 1, aPlant.Level);
 
-			// The host's chat line to Bob (the chat input of the game form) and the harvest reach Bob's side
-			GameForm aForm = Kernel.FormManager.Get<GameForm>();
-			((TMPro.TMP_InputField)Mp.GetField(aForm, "mChatInput")).text = "Bob: hi";
-			aForm.PressChatSumbit();
-			Game.Frames(2);
+			// The host's chat line to Bob (typed in the HUD's chat) and the harvest reach Bob's side
+			Game.Feed("action Chat", "wait 2", "text mChatInput Bob: hi", "wait 1", "key Return", "wait 2");
 			aBob.Pump();
 			MessageEvent aChat = Received(aBob, MultiplayerEvent.CHAT_MESSAGE, e => e.dataStr == "hi");
 			Assert.Equal(aBob.NetworkId, aChat.data0);

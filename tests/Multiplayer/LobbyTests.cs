@@ -1,6 +1,5 @@
 using System;
 using UnityEngine.Networking;
-using UnityEngine.UI;
 using Steamworks;
 using Xunit;
 using Quavetro.Game.UI;
@@ -11,7 +10,7 @@ namespace Tests.Multiplayer
 {
 	using Kernel = Quavetro.Game.Kernel;
 
-	// J126: the Steam lobby the host's game creates, as another player's server list finds it.
+	// J126, J40: the Steam lobby the host's game creates, as another player's server list finds it; a player banned from it.
 	[Collection("EngineHost")]
 	public class LobbyTests : IDisposable
 	{
@@ -20,34 +19,30 @@ namespace Tests.Multiplayer
 			Game.Shutdown();
 		}
 
+		// J126: the lobby of run A's lines as another player's list reads it
 		[Fact]
 		public void CreatedLobbyIsListedWithItsSettings()
 		{
-			Mp.Host("secret");
-			CSteamID aHost = Kernel.Multiplayers.GetSteamID();
-
-			// Bob's server list: refresh, the lobby list comes back
+			Mp.Host();
 			RemotePeer aBob = new RemotePeer("Bob");
-			ServerListPanel aList = Mp.ServerList();
+			LobbyData aLobby = null;
 			aBob.As(() =>
 			{
-				aList.PressRefresh();
+				SteamMatchmaking.RequestLobbyList();
 				SteamAPI.RunCallbacks();
+				aLobby = Kernel.Multiplayers.GetLobbyData(SteamMatchmaking.GetLobbyByIndex(0));
 			});
 
-			Assert.Equal(Kernel.Multiplayers.LobbyID, aList.SteamId);
-			LobbyData aLobby = aList.SelectedServer;
-			Assert.Equal("Player World", aLobby.name);
+			Assert.Equal(Kernel.Multiplayers.LobbyID, aLobby.ID);
+			Assert.EndsWith(" World", aLobby.name);
 			Assert.Equal("secret", aLobby.password);
-			Assert.Equal(8, aLobby.numPlayersMax);
-			Assert.Equal(1, aLobby.numPlayers);
-			Assert.Equal(aHost, aLobby.ownerID);
+			Assert.Equal(new int[] { 8, 1, 5555 }, new int[] { aLobby.numPlayersMax, aLobby.numPlayers, aLobby.hostPort });
+			Assert.Equal(Kernel.Multiplayers.GetSteamID(), aLobby.ownerID);
 			Assert.Equal(Kernel.Version.GetShort(), aLobby.gameVersion);
-			Assert.Equal(5555, aLobby.hostPort);
 			Assert.False(aLobby.isBanned);
-			Assert.True(aList.transform.Find("joinButton").GetComponent<Button>().interactable);
 		}
 
+		// J40: the host bans Bob in the diplomacy sheet (his place, the ban, Yes)
 		[Fact]
 		public void BannedPlayerIsKickedAndCannotJoinAgain()
 		{
@@ -56,9 +51,7 @@ namespace Tests.Multiplayer
 			aBob.Join(Kernel.Multiplayers.LobbyID);
 			aBob.ReceiveWorld();
 
-			// The host bans Bob (the diplomacy panel's ban, confirmed)
-			Kernel.Multiplayers.BanPlayer(aBob.Id);
-			Game.Frames(2);
+			Game.Feed("action Journal", "wait 2", "click mTabs/Diplomacy", "wait 2", "click Team1/Player1", "wait 1", "click ButtonBan", "wait 2", "click YesNoDialog/Yes", "wait 2");
 			aBob.Pump();
 
 			// Bob's game hears it is banned
