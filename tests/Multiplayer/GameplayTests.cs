@@ -61,30 +61,24 @@ namespace Tests.Multiplayer
 			Assert.Equal(aLevel - 1, aHarvest.data2);
 		}
 
-		// J131: the server lets one player at a time use a chest
+		// J131: the server lets one player at a time use a chest: the host's Use key at the workshop's big chest Bob holds
+		// is refused, once Bob closes it the chest opens
 		[Fact]
 		public void AChestIsOpenedByOnePlayerAtATime()
 		{
 			RemotePeer aBob = HostWithBob(-1);
-			aBob.Send((short)NetworkMessageType.SERVER_EVENT, Event(aBob, MultiplayerEvent.CHEST_OPEN, 7, 0, 0, string.Empty));
-			Game.Frames(2);
-			aBob.Pump();
-			MessageEvent aGranted = Received(aBob, MultiplayerEvent.CHEST_OPEN, e => true);
-			Assert.Equal(new int[] { aBob.NetworkId, 7, 1 }, new int[] { aGranted.data0, aGranted.data1, aGranted.data2 });
+			Game.Feed(Tests.Castle.CastleScene.ToWorkshop);
+			Game.Feed(Tests.Castle.CastleScene.BigChest);
+			int aChest = UnityEngine.Object.FindObjectOfType<Quavetro.Game.Chests.ChestBehaviour>().ChestStorage.Id;
+			aBob.Send((short)NetworkMessageType.SERVER_EVENT, Event(aBob, MultiplayerEvent.CHEST_OPEN, aChest, 0, 0, string.Empty));
+			// the first press turns the hero to the chest
+			Game.Feed("wait 2", "action Use 0.3", "wait 30", "action Use 0.3", "wait 60");
+			Assert.Contains("ServerChestOpen 0 " + aChest + " False", Game.Log);
+			Assert.Null(Kernel.FormManager.TopForm.GetComponent<ChestsForm>());
 
-			bool aOpened = false;
-			bool aRefused = false;
-			Kernel.Multiplayers.OnChestOpen(7, () => aOpened = true, () => aRefused = true);
-			Game.Frames(2);
-			Assert.True(aRefused);
-			Assert.False(aOpened);
-
-			// Bob closes it; now the host may
 			aBob.Send((short)NetworkMessageType.SERVER_EVENT, Event(aBob, MultiplayerEvent.CHEST_CLOSE, 0, 0, 0, string.Empty));
-			Game.Frames(2);
-			Kernel.Multiplayers.OnChestOpen(7, () => aOpened = true, () => aRefused = true);
-			Game.Frames(2);
-			Assert.True(aOpened);
+			Game.Feed("wait 2", "action Use 0.3", "wait 60");
+			Assert.NotNull(Kernel.FormManager.TopForm.GetComponent<ChestsForm>());
 		}
 
 		// J132

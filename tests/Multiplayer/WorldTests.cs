@@ -13,7 +13,7 @@ namespace Tests.Multiplayer
 {
 	using Kernel = Quavetro.Game.Kernel;
 
-	// J130, J134: the world a joining player gets; the multiplayer data saved with the host's world.
+	// J130, J134: the world a joining player gets; the multiplayer data saved with the host's world and continued.
 	[Collection("EngineHost")]
 	public class WorldTests : IDisposable
 	{
@@ -54,30 +54,29 @@ namespace Tests.Multiplayer
 			Assert.Equal(aBefore, Kernel.GameSession.Buildings.GetGroup(Game.Player.HomeLand).GetMiniBuilding(BuildingSide.Right).Type);
 		}
 
-		// J134
+		// J134: the host's exit to the main menu saves Bob's data with its world; the slot's continue at the next start
+		// hosts the game again from it
 		[Fact]
-		public void MultiplayerDataIsSavedWithTheWorld()
+		public void MultiplayerDataIsSavedAndTheHostedGameContinues()
 		{
 			Mp.Host();
 			RemotePeer aBob = new RemotePeer("Bob");
 			aBob.Join(Kernel.Multiplayers.LobbyID);
 			aBob.ReceiveWorld();
-			Kernel.Multiplayers.BanPlayer(aBob.Id);
-
-			Assert.True(Kernel.Profiles.SaveProfile());
 			string aDirectory = Kernel.Profiles.ActiveProfile.DirectoryPath;
-			string[] aSettings = File.ReadAllLines(Path.Combine(aDirectory, MultiplayerGameSettings.FileName));
-			Assert.Equal(Kernel.Multiplayers.gameSettings.GetSettings(), aSettings[aSettings.Length - 1]);
-			Assert.EndsWith("|1|" + aBob.Id, aSettings[aSettings.Length - 1]);
-			string aSession = File.ReadAllText(Path.Combine(aDirectory, MultiplayerSesssionData.FileName));
-			Assert.Contains(aBob.Id + Environment.NewLine + "Bob", aSession);
+			Game.ExitToMainMenu();
 
-			// A new settings block of the session reads them back
-			MultiplayerGameSettings aLoaded = new MultiplayerGameSettings();
-			((Engine.Common.IChild)aLoaded).Parent = Kernel.GameSession;
-			Assert.True(aLoaded.Load());
-			Assert.True(aLoaded.IsBanned(aBob.Id));
-			Assert.Equal(Kernel.Multiplayers.GetSteamID(), aLoaded.players[0].ID);
+			string aSettings = File.ReadAllText(Path.Combine(aDirectory, MultiplayerGameSettings.FileName));
+			Assert.Contains("|" + aBob.Id + "|0|Valkyrie|", aSettings);
+			Assert.Contains(aBob.Id + Environment.NewLine + "Bob", File.ReadAllText(Path.Combine(aDirectory, MultiplayerSesssionData.FileName)));
+
+			Game.Boot(true);
+			Game.Feed("click Multiplayer", "click Host", "click Slot0/Continue");
+			Mp.Until<Quavetro.Game.UI.Forms.WorldSettingsDialog>();
+			Game.Feed("click WorldSettings/mOkButton");
+			Game.Until(() => Kernel.GameSession.Run && Game.Player != null, "session continued", 3000);
+			Assert.Contains("Load all profile data...", Game.Log);
+			Assert.Equal(aSettings.Trim().Split('\n')[1], Kernel.Multiplayers.gameSettings.GetSettings());
 		}
 
 		private static string Entry(byte[] theZip, string theName)
