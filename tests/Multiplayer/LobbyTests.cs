@@ -42,7 +42,7 @@ namespace Tests.Multiplayer
 			Assert.False(aLobby.isBanned);
 		}
 
-		// J40: the host bans Bob in the diplomacy sheet (his place, the ban, Yes)
+		// J40: the host bans Bob in the diplomacy sheet (his class's place in his team, the ban, Yes)
 		[Fact]
 		public void BannedPlayerIsKickedAndCannotJoinAgain()
 		{
@@ -51,7 +51,7 @@ namespace Tests.Multiplayer
 			aBob.Join(Kernel.Multiplayers.LobbyID);
 			aBob.ReceiveWorld();
 
-			Game.Feed("action Journal", "wait 2", "click mTabs/Diplomacy", "wait 2", "click Team1/Player1", "wait 1", "click ButtonBan", "wait 2", "click YesNoDialog/Yes", "wait 2");
+			Game.Feed("action Journal", "wait 2", "click mTabs/Diplomacy", "wait 2", "click Team1/Player2", "wait 1", "click ButtonBan", "wait 2", "click YesNoDialog/Yes", "wait 2");
 			aBob.Pump();
 
 			// Bob's game hears it is banned

@@ -68,7 +68,7 @@ namespace Tests.Multiplayer
 		/// <summary>
 		/// Joins the game's Steam lobby (in theLand if not -1: the world settings' land chosen, a SELECT_TOTEM lobby chat
 		/// command) and its running game as a joining game does: ClientConnect (ClientConnected gives the network id), ready,
-		/// a player asked for, PLAYER_ID (a Valkyrie). Until the world has come (ReceiveWorld) the transport is connecting:
+		/// a player asked for, PLAYER_ID (a Berserk, as run B chooses). Until the world has come (ReceiveWorld) the transport is connecting:
 		/// what the host sends meanwhile waits in its buffer.
 		/// </summary>
 		public void Join(CSteamID theLobby, int theLand = -1)
@@ -88,7 +88,7 @@ namespace Tests.Multiplayer
 			MessagePlayerId aPlayerId = new MessagePlayerId();
 			aPlayerId.connectionId = NetworkId;
 			aPlayerId.steamId = Id.m_SteamID;
-			aPlayerId.playerClass = (int)ActorClass.Valkyrie;
+			aPlayerId.playerClass = (int)ActorClass.Berserk;
 			As(() =>
 			{
 				Connection.Send(MsgType.Ready, new EmptyMessage());

@@ -67,7 +67,7 @@ namespace Tests.Multiplayer
 			Game.ExitToMainMenu();
 
 			string aSettings = File.ReadAllText(Path.Combine(aDirectory, MultiplayerGameSettings.FileName));
-			Assert.Contains("|" + aBob.Id + "|0|Valkyrie|", aSettings);
+			Assert.Contains("|" + aBob.Id + "|0|Berserk|", aSettings);
 			Assert.Contains(aBob.Id + Environment.NewLine + "Bob", File.ReadAllText(Path.Combine(aDirectory, MultiplayerSesssionData.FileName)));
 
 			Game.Boot(true);
