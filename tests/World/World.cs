@@ -1,8 +1,3 @@
-using UnityEngine;
-using UnityEngine.SceneManagement;
-using Quavetro.Game.Base;
-using Quavetro.Game.Dungeons;
-using Quavetro.Game.Scenes;
 using Quavetro.Game.Actors;
 using Tests.Support;
 
@@ -10,33 +5,48 @@ namespace Tests.World
 {
 	using Kernel = Quavetro.Game.Kernel;
 
-	// The world tests' start: a new game in the hero's first location (the creatures, plants' levels, dungeon pieces,
-	// the trap and the hero's body are their plain descriptions under src/Assets/Resources/Prefabs).
+	// The world tests' start: a new game in the hero's first location (Siberia, the hero at x 0; the creatures, plants' levels,
+	// dungeon pieces and the hero's body are their plain descriptions under src/Assets/Resources/Prefabs), and the input lines
+	// of the scenes' objects and the hero's ways that the world jobs share (README "World jobs").
 	public static class World
 	{
+		/** Right to the wolf pack of x 20 (it comes at the hero and bites), the Attack key held on it. */
+		public static readonly string[] WolfFight = { "action MoveRight 4.8", "wait 480", "action Attack 10" };
+
+		/** Up Siberia's door at x 2 to the workshop, its dungeon door at x 2 down into the land's dungeon (CDSiberia): the dungeon
+		    scene's object holds its settings (the hero shown at the start door, x 0 of the first floor, coming from the workshop). */
+		public static readonly string[] ToDungeon =
+		{
+			"place Door 2 0 WorkshopDoor", "set GameObject.tag = door", "set GameObject.layer = 9", "set BoxCollider2D", "set Door.UpLocation = WorkshopSiberia",
+			"wait 5", "action MoveUp", "wait 300", "place SceneSettings 0 0", "set SceneSettings.showGamePerson = true", "wait 100",
+			"place Workshop 0 0 WorkshopScene", "set dungeonDoor: Door", "set dungeonDoor: GameObject.tag = door", "set dungeonDoor: GameObject.layer = 9",
+			"set dungeonDoor: BoxCollider2D", "set dungeonDoor: Transform.localPosition = 2, 0", "wait 5", "action MoveRight 0.6", "wait 60", "action MoveUp", "wait 300",
+			"place DungeonScene 0 0 DungeonScene", "set SceneSettings", "set SceneSettings.showGamePerson = true", "set SceneSettings.startPlayerPosition[1] = 0, 0",
+			"set SceneSettings.ruleName[0] = WorkshopSiberia", "set SceneSettings.ruleResult[0] = 0", "wait 300"
+		};
+
 		public static void Start()
 		{
 			Game.Boot();
 			Game.StartNewGame(ActorClass.Warrior);
 		}
 
-		/// <summary>The hero goes down into the dungeon of his land, its scene object (the dungeon scene's settings: the hero at the portal tile) placed</summary>
-		public static Dungeon EnterDungeon()
+		/// <summary>From the start in Siberia, the hero goes down into its dungeon by the lines of ToDungeon.</summary>
+		public static Quavetro.Game.Dungeons.Dungeon EnterDungeon()
 		{
-			Location aLocation = Locations.GetCenterDungeon(Game.Player.HomeLocation);
-			Kernel.SceneLoader.SwitchToScene(aLocation);
-			Game.Until(() => SceneManager.GetActiveScene().name == Locations.GetSceneName(aLocation), "the dungeon scene");
-			GameObject aScene = new GameObject("DungeonScene");
-			aScene.SetActive(false);
-			aScene.AddComponent<DungeonScene>();
-			SceneSettings aSettings = aScene.AddComponent<SceneSettings>();
-			aSettings.showGamePerson = true;
-			aSettings.startPlayerPosition = new Vector2[2];
-			aSettings.ruleName = new string[] { Locations.GetName(Game.Player.HomeLocation) };
-			aSettings.ruleResult = new int[] { 1 };
-			aScene.SetActive(true);
+			Game.Feed(ToDungeon);
 			Game.Until(() => !Kernel.SceneLoader.IsBusy, "the dungeon loaded", 3000);
-			return Kernel.GameSession.Dungeons.GetDungeon(aLocation);
+			return Kernel.GameSession.Dungeons.GetDungeon(Game.Player.Location);
+		}
+
+		/// <summary>Game hours pass, one by one (the state where play would take long).</summary>
+		public static void Hours(int theHours)
+		{
+			for (int i = 0; i < theHours; i++)
+			{
+				Kernel.GameSession.GameTimer.Update(Kernel.GameSession.GameTimer.HourLength);
+				Game.Frames(3);
+			}
 		}
 
 		/// <summary>After the boot, the starting state of a test that the lands' fauna would disturb (the scenes' start points are
