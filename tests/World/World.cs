@@ -13,12 +13,11 @@ namespace Tests.World
 		/** Right to the wolf pack of x 20 (it comes at the hero and bites), the Attack key held on it. */
 		public static readonly string[] WolfFight = { "action MoveRight 4.8", "wait 480", "action Attack 10" };
 
-		/** Up Siberia's door at x 2 to the workshop, its dungeon door at x 2 down into the land's dungeon (CDSiberia): the dungeon
-		    scene's object holds its settings (the hero shown at the start door, x 0 of the first floor, coming from the workshop). */
-		public static readonly string[] ToDungeon =
+		/** In Siberia's workshop (up Siberia's door, tests/Castle/CastleScene.cs ToWorkshop), its dungeon door at x 2 down into the
+		    land's dungeon (CDSiberia): the dungeon scene's object holds its settings (the hero shown at the start door, x 0 of the
+		    first floor, coming from the workshop). */
+		public static readonly string[] Down =
 		{
-			"place Door 2 0 WorkshopDoor", "set GameObject.tag = door", "set GameObject.layer = 9", "set BoxCollider2D", "set Door.UpLocation = WorkshopSiberia",
-			"wait 5", "action MoveUp", "wait 300", "place SceneSettings 0 0", "set SceneSettings.showGamePerson = true", "wait 100",
 			"place Workshop 0 0 WorkshopScene", "set dungeonDoor: Door", "set dungeonDoor: GameObject.tag = door", "set dungeonDoor: GameObject.layer = 9",
 			"set dungeonDoor: BoxCollider2D", "set dungeonDoor: Transform.localPosition = 2, 0", "wait 5", "action MoveRight 0.6", "wait 60", "action MoveUp", "wait 300",
 			"place DungeonScene 0 0 DungeonScene", "set SceneSettings", "set SceneSettings.showGamePerson = true", "set SceneSettings.startPlayerPosition[1] = 0, 0",
@@ -31,10 +30,14 @@ namespace Tests.World
 			Game.StartNewGame(ActorClass.Warrior);
 		}
 
-		/// <summary>From the start in Siberia, the hero goes down into its dungeon by the lines of ToDungeon.</summary>
-		public static Quavetro.Game.Dungeons.Dungeon EnterDungeon()
+		/// <summary>From the start in Siberia, (or its workshop) the hero goes down into its dungeon by the lines of the workshop's door (Down).</summary>
+		public static Quavetro.Game.Dungeons.Dungeon EnterDungeon(bool theInWorkshop = false)
 		{
-			Game.Feed(ToDungeon);
+			if (!theInWorkshop)
+			{
+				Game.Feed(Tests.Castle.CastleScene.ToWorkshop);
+			}
+			Game.Feed(Down);
 			Game.Until(() => !Kernel.SceneLoader.IsBusy, "the dungeon loaded", 3000);
 			return Kernel.GameSession.Dungeons.GetDungeon(Game.Player.Location);
 		}
