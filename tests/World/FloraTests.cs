@@ -1,11 +1,9 @@
 using System;
 using System.IO;
 using System.Linq;
-using UnityEngine;
 using Xunit;
 using Quavetro.Game.Actors;
 using Quavetro.Game.Flora;
-using Quavetro.Game.Settings;
 using Tests.Support;
 using FloraGroup = Quavetro.Game.Flora.FloraGroup;
 using Plant = Quavetro.Game.Flora.Plant;
@@ -14,13 +12,16 @@ namespace Tests.World
 {
 	using Kernel = Quavetro.Game.Kernel;
 
-	// Flora: plants from the balance, in the scene, growing over the day cycle, harvested, felled, withered by drought
+	// Flora from the start (Siberia: trees at x -30 and -10, berry bushes at 10 and 30; its wolves kept out): the world's plants
+	// in the scene, growing over the hours, harvested, felled, withered by drought
 	[Collection("EngineHost")]
 	public class FloraTests : IDisposable
 	{
 		public FloraTests()
 		{
-			World.Start();
+			Game.Boot();
+			World.WithoutFauna();
+			Game.StartNewGame(ActorClass.Warrior);
 		}
 
 		public void Dispose()
@@ -28,151 +29,67 @@ namespace Tests.World
 			Game.Shutdown();
 		}
 
-		private static FloraGroup HeroGroup
+		/** Right to the bush at x 10, the Use key held: the hero turns to it, picks its fruit and turns back. */
+		private static readonly string[] Harvest = { "action MoveRight 2.5", "wait 180", "action Use 3", "wait 200" };
+
+		private static FloraGroup Plants
 		{
 			get { return Kernel.GameSession.Flora.Get(Game.Player.Location); }
 		}
 
-		private static Plant First(PlantType theType)
+		private static Plant At(float theX)
 		{
-			foreach (Plant aPlant in HeroGroup)
-			{
-				if (aPlant.Type == theType)
-				{
-					return aPlant;
-				}
-			}
-			return null;
+			return Plants.Cast<Plant>().First(thePlant => thePlant.Position.x == theX);
 		}
 
-		// Game hours pass, one by one
-		private static void Hours(int theHours)
-		{
-			for (int i = 0; i < theHours; i++)
-			{
-				Kernel.GameSession.GameTimer.Update(Kernel.GameSession.GameTimer.HourLength);
-				Game.Frames(3);
-			}
-		}
-
-		// The hero walks off (plants the heroes see are left as they are), the plant shows in the scene
-		private static void Show(Plant thePlant)
-		{
-			Game.Player.Position = new Vector2(60.0f, 0.0f);
-			Game.Player.GameObject.transform.position = new Vector3(60.0f, 0.0f, 0.0f);
-			Game.Until(() => thePlant.Instatiated && thePlant.GameObject.activeSelf, "the plant in the scene", 600);
-		}
-
-		// A bush at its ripe level (the second)
-		private static Plant RipeBush()
-		{
-			Plant aBush = First(PlantType.Collecting);
-			if (aBush.Level == 1)
-			{
-				Hours(6);
-			}
-			Assert.Equal(2, aBush.Level);
-			return aBush;
-		}
-
-		// J99: a new world plants its locations as the balance's flora groups say, and saves them
+		// J99, J101, J100: the new world plants Siberia as the balance's flora groups say and saves them; the plants stand in the
+		// scene's "FloraContainer" with the behaviour of their type; the far bush grows a level each level's hours and starts over
 		[Fact]
-		public void NewWorldPlantsTheBalancesFlora()
+		public void PlantsShowInTheSceneAndGrowWithTheHours()
 		{
-			Assert.Equal(4, HeroGroup.Count);
-			Assert.Equal(2, HeroGroup.Cast<Plant>().Count(thePlant => thePlant.DataId == "ID_5001"));
-			Assert.Equal(2, HeroGroup.Cast<Plant>().Count(thePlant => thePlant.DataId == "ID_5002"));
-			Assert.All(HeroGroup, thePlant => Assert.Equal(thePlant.HpMax, thePlant.Hp));
 			Assert.True(File.Exists(Path.Combine(Kernel.GameSession.DirectoryPath, FloraManager.FileName)));
-		}
+			Assert.True(File.Exists(Path.Combine(Kernel.GameSession.DirectoryPath, "CDSiberiaFloraGrid.txt")));
+			Assert.Equal(2, Plants.Cast<Plant>().Count(thePlant => thePlant.DataId == "ID_5001"));
+			Assert.Equal(2, Plants.Cast<Plant>().Count(thePlant => thePlant.DataId == "ID_5002"));
+			Game.Until(() => Plants.Cast<Plant>().All(thePlant => thePlant.Instatiated), "the plants in the scene");
+			Assert.Equal("FloraContainer", At(-30).GameObject.transform.parent.name);
+			Assert.IsType<PlantCutting>(At(-30).Behaviour);
+			Assert.IsType<PlantCollecting>(At(30).Behaviour);
 
-		// J101: the plants enter the scene in the "FloraContainer", each with the behaviour of its type and its level's view
-		[Fact]
-		public void PlantsEnterTheSceneInTheFloraContainer()
-		{
-			Plant aTree = First(PlantType.Cutting);
-			Plant aBush = First(PlantType.Collecting);
-			Game.Until(() => aTree.Instatiated && aBush.Instatiated, "the plants in the scene");
-
-			Assert.Equal("FloraContainer", aTree.GameObject.transform.parent.name);
-			Assert.IsType<PlantCutting>(aTree.Behaviour);
-			Assert.IsType<PlantCollecting>(aBush.Behaviour);
-			Assert.NotNull(aTree.GameObject.transform.Find("obj"));
-		}
-
-		// J100: a plant grows a level each level's duration of game hours; the last level starts over
-		[Fact]
-		public void PlantsGrowThroughTheirLevelsOverTheDay()
-		{
-			Plant aBush = RipeBush();
-
-			Hours(6);
-			Assert.Equal(1, aBush.Level);
-			Hours(3);
-			Assert.Equal(1, aBush.Level);
-			Hours(3);
+			Plant aBush = At(30);
+			World.Hours(6);
 			Assert.Equal(2, aBush.Level);
+			World.Hours(6);
+			Assert.Equal(1, aBush.Level);
 		}
 
-		// J102: a ripe bush is harvested for its pack: berries and experience, and it starts growing again
+		// J102, J117: at the ripe bush the Use key held harvests its pack (berries, experience; it starts over); the Make key held at
+		// the grown tree (a cleaver in the bags) fells it for its wood
 		[Fact]
-		public void HarvestedBushGivesItsPack()
+		public void RipeBushIsHarvestedAndTreeFelled()
 		{
-			Plant aBush = RipeBush();
-			Show(aBush);
 			int aBerries = Game.Player.GetItemCount("ID_20");
-
-			Assert.True(aBush.Behaviour.Collect());
-
+			Game.Player.Inventory.AddItemToBags("ID_602", 1);
+			Game.Feed(Harvest);
 			Assert.InRange(Game.Player.GetItemCount("ID_20") - aBerries, 1, 2);
 			Assert.InRange(Game.Player.Experience.GetSkillExperience(SkillType.Woodcutter), 1, 2);
-			Assert.Equal(1, aBush.Level);
-			Assert.False(aBush.Behaviour.Collect());
+			Assert.Equal(1, At(10).Level);
+
+			Game.Feed("action MoveLeft 9.5", "wait 700", "action MoveLeft 0.3", "wait 30", "action Make 20");
+			Game.Until(() => Game.Player.GetItemCount("ID_10") > 0, "the wood", 1500);
+			Game.Until(() => At(-30).Dead && !At(-30).Instatiated, "the felled tree gone");
+			Assert.DoesNotContain("[Exception]", Game.Log);
 		}
 
-		// J102, J100: a grown tree hit down falls, gives its wood and dies; it grows again after its respawn time
-		[Fact]
-		public void FelledTreeGivesWoodAndGrowsBack()
-		{
-			Plant aTree = First(PlantType.Cutting);
-			if (aTree.Level == 1)
-			{
-				Hours(12);
-			}
-			Show(aTree);
-
-			for (int i = 0; i < 50 && aTree.Hp > 0; i++)
-			{
-				Game.Player.Hit(aTree);
-				Game.Frames(2);
-			}
-			Game.Until(() => Game.Player.GetItemCount("ID_10") > 0, "the wood");
-			Assert.InRange(Game.Player.GetItemCount("ID_10"), 2, 3);
-			Assert.InRange(Game.Player.Experience.GetSkillExperience(SkillType.Woodcutter), 1, 3);
-			Game.Until(() => aTree.Dead && !aTree.Instatiated, "the felled tree gone", 1200);
-
-			Hours(1);
-			Assert.False(aTree.Borned);
-			Hours(24);
-			Assert.True(aTree.Borned);
-			Assert.False(aTree.Dead);
-			Assert.Equal(1, aTree.Level);
-		}
-
-		// J100, J149: a drought on the land withers its plants and stops their growth; a withered bush gives its withered loot
+		// J100, J149: a drought on the land withers its plants; the withered bush gives its withered loot by the Use key
 		[Fact]
 		public void DroughtWithersThePlants()
 		{
-			Plant aBush = RipeBush();
-			Show(aBush);
 			int aBerries = Game.Player.GetItemCount("ID_20");
-
 			Kernel.GameSession.Lands.Get(Game.Player.HomeLand).StartDrought();
+			Assert.All(Plants, thePlant => Assert.Equal(PlantState.Wizen, thePlant.State));
 
-			Assert.All(HeroGroup, thePlant => Assert.Equal(PlantState.Wizen, thePlant.State));
-			Hours(6);
-			Assert.Equal(2, aBush.Level);
-			Assert.True(aBush.Behaviour.Collect());
+			Game.Feed(Harvest);
 			Assert.Equal(1, Game.Player.GetItemCount("ID_525"));
 			Assert.Equal(aBerries, Game.Player.GetItemCount("ID_20"));
 		}

@@ -126,7 +126,7 @@ public class FloraUpdater : MonoBehaviour
         if (InstantiatePlantRaw(thePlant))
         if (thePlant.Instatiated)
         {
-            thePlant.GameObject.SetActive(GetPlantActivity(thePlant, false));
+            thePlant.GameObject.SetActive(GetPlantActivity(thePlant, true));
         }
 
         return true;
