@@ -1,9 +1,11 @@
 using System;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 using Quavetro.Game.Actors;
 using Quavetro.Game.Base;
 using Quavetro.Game.Fauna;
+using Quavetro.Game.Settings;
 using Quavetro.Game.UI;
 using Quavetro.Game.UI.Forms;
 using Quavetro.Game.UI.Game;
@@ -24,30 +26,22 @@ namespace Tests.World
 			Game.Shutdown();
 		}
 
-		// A new game with the HUD
-		private static GameForm Start()
+		// A new game (theFauna: with the lands' creatures)
+		private static void Start(bool theFauna)
 		{
 			Game.Boot();
-			World.WithoutFauna();
+			if (!theFauna)
+			{
+				World.WithoutFauna();
+			}
 			Game.StartNewGame(ActorClass.Warrior);
-			return Kernel.FormManager.Get<GameForm>();
-		}
-
-		// The HUD's dragon view, its button's press event bound to the HUD's dragon button as the prefab binds it
-		private static DragonStateView DragonView(GameForm theHud)
-		{
-			DragonStateView aView = Game.Field<DragonStateView>(theHud, "mDragonView");
-			DragonStateView.ComponentEvent aPress = new DragonStateView.ComponentEvent();
-			aPress.AddListener(theHud.PressDragonButton);
-			Game.SetField(aView, "mPressEvent", aPress);
-			return aView;
 		}
 
 		// J96: Odin's fight in Asgard: after his waits and strike the teams that didn't finish the portal die, and the game's statistics show
 		[Fact]
 		public void OdinKillsTheLoserTeamsAndShowsTheStatistics()
 		{
-			Start();
+			Start(false);
 			Kernel.SceneLoader.SwitchToScene(Location.Asgard);
 			Game.LoadScene(Locations.GetSceneName(Location.Asgard), true);
 			Assert.Equal(Location.Asgard, Game.Player.Location);
@@ -61,30 +55,28 @@ namespace Tests.World
 			Assert.Equal("YOU_LOST", Kernel.FormManager.Get<OneButtonDialog>().TextId);
 		}
 
-		// J97: the hero's charged dragon, called by the HUD's button, flies in and burns the creature by the hero (ID_6027)
+		// J97: the hero's charged dragon, called by the HUD's dragon key by the wolf pack, flies in and burns a wolf (ID_6027)
 		[Fact]
 		public void CalledDragonBurnsTheEnemiesByTheHero()
 		{
-			GameForm aHud = Start();
-			Troop aTroop = Kernel.GameSession.Fauna.CreateTemporaryTroop(Game.Player.Location, new Vector2(Game.Player.Position.x, 0), "ID_2002", 1, FaunaManager.TempTroopID);
-			Creature aSkeleton = aTroop.GetCreature(0);
-			Game.Until(() => aSkeleton.Instatiated, "the skeleton in the scene");
+			Start(true);
 			Game.Player.SetDragonAvailable(true);
 			Game.Player.DragonChargeTime = Game.Player.DragonChargeDuration;
 
-			DragonView(aHud).PressButton();
+			Game.Feed("action MoveRight 4.8", "wait 300", "action CallDragon", "wait 1");
 			Assert.NotNull(GameObject.Find("[E]Dragon"));
-			Game.Until(() => aSkeleton.Hp <= 0, "the skeleton burnt", 1200);
-			Assert.Contains("Add to achievment ID_6027 - 1", Game.Log);
+			Game.Until(() => Game.Log.Contains("Add to achievment ID_6027 - 1"), "a wolf burnt", 1200);
+			Assert.Contains(Kernel.GameSession.Fauna.GetGroup(Game.Player.Location).Cast<Troop>(), theTroop => theTroop.Dead);
 			Game.Until(() => GameObject.Find("[E]Dragon") == null, "the dragon flown away", 600);
+			Assert.DoesNotContain("[Exception]", Game.Log);
 		}
 
-		// J153: the Config asset the Kernel made with the code's defaults names the log message of a dragon not available
+		// J153: the HUD's dragon button with no dragon: the Config asset the Kernel made with the code's defaults names the log's message
 		[Fact]
 		public void DragonNotAvailableLogsTheConfigsMessage()
 		{
-			GameForm aHud = Start();
-			DragonView(aHud).PressButton();
+			Start(false);
+			Game.Feed("click mDragonView", "wait 2");
 
 			Assert.Equal("DRAGON_NOT_AVAILABLE", Kernel.Config.GameLog.DragonIsNotAvailable.MessageId);
 			bool aShown = false;

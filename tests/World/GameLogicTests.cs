@@ -35,15 +35,16 @@ namespace Tests.World
 			Game.Frames(3);
 		}
 
-		// J124: each day's start counts the day statistics into Steam's stats; the achievement is unlocked at its threshold (10)
+		// J124, J93: the hero's kill of a wolf is counted; each day's start counts the days into Steam's stats and the achievement
+		// is reached at its threshold (10); the statistics saved on leaving are read back at the next start
 		[Fact]
-		public void DayStatisticUnlocksItsAchievementAtTheThreshold()
+		public void KillsAndDaysAreCountedAchievedAndReadBack()
 		{
 			bool anEarned;
-			To(10, 0);
 			int aDays;
-			Assert.True(SteamUserStats.GetStat("ID_6031s", out aDays));
-			Assert.Equal(9, aDays);
+			Game.Feed(World.WolfFight);
+			Game.Until(() => Kernel.GameSession.Statistics.KillCount(Game.Player.HomeLand, CreatureType.Wolf) == 1, "the wolf's kill counted", 900);
+			To(10, 0);
 			Assert.True(SteamUserStats.GetAchievement("ID_6031", out anEarned));
 			Assert.False(anEarned);
 
@@ -53,8 +54,10 @@ namespace Tests.World
 			Assert.Equal(10, aDays);
 			Assert.True(SteamUserStats.GetAchievement("ID_6031", out anEarned));
 			Assert.True(anEarned);
-			Kernel.GameSession.Save();
-			Assert.True(File.Exists(Path.Combine(Kernel.GameSession.DirectoryPath, StatisticManager.FileName)));
+			Game.ExitToMainMenu();
+			Assert.True(File.Exists(Path.Combine(Game.PersistentPath, "Profiles", "Profile2_1", StatisticManager.FileName)));
+			Game.StartSavedGame();
+			Assert.Equal(1, Kernel.GameSession.Statistics.KillCount(Game.Player.HomeLand, CreatureType.Wolf));
 		}
 
 		// J91: the night before a horde day the warning comes; the horde night sends the horde's troop at the land's horde point
