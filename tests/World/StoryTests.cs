@@ -102,14 +102,13 @@ namespace Tests.World
 			Quavetro.Game.Fauna.Troop aTroop = Kernel.GameSession.Fauna.CreateTemporaryTroop(Game.Player.Location, new UnityEngine.Vector2(2.0f, 0.0f), "ID_7003", 1, Quavetro.Game.Fauna.FaunaManager.TempTroopID);
 			Quavetro.Game.Fauna.Creature aBeggar = aTroop.GetCreature(0);
 			Game.Until(() => aBeggar.Instatiated, "the beggar in the scene");
-			Quavetro.Game.Fauna.NpcTrigger aTrigger = aBeggar.GameObject.GetComponentInChildren<Quavetro.Game.Fauna.NpcTrigger>();
 
-			// the beggar's prefab (World.Creature) has no tag for the Use key yet: its talk is called
-			Assert.True(aTrigger.Talk());
+			// the hero at x 0 uses the beggar at 2
+			Game.Feed("action Use 1", "wait 120");
 			Letter("ID_8004");
 			Assert.NotNull(Game.Player.Team.Journal.FindRecord("ID_8004"));
-			Game.Feed("click Message/Close", "wait 2");
-			Assert.False(aTrigger.Talk());
+			Game.Feed("click Message/Close", "wait 2", "action Use 1", "wait 120");
+			Assert.Null(Kernel.FormManager.Get<MessageForm>());
 		}
 
 		// J125: the hero brings the portal's fragments (given) into its area: they are placed, the assembled portal opens; its opening's area, Asgard
