@@ -73,7 +73,7 @@ namespace Tests.World
 
 			Game.Feed(Out("3"));
 			Assert.Equal(Location.WorkshopSiberia, Game.Player.Location);
-			Assert.False(Game.Player.Dead);
+			Assert.DoesNotContain("Deathbed", Game.Log);
 			Assert.DoesNotContain("[Exception]", Game.Log);
 		}
 
