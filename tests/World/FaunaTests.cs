@@ -60,6 +60,22 @@ namespace Tests.World
 			Assert.DoesNotContain("[Exception]", Game.Log);
 		}
 
+		// J98: a scene's beehive (its swarm's bees from their prefab) stings the hero who walks into its range; its bees fly about
+		[Fact]
+		public void BeehiveStingsTheHeroInItsRange()
+		{
+			Game.Boot();
+			World.WithoutFauna();
+			Game.StartNewGame(ActorClass.Warrior);
+			Game.Feed("place Beehive 6 0 Hive", "set Effect:", "set Beehive.countBee = 3, 3", "set Beehive.aggressiveDistance = 6", "wait 5");
+			Bee aBee = UnityEngine.Object.FindObjectOfType<Bee>();
+			Vector3 aFlight = aBee.transform.position;
+
+			Game.Feed("action MoveRight 1.5");
+			Game.Until(() => Game.Player.Hp < Game.Player.HpMax, "the bees' sting", 1500);
+			Assert.NotEqual(aFlight, aBee.transform.position);
+		}
+
 		private static Creature Dead(Group theGroup)
 		{
 			foreach (Troop aTroop in theGroup)
