@@ -46,14 +46,13 @@ namespace Tests.World
 			return new[] { "action MoveRight " + theSeconds, "wait 900", "action MoveUp", "wait 150", "action MoveUp", "wait 300", "place SceneSettings 0 0", "set SceneSettings.showGamePerson = true", "wait 100" };
 		}
 
-		// J107, J108, J90, J98, J94, J95: down from the workshop the dungeon's near floors are built with their doors, spiders and
-		// fireflies; Siberia's wolves go on off-screen; the spiders bite the hero on his way to the elevator door, which takes him a
+		// J107, J108, J98, J94, J95: down from the workshop the dungeon's near floors are built with their doors, spiders and
+		// fireflies; the spiders bite the hero on his way to the elevator door, which takes him a
 		// floor down and back up; the start door takes him out to the workshop
 		[Fact]
 		public void HeroGoesDownByTheElevatorAndOut()
 		{
 			World.Start();
-			Quavetro.Game.Fauna.Creature aWolf = Kernel.GameSession.Fauna.GetGroup(Location.Siberia).GetByIndex(0).GetCreature(0);
 			Dungeon aDungeon = World.EnterDungeon();
 			Assert.Equal(aDungeon.Location, Game.Player.Location);
 			Assert.Equal(1, Game.Player.Floor);
@@ -67,7 +66,6 @@ namespace Tests.World
 			Assert.Equal(2, Game.Player.Floor);
 			Assert.True(Game.Player.Hp < aHp);
 			Assert.NotEqual(aFlight, aFirefly.transform.position);
-			Assert.False(aWolf.Instatiated);
 			Game.Feed("action MoveUp", "wait 240");
 			Assert.Equal(1, Game.Player.Floor);
 

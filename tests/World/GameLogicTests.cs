@@ -60,7 +60,8 @@ namespace Tests.World
 			Assert.Equal(1, Kernel.GameSession.Statistics.KillCount(Game.Player.HomeLand, CreatureType.Wolf));
 		}
 
-		// J91: the night before a horde day the warning comes; the horde night sends the horde's troop at the land's horde point
+		// J91, J90: the night before a horde day the warning comes; the horde night sends the horde's troop at the land's horde point;
+		// with the hero away its skeleton moves off-screen
 		[Fact]
 		public void HordeWarningComesTheNightBeforeTheHorde()
 		{
@@ -83,7 +84,16 @@ namespace Tests.World
 			}
 			Assert.True(aHorde.Temporary);
 			Assert.True(aHorde.Borned);
-			Assert.Equal("ID_2002", aHorde.GetCreature(0).DataId);
+			Quavetro.Game.Fauna.Creature aSkeleton = aHorde.GetCreature(0);
+			Assert.Equal("ID_2002", aSkeleton.DataId);
+
+			// the hero goes up to the workshop: the skeleton goes on off-screen by its simple AI
+			Game.Feed(Tests.Castle.CastleScene.ToWorkshop);
+			UnityEngine.Vector2 aAt = aSkeleton.Position;
+			Game.Frames(300);
+			Assert.False(aSkeleton.Instatiated);
+			Assert.True(aSkeleton.Ai.Run);
+			Assert.NotEqual(aAt, aSkeleton.Position);
 		}
 	}
 }
