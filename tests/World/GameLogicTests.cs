@@ -95,5 +95,16 @@ namespace Tests.World
 			Assert.True(aSkeleton.Ai.Run);
 			Assert.NotEqual(aAt, aSkeleton.Position);
 		}
+
+		// J94, J95, J93: the horde's skeleton comes at the hero at its point (x -40) and hits him; his held Attack kills it
+		[Fact]
+		public void HordeSkeletonFightsTheHeroAndDies()
+		{
+			To(Kernel.GameBalance.Different.HordePeriod, Kernel.GameSession.GameTimer.DayHourCount);
+			int aHp = Game.Player.Hp;
+			Game.Feed("action MoveLeft 9.3", "wait 700", "action Attack 10");
+			Game.Until(() => (aHp = Math.Min(aHp, Game.Player.Hp)) > 0 && Kernel.GameSession.Statistics.KillCount(Game.Player.HomeLand, CreatureType.Skeleton) == 1, "the skeleton killed", 1200);
+			Assert.True(aHp < Game.Player.HpMax);
+		}
 	}
 }
