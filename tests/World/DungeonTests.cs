@@ -69,14 +69,17 @@ namespace Tests.World
 			Game.Feed("action MoveUp", "wait 240");
 			Assert.Equal(1, Game.Player.Floor);
 
-			Game.Feed(Out("3"));
-			Assert.Equal(Location.WorkshopSiberia, Game.Player.Location);
+			int aMoney = Game.Player.Money;
+			Game.Feed("action DungeonMap", "wait 5", "click DungeonMap/Castle", "wait 5", "click YesNoDialog/Yes");
+			Game.LoadScene(Locations.GetSceneName(Location.Siberia), true);
+			Assert.Equal(Location.Siberia, Game.Player.Location);
+			Assert.True(Game.Player.Money < aMoney);
 			Assert.DoesNotContain("Deathbed", Game.Log);
 			Assert.DoesNotContain("[Exception]", Game.Log);
 		}
 
 		// J109, J110, J112, J105, J106: the hero with a pick and a lamp in his first hot slot digs a rock (its ore, Miner experience),
-		// puts the lamp, his steps leave traces; the map key shows the explored floor; the world saved and continued loads the
+		// puts the lamp, his steps leave traces; the map key shows the explored floor; up the start door, the world saved and continued loads the
 		// dungeon back the same; the earthquake after its period drops new rocks and sends him home
 		[Fact]
 		public void DugRockLampAndTracesAreSavedTillTheQuake()
