@@ -64,7 +64,7 @@ namespace Tests.World
 		}
 
 		// J102, J117: at the ripe bush the Use key held harvests its pack (berries, experience; it starts over); the Make key held at
-		// the grown tree (a cleaver in the bags) fells it for its wood
+		// the grown tree (a cleaver in the bags) fells it for its wood; it grows again after its respawn time
 		[Fact]
 		public void RipeBushIsHarvestedAndTreeFelled()
 		{
@@ -78,6 +78,9 @@ namespace Tests.World
 			Game.Feed("action MoveLeft 9.5", "wait 700", "action MoveLeft 0.3", "wait 30", "action Make 20");
 			Game.Until(() => Game.Player.GetItemCount("ID_10") > 0, "the wood", 1500);
 			Game.Until(() => At(-30).Dead && !At(-30).Instatiated, "the felled tree gone");
+			World.Hours(25);
+			Assert.True(At(-30).Borned);
+			Assert.Equal(1, At(-30).Level);
 			Assert.DoesNotContain("[Exception]", Game.Log);
 		}
 
