@@ -126,6 +126,31 @@ namespace Tests.World
 			Assert.DoesNotContain("[Exception]", Game.Log);
 		}
 
+		// J111, J93, J108: the cave boss (the other creatures kept out) keeps the third floor's cave chest locked; the hero goes down
+		// three elevators to him, kills him by the held Attack key: his loot goes into the chest, unlocked; back up a floor, the
+		// Use key at the chest opens it
+		[Fact]
+		public void KilledBossOpensTheCaveChest()
+		{
+			Game.Boot();
+			World.WithoutFauna("ID_6004");
+			Game.StartNewGame(ActorClass.Warrior);
+			Dungeon aDungeon = World.EnterDungeon();
+			Chest aChest = Kernel.GameSession.Chests.GetChest(aDungeon.Location, aDungeon.Chests[new Vector2i(6, 3)]);
+			Assert.True(aChest.Locked);
+
+			Game.Feed("action MoveLeft 5", "wait 340", "action MoveUp", "wait 90", "action MoveDown", "wait 300", "action MoveLeft 14", "wait 900",
+				"action MoveUp", "wait 90", "action MoveDown", "wait 300", "action MoveRight 5", "wait 340", "action MoveLeft 0.1", "wait 10",
+				"action MoveUp", "wait 90", "action MoveDown", "wait 300", "action MoveRight 7.5", "wait 500", "action Attack 10", "wait 700");
+			Assert.Equal(4, Game.Player.Floor);
+			Assert.False(aChest.Locked);
+			Assert.Equal(1, aChest.Storage.GetItemCount("ID_601"));
+			Game.Feed("action MoveLeft 8.5", "wait 600", "action MoveRight 0.1", "wait 10", "action MoveUp", "wait 90", "action MoveUp", "wait 300",
+				"action MoveRight 4.5", "wait 340", "action Use 1", "wait 200");
+			Assert.Same(aChest, Kernel.FormManager.Get<ChestsForm>().Chest);
+			Assert.DoesNotContain("[Exception]", Game.Log);
+		}
+
 		// J104, J88: a new world generates its dungeons from the balance with their grids and locked cave chests; the same seed, the same dungeon
 		[Fact]
 		public void SameSeedGeneratesTheSameDungeon()

@@ -53,12 +53,12 @@ namespace Tests.World
 		}
 
 		/// <summary>After the boot, the starting state of a test that the lands' fauna would disturb (the scenes' start points are
-		/// not written: the hero appears on a wolf pack's spawn point): the new world's lands and dungeons get no troops.</summary>
-		public static void WithoutFauna()
+		/// not written: the hero appears on a wolf pack's spawn point): the new world's lands and dungeons get no troops (but theKeptTroop).</summary>
+		public static void WithoutFauna(string theKeptTroop = null)
 		{
 			foreach (Quavetro.Game.Settings.FaunaGroup aGroup in Kernel.GameBalance.Fauna)
 			{
-				aGroup.Troops.Clear();
+				aGroup.Troops.RemoveAll(theTroop => theTroop != theKeptTroop);
 			}
 		}
 	}
