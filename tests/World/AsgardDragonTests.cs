@@ -38,6 +38,7 @@ namespace Tests.World
 		}
 
 		// J96: Odin's fight in Asgard: after his waits and strike the teams that didn't finish the portal die, and the game's statistics show
+		// (no game code puts Odin into Asgard: the test takes the hero there, as the portal does, and puts him)
 		[Fact]
 		public void OdinKillsTheLoserTeamsAndShowsTheStatistics()
 		{
