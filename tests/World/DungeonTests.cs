@@ -46,11 +46,11 @@ namespace Tests.World
 			return new[] { "action MoveRight " + theSeconds, "wait 900", "action MoveUp", "wait 150", "action MoveUp", "wait 300", "place SceneSettings 0 0", "set SceneSettings.showGamePerson = true", "wait 100" };
 		}
 
-		// J107, J108, J98, J94, J95: down from the workshop the dungeon's near floors are built with their doors, spiders and
-		// fireflies; the spiders bite the hero on his way to the elevator door, which takes him a
-		// floor down and back up; the start door takes him out to the workshop
+		// J107, J108, J112, J98, J94, J95: down from the workshop the dungeon's near floors are built with their doors, spiders and
+		// fireflies; the spiders bite the hero on his way to the elevator door, which takes him a floor down and back up; the
+		// map's paid teleport takes him up to the land
 		[Fact]
-		public void HeroGoesDownByTheElevatorAndOut()
+		public void HeroGoesDownByTheElevatorAndTeleportsUp()
 		{
 			World.Start();
 			Dungeon aDungeon = World.EnterDungeon();
@@ -78,7 +78,7 @@ namespace Tests.World
 			Assert.DoesNotContain("[Exception]", Game.Log);
 		}
 
-		// J109, J110, J112, J105, J106: the hero with a pick and a lamp in his first hot slot digs a rock (its ore, Miner experience),
+		// J109, J110, J112, J108, J105, J106: the hero with a pick and a lamp in his first hot slot digs a rock (its ore, Miner experience),
 		// puts the lamp, his steps leave traces; the map key shows the explored floor; up the start door, the world saved and continued loads the
 		// dungeon back the same; the earthquake after its period drops new rocks and sends him home
 		[Fact]
