@@ -35,15 +35,16 @@ namespace Tests.World
 			Game.Frames(3);
 		}
 
-		// J124: each day's start counts the day statistics into Steam's stats; the achievement is unlocked at its threshold (10)
+		// J124, J93: the hero's kill of a wolf is counted; each day's start counts the days into Steam's stats and the achievement
+		// is reached at its threshold (10); the statistics saved on leaving are read back at the next start
 		[Fact]
-		public void DayStatisticUnlocksItsAchievementAtTheThreshold()
+		public void KillsAndDaysAreCountedAchievedAndReadBack()
 		{
 			bool anEarned;
-			To(10, 0);
 			int aDays;
-			Assert.True(SteamUserStats.GetStat("ID_6031s", out aDays));
-			Assert.Equal(9, aDays);
+			Game.Feed(World.WolfFight);
+			Game.Until(() => Kernel.GameSession.Statistics.KillCount(Game.Player.HomeLand, CreatureType.Wolf) == 1, "the wolf's kill counted", 900);
+			To(10, 0);
 			Assert.True(SteamUserStats.GetAchievement("ID_6031", out anEarned));
 			Assert.False(anEarned);
 
@@ -53,11 +54,14 @@ namespace Tests.World
 			Assert.Equal(10, aDays);
 			Assert.True(SteamUserStats.GetAchievement("ID_6031", out anEarned));
 			Assert.True(anEarned);
-			Kernel.GameSession.Save();
-			Assert.True(File.Exists(Path.Combine(Kernel.GameSession.DirectoryPath, StatisticManager.FileName)));
+			Game.ExitToMainMenu();
+			Assert.True(File.Exists(Path.Combine(Game.PersistentPath, "Profiles", "Profile2_1", StatisticManager.FileName)));
+			Game.StartSavedGame();
+			Assert.Equal(1, Kernel.GameSession.Statistics.KillCount(Game.Player.HomeLand, CreatureType.Wolf));
 		}
 
-		// J91: the night before a horde day the warning comes; the horde night sends the horde's troop at the land's horde point
+		// J91, J90: the night before a horde day the warning comes; the horde night sends the horde's troop at the land's horde point;
+		// with the hero away its skeleton moves off-screen
 		[Fact]
 		public void HordeWarningComesTheNightBeforeTheHorde()
 		{
@@ -80,7 +84,27 @@ namespace Tests.World
 			}
 			Assert.True(aHorde.Temporary);
 			Assert.True(aHorde.Borned);
-			Assert.Equal("ID_2002", aHorde.GetCreature(0).DataId);
+			Quavetro.Game.Fauna.Creature aSkeleton = aHorde.GetCreature(0);
+			Assert.Equal("ID_2002", aSkeleton.DataId);
+
+			// the hero goes up to the workshop: the skeleton goes on off-screen by its simple AI
+			Game.Feed(Tests.Castle.CastleScene.ToWorkshop);
+			UnityEngine.Vector2 aAt = aSkeleton.Position;
+			Game.Frames(300);
+			Assert.False(aSkeleton.Instatiated);
+			Assert.True(aSkeleton.Ai.Run);
+			Assert.NotEqual(aAt, aSkeleton.Position);
+		}
+
+		// J94, J95, J93: the horde's skeleton comes at the hero at its point (x -40) and hits him; his held Attack kills it
+		[Fact]
+		public void HordeSkeletonFightsTheHeroAndDies()
+		{
+			To(Kernel.GameBalance.Different.HordePeriod, Kernel.GameSession.GameTimer.DayHourCount);
+			int aHp = Game.Player.Hp;
+			Game.Feed("action MoveLeft 9.3", "wait 700", "action Attack 10");
+			Game.Until(() => (aHp = Math.Min(aHp, Game.Player.Hp)) > 0 && Kernel.GameSession.Statistics.KillCount(Game.Player.HomeLand, CreatureType.Skeleton) == 1, "the skeleton killed", 1200);
+			Assert.True(aHp < Game.Player.HpMax);
 		}
 	}
 }
