@@ -348,6 +348,7 @@ namespace Quavetro.Game.Dungeons
 			SetStartDoor();
 			SetDoorWays();
 			SetCracks();
+			SetSigils();
 			if (data.Type == Dungeon.Type.Empty)
 			{
 				SetChests();
