@@ -91,7 +91,9 @@ namespace Tests.Boot
 			Assert.Same(Kernel.FormManager.Get<GameForm>().gameObject, Kernel.FormManager.TopForm);
 			Assert.True(Kernel.FormManager.IsFormInCache("Hero"));
 
-			Kernel.SceneLoader.SwitchToScene(Locations.GetCenterDungeon(Game.Player.HomeLocation));
+			// up to the workshop, then down its dungeon door (the world jobs' lines up to the door's MoveUp)
+			Game.Feed(Tests.Castle.CastleScene.ToWorkshop);
+			Game.Feed(System.Linq.Enumerable.ToArray(System.Linq.Enumerable.TakeWhile(Tests.World.World.Down, theLine => theLine != "wait 300")));
 			Game.Until(() => GameObject.Find("LoadingBack") != null, "loading picture");
 			Assert.Null(Kernel.FormManager.TopForm);
 		}

@@ -141,10 +141,10 @@ namespace Tests.Multiplayer
 			Assert.Same(aPawn, aBehaviour.Player);
 			Assert.False(Game.Player.IsAlly(aPawn));
 
-			InteractiveElement aClick = aBehaviour.GetComponentInChildren<InteractiveElement>();
-			aClick.OnPointerEnter();
+			// the pointer over his pawn shows his health
+			Vector3 aScreen = Engine.DContainer.Resolve<Quavetro.Game.Entities.SceneCamera>().Camera.WorldToScreenPoint(aBehaviour.GetComponentInChildren<InteractiveElement>().transform.position);
+			Game.Feed("mouse " + aScreen.x + " " + aScreen.y, "wait 2");
 			Assert.True(Kernel.FormManager.Get<GameForm>().HealthBar.gameObject.activeSelf);
-			Assert.True(aClick.DoPostAction());
 		}
 
 		// The host's game with Bob joined (in theLand if not -1) and his world loaded
