@@ -111,6 +111,22 @@ namespace Tests.World
 			Assert.Null(Kernel.FormManager.Get<MessageForm>());
 		}
 
+		// J122: by day on his land the hero walks into the raven's stick while his story RAVEN waits (its hour passed): the raven flies in and sits;
+		// Use at him gives the task: a record in the hero's journal and the quest dialog
+		[Fact]
+		public void RavenSitsAndGivesHisTask()
+		{
+			Hours(1);
+			Game.Feed("place RavenStickBehaviour 3 0 RavenStick", "set BoxCollider2D.isTrigger = true", "set Raven: SkeletonAnimation", "set Raven: BoxCollider2D",
+				"set Raven: GameObject.tag = use", "set Raven: GameObject.layer = 9", "set Raven: RavenBehaviour", "set Raven: RavenBehaviour.homePosition = ..",
+				"wait 5", "action MoveRight 0.6", "wait 3000");
+			RavenBehaviour aRaven = GameObject.Find("RavenStick").GetComponentInChildren<RavenBehaviour>(true);
+			Assert.Equal(RavenBehaviour.State.Sit, aRaven.CurrentState);
+			Game.Feed("action Use 1", "wait 60");
+			Letter("ID_8005");
+			Assert.NotNull(Game.Player.Journal.FindRecord("ID_8005"));
+		}
+
 		// J125: the hero brings the portal's fragments (given) into its area: they are placed, the assembled portal opens; its opening's area, Asgard
 		[Fact]
 		public void FragmentsOpenTheAsgardPortal()
