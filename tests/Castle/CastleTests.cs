@@ -72,11 +72,12 @@ namespace Tests.Castle
 		}
 
 		// J56, J70: the citadel is built with the hero's timed "collect" action; with its tower armed, a creature raiding the land
-		// within the tower's range is shot at, an ammunition spent a shot
+		// within the tower's range is shot at, an ammunition spent a shot (the land's wolves kept out: their pack of x 20 wanders into range)
 		[Fact]
 		public void CastleDefenceFiresAtARaider()
 		{
 			Game.Boot();
+			Tests.World.World.WithoutFauna();
 			Game.StartNewGame(ActorClass.Valkyrie);
 			Game.Player.Inventory.AddItemToBags("ID_10", 30);
 			Game.Feed(CastleScene.Castle);

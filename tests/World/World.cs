@@ -10,8 +10,8 @@ namespace Tests.World
 	// of the scenes' objects and the hero's ways that the world jobs share (README "World jobs").
 	public static class World
 	{
-		/** Right to the wolf pack of x 20 (it comes at the hero and bites), the Attack key held on it. */
-		public static readonly string[] WolfFight = { "action MoveRight 4.8", "wait 480", "action Attack 10" };
+		/** Left to the wolf pack of x -20 (it comes at the hero and bites), the Attack key held on it. */
+		public static readonly string[] WolfFight = { "action MoveLeft 3.5", "wait 480", "action Attack 10" };
 
 		/** In Siberia's workshop (up Siberia's door, tests/Castle/CastleScene.cs ToWorkshop), its dungeon door at x 2 down into the
 		    land's dungeon (CDSiberia): the dungeon scene's object holds its settings (the hero shown at the start door, x 0 of the
