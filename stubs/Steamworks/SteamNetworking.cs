@@ -36,25 +36,16 @@ namespace Steamworks
 				return true;
 			}
 			sSessions.Add(Pair(user, theSteamIDRemote));
-			if (!local)
+			byte[] data = new byte[theDataSize];
+			Array.Copy(theData, data, (int)theDataSize);
+			if (local)
 			{
-				byte[] data = new byte[theDataSize];
-				Array.Copy(theData, data, (int)theDataSize);
+				Arrive(theSteamIDRemote, user, theChannel, data);
+			}
+			else
+			{
 				SteamShared.SendPacket(theSteamIDRemote, user, theChannel, data);
-				return true;
 			}
-			KeyValuePair<ulong, ulong> back = Pair(theSteamIDRemote, user);
-			if (!sSessions.Contains(back) && sRequested.Add(back))
-			{
-				P2PSessionRequest_t request;
-				request.m_steamIDRemote = user;
-				SteamDispatch.Post(theSteamIDRemote, request);
-			}
-			Packet packet;
-			packet.Sender = user;
-			packet.Data = new byte[theDataSize];
-			Array.Copy(theData, packet.Data, (int)theDataSize);
-			Queue(theSteamIDRemote.m_SteamID, theChannel).Add(packet);
 			return true;
 		}
 
@@ -108,7 +99,7 @@ namespace Steamworks
 			return open;
 		}
 
-		// A packet from another run: the receiver hears of a sender it has no session with, once until it accepts or closes.
+		// A packet arrives (from this run's user or another run's): the receiver hears of a sender it has no session with, once until it accepts or closes.
 		internal static void Arrive(CSteamID theReceiver, CSteamID theSender, int theChannel, byte[] theData)
 		{
 			KeyValuePair<ulong, ulong> session = Pair(theReceiver, theSender);

@@ -184,15 +184,13 @@ namespace UnityEngine
 		/** Types the text into the input field (TMP_InputField or InputField) of the active object of that name. */
 		private static void TypeText(string theName, string theText)
 		{
-			foreach (GameObject aObject in ActiveObjects())
+			GameObject aObject = FindActive(theName);
+			foreach (Component aComponent in ReferenceEquals(aObject, null) ? new Component[0] : aObject.mComponents.ToArray())
 			{
-				foreach (Component aComponent in aObject.HasPath(theName) ? aObject.mComponents.ToArray() : new Component[0])
+				if (aComponent.GetType().Name.EndsWith("InputField"))
 				{
-					if (aComponent.GetType().Name.EndsWith("InputField"))
-					{
-						aComponent.GetType().GetProperty("text").SetValue(aComponent, theText);
-						return;
-					}
+					aComponent.GetType().GetProperty("text").SetValue(aComponent, theText);
+					return;
 				}
 			}
 			Debug.LogWarning("text: no active input field '" + theName + "'");
