@@ -62,7 +62,7 @@ namespace Tests.World
 			Vector3 aFlight = aFirefly.transform.position;
 			int aHp = Game.Player.Hp;
 
-			Game.Feed("action MoveLeft 7.5", "wait 540", "action MoveUp", "wait 90", "action MoveDown", "wait 240");
+			Game.Feed(World.Elevator);
 			Assert.Equal(2, Game.Player.Floor);
 			Assert.True(Game.Player.Hp < aHp);
 			Assert.NotEqual(aFlight, aFirefly.transform.position);

@@ -6,8 +6,6 @@ using Tests.Support;
 
 namespace Tests.World
 {
-	using Kernel = Quavetro.Game.Kernel;
-
 	// Sigil stones: the dungeon's sigil tiles (the shipped sigils ID_900..ID_924) and the stone the scene builds for each
 	[Collection("EngineHost")]
 	public class SigilTests : IDisposable
@@ -26,7 +24,8 @@ namespace Tests.World
 		{
 			World.Start();
 			Quavetro.Game.Dungeons.Dungeon aDungeon = World.EnterDungeon();
-			Game.Feed("action MoveLeft 7.5", "wait 540", "action MoveUp", "wait 90", "action MoveDown", "wait 240", "action MoveLeft 15.8", "wait 1000");
+			Game.Feed(World.Elevator);
+			Game.Feed("action MoveLeft 15.8", "wait 1000");
 			string aSigil = GameObject.Find("SIGIL_3_2").GetComponent<SigilStone>().ID;
 
 			Game.Feed("action Use 0.2", "wait 300");

@@ -24,6 +24,9 @@ namespace Tests.World
 			"set SceneSettings.ruleName[0] = WorkshopSiberia", "set SceneSettings.ruleResult[0] = 0", "wait 300"
 		};
 
+		/** From the first floor's start door west to its elevator (seed 1), into it and down a floor. */
+		public static readonly string[] Elevator = { "action MoveLeft 7.5", "wait 540", "action MoveUp", "wait 90", "action MoveDown", "wait 240" };
+
 		public static void Start()
 		{
 			Game.Boot();
