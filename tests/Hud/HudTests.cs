@@ -181,7 +181,7 @@ namespace Tests.Hud
 		public void HoveringACreatureShowsItsHealthBar()
 		{
 			Game.Player.Inventory.AddItemToBags("ID_402", 1);
-			Game.Feed("action Inventory", "wait 2", "click Tabs/Consumables", "wait 2", "select Bag3/Cell0", "wait 1", "action Drop", "wait 2", "click Hero/Close", "wait 30");
+			Game.Feed("action Inventory", "wait 2", "click Tabs/Consumables", "wait 2", "select Bag3/Cell1", "wait 1", "action Drop", "wait 2", "click Hero/Close", "wait 30");
 			Vector3 aCreature = UnityEngine.Object.FindObjectOfType<Quavetro.Game.Fauna.CreatureTrigger>().transform.position;
 			Vector3 aScreen = Engine.DContainer.Resolve<Quavetro.Game.Entities.SceneCamera>().Camera.WorldToScreenPoint(aCreature);
 			Game.Feed("mouse " + aScreen.x + " " + aScreen.y, "wait 2");

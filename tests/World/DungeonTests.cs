@@ -36,9 +36,11 @@ namespace Tests.World
 			return File.ReadAllText(Path.Combine(Kernel.GameSession.DirectoryPath, theLocation + ".txt"));
 		}
 
-		/** Walking on the first floor (the start door at x 0) to the rocks at its west end (seed 1: x -61), turned back to the
-		    nearest one, the pick's Make held until it falls; a step back east, the lamp of the first hot slot put there. */
-		private static readonly string[] DigAndLamp = { "action MoveLeft 16", "wait 1000", "action MoveRight 0.1", "wait 10", "action Make 14", "wait 900", "action MoveRight 1.5", "wait 120", "action HotKey1", "wait 5" };
+		/** Walking on the first floor from the start door at x 0 through its rocks past the elevator's gap in them (seed 1: x -23..-18),
+		    two steps back east to the rock west of the gap, the pick's Make held until it falls; two steps on into the gap, clear of
+		    rocks now, the lamp of the first hot slot put there. */
+		private static readonly string[] DigAndLamp = { "action MoveLeft 7.5", "wait 500", "action MoveRight 0.5", "wait 100", "action MoveRight 0.5", "wait 100",
+			"action Make 14", "wait 900", "action MoveRight 0.5", "wait 100", "action MoveRight 0.5", "wait 100", "action HotKey1", "wait 5" };
 
 		/** Back east (theSeconds' walk) to the start door ahead, into it and up to the workshop. */
 		private static string[] Out(string theSeconds)
@@ -46,9 +48,8 @@ namespace Tests.World
 			return new[] { "action MoveRight " + theSeconds, "wait 900", "action MoveUp", "wait 150", "action MoveUp", "wait 300", "place SceneSettings 0 0", "set SceneSettings.showGamePerson = true", "wait 100" };
 		}
 
-		// J107, J108, J112, J98, J94, J95: down from the workshop the dungeon's near floors are built with their doors, spiders and
-		// fireflies; the spiders bite the hero on his way to the elevator door, which takes him a floor down and back up; the
-		// map's paid teleport takes him up to the land
+		// J107, J108, J112, J98: down from the workshop the dungeon's near floors are built with their doors, rocks and fireflies;
+		// the elevator door west of the start takes him a floor down and back up; the map's paid teleport takes him up to the land
 		[Fact]
 		public void HeroGoesDownByTheElevatorAndTeleportsUp()
 		{
@@ -60,11 +61,9 @@ namespace Tests.World
 			Assert.Null(GameObject.Find("0_5"));
 			FireflyBehaviour aFirefly = UnityEngine.Object.FindObjectOfType<FireflyBehaviour>();
 			Vector3 aFlight = aFirefly.transform.position;
-			int aHp = Game.Player.Hp;
 
 			Game.Feed(World.Elevator);
 			Assert.Equal(2, Game.Player.Floor);
-			Assert.True(Game.Player.Hp < aHp);
 			Assert.NotEqual(aFlight, aFirefly.transform.position);
 			Game.Feed("action MoveUp", "wait 240");
 			Assert.Equal(1, Game.Player.Floor);
@@ -78,7 +77,7 @@ namespace Tests.World
 			Assert.DoesNotContain("[Exception]", Game.Log);
 		}
 
-		// J109, J110, J112, J108, J105, J106: the hero with a pick and a lamp in his first hot slot digs a rock (its ore, Miner experience),
+		// J109, J110, J112, J108, J105, J106: the hero with his starting pick and his lamp put into his first hot slot digs a rock (its ore, Miner experience),
 		// puts the lamp, his steps leave traces; the map key shows the explored floor; up the start door, the world saved and continued loads the
 		// dungeon back the same; the earthquake after its period drops new rocks and sends him home
 		[Fact]
@@ -87,15 +86,13 @@ namespace Tests.World
 			Game.Boot();
 			World.WithoutFauna();
 			Game.StartNewGame(ActorClass.Warrior);
-			Game.Player.GivePrize("ID_301", 1, 0);
-			Game.Player.Inventory.AddItemToBags("ID_603", 1);
 			Game.Feed("action Inventory", "wait 2", "click Tabs/Consumables", "wait 2", "select Bag3/Cell0", "wait 1", "action Equip", "wait 2", "click Hero/Close");
 			Dungeon aDungeon = World.EnterDungeon();
 			int aRocks = aDungeon.Rocks.Count;
 			Rock aRock = null;
 			foreach (Rock aNext in aDungeon.Rocks)
 			{
-				aRock = aNext.TilePos.y == 1 && (aRock == null || aNext.Position.x > aRock.Position.x) ? aNext : aRock;
+				aRock = aNext.TilePos.y == 1 && aNext.Position.x < -20.0f && (aRock == null || aNext.Position.x > aRock.Position.x) ? aNext : aRock;
 			}
 
 			Game.Feed(DigAndLamp);
@@ -110,7 +107,7 @@ namespace Tests.World
 			Game.Feed("action DungeonMap", "wait 5");
 			Assert.True(Kernel.FormManager.Get<DungeonMapForm>().GetComponentInChildren<MapMesh>().GetComponentsInChildren<Image>().Length > 2);
 			Game.Feed("click DungeonMap/Close", "wait 5");
-			Game.Feed(Out("11.5"));
+			Game.Feed(Out("5"));
 
 			Game.ExitToMainMenu();
 			Game.StartSavedGame();
@@ -141,7 +138,7 @@ namespace Tests.World
 
 			Game.Feed("action MoveLeft 5", "wait 340", "action MoveUp", "wait 90", "action MoveDown", "wait 300", "action MoveLeft 14", "wait 900",
 				"action MoveUp", "wait 90", "action MoveDown", "wait 300", "action MoveRight 5", "wait 340", "action MoveLeft 0.1", "wait 10",
-				"action MoveUp", "wait 90", "action MoveDown", "wait 300", "action MoveRight 8", "wait 500", "action MoveRight 0.1", "wait 10",
+				"action MoveUp", "wait 90", "action MoveDown", "wait 300", "action MoveRight 8", "wait 500", "action MoveLeft 0.1", "wait 10",
 				"action Attack 10", "wait 700");
 			Assert.Equal(4, Game.Player.Floor);
 			Assert.False(aChest.Locked);

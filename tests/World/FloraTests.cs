@@ -12,7 +12,7 @@ namespace Tests.World
 {
 	using Kernel = Quavetro.Game.Kernel;
 
-	// Flora from the start (Siberia: trees at x -10 and 30, berry bushes at -30 and 10; its wolves kept out): the world's plants
+	// Flora from the start (Siberia: trees at x -30 and 30, berry bushes at -10 and 10; its wolves kept out): the world's plants
 	// in the scene, growing over the hours, harvested, felled, withered by drought
 	[Collection("EngineHost")]
 	public class FloraTests : IDisposable
@@ -29,8 +29,8 @@ namespace Tests.World
 			Game.Shutdown();
 		}
 
-		/** Left to the bush at x -30, the Use key held: the hero turns to it, picks its fruit and turns back. */
-		private static readonly string[] Harvest = { "action MoveLeft 7.5", "wait 480", "action Use 3", "wait 200" };
+		/** Left to the bush at x -10, the Use key held: the hero turns to it, picks its fruit and turns back. */
+		private static readonly string[] Harvest = { "action MoveLeft 2.5", "wait 480", "action Use 3", "wait 200" };
 
 		private static FloraGroup Plants
 		{
@@ -52,8 +52,8 @@ namespace Tests.World
 			Assert.Equal(2, Plants.Cast<Plant>().Count(thePlant => thePlant.DataId == "ID_5001"));
 			Assert.Equal(2, Plants.Cast<Plant>().Count(thePlant => thePlant.DataId == "ID_5002"));
 			Game.Until(() => Plants.Cast<Plant>().All(thePlant => thePlant.Instatiated), "the plants in the scene");
-			Assert.Equal("FloraContainer", At(-10).GameObject.transform.parent.name);
-			Assert.IsType<PlantCutting>(At(-10).Behaviour);
+			Assert.Equal("FloraContainer", At(-30).GameObject.transform.parent.name);
+			Assert.IsType<PlantCutting>(At(-30).Behaviour);
 			Assert.IsType<PlantCollecting>(At(10).Behaviour);
 
 			Plant aBush = At(10);
@@ -64,24 +64,23 @@ namespace Tests.World
 		}
 
 		// J102, J117: at the ripe bush the Use key held harvests its pack (berries, experience; it starts over); the Make key held at
-		// the tree grown over its hours (a cleaver in the bags) fells it for its wood; it grows again after its respawn time
+		// the tree grown over its hours (the starting cleaver) fells it for its wood; it grows again after its respawn time
 		[Fact]
 		public void RipeBushIsHarvestedAndTreeFelled()
 		{
 			int aBerries = Game.Player.GetItemCount("ID_20");
-			Game.Player.Inventory.AddItemToBags("ID_602", 1);
 			Game.Feed(Harvest);
 			Assert.InRange(Game.Player.GetItemCount("ID_20") - aBerries, 1, 2);
 			Assert.InRange(Game.Player.Experience.GetSkillExperience(SkillType.Woodcutter), 1, 2);
-			Assert.Equal(1, At(-30).Level);
+			Assert.Equal(1, At(-10).Level);
 
 			World.Hours(12);
-			Game.Feed("action MoveRight 4.5", "wait 330", "action MoveRight 0.3", "wait 30", "action Make 20");
+			Game.Feed("action MoveLeft 4.5", "wait 330", "action MoveLeft 0.3", "wait 30", "action Make 20");
 			Game.Until(() => Game.Player.GetItemCount("ID_10") > 0, "the wood", 1500);
-			Game.Until(() => At(-10).Dead && !At(-10).Instatiated, "the felled tree gone");
+			Game.Until(() => At(-30).Dead && !At(-30).Instatiated, "the felled tree gone");
 			World.Hours(25);
-			Assert.True(At(-10).Borned);
-			Assert.Equal(1, At(-10).Level);
+			Assert.True(At(-30).Borned);
+			Assert.Equal(1, At(-30).Level);
 			Assert.DoesNotContain("[Exception]", Game.Log);
 		}
 

@@ -25,7 +25,7 @@ namespace Tests.World
 			World.Start();
 			Quavetro.Game.Dungeons.Dungeon aDungeon = World.EnterDungeon();
 			Game.Feed(World.Elevator);
-			Game.Feed("action MoveLeft 15.8", "wait 1000");
+			Game.Feed("action MoveLeft 16", "wait 1000");
 			string aSigil = GameObject.Find("SIGIL_3_2").GetComponent<SigilStone>().ID;
 
 			Game.Feed("action Use 0.2", "wait 300");

@@ -25,7 +25,7 @@ namespace Tests.World
 		};
 
 		/** From the first floor's start door west to its elevator (seed 1), into it and down a floor. */
-		public static readonly string[] Elevator = { "action MoveLeft 7.5", "wait 540", "action MoveUp", "wait 90", "action MoveDown", "wait 240" };
+		public static readonly string[] Elevator = { "action MoveLeft 5.1", "wait 400", "action MoveUp", "wait 90", "action MoveDown", "wait 240" };
 
 		public static void Start()
 		{
