@@ -77,9 +77,9 @@ namespace Tests.World
 			Assert.DoesNotContain("[Exception]", Game.Log);
 		}
 
-		// J109, J110, J112, J108, J105, J106: the hero with his starting pick and his lamp put into his first hot slot digs a rock (its ore, Miner experience),
-		// puts the lamp, his steps leave traces; the map key shows the explored floor; up the start door, the world saved and continued loads the
-		// dungeon back the same; the earthquake after its period drops new rocks and sends him home
+		// J109, J110, J112, J108, J105, J106: the hero with his starting pick, his starting lamp put into his first hot slot, digs a rock
+		// (its ore, Miner experience), puts the lamp, his steps leave traces; the map key shows the explored floor; up the start door, the
+		// world saved and continued loads the dungeon back the same; the earthquake after its period drops new rocks and sends him home
 		[Fact]
 		public void DugRockLampAndTracesAreSavedTillTheQuake()
 		{
