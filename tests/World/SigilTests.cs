@@ -16,7 +16,7 @@ namespace Tests.World
 			Game.Shutdown();
 		}
 
-		// J110: the dungeon generated with the world holds sigil stones (seed of the tests: on the second floor at x -84.5, the tile 3, 2);
+		// J111: the dungeon generated with the world holds sigil stones (seed of the tests: on the second floor at x -84.5, the tile 3, 2);
 		// down by the elevator, the hero walks to it and uses it: his craft action reads it, its sigil comes into his bag and the stone
 		// is gone from the scene and the dungeon
 		[Fact]
