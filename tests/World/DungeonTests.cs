@@ -42,11 +42,8 @@ namespace Tests.World
 		private static readonly string[] DigAndLamp = { "action MoveLeft 7.5", "wait 500", "action MoveRight 0.5", "wait 100", "action MoveRight 0.5", "wait 100",
 			"action Make 14", "wait 900", "action MoveRight 0.5", "wait 100", "action MoveRight 0.5", "wait 100", "action HotKey1", "wait 5" };
 
-		/** Back east (theSeconds' walk) to the start door ahead, into it and up to the workshop. */
-		private static string[] Out(string theSeconds)
-		{
-			return new[] { "action MoveRight " + theSeconds, "wait 900", "action MoveUp", "wait 150", "action MoveUp", "wait 300", "place SceneSettings 0 0", "set SceneSettings.showGamePerson = true", "wait 100" };
-		}
+		/** Back east to the start door ahead, into it and up to the workshop. */
+		private static readonly string[] Out = { "action MoveRight 5", "wait 900", "action MoveUp", "wait 150", "action MoveUp", "wait 300", "place SceneSettings 0 0", "set SceneSettings.showGamePerson = true", "wait 100" };
 
 		// J107, J108, J112, J98: down from the workshop the dungeon's near floors are built with their doors, rocks and fireflies;
 		// the elevator door west of the start takes him a floor down and back up; the map's paid teleport takes him up to the land
@@ -107,7 +104,7 @@ namespace Tests.World
 			Game.Feed("action DungeonMap", "wait 5");
 			Assert.True(Kernel.FormManager.Get<DungeonMapForm>().GetComponentInChildren<MapMesh>().GetComponentsInChildren<Image>().Length > 2);
 			Game.Feed("click DungeonMap/Close", "wait 5");
-			Game.Feed(Out("5"));
+			Game.Feed(Out);
 
 			Game.ExitToMainMenu();
 			Game.StartSavedGame();
