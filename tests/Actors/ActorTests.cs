@@ -22,9 +22,7 @@ namespace Tests.Actors
 
 		public ActorTests()
 		{
-			Game.Boot();
-			Tests.World.World.WithoutFauna();
-			Game.StartNewGame(ActorClass.Warrior);
+			Tests.Players.Hero.Start(ActorClass.Warrior);
 			mHero = Game.Player;
 			mData = Kernel.GameBalance.Actors.Get("Warrior");
 		}

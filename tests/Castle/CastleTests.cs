@@ -76,9 +76,7 @@ namespace Tests.Castle
 		[Fact]
 		public void CastleDefenceFiresAtARaider()
 		{
-			Game.Boot();
-			Tests.World.World.WithoutFauna();
-			Game.StartNewGame(ActorClass.Valkyrie);
+			Tests.Players.Hero.Start(ActorClass.Valkyrie);
 			Game.Player.Inventory.AddItemToBags("ID_10", 30);
 			Game.Feed(CastleScene.Castle);
 			Quavetro.Game.Buildings.Castle aCastle = UnityEngine.Object.FindObjectOfType<CastleBehaviour>().Castle;

@@ -23,9 +23,7 @@ namespace Tests.Hud
 
 		public HudTests()
 		{
-			Game.Boot();
-			Tests.World.World.WithoutFauna();
-			Game.StartNewGame(ActorClass.Warrior);
+			Tests.Players.Hero.Start(ActorClass.Warrior);
 			mHud = Kernel.FormManager.Get<GameForm>();
 		}
 

@@ -43,9 +43,7 @@ namespace Tests.Session
 		[Fact]
 		public void SavedGameLoadsTheSameWorld()
 		{
-			Game.Boot();
-			Tests.World.World.WithoutFauna();
-			Game.StartNewGame(ActorClass.Shaman);
+			Tests.Players.Hero.Start(ActorClass.Shaman);
 			Game.Player.Money = 1234;
 			Game.Player.Hp = Game.Player.HpMax - 7;
 			Game.Frames(120);

@@ -80,9 +80,7 @@ namespace Tests.World
 		[Fact]
 		public void DugRockLampAndTracesAreSavedTillTheQuake()
 		{
-			Game.Boot();
-			World.WithoutFauna();
-			Game.StartNewGame(ActorClass.Warrior);
+			Tests.Players.Hero.Start(ActorClass.Warrior);
 			Game.Feed("action Inventory", "wait 2", "click Tabs/Consumables", "wait 2", "select Bag3/Cell0", "wait 1", "action Equip", "wait 2", "click Hero/Close");
 			Dungeon aDungeon = World.EnterDungeon();
 			int aRocks = aDungeon.Rocks.Count;

@@ -64,9 +64,7 @@ namespace Tests.World
 		[Fact]
 		public void BeehiveStingsTheHeroInItsRange()
 		{
-			Game.Boot();
-			World.WithoutFauna();
-			Game.StartNewGame(ActorClass.Warrior);
+			Tests.Players.Hero.Start(ActorClass.Warrior);
 			Game.Feed("place Beehive 6 0 Hive", "set Effect:", "set Beehive.countBee = 3, 3", "set Beehive.aggressiveDistance = 6", "wait 5");
 			Bee aBee = UnityEngine.Object.FindObjectOfType<Bee>();
 			Vector3 aFlight = aBee.transform.position;

@@ -19,9 +19,7 @@ namespace Tests.World
 	{
 		public FloraTests()
 		{
-			Game.Boot();
-			World.WithoutFauna();
-			Game.StartNewGame(ActorClass.Warrior);
+			Tests.Players.Hero.Start(ActorClass.Warrior);
 		}
 
 		public void Dispose()
