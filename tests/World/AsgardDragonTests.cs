@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using UnityEngine;
 using Xunit;
-using Quavetro.Game.Actors;
 using Quavetro.Game.Base;
 using Quavetro.Game.Fauna;
 using Quavetro.Game.Settings;
@@ -26,22 +25,11 @@ namespace Tests.World
 			Game.Shutdown();
 		}
 
-		// A new game (theFauna: with the lands' creatures)
-		private static void Start(bool theFauna)
-		{
-			Game.Boot();
-			if (!theFauna)
-			{
-				World.WithoutFauna();
-			}
-			Game.StartNewGame(ActorClass.Warrior);
-		}
-
 		// J96: Odin's fight in Asgard (the shipped balance's Asgard group): after his waits and strike the teams that didn't finish the portal die, and the game's statistics show
 		[Fact]
 		public void OdinKillsTheLoserTeamsAndShowsTheStatistics()
 		{
-			Start(true);
+			World.Start();
 			Kernel.SceneLoader.SwitchToScene(Location.Asgard);
 			Game.LoadScene(Locations.GetSceneName(Location.Asgard), true);
 			Assert.Equal(Location.Asgard, Game.Player.Location);
@@ -58,7 +46,7 @@ namespace Tests.World
 		[Fact]
 		public void CalledDragonBurnsTheEnemiesByTheHero()
 		{
-			Start(true);
+			World.Start();
 			Game.Player.SetDragonAvailable(true);
 			Game.Player.DragonChargeTime = Game.Player.DragonChargeDuration;
 
@@ -74,7 +62,7 @@ namespace Tests.World
 		[Fact]
 		public void DragonNotAvailableLogsTheConfigsMessage()
 		{
-			Start(false);
+			Tests.Players.Hero.Start();
 			Game.Feed("click mDragonView", "wait 2");
 
 			Assert.Equal("DRAGON_NOT_AVAILABLE", Kernel.Config.GameLog.DragonIsNotAvailable.MessageId);
