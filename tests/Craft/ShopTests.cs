@@ -1,23 +1,58 @@
 using System;
-using UnityEngine;
-using UnityEngine.EventSystems;
 using Xunit;
-using Quavetro.Game;
 using Quavetro.Game.Actors;
+using Quavetro.Game.Base;
 using Quavetro.Game.Inventories;
-using Quavetro.Game.UI;
 using Quavetro.Game.UI.Forms;
-using Quavetro.Game.UI.Hero;
 using Quavetro.Game.UI.Shop;
 using Tests.Support;
 
 namespace Tests.Craft
 {
-	// The shop of a started game: packs carried between the shop's stock and the hero's bags. Nothing in the game's code
-	// opens the "Shop" form (README "Craft and castle jobs"): the test opens it to check the buying and selling rules.
+	using Kernel = Quavetro.Game.Kernel;
+
+	// The shop of a started game (the Shop location opens its form over the HUD): packs carried between the shop's stock and the
+	// hero's bags. The lines below are those of README "Craft and castle jobs" (seed 1: the stock's cells 0 helmet, 1 shield, 12 trap).
 	[Collection("EngineHost")]
 	public class ShopTests : IDisposable
 	{
+		/** From the hero's land by the world map to the town, bought for its price; its shop door as the town's scene holds it, up into the shop. */
+		public static readonly string[] ToShop =
+		{
+			"action Teleport", "wait 5", "click YesNoDialog/Yes", "wait 300", "place SceneSettings 0 0", "wait 100", "click Town",
+			"action UISubmit", "wait 5", "click YesNoDialog/Yes", "wait 300", "place SceneSettings 0 0",
+			"set SceneSettings.showGamePerson = true", "wait 100", "place Door 2 0 ShopDoor", "set GameObject.tag = door",
+			"set GameObject.layer = 9", "set BoxCollider2D", "set Door.UpLocation = Shop", "wait 5", "action MoveUp", "wait 300",
+			"place SceneSettings 0 0", "set SceneSettings.showGamePerson = true", "wait 100"
+		};
+
+		/** In the shop: the trap and the helmet bought, the shield refused (too dear), the sword sold from the hero screen's
+		    weapon slot, the shield bought; the HUD's back button to the town. */
+		public static readonly string[] Shopping =
+		{
+			"select Shop/mPanel/Cell12", "wait 1", "action Drop", "wait 2", "select Shop/mPanel/Cell0", "wait 1", "action Drop",
+			"wait 2", "select Shop/mPanel/Cell1", "wait 1", "action Drop", "wait 2", "action Inventory", "wait 2",
+			"select mEquipmentView/Cell0", "wait 1", "action Drop", "wait 2", "click Hero/Close", "wait 2",
+			"select Shop/mPanel/Cell1", "wait 1", "action Drop", "wait 2", "click mBackButton", "wait 300",
+			"place SceneSettings 0 0", "set SceneSettings.showGamePerson = true", "wait 100"
+		};
+
+		/** In the town: the hero screen puts the trap into the first hot slot and wears the helmet and the shield. */
+		public static readonly string[] Wear =
+		{
+			"action Inventory", "wait 2", "click Tabs/Consumables", "wait 2", "select Bag3/Cell1", "wait 1", "action Equip",
+			"wait 2", "click Tabs/Armors", "wait 2", "select Bag1/Cell0", "wait 1", "action Equip", "wait 2", "select Bag1/Cell1",
+			"wait 1", "action Equip", "wait 2", "click Hero/Close", "wait 5"
+		};
+
+		/** From the town by the world map back to Siberia. */
+		public static readonly string[] ToSiberia =
+		{
+			"action Teleport", "wait 5", "click YesNoDialog/Yes", "wait 300", "place SceneSettings 0 0", "wait 100",
+			"click Siberia", "action UISubmit", "wait 300", "place SceneSettings 0 0", "set SceneSettings.showGamePerson = true",
+			"wait 100"
+		};
+
 		public ShopTests()
 		{
 			Game.Boot();
@@ -29,59 +64,32 @@ namespace Tests.Craft
 			Game.Shutdown();
 		}
 
-		private static void Press(CellView theCell, string theAction)
-		{
-			EventSystem.current.SetSelectedGameObject(theCell.gameObject);
-			Game.Frames(1);
-			EngineHost.Feed("action " + theAction);
-			Game.Frames(2);
-		}
-
-		private static CellView StockCell(Shopfront theShop, string theItemId)
-		{
-			foreach (CellView aCell in theShop)
-			{
-				if (aCell.ItemId == theItemId)
-				{
-					return aCell;
-				}
-			}
-			return null;
-		}
-
-		// J45: a pack carried out of the shop is bought for its cost, one carried in is sold for
-		// its sell cost; a pack the hero can't pay for can't be taken
+		// J45: a pack of the shop's stock is bought for its cost, one the hero can't pay for is refused, one of his is sold for
+		// its sell cost; the back button leaves for the town
 		[Fact]
 		public void HeroBuysAndSellsAndCantBuyWithoutMoney()
 		{
-			Kernel.FormManager.Activate("Shop");
-			Shopfront aShop = Kernel.FormManager.Get<ShopForm>().GetComponentInChildren<Shopfront>();
-			Game.Feed("action Inventory", "wait 2");
-			BagView aWeapons = Kernel.FormManager.Get<HeroForm>().GetComponentsInChildren<BagView>(true)[0];
+			Game.Feed(ToShop);
+			Shopfront aShop = Kernel.FormManager.Get<ShopNewForm>().GetComponentInChildren<Shopfront>();
+			Assert.Equal("ID_401", aShop.GetCellView(12).ItemId);
+			int aMoney = Game.Player.Money;
+			int aTrap = Game.Player.GetBuyItemCost(aShop.GetCellView(12).Item);
+			int aHelmet = Game.Player.GetBuyItemCost(aShop.GetCellView(0).Item);
+			int aShield = Game.Player.GetBuyItemCost(aShop.GetCellView(1).Item);
+			int aSword = Game.Player.GetSellItemCost(Kernel.GameBalance.Items.Get("ID_600"));
 
-			Game.Player.Money = 100;
-			CellView aSword = StockCell(aShop, "ID_600");
-			int aCost = Game.Player.GetBuyItemCost(aSword.Item);
-			Press(aSword, "TakeAndDrop");
-			Press(aWeapons.GetCellView(0), "TakeAndDrop");
-			Assert.Equal("ID_600", aWeapons.GetCellView(0).ItemId);
-			Assert.Equal(100 - aCost, Game.Player.Money);
+			Game.Feed(Shopping[..12]);
+			Assert.Equal(1, Game.Player.GetItemCount("ID_401"));
+			Assert.Equal(1, Game.Player.GetItemCount("ID_800"));
+			Assert.Equal(0, Game.Player.GetItemCount("ID_801"));
+			Assert.Equal(aMoney - aTrap - aHelmet, Game.Player.Money);
 
-			// The bow costs more than is left
-			CellView aBow = StockCell(aShop, "ID_601");
-			Assert.True(Game.Player.GetBuyItemCost(aBow.Item) > Game.Player.Money);
-			Press(aBow, "TakeAndDrop");
-			Assert.True(Kernel.CarrierManager.Inactive);
-			Assert.Equal("ID_601", aBow.ItemId);
-			Assert.Equal(100 - aCost, Game.Player.Money);
-
-			// Selling the sword back into an empty cell of the stock
-			CellView aEmpty = StockCell(aShop, null);
-			Press(aWeapons.GetCellView(0), "TakeAndDrop");
-			Press(aEmpty, "TakeAndDrop");
-			Assert.Equal("ID_600", aEmpty.ItemId);
-			Assert.True(aWeapons.GetCellView(0).IsEmpty);
-			Assert.Equal(100 - aCost + Game.Player.GetSellItemCost(aEmpty.Item), Game.Player.Money);
+			Game.Feed(Shopping[12..]);
+			Assert.Equal(0, Game.Player.GetItemCount("ID_600"));
+			Assert.Equal(1, Game.Player.GetItemCount("ID_801"));
+			Assert.Equal(aMoney - aTrap - aHelmet + aSword - aShield, Game.Player.Money);
+			Assert.Equal(Location.Town, Kernel.SceneLoader.location);
+			Assert.DoesNotContain("[Exception]", Game.Log);
 		}
 
 		// J45: the shop gets new goods once the balance's ShopUpdatePeriod game hours have passed, not before

@@ -182,6 +182,10 @@ namespace Quavetro.Game.Utils
 							}
 						}
 						aFormManager.Activate("Game");
+						if (theLoader.location == Location.Shop)
+						{
+							aFormManager.Activate("Shop");
+						}
 					}
 					break;
 				}
