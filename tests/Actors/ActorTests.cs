@@ -3,7 +3,6 @@ using System.Linq;
 using Xunit;
 using Engine;
 using Quavetro.Game.Actors;
-using Quavetro.Game.Base;
 using Quavetro.Game.Items;
 using Quavetro.Game.Rpgs;
 using Quavetro.Game.Settings;
@@ -83,23 +82,30 @@ namespace Tests.Actors
 			Assert.True(mHero.HpMax > aHpMax);
 		}
 
+		// J80: the helmet bought in the shop and worn by the hero screen (tests/Craft/ShopTests.cs) takes its armour off a
+		// skeleton's blow and wears by it
 		[Fact]
 		public void WeaponAddsDamageAndArmourTakesItFromHits()
 		{
 			// The start sword is the active weapon
 			Assert.Equal(mData.Characteristics.GetIntValue(CharacteristicType.Damage) + mHero.GetActiveWeapon().Charactersitics.GetIntValue(CharacteristicType.Damage), mHero.GetDamage());
 
-			mHero.GivePrize("ID_800", 1, 0);
 			Assert.Equal(0, mHero.GetArmorValue());
-			Game.Feed("action Inventory", "wait 2", "click Tabs/Armors", "wait 2", "select Bag1/Cell0", "wait 1", "action Equip", "wait 2");
+			Game.Feed(Tests.Craft.ShopTests.ToShop);
+			Game.Feed(Tests.Craft.ShopTests.Shopping);
+			Game.Feed(Tests.Craft.ShopTests.Wear);
+			Game.Feed(Tests.Craft.ShopTests.ToSiberia);
 			Assert.Equal(3, mHero.GetArmorValue());
+			Quavetro.Game.Packs.Pack aHelmet = mHero.Armors.GetPack(Quavetro.Game.Inventories.ArmorSlot.Hemlet);
+			int aDurability = aHelmet.Durability;
 
-			// A foe's hit: its damage less the armour
-			Quavetro.Game.Bot.BotPlayer aFoe = Kernel.GameSession.Actors.AddBot("Foe", Land.Stone, ActorClass.Warrior);
-			aFoe.UpdateCharacteristics();
+			// A skeleton's blow: its damage less the armour
+			Quavetro.Game.Fauna.Creature aFoe = Tests.Players.CombatTests.Spawn("ID_2002", mHero.Position.x + 1.5f);
 			int aHp = mHero.Hp;
-			Assert.True(aFoe.Hit(mHero));
-			Assert.Equal(aHp - (aFoe.GetDamage() - 3), mHero.Hp);
+			Game.Until(() => mHero.Hp < aHp, "the skeleton's blow", 600);
+			Assert.Equal(aHp - (aFoe.Characteristics.GetIntValue(CharacteristicType.Damage) - 3), mHero.Hp);
+			Assert.Equal(aDurability - 1, aHelmet.Durability);
+			Assert.DoesNotContain("[Exception]", Game.Log);
 		}
 	}
 }

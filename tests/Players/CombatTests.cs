@@ -55,17 +55,20 @@ namespace Tests.Players
 			Assert.DoesNotContain("[Exception]", Game.Log);
 		}
 
-		// J65, J71: a shield from the bags equipped by the hero screen; a skeleton's blow wears it only while the Defence key holds it up
+		// J65, J71: the shield bought in the shop and worn by the hero screen (tests/Craft/ShopTests.cs); back in his land a wolf's
+		// bite wears it only while the Defence key holds it up
 		[Fact]
 		public void RaisedShieldTakesTheBlow()
 		{
 			Player aHero = Hero.Start();
-			aHero.GivePrize("ID_801", 1, 0);
-			Game.Feed("action Inventory", "wait 2", "click Tabs/Armors", "wait 2", "select Bag1/Cell0", "wait 1", "action Equip", "wait 2", "click Hero/Close", "wait 2");
+			Game.Feed(Tests.Craft.ShopTests.ToShop);
+			Game.Feed(Tests.Craft.ShopTests.Shopping);
+			Game.Feed(Tests.Craft.ShopTests.Wear);
+			Game.Feed(Tests.Craft.ShopTests.ToSiberia);
 			Quavetro.Game.Packs.Pack aShield = aHero.Armors.GetPack(Quavetro.Game.Inventories.ArmorSlot.Shield);
 			int aDurability = aShield.Durability;
 
-			Spawn("ID_2002", aHero.Position.x + 1.5f);
+			Spawn("ID_2001", aHero.Position.x + 1.5f);
 			int aHp = aHero.Hp;
 			Game.Until(() => aHero.Hp < aHp, "a blow on the lowered shield", 600);
 			Assert.Equal(aDurability, aShield.Durability);

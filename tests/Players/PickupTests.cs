@@ -6,8 +6,8 @@ using Tests.Support;
 
 namespace Tests.Players
 {
-	// J68, J77: the hero drops two packs of his hot slots and sets the trap of another (hot key 3); held, the Pickup key takes
-	// the loot and the trap back, the nearest first.
+	// J68, J77: in the town, the hero drops two packs of his hot slots and sets the trap bought in the shop (tests/Craft/ShopTests.cs),
+	// put into the next by the hero screen (hot key 3); held, the Pickup key takes the loot and the trap back, the nearest first.
 	[Collection("EngineHost")]
 	public class PickupTests : IDisposable
 	{
@@ -20,9 +20,11 @@ namespace Tests.Players
 		public void HeroPicksTwoLootsAndATrapUp()
 		{
 			Player aHero = Hero.Start();
+			Game.Feed(Tests.Craft.ShopTests.ToShop);
+			Game.Feed(Tests.Craft.ShopTests.Shopping);
 			aHero.Equipment.Storage.GetCell((int)EquipmentSlot.Slot1).CreatePack("ID_10", 3);
 			aHero.Equipment.Storage.GetCell((int)EquipmentSlot.Slot2).CreatePack("ID_36", 1);
-			aHero.Equipment.Storage.GetCell((int)EquipmentSlot.Slot3).CreatePack("ID_401", 1);
+			Game.Feed(Tests.Craft.ShopTests.Wear);
 
 			Game.Feed("select mHotPanel/Cell5", "wait 1", "action Drop", "wait 2", "select mHotPanel/Cell6", "wait 1", "action Drop", "wait 2", "action HotKey3", "wait 30");
 			Assert.Equal(0, aHero.GetItemCount("ID_10") + aHero.GetItemCount("ID_36") + aHero.GetItemCount("ID_401"));

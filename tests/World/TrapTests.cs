@@ -5,7 +5,6 @@ using Quavetro.Game.Actors;
 using Quavetro.Game.Fauna;
 using Quavetro.Game.Settings;
 using Quavetro.Game.Traps;
-using Quavetro.Game.Inventories;
 using Tests.Support;
 using Creature = Quavetro.Game.Fauna.Creature;
 using Trap = Quavetro.Game.Traps.Trap;
@@ -30,12 +29,15 @@ namespace Tests.World
 			Game.Shutdown();
 		}
 
-		// J114, J115: the hero sets the trap of his first hot slot (hot key 1); a skeleton coming at him steps on it and is caught;
-		// the hero turns to it, the Pickup key takes the trap with the catch
+		// J114, J115: the trap bought in the shop and put into his first hot slot (tests/Craft/ShopTests.cs), back in his land the hero
+		// sets it (hot key 1); a skeleton coming at him steps on it and is caught; the hero turns to it, the Pickup key takes the trap with the catch
 		[Fact]
 		public void TrapCatchesTheCreatureThatStepsOnIt()
 		{
-			Game.Player.Equipment.Storage.GetCell((int)EquipmentSlot.Slot1).CreatePack("ID_401", 1);
+			Game.Feed(Tests.Craft.ShopTests.ToShop);
+			Game.Feed(Tests.Craft.ShopTests.Shopping);
+			Game.Feed(Tests.Craft.ShopTests.Wear);
+			Game.Feed(Tests.Craft.ShopTests.ToSiberia);
 			Game.Feed("action HotKey1", "wait 2");
 			TrapBehaviour aTrap = UnityEngine.Object.FindObjectOfType<TrapBehaviour>();
 			Assert.Equal("TrapContainer", aTrap.transform.parent.name);
