@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -22,42 +23,39 @@ namespace Tests.Boot
 			Game.Shutdown();
 		}
 
-		// The scene's settings object, as the scene holds it
-		private static void PlaceSceneSettings()
-		{
-			GameObject aObject = new GameObject("SceneSettings");
-			aObject.SetActive(false);
-			aObject.AddComponent<SceneSettings>();
-			aObject.SetActive(true);
-		}
-
-		// J3: while the intro's movie plays, the logo waits past its duration; a key goes on to the main menu
+		// J3, J4: the logo plays the intro's movie (a blank one ends at once) for the logo's duration, then asks for the main menu; the
+		// loader, busy till the logo's scene has faded in, refuses it, then takes it
 		[Fact]
-		public void LogoGoesToTheMainMenuOnAKey()
+		public void LogoGoesToTheMainMenuAfterItsDuration()
 		{
 			Game.UseTempData();
-			new GameObject("Kernel").AddComponent<Kernel>();
-			Game.Until(() => SceneManager.GetActiveScene().name == "Logo", "scene Logo");
-			PlaceSceneSettings();
-			Game.Until(() => Kernel.FormManager.Get<LogoForm>() != null, "logo form");
-			LogoForm aLogo = Kernel.FormManager.Get<LogoForm>();
-			// the movie asset's length
-			typeof(MovieTexture).GetProperty("duration").SetValue(Game.Field<MovieTexture>(aLogo, "mMovieTexture"), 60.0f);
-
-			Game.Frames((int)(aLogo.LogoDuration * 60.0f) + 60);
-			Assert.Equal(Location.Logo, Kernel.SceneLoader.location);
-			Assert.False(Kernel.SceneLoader.IsBusy);
-
-			EngineHost.Feed("key Space");
-			Game.Frames(1);
-			Assert.Equal(Location.MainMenu, Kernel.SceneLoader.NextLocation);
+			TextWriter aConsole = Console.Out;
+			StringWriter aLog = new StringWriter();
+			Console.SetOut(aLog);
+			try
+			{
+				new GameObject("Kernel").AddComponent<Kernel>();
+				Game.Until(() => SceneManager.GetActiveScene().name == "Logo", "scene Logo");
+				Game.Feed("place SceneSettings 0 0");
+				Game.Until(() => UnityEngine.Object.FindObjectOfType<LogoForm>() != null, "logo form");
+				LogoForm aLogo = UnityEngine.Object.FindObjectOfType<LogoForm>();
+				Game.Feed("wait " + ((int)(aLogo.LogoDuration * 60.0f) - 5));
+				Assert.DoesNotContain("MainMenu", aLog.ToString());
+				Game.Until(() => Kernel.SceneLoader.NextLocation == Location.MainMenu, "the switch to the main menu", 60);
+				Assert.Contains("Can't switch to the scene 'MainMenu'. Loader is Busy!\nLoadScene MainMenu", aLog.ToString().Replace("\r", ""));
+				Assert.DoesNotContain("[Exception]", aLog.ToString());
+			}
+			finally
+			{
+				Console.SetOut(aConsole);
+			}
 		}
 
-		// J4: a switch fades out, loads, fades in, in the order of its events; a second switch while busy is refused
+		// J4: the door's key switches the scene: it fades out, loads, fades in, in the order of its events
 		[Fact]
-		public void SceneSwitchRunsItsEventsInOrder()
+		public void DoorSwitchesTheSceneWithItsEventsInOrder()
 		{
-			Game.Boot();
+			Tests.Players.Hero.Start();
 			SceneLoader aLoader = Kernel.SceneLoader;
 			List<string> aEvents = new List<string>();
 			aLoader.FadeOutBegin += (theLoader) => aEvents.Add("FadeOutBegin");
@@ -67,18 +65,13 @@ namespace Tests.Boot
 			aLoader.LoadingEnd += (theLoader) => aEvents.Add("LoadingEnd");
 			aLoader.FadeInEnd += (theLoader) => aEvents.Add("FadeInEnd");
 
-			Assert.True(aLoader.SwitchToScene(Location.MainMenu));
-			Assert.False(aLoader.SwitchToScene(Location.Logo));
-			Assert.Contains("Can't switch to the scene 'Logo'. Loader is Busy!", Game.Log);
-			// the scene is loaded at the end of the frame of LoadingBegin
-			Game.Until(() => aEvents.Contains("LoadingBegin"), "loading");
-			Game.Frames(1);
-			PlaceSceneSettings();
-			Game.Until(() => !aLoader.IsBusy, "faded in");
+			Game.Feed(Tests.Castle.CastleScene.ToWorkshop);
 
 			Assert.Equal(new string[] { "FadeOutBegin", "FadeOutEnd", "LoadingBegin", "LoadingBodyEnd", "LoadingEnd", "FadeInEnd" }, aEvents);
-			Assert.Equal(Location.MainMenu, aLoader.location);
-			Assert.Equal(2, Game.Log.Split("LoadScene MainMenu").Length - 1);
+			Assert.Equal(Location.WorkshopSiberia, aLoader.location);
+			Assert.False(aLoader.IsBusy);
+			Assert.Contains("LoadScene WorkshopSiberia", Game.Log);
+			Assert.DoesNotContain("[Exception]", Game.Log);
 		}
 
 		// J5: a game location opens the HUD with the hero's form cached; a dungeon shows the loading picture while it loads
