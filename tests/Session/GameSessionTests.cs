@@ -47,13 +47,12 @@ namespace Tests.Session
 			Game.Player.Money = 1234;
 			Game.Player.Hp = Game.Player.HpMax - 7;
 			Game.Frames(120);
-			float aTime = Kernel.GameSession.GameTimer.Time;
 			string aDirectory = Kernel.Profiles.ActiveProfile.DirectoryPath;
-			Assert.True(Kernel.Profiles.SaveProfile());
+			Game.ExitToMainMenu();
+			float aTime = Kernel.GameSession.GameTimer.Time;
 			Assert.True(File.Exists(Path.Combine(aDirectory, "Pawns.txt")));
 			Assert.True(File.Exists(Path.Combine(aDirectory + "_bak", "Profile.txt")));
 
-			Game.ExitToMainMenu();
 			Game.Boot(true);
 			Game.StartSavedGame();
 
