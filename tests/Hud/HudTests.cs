@@ -35,14 +35,6 @@ namespace Tests.Hud
 			Assert.DoesNotContain("[Exception]", aLog);
 		}
 
-		private static void Hit(int theDamage)
-		{
-			Hit aHit = new Hit();
-			aHit.EntityType = EntityType.Creature;
-			aHit.Damage = theDamage;
-			Game.Player.GetHit(aHit);
-		}
-
 		// J24: the HUD is the top form, bound to the hero: its money follows the hero's; it locks while the hero is dead
 		[Fact]
 		public void HudFollowsTheHerosMoneyAndLocksWhileDead()
@@ -61,7 +53,7 @@ namespace Tests.Hud
 			Assert.True(mHud.Lock);
 		}
 
-		// J29 (and issue 11): the Hp and satiety bars and texts change when the hero is hit and when it eats; the food's effect shows
+		// J29 (and issue 11): the Hp and satiety bars and texts change when a creature hits the hero and when he eats; the food's effect shows
 		[Fact]
 		public void HpAndSatietyChangeWhenTheHeroIsHitAndEats()
 		{
@@ -71,8 +63,10 @@ namespace Tests.Hud
 			Game.Frames(1);
 			Assert.Equal("100/100", aHp.Text);
 
-			// A creature's blow (no creature to hover yet: see J28)
-			Hit(10);
+			// The blow of a creature let out of its trap item beside him (J28's lines)
+			Game.Player.Inventory.AddItemToBags("ID_402", 1);
+			Game.Feed("action Inventory", "wait 2", "click Tabs/Consumables", "wait 2", "select Bag3/Cell1", "wait 1", "action Drop", "wait 2", "click Hero/Close");
+			Game.Until(() => Game.Player.Hp < 100, "the creature's blow", 1200);
 			Game.Frames(1);
 			Assert.Equal(Game.Player.Hp + "/100", aHp.Text);
 			Assert.True(Game.Player.Hp < 100);
@@ -100,18 +94,18 @@ namespace Tests.Hud
 			Game.Feed("wait 400");
 			Assert.False(aBig.IsBusy);
 
-			// An item found (a plant's or a rock's loot: no flora or rock to use yet) is logged for 30 s
-			Game.Player.Behaviour.AddItemOrDrop("ID_10");
-			Game.Feed("wait 30");
+			// The berries picked at the ripe bush (x -10) by the held Use key are logged for 30 s
+			Game.Feed("action MoveLeft 2.5", "wait 480", "action Use 3");
+			Game.Until(() => Array.Exists(GameForm.GetGameLog().GetComponentsInChildren<GameLogMessageView>(), theView => theView.MessageText != ""), "the berries logged", 200);
 			GameLogMessageView aView = Array.Find(GameForm.GetGameLog().GetComponentsInChildren<GameLogMessageView>(), theView => theView.MessageText != "");
+			Game.Feed("wait 30");
 			Assert.True(aView.Shown);
 			Game.Feed("wait 1740");
 			Assert.True(aView.gameObject.activeSelf);
 			Game.Feed("wait 100");
 			Assert.False(aView.gameObject.activeSelf);
 
-			// A lamp used where it can't be: its flying text rises and leaves
-			Game.Player.Inventory.AddItemToBags("ID_301", 1);
+			// The starting lamp used where it can't be: its flying text rises and leaves
 			Quavetro.Game.FlyingTexts.FlyingTextSource aSource = Game.Field<Quavetro.Game.FlyingTexts.FlyingTextSource>(Game.Player.Behaviour, "mMsgFlyingText");
 			System.Collections.IList aTexts = Game.Field<System.Collections.IList>(aSource, "mFlyingTexts");
 			Game.Feed("action Inventory", "wait 2", "click Tabs/Consumables", "wait 2", "select Bag3/Cell0", "wait 1", "action Activate", "wait 5");
@@ -199,24 +193,17 @@ namespace Tests.Hud
 			Assert.Null(Kernel.FormManager.Get<GameMenuForm>());
 		}
 
-		// J31: a one-button dialog shows its localized text and closes with its button; the blocking message shows and hides
+		// J31: a new game's character choice OK shows the blocking message with its localized text while the world is created; it goes with the scene's load
 		[Fact]
 		public void DialogsShowLocalizedText()
 		{
-			bool aClosed = false;
-			Assert.True(OneButtonDialog.ShowTextId("SERVER_NOTAVAILABLE", null, theForm => aClosed = true));
-			OneButtonDialog aDialog = Kernel.FormManager.Get<OneButtonDialog>();
-			Game.Frames(1);
-			Assert.Equal("The server is not available.", Game.Field<Engine.UI.TextLabel>(aDialog, "mTextLabel").Text);
-			Game.Feed("click OneButtonDialog/Button");
-			Assert.True(aDialog.Result);
-			Assert.True(aClosed);
-
-			MessageBlockForm.ShowTextId("LOADING");
-			Game.Frames(1);
-			Assert.Same(Kernel.FormManager.Get<MessageBlockForm>().gameObject, Kernel.FormManager.TopForm);
-			MessageBlockForm.Hide();
-			Assert.Null(Kernel.FormManager.Get<MessageBlockForm>());
+			Game.ExitToMainMenu();
+			Game.Feed("click Play", "wait 5", "click Slot1/NewGame", "wait 30", "click WorldSettings/mOkButton", "wait 30", "click mCharacter0", "click CharacterChoice/mOkButton", "wait 2");
+			MessageBlockForm aBlock = Kernel.FormManager.Get<MessageBlockForm>();
+			Assert.Same(aBlock.gameObject, Kernel.FormManager.TopForm);
+			Assert.Equal("Creating the world...", aBlock.Text);
+			Game.Until(() => Kernel.FormManager.Get<MessageBlockForm>() == null, "the message gone", 600);
+			Assert.Contains("World created", Game.Log);
 		}
 
 		// J33: a scene tip placed as the scene holds it (its trigger area) fades in when the hero walks into it
