@@ -16,8 +16,7 @@ namespace Tests.Hud
 	{
 		public InventoryTests()
 		{
-			Game.Boot();
-			Game.StartNewGame(ActorClass.Warrior);
+			Tests.Players.Hero.Start(ActorClass.Warrior);
 		}
 
 		public void Dispose()
@@ -28,22 +27,23 @@ namespace Tests.Hud
 			Assert.DoesNotContain("[Exception]", aLog);
 		}
 
-		// J41: packs go to their bag and raise the bags-full event when they don't fit; a recipe takes its
-		// ingredients; the weapon key selects the bow and its arrows, then the sword again
+		// J41: the berries picked at the ripe bush (x -10) by the held Use key don't fit the full food bag: the bags-full event, they fall
+		// to the ground; the weapon key selects the bow and its arrows, then the sword again
 		[Fact]
-		public void InventoryFillsBagsTakesRecipesAndSelectsWeapons()
+		public void FullBagsDropThePickAndTheWeaponKeySelectsWeapons()
 		{
 			Inventory aInventory = Game.Player.Inventory;
 			bool aFull = false;
 			aInventory.BagsFullEvent += theInventory => aFull = true;
-			Assert.Equal(Inventory.StorageSizes[(int)Inventory.StorageType.ResourceBag] * 99, aInventory.AddItemToBags("ID_10", 100000));
+			Game.Feed("action Inventory", "wait 2", "click Tabs/Food", "wait 2", "select Bag2/Cell0", "wait 1", "action Equip", "wait 2", "click Hero/Close", "wait 5");
+			Storage aFood = aInventory.GetStorage(Inventory.StorageType.FoodBag);
+			for (int i = 0; i < aFood.Count; i++)
+			{
+				aFood.GetCell(i).CreatePack("ID_100", 10);
+			}
+			Game.Feed("action MoveLeft 2.5", "wait 480", "action Use 3", "wait 200");
 			Assert.True(aFull);
-			Assert.Equal(0, aInventory.GetStorage(Inventory.StorageType.ResourceBag).GetEmptyCellCount());
-
-			int aFood = aInventory.GetItemCount("ID_20");
-			Assert.True(aInventory.RemoveItemByRecipe(Kernel.GameBalance.Recipes.Get("ID_100")));
-			Assert.Equal(aFood - 1, aInventory.GetItemCount("ID_20"));
-			Assert.False(aInventory.RemoveItemByRecipe(Kernel.GameBalance.Recipes.Get("ID_800")));
+			Assert.Contains(Kernel.GameSession.Loots.GetGroup(Game.Player.Location), theLoot => theLoot.Pack != null && theLoot.Pack.ItemId == "ID_20");
 
 			Equipment aEquipment = Game.Player.Equipment;
 			aEquipment.Storage.GetCell((int)EquipmentSlot.RangedWeapon).CreatePack("ID_601", 1);
@@ -56,22 +56,25 @@ namespace Tests.Hud
 			Assert.Equal("ID_600", aEquipment.Weapon.Id);
 		}
 
-		// J42: a pack in a bag is saved with the storages and packs when the player leaves, and read back at the next
-		// start (continue); its last holder's release destroys it
+		// J42: a pack in the first hot slot is saved with the storages and packs when the player leaves, and read back at the next
+		// start (continue); eaten by hot key 1, its last holder's release destroys it
 		[Fact]
 		public void StoragesAndPacksAreSavedAndReadBackAtTheNextStart()
 		{
-			Game.Player.Inventory.GetStorage(Inventory.StorageType.ResourceBag).GetCell(0).CreatePack("ID_525", 7);
+			Game.Player.Equipment.Storage.GetCell((int)EquipmentSlot.Slot1).CreatePack("ID_20", 1);
+			string aId = Game.Player.Equipment.Storage.GetCell((int)EquipmentSlot.Slot1).Pack.Id;
 			Game.ExitToMainMenu();
-			Assert.Contains("ID_525", string.Join("", Array.ConvertAll(Directory.GetFiles(Game.PersistentPath, PackManager.FileName, SearchOption.AllDirectories), File.ReadAllText)));
+			Assert.Contains(aId + " ID_20 1", string.Join("", Array.ConvertAll(Directory.GetFiles(Game.PersistentPath, PackManager.FileName, SearchOption.AllDirectories), File.ReadAllText)));
 
 			Game.Boot(true);
 			Game.StartSavedGame();
-			Cell aCell = Game.Player.Inventory.GetStorage(Inventory.StorageType.ResourceBag).GetCell(0);
-			Assert.Equal("ID_525", aCell.ItemId);
-			Assert.Equal(7, aCell.ItemCount);
+			Cell aCell = Game.Player.Equipment.Storage.GetCell((int)EquipmentSlot.Slot1);
+			Assert.Equal(aId, aCell.Pack.Id);
+			Assert.Equal(1, aCell.ItemCount);
 			Pack aPack = aCell.Pack;
-			aCell.RemovePack();
+			Game.Player.SatietyFloat = new Engine.Common.FixFloat(5, 0.0f);
+			Game.Feed("action HotKey1", "wait 60");
+			Assert.True(aCell.IsEmpty);
 			Assert.Equal(0, aPack.RefCount);
 			Assert.Null(Kernel.GameSession.Packs.Get(aPack.Id));
 		}
