@@ -1,5 +1,5 @@
 // The Unity stand-in's own host (no Unity counterpart): input lines fed by player/ and tests.
-// Verbs: key, hold, release, axis, mouse, click, select, text, place, set, wait, quit; any other verb becomes a command
+// Verbs: key, hold, release, axis, mouse, click, select, text, choose, place, set, wait, quit; any other verb becomes a command
 // for this frame that other stand-ins take with TakeCommand (untaken ones expire after the frame).
 using System;
 using System.Collections.Generic;
@@ -138,6 +138,9 @@ namespace UnityEngine
 				case "text":
 					TypeText(theArgs[0], theRest.Substring(theArgs[0].Length).Trim());
 					break;
+				case "choose":
+					Choose(theArgs[0], theRest.Substring(theArgs[0].Length).Trim());
+					break;
 				case "set":
 					if (!Object.IsAlive(sPlaced))
 					{
@@ -194,6 +197,20 @@ namespace UnityEngine
 				}
 			}
 			Debug.LogWarning("text: no active input field '" + theName + "'");
+		}
+
+		/** Chooses the option of that text in the dropdown of the active object of that name, as a player's pick (onValueChanged fired). */
+		private static void Choose(string theName, string theOption)
+		{
+			GameObject aObject = FindActive(theName);
+			UI.Dropdown aDropdown = ReferenceEquals(aObject, null) ? null : aObject.GetComponent<UI.Dropdown>();
+			int aIndex = aDropdown == null ? -1 : aDropdown.options.FindIndex(theData => theData.text == theOption);
+			if (aIndex < 0)
+			{
+				Debug.LogWarning("choose: no active dropdown '" + theName + "' with option '" + theOption + "'");
+				return;
+			}
+			aDropdown.value = aIndex;
 		}
 
 		/** The active object of that name (or path); "Name#n": the n-th of them from 0 in the order they were made (copies of one list item). */

@@ -169,6 +169,21 @@ namespace Tests.Editor
 			Assert.Contains("Action -> Type: Hit  Initiator: Quavetro.Game.Bot.BotPlayer  Object: Quavetro.Game.Fauna.Creature Damage ", mLog.ToString());
 		}
 
+		// J142, J143: the class and the creature chosen in their dropdowns fight, hitting by their balance values (the
+		// Valkyrie's Damage 5, the Skeleton's 6, his HpMax 50); an option the dropdown lacks changes nothing
+		[Fact]
+		public void BalancerFightsTheChosenClassAndCreature()
+		{
+			Play("Balancer", "BalancerChoice.txt");
+			string aResult = Game.Field<UnityEngine.UI.Text>(UnityEngine.Object.FindObjectOfType<BalancerPresenter>(), "resultText").text;
+			Assert.Contains(" Name: Valkyrie \n Win: True \n Hits: 10 \n Normal Damage: 50 ", aResult);
+			Assert.Contains(" Name: Skeleton \n Win: False \n Hits: ", aResult);
+			Assert.Contains("Object: Quavetro.Game.Bot.BotPlayer Damage 6 ", mLog.ToString());
+			EngineHost.Feed("choose rigthPanel/ItemsLayout(Clone)/drowpTemplate(Clone) Dragon");
+			EngineHost.Frame();
+			Assert.Equal("ID_2002", Balancer.BalancerKernel.Instance.model.Creature.Id);
+		}
+
 		// J145: the form preview kernel opens the forms named by its children
 		[Fact]
 		public void FormPreviewKernelOpensTheFormsOfItsChildren()

@@ -27,6 +27,11 @@ namespace UnityEngine.UI
 		private int mValue;
 		private DropdownEvent mOnValueChanged = new DropdownEvent();
 
+		public List<OptionData> options
+		{
+			get { return mOptions; }
+		}
+
 		public DropdownEvent onValueChanged
 		{
 			get { return mOnValueChanged; }
