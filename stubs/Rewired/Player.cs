@@ -249,7 +249,8 @@ namespace Rewired
 
 				internal List<ControllerMap> Maps { get { return mMaps; } }
 
-				// Keyboard maps hold one unbound element map (KeyCode.None) for each action of their category.
+				// Keyboard maps hold one element map for each action of their category, bound to its key of the
+				// InputManager's keyboardKeys (KeyCode.None for an action they leave out).
 				public void LoadDefaultMaps(ControllerType theControllerType)
 				{
 					Dictionary<int, bool> aEnabled = new Dictionary<int, bool>();
@@ -270,11 +271,22 @@ namespace Rewired
 							foreach (InputAction aAction in ReInput.mapping.Actions)
 							{
 								if (ReInput.mapping.MapCategoryOf(aAction) == c)
-									aMap.Add(new ActionElementMap(aAction.id, ControllerElementType.Button, 0, AxisRange.Positive, Pole.Positive, false, KeyCode.None, ModifierKeyFlags.None));
+									aMap.Add(new ActionElementMap(aAction.id, ControllerElementType.Button, 0, AxisRange.Positive, Pole.Positive, false, DefaultKey(aAction), ModifierKeyFlags.None));
 							}
 						}
 						mMaps.Add(aMap);
 					}
+				}
+
+				private static KeyCode DefaultKey(InputAction theAction)
+				{
+					foreach (string aLine in ReInput.keyboardKeys)
+					{
+						string[] aTokens = aLine.Split('|');
+						if (aTokens[0] == theAction.name)
+							return (KeyCode)Enum.Parse(typeof(KeyCode), aTokens[1]);
+					}
+					return KeyCode.None;
 				}
 
 				public ControllerMap GetFirstMapInCategory(ControllerType theControllerType, int theControllerId, string theCategoryName)

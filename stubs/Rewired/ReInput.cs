@@ -94,8 +94,13 @@ namespace Rewired
 	[EngineHost.LibraryPrefab("RewiredManager")]
 	public class InputManager : MonoBehaviour
 	{
+		// The keys of the default keyboard maps, as Rewired's editor data gives them: "Action|Key" each (the prefab's description).
+		public string[] keyboardKeys = new string[0];
+
 		private void Awake()
 		{
+			ReInput.keyboardKeys = keyboardKeys;
+			ReInput.players.GetPlayer(0).controllers.maps.LoadDefaultMaps(ControllerType.Keyboard);
 			Rewired.Data.UserDataStore aStore = GetComponent<Rewired.Data.UserDataStore>();
 			ReInput.userDataStore = aStore;
 			if (aStore != null)
@@ -122,6 +127,7 @@ namespace Rewired
 		public static event Action<ControllerStatusChangedEventArgs> ControllerConnectedEvent;
 
 		public static bool isReady { get { return true; } }
+		internal static string[] keyboardKeys = new string[0];
 		// The UserDataStore beside the InputManager (null when it has none).
 		public static Rewired.Data.UserDataStore userDataStore { get; internal set; }
 		public static PlayerHelper players { get { Init(); return sPlayers; } }

@@ -102,22 +102,20 @@ namespace Tests.Hud
 			Quavetro.Game.Storages.Storage aFood = Game.Player.Inventory.GetStorage(Inventory.StorageType.FoodBag);
 			aFood.GetCell(3).CreatePack("ID_100", 2);
 			aFood.GetCell(0).RemovePack();
-			// The player's binding of the equip key (the game's data binds no key: Rewired's own maps are not written)
-			Rewired.ControllerMap aUi = Rewired.ReInput.players.GetPlayer(0).controllers.maps.GetFirstMapInCategory(Rewired.ControllerType.Keyboard, 0, "UI");
-			aUi.ReplaceElementMap(aUi.GetFirstElementMapWithAction(RewiredActions.Equip).id, RewiredActions.Equip, Rewired.Pole.Positive, UnityEngine.KeyCode.E, Rewired.ModifierKeyFlags.None);
+			// The keys of Rewired's default UI maps (RewiredManager.prefab): E equips, R takes off, T sorts
 			Game.Feed("action Inventory", "wait 2", "select Bag0/Cell0", "wait 2");
 			Assert.Contains("[E]</color> EQUIP", Hero.GetComponent<ContextTipPanel>().TipsText.Text);
 
-			Game.Feed("action Equip", "wait 2", "click Tabs/Armors", "wait 2");
-			Game.Feed(Press("Bag1/Cell0", "Equip"));
+			Game.Feed("key E", "wait 2", "click Tabs/Armors", "wait 2");
+			Game.Feed("select Bag1/Cell0", "wait 1", "key E", "wait 2");
 			Assert.Equal("ID_601", Game.Player.Equipment.GetSlotItemId(EquipmentSlot.RangedWeapon));
 			Assert.Equal(0, Game.Player.Inventory.GetItemCount("ID_800"));
-			Game.Feed(Press("mEquipmentView/Cell" + (int)EquipmentSlot.RangedWeapon, "TakeOff"));
+			Game.Feed("select mEquipmentView/Cell" + (int)EquipmentSlot.RangedWeapon, "wait 1", "key R", "wait 2");
 			Assert.True(Game.Player.Equipment.Storage.GetCell((int)EquipmentSlot.RangedWeapon).IsEmpty);
 			Assert.Equal(1, Game.Player.Inventory.GetItemCount("ID_601"));
 
 			Game.Feed("click Tabs/Food", "wait 2");
-			Game.Feed(Press("Bag2/Cell1", "Sort"));
+			Game.Feed("select Bag2/Cell1", "wait 1", "key T", "wait 2");
 			Assert.Equal("ID_100", aFood.GetCell(0).ItemId);
 			Assert.True(aFood.GetCell(3).IsEmpty);
 		}
