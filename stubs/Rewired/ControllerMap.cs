@@ -11,6 +11,7 @@ namespace Rewired
 	{
 		private static KeyCode[] sKeyboardKeys;
 		private static KeyCode[] sMouseKeys;
+		private static KeyCode[] sJoystickKeys;
 
 		protected Controller(int theId, string theName, ControllerType theType)
 		{
@@ -25,31 +26,35 @@ namespace Rewired
 
 		public abstract bool GetAnyButton();
 
-		// UnityEngine.KeyCode split into keyboard keys and mouse buttons (joystick buttons left out).
+		// UnityEngine.KeyCode split into keyboard keys, mouse buttons and joystick buttons.
 		internal static KeyCode[] GetKeys(ControllerType theType)
 		{
 			if (sKeyboardKeys == null)
 			{
 				List<KeyCode> aKeyboard = new List<KeyCode>();
 				List<KeyCode> aMouse = new List<KeyCode>();
+				List<KeyCode> aJoystick = new List<KeyCode>();
 				foreach (KeyCode aKey in Enum.GetValues(typeof(KeyCode)))
 				{
 					string aName = aKey.ToString();
-					if (aName == "None" || aName.StartsWith("Joystick", StringComparison.Ordinal))
+					if (aName == "None")
 						continue;
-					if (aName.StartsWith("Mouse", StringComparison.Ordinal))
+					if (aName.StartsWith("Joystick", StringComparison.Ordinal))
+						aJoystick.Add(aKey);
+					else if (aName.StartsWith("Mouse", StringComparison.Ordinal))
 						aMouse.Add(aKey);
 					else
 						aKeyboard.Add(aKey);
 				}
 				sMouseKeys = aMouse.ToArray();
+				sJoystickKeys = aJoystick.ToArray();
 				sKeyboardKeys = aKeyboard.ToArray();
 			}
 			if (theType == ControllerType.Keyboard)
 				return sKeyboardKeys;
 			if (theType == ControllerType.Mouse)
 				return sMouseKeys;
-			return new KeyCode[0];
+			return sJoystickKeys;
 		}
 
 		internal static bool AnyKey(ControllerType theType)
@@ -87,7 +92,7 @@ namespace Rewired
 		}
 	}
 
-	// No joystick is ever attached in the stand-in; the type exists for the callers' code paths.
+	// A joystick attached by the host's `pad connect` line; its buttons are the JoystickButton keys of `key` lines.
 	public sealed class Joystick : Controller
 	{
 		internal Joystick(int theId, string theName, Guid theHardwareTypeGuid) : base(theId, theName, ControllerType.Joystick)
@@ -101,7 +106,7 @@ namespace Rewired
 
 		public override bool GetAnyButton()
 		{
-			return false;
+			return AnyKey(ControllerType.Joystick);
 		}
 
 		public double GetLastTimeAnyAxisActive()

@@ -199,11 +199,12 @@ namespace Rewired
 			private readonly Keyboard mKeyboard = new Keyboard();
 			private readonly Mouse mMouse = new Mouse();
 			private readonly List<Joystick> mJoysticks = new List<Joystick>();
-			private readonly MapHelper mMaps = new MapHelper();
+			private readonly MapHelper mMaps;
 			private readonly PollingHelper mPolling = new PollingHelper();
 
 			internal ControllerHelper()
 			{
+				mMaps = new MapHelper(this);
 			}
 
 			public Keyboard Keyboard { get { return mKeyboard; } }
@@ -214,6 +215,15 @@ namespace Rewired
 			public bool hasMouse { get { return true; } }
 			public MapHelper maps { get { return mMaps; } }
 			public PollingHelper polling { get { return mPolling; } }
+
+			// The host's `pad` line: the joystick connected (its default maps loaded) or, with null, disconnected.
+			internal void SetJoystick(Joystick theJoystick)
+			{
+				mJoysticks.Clear();
+				if (theJoystick != null)
+					mJoysticks.Add(theJoystick);
+				mMaps.LoadDefaultMaps(ControllerType.Joystick);
+			}
 
 			public bool ContainsController(ControllerType theControllerType, int theControllerId)
 			{
@@ -240,9 +250,11 @@ namespace Rewired
 			public sealed class MapHelper
 			{
 				private readonly List<ControllerMap> mMaps = new List<ControllerMap>();
+				private readonly ControllerHelper mControllers;
 
-				internal MapHelper()
+				internal MapHelper(ControllerHelper theControllers)
 				{
+					mControllers = theControllers;
 					LoadDefaultMaps(ControllerType.Keyboard);
 					LoadDefaultMaps(ControllerType.Mouse);
 				}
@@ -257,7 +269,7 @@ namespace Rewired
 					foreach (ControllerMap aOld in mMaps.FindAll(aMap => aMap.controllerType == theControllerType))
 						aEnabled[aOld.categoryId] = aOld.enabled;
 					mMaps.RemoveAll(aMap => aMap.controllerType == theControllerType);
-					if (theControllerType == ControllerType.Joystick)
+					if (theControllerType == ControllerType.Joystick && mControllers.joystickCount == 0)
 						return;
 					IList<string> aCategories = ReInput.mapping.MapCategories;
 					for (int c = 0; c < aCategories.Count; c++)
@@ -274,19 +286,35 @@ namespace Rewired
 									aMap.Add(new ActionElementMap(aAction.id, ControllerElementType.Button, 0, AxisRange.Positive, Pole.Positive, false, DefaultKey(aAction), ModifierKeyFlags.None));
 							}
 						}
+						else if (theControllerType == ControllerType.Joystick)
+						{
+							foreach (InputAction aAction in ReInput.mapping.Actions)
+							{
+								string aButton = Default(ReInput.joystickButtons, aAction);
+								if (ReInput.mapping.MapCategoryOf(aAction) == c && aButton != null)
+									aMap.Add(new ActionElementMap(aAction.id, ControllerElementType.Button, int.Parse(aButton), AxisRange.Positive, Pole.Positive, false, KeyCode.None, ModifierKeyFlags.None));
+							}
+						}
 						mMaps.Add(aMap);
 					}
 				}
 
 				private static KeyCode DefaultKey(InputAction theAction)
 				{
-					foreach (string aLine in ReInput.keyboardKeys)
+					string aKey = Default(ReInput.keyboardKeys, theAction);
+					return aKey != null ? (KeyCode)Enum.Parse(typeof(KeyCode), aKey) : KeyCode.None;
+				}
+
+				// The element of that action in "Action|Element" lines, null if they leave it out.
+				private static string Default(string[] theLines, InputAction theAction)
+				{
+					foreach (string aLine in theLines)
 					{
 						string[] aTokens = aLine.Split('|');
 						if (aTokens[0] == theAction.name)
-							return (KeyCode)Enum.Parse(typeof(KeyCode), aTokens[1]);
+							return aTokens[1];
 					}
-					return KeyCode.None;
+					return null;
 				}
 
 				public ControllerMap GetFirstMapInCategory(ControllerType theControllerType, int theControllerId, string theCategoryName)

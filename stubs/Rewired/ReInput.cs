@@ -96,10 +96,13 @@ namespace Rewired
 	{
 		// The keys of the default keyboard maps, as Rewired's editor data gives them: "Action|Key" each (the prefab's description).
 		public string[] keyboardKeys = new string[0];
+		// The buttons of the default joystick maps: "Action|Button" each.
+		public string[] joystickButtons = new string[0];
 
 		private void Awake()
 		{
 			ReInput.keyboardKeys = keyboardKeys;
+			ReInput.joystickButtons = joystickButtons;
 			ReInput.players.GetPlayer(0).controllers.maps.LoadDefaultMaps(ControllerType.Keyboard);
 			Rewired.Data.UserDataStore aStore = GetComponent<Rewired.Data.UserDataStore>();
 			ReInput.userDataStore = aStore;
@@ -128,6 +131,7 @@ namespace Rewired
 
 		public static bool isReady { get { return true; } }
 		internal static string[] keyboardKeys = new string[0];
+		internal static string[] joystickButtons = new string[0];
 		// The UserDataStore beside the InputManager (null when it has none).
 		public static Rewired.Data.UserDataStore userDataStore { get; internal set; }
 		public static PlayerHelper players { get { Init(); return sPlayers; } }
@@ -200,6 +204,16 @@ namespace Rewired
 				if (aArgs.Length > 1)
 					float.TryParse(aArgs[1], NumberStyles.Float, CultureInfo.InvariantCulture, out aSeconds);
 				sHeld.Add(new HeldAction { mActionId = aAction.id, mNegative = aNegative, mFrame = aFrame, mUntil = aNow + aSeconds });
+			}
+			// `pad connect [name]` / `pad disconnect`: a joystick plugged in (the connected event raised) or pulled out
+			while (EngineHost.TakeCommand("pad", out aArgs))
+			{
+				bool aConnect = aArgs == null || aArgs.Length == 0 || aArgs[0] != "disconnect";
+				string aPadName = aConnect && aArgs != null && aArgs.Length > 1 ? string.Join(" ", aArgs, 1, aArgs.Length - 1) : "Gamepad";
+				foreach (Player aPlayer in sPlayers.AllPlayers)
+					aPlayer.controllers.SetJoystick(aConnect ? new Joystick(0, aPadName, Guid.Empty) : null);
+				if (aConnect && ControllerConnectedEvent != null)
+					ControllerConnectedEvent(new ControllerStatusChangedEventArgs(aPadName, 0, ControllerType.Joystick));
 			}
 			sHeld.RemoveAll(aHeld => aHeld.mFrame != aFrame && aHeld.mUntil <= aNow);
 			List<int> aPositive = new List<int>();

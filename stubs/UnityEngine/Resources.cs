@@ -266,6 +266,21 @@ namespace UnityEngine
 			return aObject;
 		}
 
+		private static Type FindAssetType(string theName)
+		{
+			foreach (System.Reflection.Assembly aAssembly in AppDomain.CurrentDomain.GetAssemblies())
+			{
+				foreach (Type aType in aAssembly.GetExportedTypes())
+				{
+					if (aType.Name == theName && typeof(ScriptableObject).IsAssignableFrom(aType))
+					{
+						return aType;
+					}
+				}
+			}
+			return null;
+		}
+
 		private static Type FindType(string theName)
 		{
 			Type aType;
@@ -535,13 +550,14 @@ namespace UnityEngine
 			string aAsset = Path.Combine(Application.dataPath, "Resources", thePath + ".asset");
 			if (theType == typeof(Object) && File.Exists(aAsset))
 			{
-				// An untyped load: the description's class line names the asset's engine class (a font ...)
+				// An untyped load: the description's class line names the asset's engine class (a font ...) or the game's
+				// ScriptableObject class
 				foreach (string aLine in File.ReadAllLines(aAsset))
 				{
 					string aClass = aLine.Trim();
 					if (aClass.Length > 0 && !aClass.StartsWith("#") && aClass.IndexOf('=') < 0)
 					{
-						theType = typeof(Object).Assembly.GetType("UnityEngine." + aClass) ?? theType;
+						theType = typeof(Object).Assembly.GetType("UnityEngine." + aClass) ?? FindAssetType(aClass) ?? theType;
 						break;
 					}
 				}

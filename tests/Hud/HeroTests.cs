@@ -120,6 +120,18 @@ namespace Tests.Hud
 			Assert.True(aFood.GetCell(3).IsEmpty);
 		}
 
+		// J61, J32: a pad plugged in is announced, its button pressed turns the tip's key into the pad's glyph; pulled out,
+		// the key is back
+		[Fact]
+		public void PadConnectedShowsItsGlyphs()
+		{
+			Game.Feed("action Inventory", "wait 2", "select Bag0/Cell0", "wait 2", "pad connect", "wait 2", "key JoystickButton0", "wait 2");
+			Assert.Contains("A controller was connected! Name = Gamepad Id = 0 Type = Joystick", Game.Log);
+			Assert.Contains("<sprite name=\"A\"></size> EQUIP", Hero.GetComponent<ContextTipPanel>().TipsText.Text);
+			Game.Feed("pad disconnect", "wait 2");
+			Assert.Contains("[E]</color> EQUIP", Hero.GetComponent<ContextTipPanel>().TipsText.Text);
+		}
+
 		// J37: selecting the sword's slot shows the item tooltip with its name, rarity and price; leaving it hides it
 		[Fact]
 		public void ItemTooltipShowsThePackOfTheSelectedSlot()
