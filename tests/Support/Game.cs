@@ -78,6 +78,13 @@ namespace Tests.Support
 		/// <summary>A fresh host, new temp persistent and data folders (the same ones again if theKeepFiles: a next start), the Kernel; frames through the logo to the main menu.</summary>
 		public static void Boot(bool theKeepFiles = false)
 		{
+			Start(theKeepFiles);
+			Until(() => MainMenu != null && Kernel.FormManager.TopForm == MainMenu.gameObject, "main menu");
+		}
+
+		/// <summary>Boot up to the main menu's scene loaded (a game started from an invite goes on from there to the lobby).</summary>
+		public static void Start(bool theKeepFiles = false)
+		{
 			EngineHost.Reset();
 			if (!theKeepFiles || sRoot == null)
 			{
@@ -97,7 +104,6 @@ namespace Tests.Support
 			Until(() => SceneManager.GetActiveScene().name == "Logo", "scene Logo");
 			PlaceSceneSettings(false);
 			LoadScene("MainMenu");
-			Until(() => MainMenu != null && Kernel.FormManager.TopForm == MainMenu.gameObject, "main menu");
 		}
 
 		/// <summary>Host reset and the temp folders deleted.</summary>
@@ -231,7 +237,6 @@ namespace Tests.Support
 		{
 			Feed("action ExitMenu", "wait 2", "click SettingsSheet/Exit", "click ExitMenu/Yes");
 			LoadScene("MainMenu");
-			Until(() => MainMenu != null && Kernel.FormManager.TopForm == MainMenu.gameObject, "main menu");
 		}
 
 		/// <summary>Feeds the input lines and runs frames until they are applied.</summary>
