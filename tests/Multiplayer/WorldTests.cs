@@ -79,6 +79,40 @@ namespace Tests.Multiplayer
 			Assert.Equal(aSettings.Trim().Split('\n')[1], Kernel.Multiplayers.gameSettings.GetSettings());
 		}
 
+		// J134: a player of the saved game (run B's next start) rejoins Hal's continued game: the lobby's data, his saved land
+		// and class in it, comes as he enters, so the world settings' OK joins at once (no class chosen)
+		[Fact]
+		public void SavedPlayerRejoinsTheContinuedGame()
+		{
+			Game.Boot();
+			CSteamID aMe = Kernel.Multiplayers.GetSteamID();
+			RemotePeer aHal = new RemotePeer("Hal");
+			CSteamID aLobby = CSteamID.Nil;
+			aHal.As(() =>
+			{
+				SteamMatchmaking.CreateLobby(ELobbyType.k_ELobbyTypePublic, 8);
+				SteamMatchmaking.RequestLobbyList();
+				aLobby = SteamMatchmaking.GetLobbyByIndex(0);
+				SteamMatchmaking.SetLobbyData(aLobby, "name", "Hal World");
+				SteamMatchmaking.SetLobbyData(aLobby, "password", "secret");
+				SteamMatchmaking.SetLobbyData(aLobby, "creator", aHal.Id.ToString());
+				SteamMatchmaking.SetLobbyData(aLobby, "saved_session", "1");
+				SteamMatchmaking.SetLobbyData(aLobby, "max_players", "8");
+				SteamMatchmaking.SetLobbyData(aLobby, "game_version", Kernel.Version.GetShort());
+				SteamMatchmaking.SetLobbyData(aLobby, "settings", "0|2|" + aHal.Id + "|0|Warrior|" + aMe + "|0|Berserk|2|2|2|2|0");
+				SteamMatchmaking.SetLobbyData(aLobby, "players", "2|" + aHal.Id + "|" + aMe);
+			});
+
+			Game.Feed("click Multiplayer", "click Join", "wait 2", "click joinButton", "wait 2", "text mPassword secret", "click ServerPasswordDialog/Yes");
+			Mp.Until<Quavetro.Game.UI.Forms.WorldSettingsDialog>();
+			Game.Feed("wait 2", "click WorldSettings/mOkButton", "wait 2");
+			Assert.Contains("Joining game " + aHal.Id, Game.Log);
+			aHal.Accept(3);
+			Game.Frames(3);
+			Assert.Contains("Connected to server! ID = 3", Game.Log);
+			Assert.DoesNotContain("[Exception]", Game.Log);
+		}
+
 		private static string Entry(byte[] theZip, string theName)
 		{
 			using (ZipArchive aZip = new ZipArchive(new MemoryStream(theZip)))
