@@ -64,7 +64,7 @@ namespace UnityEngine
 	public static class Resources
 	{
 		private static readonly string[] sTextExtensions = { ".txt", ".xml", ".json", ".bytes" };
-		private static readonly string[] sBlankTypes = { "Sprite", "Texture", "AudioClip", "Material", "Font" };
+		private static readonly string[] sBlankTypes = { "Sprite", "Texture", "AudioClip", "Material", "Font", "Shader" };
 		private static Dictionary<string, Object> sCache = new Dictionary<string, Object>();
 		private static List<Type> sLibraryRoots;
 		private static Dictionary<string, Type> sTypes = new Dictionary<string, Type>();
@@ -571,7 +571,7 @@ namespace UnityEngine
 			return aAsset;
 		}
 
-		/** Missing art (sprites, textures, clips, materials, fonts) comes as a blank asset of that name; null for other types. */
+		/** Missing art (sprites, textures, clips, materials, fonts, shaders) comes as a blank asset of that name; null for other types. */
 		internal static Object CreateBlank(Type theType, string theName)
 		{
 			for (Type aType = theType; aType != null && aType != typeof(Object); aType = aType.BaseType)

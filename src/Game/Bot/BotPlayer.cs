@@ -338,6 +338,8 @@ namespace Quavetro.Game.Bot
             }
             mEvolutionPlayer.Stop();
             mActive = false;
+            if (Behaviour != null)
+                Behaviour.Ai.StopAi();
 
             return true;
         }

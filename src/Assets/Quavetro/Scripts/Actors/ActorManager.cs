@@ -566,6 +566,8 @@ namespace Quavetro.Game.Actors
                 aPlayer.MoneyChanged -= OnPlayerMoneyChanged;
                 aPlayer.HpChanged -= OnPlayerHpChanged;
                 aPlayer.StartAnchor = Player.LocationAnchor.None;
+                if (aPlayer.Behaviour != null)
+                    aPlayer.Behaviour.StopController();
             }
         }
 
