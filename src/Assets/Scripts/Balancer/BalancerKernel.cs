@@ -423,6 +423,7 @@ namespace Quavetro.Game.Balancer
             {
                 if (currentBot.Behaviour != null)
                 {
+                    currentBot.Behaviour.Ai.StopAi();
                     Destroy(currentBot.Behaviour.gameObject);
                 }
                 this.actorManager.RemoveActor(currentBot.Id);
@@ -455,6 +456,12 @@ namespace Quavetro.Game.Balancer
 
             var actorClass = (ActorClass)allVal.GetValue(index);
 
+            model.Actor.StartItems.Clear();
+
+            foreach (var pair in model.ActorEquip.Where(x => x.Value != null)) {
+                model.Actor.StartItems.Add(pair.Value);
+            }
+
             currentBot = (BotPlayer)this.actorManager.CreateActor("bot1", ActorType.Bot, Base.Lands.Get(0), actorClass);
 
             foreach (var pair in model.ActorLevel) {
@@ -467,13 +474,6 @@ namespace Quavetro.Game.Balancer
                 }
             }
 
-            currentBot.Data.StartItems.Clear();
-
-            foreach (var pair in model.ActorEquip.Where(x => x.Value != null)) {
-                currentBot.Data.StartItems.Add(pair.Value);
-            }
-
-            currentBot.Inventory.EquipOrAddToBags(currentBot.Data.StartItems);
             currentBot.UpdateCharacteristics();
             currentBot.SetHpToMax();
 
