@@ -137,7 +137,8 @@ namespace Tests.Editor
 			return global::Engine.DContainer.Resolve<RawActionStatistic>();
 		}
 
-		// J142: the screen's Start runs the fight of the chosen bot and creature at the typed speed to its end
+		// J142: the screen's Start runs the fight of the chosen bot and creature at the typed speed to its end;
+		// each next Start fights with the weapon then chosen (the sword, then none: the first fight's unarmed hits again)
 		[Fact]
 		public void BalancerSimulatesTheFightToItsEnd()
 		{
@@ -146,6 +147,18 @@ namespace Tests.Editor
 			Assert.True(Balancer.BalancerKernel.Instance.model.Finished.Value);
 			Assert.Equal("StartSession", aStatistic.Actions.First().Type);
 			Assert.Equal(new[] { "Die", "StopSession" }, aStatistic.Actions.Skip(aStatistic.Actions.Count - 2).Select(theAction => theAction.Type));
+
+			Console.SetOut(mLog);
+			foreach (string aWeapon in new[] { "ID_600", "none" })
+			{
+				EngineHost.Script(new StringReader("text inputTemplate(Clone)#0 " + aWeapon + "\nwait 1\nclick startButton\nwait 600"));
+			}
+			Console.SetOut(mConsole);
+			string[] aFights = mLog.ToString().Split("Type: StartSession");
+			Func<int, string[]> aBotHits = theFight => aFights[theFight].Split('\n').Where(theLine => theLine.Contains("Initiator: Quavetro.Game.Bot.BotPlayer")).Distinct().ToArray();
+			Assert.NotEqual(aBotHits(1), aBotHits(2));
+			Assert.Equal(aBotHits(1), aBotHits(3));
+			Assert.DoesNotContain("[Exception]", mLog.ToString());
 		}
 
 		// J143: the screen shows the result of both sides
