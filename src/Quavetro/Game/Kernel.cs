@@ -52,6 +52,10 @@ namespace Quavetro.Game
 
 		private void OnApplicationQuit()
 		{
+			if (mProfiles != null)
+			{
+				mProfiles.SaveToCloud();
+			}
 			if (mItemSprites != null)
 			{
 				mItemSprites.Dispose();
