@@ -64,7 +64,7 @@ namespace UnityEngine
 	public static class Resources
 	{
 		private static readonly string[] sTextExtensions = { ".txt", ".xml", ".json", ".bytes" };
-		private static readonly string[] sBlankTypes = { "Sprite", "Texture", "AudioClip", "Material", "Font", "Shader" };
+		private static readonly string[] sBlankTypes = { "Sprite", "Texture", "AudioClip", "Material", "Font" };
 		private static Dictionary<string, Object> sCache = new Dictionary<string, Object>();
 		private static List<Type> sLibraryRoots;
 		private static Dictionary<string, Type> sTypes = new Dictionary<string, Type>();
@@ -532,6 +532,11 @@ namespace UnityEngine
 				AddListedComponents(aPrefab, Path.Combine(Application.dataPath, "Resources", thePath + ".prefab"));
 				return aPrefab;
 			}
+			if (theType == typeof(Shader))
+			{
+				// A shader is known by its name ("_Quavetro/Burn"), the one Shader.Find gives
+				return Shader.Find(thePath);
+			}
 			string aAsset = Path.Combine(Application.dataPath, "Resources", thePath + ".asset");
 			if (theType == typeof(Object) && File.Exists(aAsset))
 			{
@@ -571,7 +576,7 @@ namespace UnityEngine
 			return aAsset;
 		}
 
-		/** Missing art (sprites, textures, clips, materials, fonts, shaders) comes as a blank asset of that name; null for other types. */
+		/** Missing art (sprites, textures, clips, materials, fonts) comes as a blank asset of that name; null for other types. */
 		internal static Object CreateBlank(Type theType, string theName)
 		{
 			for (Type aType = theType; aType != null && aType != typeof(Object); aType = aType.BaseType)

@@ -12,7 +12,8 @@ namespace Tests.Menu
 {
 	using Kernel = Quavetro.Game.Kernel;
 
-	// J19, J20: the main menu's profile slots: games made in two, one deleted by holding DeleteProfile on its slot.
+	// J19, J20: the main menu's profile slots: games made in two, one deleted by holding DeleteProfile on its slot;
+	// the game's exit copies the profiles to the Steam cloud, the next start reads them back.
 	[Collection("EngineHost")]
 	public class ProfileTests : IDisposable
 	{
@@ -48,11 +49,18 @@ namespace Tests.Menu
 			Assert.False(SteamRemoteStorage.FileExists(aSecond.ArchiveFileName));
 			Assert.True(Directory.Exists(aFirst.DirectoryPath));
 
-			// The next start lists the game left
+			// The game's exit makes the cloud copy; the next start, its Profiles folder gone, gets it back and lists the game left
+			string aProfiles = Path.GetDirectoryName(aFirst.DirectoryPath);
+			Game.Feed("click mMainMenu/Exit", "click Exit/Yes");
+			Assert.True(SteamRemoteStorage.FileExists(aFirst.ArchiveFileName));
+			Assert.DoesNotContain("[Exception]", Game.Log);
+			Directory.Delete(aProfiles, true);
 			Game.Boot(true);
 			Game.Feed("click Play");
+			Assert.True(Directory.Exists(aFirst.DirectoryPath));
 			Assert.True(Game.MainMenu.transform.Find("mTabsContainer/Profiles/Slot0/Continue").gameObject.activeSelf);
 			Assert.True(Game.MainMenu.transform.Find("mTabsContainer/Profiles/Slot1/NewGame").gameObject.activeSelf);
+			Assert.DoesNotContain("[Exception]", Game.Log);
 		}
 	}
 }

@@ -43,6 +43,8 @@ namespace Tests.Players
 			Game.Until(() => aHero.Soul == null, "the soul at the body", 300);
 			Assert.True(aHero.Alive);
 			Assert.Equal(aHero.HpMax, aHero.Hp);
+			Game.Until(() => Game.Log.Contains("Soul destroyed"), "the soul faded out", 120);
+			Assert.DoesNotContain("[Exception]", Game.Log);
 		}
 	}
 }

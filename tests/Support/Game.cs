@@ -226,12 +226,13 @@ namespace Tests.Support
 			EnterGame(null);
 		}
 
-		/// <summary>Back to the main menu by the in-game menu's exit (the profile is saved and stopped).</summary>
+		/// <summary>Back to the main menu by the in-game menu's exit (the profile is saved and stopped); nothing failed on the way.</summary>
 		public static void ExitToMainMenu()
 		{
 			Feed("action ExitMenu", "wait 2", "click SettingsSheet/Exit", "click ExitMenu/Yes");
 			LoadScene("MainMenu");
 			Until(() => MainMenu != null && Kernel.FormManager.TopForm == MainMenu.gameObject, "main menu");
+			Assert.DoesNotContain("[Exception]", Log);
 		}
 
 		/// <summary>Feeds the input lines and runs frames until they are applied.</summary>
