@@ -547,6 +547,11 @@ namespace UnityEngine
 				AddListedComponents(aPrefab, Path.Combine(Application.dataPath, "Resources", thePath + ".prefab"));
 				return aPrefab;
 			}
+			if (theType == typeof(Shader))
+			{
+				// A shader is known by its name ("_Quavetro/Burn"), the one Shader.Find gives
+				return Shader.Find(thePath);
+			}
 			string aAsset = Path.Combine(Application.dataPath, "Resources", thePath + ".asset");
 			if (theType == typeof(Object) && File.Exists(aAsset))
 			{
