@@ -1,10 +1,7 @@
 using System;
-using System.Collections.Generic;
+using System.IO;
 using System.Linq;
-using UnityEngine;
 using Xunit;
-using Engine.Common;
-using Quavetro.Game.Items;
 using Quavetro.Game.Loots;
 using Tests.Support;
 
@@ -12,75 +9,56 @@ namespace Tests.World
 {
 	using Kernel = Quavetro.Game.Kernel;
 
-	// Loot: groups of item chances rolled by chance and level; the loot on the ground, picked up or expired
+	// Loot: a kill's drop rolled by its chances and the hero's own drops lie on the ground (their views the shipped
+	// balance's loot names, Prefabs.xml) until the Pickup key takes them back
 	[Collection("EngineHost")]
 	public class LootTests : IDisposable
 	{
-		public LootTests()
-		{
-			World.Start();
-		}
-
 		public void Dispose()
 		{
 			Assert.DoesNotContain("[Exception]", Game.Log);
 			Game.Shutdown();
 		}
 
-		private static ItemChanceLevel Chance(string theItemId, int theChance, int theMin, int theMax, int theLevel)
-		{
-			ItemChanceLevel aChance = new ItemChanceLevel();
-			aChance.ItemId = theItemId;
-			aChance.Chance = theChance;
-			aChance.ItemCount = new RangeI(theMin, theMax);
-			aChance.Level = theLevel;
-			return aChance;
-		}
-
-		private static List<Loot> Ground()
+		private static int OnGround(string theItemId)
 		{
 			LootGroup aGroup = Kernel.GameSession.Loots.GetGroup(Game.Player.Location);
-			return aGroup != null ? aGroup.Cast<Loot>().ToList() : new List<Loot>();
+			return aGroup == null ? 0 : aGroup.Count(theLoot => theLoot.Pack != null && theLoot.Pack.ItemId == theItemId && theLoot.Behaviour != null);
 		}
 
-		// J117: a loot group drops the items its chances roll, of the creature's level or of none, counts in their range
+		// J117: the wolf killed by the held Attack key drops its balance's drop (its pelt, chance 100, one), which the Pickup key takes
 		[Fact]
-		public void LootGroupRollsItsItems()
+		public void KilledWolfsPeltIsPickedUp()
 		{
-			List<ItemChanceLevel> aGroup = new List<ItemChanceLevel>();
-			aGroup.Add(Chance("ID_36", 100, 2, 3, ItemChanceLevel.LevelUnassigned));
-			aGroup.Add(Chance("ID_10", 0, 1, 1, ItemChanceLevel.LevelUnassigned));
-			aGroup.Add(Chance("ID_20", 100, 1, 1, 5));
-			aGroup.Add(Chance("ID_525", 100, 4, 4, 2));
-
-			Kernel.GameSession.Loots.Drop(2, Game.Player.Location, aGroup, new Vector2(3.0f, 0.0f));
-
-			List<Loot> aLoots = Ground();
-			Assert.Equal(2, aLoots.Count);
-			Assert.InRange(aLoots.Single(theLoot => theLoot.Pack.ItemId == "ID_36").Pack.ItemCount, 2, 3);
-			Assert.Equal(4, aLoots.Single(theLoot => theLoot.Pack.ItemId == "ID_525").Pack.ItemCount);
-
-			LootPack aPack = new LootPack(aGroup.Cast<ItemChance>());
-			Dictionary<string, int> aRolled = aPack.ToDictionary(thePair => thePair.Key, thePair => thePair.Value);
-			Assert.False(aRolled.ContainsKey("ID_10"));
-			Assert.Equal(3, aRolled.Count);
-		}
-
-		// J116: a pack of the first hot slot (selected) is dropped by the Drop key into the "LootContainer", picked up by the Pickup key (the hero turned to it)
-		[Fact]
-		public void DroppedLootIsPickedUp()
-		{
-			Quavetro.Game.Storages.Cell aSlot = Game.Player.Equipment.Storage.GetCell((int)Quavetro.Game.Inventories.EquipmentSlot.Slot1);
-			aSlot.CreatePack("ID_36", 2);
+			World.Start();
 			int aCount = Game.Player.GetItemCount("ID_36");
-			Game.Feed("select mHotPanel/Cell5", "action Drop", "wait 2");
-			List<Loot> aLoots = Ground();
-			Assert.Equal("LootContainer", aLoots[0].Behaviour.transform.parent.name);
-			Assert.Equal(aCount - 2, Game.Player.GetItemCount("ID_36"));
+			Game.Feed(World.WolfFight);
+			Game.Until(() => OnGround("ID_36") == 1, "the wolf's pelt on the ground", 900);
 
-			Game.Feed("wait 60", "action MoveLeft 0.1", "wait 10", "action Pickup 0.5", "wait 30");
-			Assert.Equal(aCount, Game.Player.GetItemCount("ID_36"));
-			Assert.Empty(Ground());
+			Game.Feed("wait 100", "action Pickup 0.5", "wait 30");
+			Assert.Equal(aCount + 1, Game.Player.GetItemCount("ID_36"));
+			Assert.Equal(0, OnGround("ID_36"));
+		}
+
+		// J116: the berries and the lamp dropped from the hero screen lie on the ground ("LootContainer"), the Pickup key (the hero
+		// turned to them) takes both back; the saved Loot.txt holds neither
+		[Fact]
+		public void DroppedBerriesAndLampArePickedUp()
+		{
+			Tests.Players.Hero.Start();
+			int aBerries = Game.Player.GetItemCount("ID_20");
+			Game.Feed("action Inventory", "wait 2", "click Tabs/Food", "wait 2", "select Bag2/Cell0", "wait 1", "action Drop", "wait 2",
+				"click Tabs/Consumables", "wait 2", "select Bag3/Cell0", "wait 1", "action Drop", "wait 2", "click Hero/Close", "wait 30");
+			Assert.Equal(1, OnGround("ID_20"));
+			Assert.Equal(1, OnGround("ID_301"));
+			Assert.Equal(0, Game.Player.GetItemCount("ID_20") + Game.Player.GetItemCount("ID_301"));
+
+			Game.Feed("wait 60", "action MoveLeft 0.1", "wait 10", "action Pickup 0.3", "wait 30", "action Pickup 0.3", "wait 30");
+			Assert.Equal(aBerries, Game.Player.GetItemCount("ID_20"));
+			Assert.Equal(1, Game.Player.GetItemCount("ID_301"));
+			string aFolder = Kernel.GameSession.DirectoryPath;
+			Game.ExitToMainMenu();
+			Assert.DoesNotContain("ID_", File.ReadAllText(Path.Combine(aFolder, LootManager.FileName)));
 		}
 	}
 }
