@@ -10,7 +10,7 @@ namespace Tests.Multiplayer
 {
 	using Kernel = Quavetro.Game.Kernel;
 
-	// J126, J40: the Steam lobby the host's game creates, as another player's server list finds it; a player banned from it.
+	// J126, J40: the Steam lobby the host's game creates, as another player's server list finds it; a player banned from it or removed.
 	[Collection("EngineHost")]
 	public class LobbyTests : IDisposable
 	{
@@ -69,6 +69,24 @@ namespace Tests.Multiplayer
 			});
 			Assert.True(aLobby.isBanned);
 			Assert.False(aJoinable);
+		}
+
+		// J40: the host removes Bob in the diplomacy sheet (its remove, Yes): Bob's game hears it is kicked, not banned
+		[Fact]
+		public void RemovedPlayerIsKicked()
+		{
+			Mp.Host();
+			RemotePeer aBob = new RemotePeer("Bob");
+			aBob.Join(Kernel.Multiplayers.LobbyID);
+			aBob.ReceiveWorld();
+
+			Game.Feed("action Journal", "wait 2", "click mTabs/Diplomacy", "wait 2", "click Team1/Player2", "wait 1", "click ButtonDelete", "wait 2", "click YesNoDialog/Yes", "wait 2");
+			aBob.Pump();
+
+			NetworkReader aKick = aBob.ReceivedRpcs("RpcDeletePlayer")[0];
+			Assert.Equal(aBob.Id.ToString(), aKick.ReadString());
+			Assert.False(aKick.ReadBoolean());
+			Assert.DoesNotContain("[Exception]", Game.Log);
 		}
 	}
 }
