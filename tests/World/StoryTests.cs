@@ -127,7 +127,8 @@ namespace Tests.World
 			Assert.NotNull(Game.Player.Journal.FindRecord("ID_8005"));
 		}
 
-		// J125: the hero brings the portal's fragments (given) into its area: they are placed, the assembled portal opens; its opening's area, Asgard
+		// J125, J96: the hero brings the portal's fragments (given) into its area: they are placed, the assembled portal opens; its opening's area, Asgard,
+		// where Odin judges the game won
 		[Fact]
 		public void FragmentsOpenTheAsgardPortal()
 		{
@@ -151,6 +152,12 @@ namespace Tests.World
 			Game.LoadScene(Locations.GetSceneName(Location.Asgard));
 			Assert.Equal(Team.AsgardPortalState.Finished, Game.Player.Team.PortalState);
 			Assert.Contains("Add to achievment ID_6034", Game.Log);
+
+			// J96: Odin's judgement of a won game: the victory banner, its Continue shows the game's statistics
+			Game.Until(() => Kernel.FormManager.Get<VictoryDialog>() != null && Kernel.FormManager.TopForm == Kernel.FormManager.Get<VictoryDialog>().gameObject, "the victory banner", 1800);
+			Assert.Equal("YOU_WIN", Kernel.FormManager.Get<VictoryDialog>().TextId);
+			Game.Feed("click Victory/Button", "wait 2");
+			Assert.True(Game.Field<GameObject>(Kernel.FormManager.Get<AsgardForm>(), "mStatisticsPanel").activeSelf);
 		}
 	}
 }
