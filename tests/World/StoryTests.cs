@@ -91,6 +91,8 @@ namespace Tests.World
 
 			Hours(Kernel.GameBalance.Lands.Get((ushort)Game.Player.HomeLand).DroughtDuration + 1);
 			Assert.False(Kernel.GameSession.Lands.Get(Game.Player.HomeLand).Drought);
+			// on into the next day's light (the night grades with its own blue)
+			Hours((int)(Kernel.GameSession.GameTimer.HourCount - Kernel.GameSession.GameTimer.DayHour) + 2);
 			Game.Feed("wait 360");
 			Assert.Equal(1.0f, aGrading.Shadows.b, 2);
 		}
