@@ -25,21 +25,29 @@ namespace Tests.World
 			Game.Shutdown();
 		}
 
-		// J96: Odin's fight in Asgard (the shipped balance's Asgard group): after his waits and strike the teams that didn't finish the portal die, and the game's statistics show
+		// J96: Odin's fight in Asgard (the shipped balance's Asgard group), reached through the portal (the team has found 21 fragments, the hero
+		// brings the last): after his waits and strike the teams that didn't finish the portal die; the hero's, which did, wins: the victory banner shows
 		[Fact]
 		public void OdinKillsTheLoserTeamsAndShowsTheStatistics()
 		{
 			World.Start();
-			Kernel.SceneLoader.SwitchToScene(Location.Asgard);
+			for (int i = 927; i <= 947; i++)
+			{
+				Game.Player.Team.ActivatePortalFragment("ID_" + i, false);
+			}
+			Game.Player.Inventory.AddItemToBags("ID_926", 1);
+			Game.Feed(StoryTests.Portal(-2.0f));
+			Game.Feed("action MoveLeft 0.8", "wait 60");
 			Game.LoadScene(Locations.GetSceneName(Location.Asgard), true);
 			Assert.Equal(Location.Asgard, Game.Player.Location);
 			Creature aOdin = Kernel.GameSession.Fauna.GetGroup(Location.Asgard).GetTroop(0).GetCreature(0);
 			Game.Until(() => aOdin.Instatiated, "Odin in the scene");
 			Assert.IsType<OdinAI>(aOdin.Behaviour.Ai);
 
-			Game.Until(() => Kernel.FormManager.Get<OneButtonDialog>() != null && Kernel.FormManager.TopForm == Kernel.FormManager.Get<OneButtonDialog>().gameObject, "the statistics banner", 1800);
-			Assert.True(Game.Player.Dead);
-			Assert.Equal("YOU_LOST", Kernel.FormManager.Get<OneButtonDialog>().TextId);
+			Game.Until(() => Kernel.FormManager.Get<VictoryDialog>() != null && Kernel.FormManager.TopForm == Kernel.FormManager.Get<VictoryDialog>().gameObject, "the statistics banner", 1800);
+			Assert.False(Game.Player.Dead);
+			Assert.Equal("YOU_WIN", Kernel.FormManager.Get<VictoryDialog>().TextId);
+			Assert.DoesNotContain("[Exception]", Game.Log);
 		}
 
 		// J97: the hero's charged dragon, called by the HUD's dragon key by the wolf pack, flies in and burns a wolf (ID_6027)

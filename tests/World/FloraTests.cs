@@ -82,17 +82,22 @@ namespace Tests.World
 			Assert.DoesNotContain("[Exception]", Game.Log);
 		}
 
-		// J100, J149: a drought on the land withers its plants; the withered bush gives its withered loot by the Use key
+		// J100, J149: the drought of the team's ultimatum (a day on, left undone: it expires in seconds of play) withers the land's plants;
+		// the withered bush gives its withered loot by the Use key
 		[Fact]
 		public void DroughtWithersThePlants()
 		{
 			int aBerries = Game.Player.GetItemCount("ID_20");
-			Kernel.GameSession.Lands.Get(Game.Player.HomeLand).StartDrought();
+			World.Hours(24);
+			Game.Until(() => Kernel.GameSession.Lands.Get(Game.Player.HomeLand).Drought, "the ultimatum's drought", 600);
 			Assert.All(Plants, thePlant => Assert.Equal(PlantState.Wizen, thePlant.State));
 
 			Game.Feed(Harvest);
 			Assert.Equal(1, Game.Player.GetItemCount("ID_525"));
 			Assert.Equal(aBerries, Game.Player.GetItemCount("ID_20"));
+			// J155, J27: the game log names the item by its name key
+			Assert.Contains(Quavetro.Game.UI.Forms.GameForm.GetGameLog().GetComponentsInChildren<Quavetro.Game.UI.Game.GameLogMessageView>(), theView => theView.MessageText == "Received: 1 x Ore");
+			Assert.DoesNotContain("[Exception]", Game.Log);
 		}
 	}
 }

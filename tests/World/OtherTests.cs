@@ -25,21 +25,32 @@ namespace Tests.World
 			Game.Shutdown();
 		}
 
-		// J150: effects are made from their prefab under "Effects" and pooled by name when their particles have stopped
+		// J150: a creature's strike makes its effect (the balance's wolf: its attack animation's effect, from its prefab, on the wolf); the
+		// effect is pooled by name when its particles have stopped and the next strike takes it up again
 		[Fact]
-		public void EffectsArePooledByName()
+		public void CreaturesStrikeMakesItsPooledEffect()
 		{
 			World.Start();
-			EffectPlayer aEffect = Kernel.Effects.CreateEffect("RightDigFX");
-			Assert.Equal("Effects", aEffect.transform.parent.name);
-			Assert.True(aEffect.gameObject.activeSelf);
+			int aHp = Game.Player.Hp;
+			Game.Feed(World.WolfFight[0]);
+			Game.Until(() => Pool("RightDigFX").Count > 0, "the wolf's strike's effect", 900);
+			GameObject aEffect = Pool("RightDigFX").Peek();
+			Assert.NotNull(aEffect.transform.parent.GetComponent<Quavetro.Game.Fauna.CreatureBehaviour>());
+			Assert.False(aEffect.activeSelf);
 
-			aEffect.Play();
-			aEffect.Stop();
+			Game.Until(() => Game.Player.Hp < aHp, "the strike's bite", 300);
+			aHp = Game.Player.Hp;
+			Game.Until(() => Game.Player.Hp < aHp, "the next strike", 900);
 			Game.Frames(2);
-			Assert.False(aEffect.gameObject.activeSelf);
+			Assert.Single(Pool("RightDigFX"));
+			Assert.Same(aEffect, Pool("RightDigFX").Peek());
+		}
 
-			Assert.Same(aEffect, Kernel.Effects.CreateEffect("RightDigFX"));
+		private static System.Collections.Generic.Stack<GameObject> Pool(string theName)
+		{
+			System.Collections.Generic.Stack<GameObject> aStack;
+			Game.Field<System.Collections.Generic.Dictionary<string, System.Collections.Generic.Stack<GameObject>>>(Kernel.Effects, "mPoolObjects").TryGetValue(theName, out aStack);
+			return aStack ?? new System.Collections.Generic.Stack<GameObject>();
 		}
 
 		// J151: the scene's decor (placed as the scene holds it): a cloud of the sky drifts and comes round again from the sky's other end; a prop starts its animation after its delay

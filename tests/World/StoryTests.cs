@@ -74,14 +74,16 @@ namespace Tests.World
 			Assert.False(MessageForm.IsActive());
 		}
 
-		// J119, J149, J150: an ultimatum left undone expires on the journal's timer (seconds of play) and its sanction, a drought, falls on the land,
-		// the scene's colour grading fades to the drought's tint; the drought ends after its hours, the tint fades away
+		// J119, J149, J150: the team's ultimatum (ID_7002, started with the game) comes a day on, after the team's first letter; left undone it
+		// expires on the journal's timer (seconds of play) and its sanction, a drought, falls on the land, the scene's colour grading fades to
+		// the drought's tint; the drought ends after its hours, the tint fades away
 		[Fact]
 		public void ExpiredUltimatumBringsItsDrought()
 		{
-			Game.Player.Team.StoryLine.FindTeller("ID_7002").Start();
-			Hours(1);
+			Hours(24);
 			Assert.NotNull(Game.Player.Team.Journal.FindRecord("ID_8003"));
+			Letter("ID_8001");
+			Game.Feed("click Message/Close", "wait 2");
 			Letter("ID_8003");
 			Game.Feed("click Message/Close", "wait 180");
 			Assert.True(Kernel.GameSession.Lands.Get(Game.Player.HomeLand).Drought);
@@ -95,21 +97,20 @@ namespace Tests.World
 			Assert.Equal(1.0f, aGrading.Shadows.b, 2);
 		}
 
-		// J122: talking to the NPC whose story waits gives its task: a record in the team's journal and the quest dialog; then he has none
+		// J122: the beggar of Siberia's fauna (troop ID_6006, at x -5), whose story waits: the hero walks to him and talks with the Use key:
+		// his task is a record in the team's journal and the quest dialog; then he has none
 		[Fact]
 		public void NpcGivesHisTaskOnTalk()
 		{
-			Quavetro.Game.Fauna.Troop aTroop = Kernel.GameSession.Fauna.CreateTemporaryTroop(Game.Player.Location, new UnityEngine.Vector2(2.0f, 0.0f), "ID_7003", 1, Quavetro.Game.Fauna.FaunaManager.TempTroopID);
-			Quavetro.Game.Fauna.Creature aBeggar = aTroop.GetCreature(0);
-			Game.Until(() => aBeggar.Instatiated, "the beggar in the scene");
-
-			// the hero at x 0 uses the beggar at 2
-			Game.Feed("action Use 1", "wait 120");
+			Game.Feed(ToTheBeggar);
 			Letter("ID_8004");
 			Assert.NotNull(Game.Player.Team.Journal.FindRecord("ID_8004"));
 			Game.Feed("click Message/Close", "wait 2", "action Use 1", "wait 120");
 			Assert.Null(Kernel.FormManager.Get<MessageForm>());
 		}
+
+		/** Left to the beggar at x -5, the Use key at him. */
+		private static readonly string[] ToTheBeggar = { "action MoveLeft 1.1", "wait 100", "action Use 1", "wait 120" };
 
 		// J122: by day on his land the hero walks into the raven's stick while his story RAVEN waits (its hour passed): the raven flies in and sits;
 		// Use at him gives the task: a record in the hero's journal and the quest dialog
@@ -127,30 +128,46 @@ namespace Tests.World
 			Assert.NotNull(Game.Player.Journal.FindRecord("ID_8005"));
 		}
 
-		// J125: the hero brings the portal's fragments (given) into its area: they are placed, the assembled portal opens; its opening's area, Asgard
+		// J125: the beggar's next tasks give the portal's fragments (the team has found the 21 others; the hero has his first task's pelt):
+		// the dialog's Complete takes the berry asked and gives the fragment; the hero brings it into the scene's portal, which takes it:
+		// assembled, it opens, and its opening leads him to Asgard
 		[Fact]
 		public void FragmentsOpenTheAsgardPortal()
 		{
-			for (int i = 926; i <= 947; i++)
+			for (int i = 927; i <= 947; i++)
 			{
-				Game.Player.GivePrize("ID_" + i, 1, 0);
+				Game.Player.Team.ActivatePortalFragment("ID_" + i, false);
 			}
-			// the scene's portal at the hero: its fragments' places, its assembled and opening parts, the opening's area leads through
-			List<string> aLines = new List<string> { "place AsgardPortal " + Game.Player.Position.x + " 0 Portal", "set BoxCollider2D.isTrigger = true",
-				"set Opening: BoxCollider2D.isTrigger = true", "set Opening: TriggerArea.mCollisionLayer = Default",
+			Game.Player.Inventory.AddItemToBags("ID_36", 1);
+			Game.Feed(ToTheBeggar);
+			Letter("ID_8004");
+			Game.Feed("click Message/Complete", "wait 2", "action Use 1", "wait 120");
+			Letter("ID_8006");
+			Game.Feed("click Message/Complete", "wait 2");
+			Assert.Equal(1, Game.Player.GetItemCount("ID_926"));
+
+			Game.Feed(Portal(Game.Player.Position.x - 2.0f));
+			Game.Feed("action MoveLeft 0.8", "wait 60");
+			Game.Until(() => Game.Player.Team.IsPortalAssembled, "the portal assembled", 300);
+			Assert.Equal(0, Game.Player.GetItemCount("ID_926"));
+			Game.LoadScene(Locations.GetSceneName(Location.Asgard), true);
+			Assert.Equal(Team.AsgardPortalState.Finished, Game.Player.Team.PortalState);
+			Assert.Contains("Add to achievment ID_6034", Game.Log);
+		}
+
+		/// <summary>The scene's Asgard portal at theX (README "Travel, story and other jobs"): its fragments' places, its assembled and
+		/// opening parts; the opening's area leads through.</summary>
+		internal static string[] Portal(float theX)
+		{
+			List<string> aLines = new List<string> { "place AsgardPortal " + theX + " 0 Portal", "set BoxCollider2D.isTrigger = true",
+				"set Opening: BoxCollider2D.isTrigger = true", "set Opening: Transform.localPosition = 0, 0", "set Opening: TriggerArea.mCollisionLayer = Default",
 				"set Opening: TriggerArea.mEnterComponentEvent = .. AsgardPortal.GoToAsgard", "set AsgardPortal.portalOpening[0] = Opening",
 				"set Assembled:", "set AsgardPortal.portalAssembled[0] = Assembled" };
 			for (int i = 926; i <= 947; i++)
 			{
 				aLines.Add("set Fragment" + i + ": AsgardPortalFragment.itemId = ID_" + i);
 			}
-			Game.Feed(aLines.ToArray());
-			Game.Until(() => Game.Player.Team.IsPortalAssembled, "the portal assembled", 300);
-			Assert.Equal(0, Game.Player.GetItemCount("ID_926"));
-
-			Game.LoadScene(Locations.GetSceneName(Location.Asgard));
-			Assert.Equal(Team.AsgardPortalState.Finished, Game.Player.Team.PortalState);
-			Assert.Contains("Add to achievment ID_6034", Game.Log);
+			return aLines.ToArray();
 		}
 	}
 }
