@@ -129,7 +129,7 @@ namespace Tests.Hud
 			Game.Feed("action Inventory", "wait 2", "select mEquipmentView/Cell" + (int)EquipmentSlot.MeleeWeapon, "wait 2");
 			PackTooltip aTooltip = Hero.GetComponent<PackTooltipRef>().Tooltip;
 			Assert.Equal("ID_600", aTooltip.Pack.ItemId);
-			Assert.Equal(aTooltip.Pack.GetItemName(), Game.Field<Engine.UI.TextLabel>(aTooltip, "mNameLabel").Text);
+			Assert.Equal("<#FECA42>Sword</color>", Game.Field<Engine.UI.TextLabel>(aTooltip, "mNameLabel").Text);
 			Assert.NotEmpty(Game.Field<Engine.UI.TextLabel>(aTooltip, "mRarityLabel").Text);
 			Assert.Contains(">" + Game.Player.GetSellItemCost(aTooltip.Pack.Item) + "<", Game.Field<Engine.UI.TextLabel>(aTooltip, "mDescriptionLabel").Text);
 			Assert.True(aTooltip.gameObject.activeSelf);
