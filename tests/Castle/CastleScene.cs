@@ -9,11 +9,12 @@ namespace Tests.Castle
 	// the castle, a minibuilding's site, a workshop room, the kitchen's boiler; the way up to the workshop, its chests and rooms; and the hero's use of the object before him.
 	public static class CastleScene
 	{
-		/** The castle at x 3: its time bar, its "use" button, the adit's and the castle's doors. */
+		/** The castle at x 3: its time bar, its "use" button, the adit's and the castle's doors; its repair hint icon. */
 		public static readonly string[] Castle =
 		{
 			"place CastleBehaviour 3 0 Castle", "set timeBar: MeshRenderer", "set buttonMain: GameObject.tag = use", "set buttonMain: GameObject.layer = 9",
-			"set buttonMain: BoxCollider2D", "set adit/close_dour: Door", "set dour_close: Door", "wait 5"
+			"set buttonMain: BoxCollider2D", "set adit/close_dour: Door", "set dour_close: Door", "set Icons/Repair: SpriteRenderer", "set Icons: CastlePopupIcons",
+			"set Icons: CastlePopupIcons.castleBehaviour = ..", "set Icons: CastlePopupIcons.spriteHits[0].Type = Repair", "set Icons: CastlePopupIcons.spriteHits[0].Sprite = Repair", "wait 5"
 		};
 
 		/** The left minibuilding's site at x 3: its time bar and "use" button; its hint icons (repair and take). */

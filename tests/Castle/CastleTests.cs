@@ -26,17 +26,20 @@ namespace Tests.Castle
 			Game.Feed("click Castle/" + thePart, "wait 2", "click mBuildPanel/mBuildButton", "wait 200");
 		}
 
-		// J55, J57: citadel, wall and tower built from the bags (money, the part prefab by level under the castle), ammunition crafted
-		// into the castle's cell, the damaged castle repaired
+		// J55, J57: citadel, wall and tower built from the bags (money, the part views by place, material, level and state under the
+		// castle); on the horde night (the state it starts from) the horde's skeleton passes the hero and hits the castle till its
+		// repair hint shows (the citadel's view of that state), the hero kills it and repairs the castle; ammunition crafted into the castle's cell
 		[Fact]
-		public void CastleIsBuiltArmedAndRepaired()
+		public void CastleIsBuiltHitRepairedAndArmed()
 		{
 			Game.Boot();
-			Game.StartNewGame(ActorClass.Valkyrie);
+			Tests.World.World.WithoutFauna("ID_4000");
+			Game.StartNewGame(ActorClass.Warrior);
 			Player aHero = Game.Player;
 			aHero.Inventory.AddItemToBags("ID_10", 30);
 			Game.Feed(CastleScene.Castle);
-			Quavetro.Game.Buildings.Castle aCastle = UnityEngine.Object.FindObjectOfType<CastleBehaviour>().Castle;
+			CastleBehaviour aBehaviour = UnityEngine.Object.FindObjectOfType<CastleBehaviour>();
+			Quavetro.Game.Buildings.Castle aCastle = aBehaviour.Castle;
 
 			Build("Citadel");
 			Assert.Equal(1, aCastle.Citadel.Level);
@@ -50,24 +53,30 @@ namespace Tests.Castle
 
 			Build("Wall");
 			Build("Tower");
-			Assert.Equal(1, aCastle.LeftWall.Level);
-			Assert.Equal(1, aCastle.LeftTower.Level);
+			Assert.Equal("WWL_1_100", aCastle.LeftWall.GameObject.name);
+			Assert.Equal("WTL_1_100", aCastle.LeftTower.GameObject.name);
+
+			var aTimer = Kernel.GameSession.GameTimer;
+			aTimer.Update(((Kernel.GameBalance.Different.HordePeriod - aTimer.CurrentDay) * aTimer.HourCount + aTimer.DayHourCount - aTimer.DayHour) * aTimer.HourLength + 0.01f);
+			Game.Feed("action MoveLeft 1.2", "wait 200");
+			GameObject aHint = aBehaviour.transform.Find("Icons/Repair").gameObject;
+			Game.Until(() => aHint.activeSelf, "the skeleton's blows at the castle", 6000);
+			Assert.Equal("WC_1_90", aCastle.Citadel.GameObject.name);
+			Game.Feed("action MoveRight 2", "wait 200", "action Attack 10");
+			Game.Until(() => Kernel.GameSession.Statistics.KillCount(aHero.HomeLand, Quavetro.Game.Settings.CreatureType.Skeleton) == 1, "the skeleton killed", 1200);
+
+			// the siege over (no blow for 10 s), the repair
+			Game.Feed("wait 600");
+			Game.Feed(CastleScene.Use);
+			Game.Feed("click Castle/Repair", "wait 2", "click mRepairPanel/mBuildButton", "wait 200");
+			Assert.Equal(aCastle.HpMax, aCastle.Hp);
+			Assert.False(aHint.activeSelf);
+
 			int aWood = aHero.Inventory.GetItemCount("ID_10");
 			Game.Feed(CastleScene.Use);
 			Game.Feed("click Castle/Ammunition1", "wait 2", "click mAmmunitionPanel/mCraftButton", "wait 2");
 			Assert.Equal(aCastle.LeftTower.LevelData.WeaponAmmmoId1, aCastle.AmmunitionCell1.ItemId);
 			Assert.True(aHero.Inventory.GetItemCount("ID_10") < aWood);
-
-
-			// the hero steps away (the form closes), the castle is damaged
-			Game.Feed("action MoveLeft 3", "wait 200", "action MoveRight 2", "wait 150");
-			aCastle.Hp = aCastle.HpMax / 2;
-			Quavetro.Game.Settings.Recipe aRepair = aCastle.GetRepairRecipe();
-			aHero.Inventory.AddItemToBags(aRepair[0].ItemId, aRepair[0].ItemCount);
-			Game.Feed(CastleScene.Use);
-			Game.Feed("click Castle/Repair", "wait 2");
-			Game.Feed("click mRepairPanel/mBuildButton", "wait 200");
-			Assert.Equal(aCastle.HpMax, aCastle.Hp);
 			Assert.DoesNotContain("[Exception]", Game.Log);
 		}
 
