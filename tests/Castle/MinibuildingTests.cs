@@ -39,7 +39,7 @@ namespace Tests.Castle
 			Game.Feed("click Minibuilding/" + theItem, "wait 2", "click " + theButton, "wait 200");
 		}
 
-		// J51, J53, J59: a greenhouse built (the site's stones hidden) and upgraded from the bags, repaired when damaged
+		// J51, J53, J59: a greenhouse built (the site's stones hidden, its view by level and state) and upgraded from the bags, repaired when damaged
 		// (the repair hint shown), removed (the stones back)
 		[Fact]
 		public void MinibuildingIsBuiltUpgradedRepairedAndRemoved()
@@ -50,11 +50,13 @@ namespace Tests.Castle
 			Assert.False(aSite.stone.gameObject.activeSelf);
 			Assert.Equal(BuildingType.GreenHouse, Building.Type);
 			Assert.Equal(1, Building.Level);
+			Assert.Equal("GreenHouse1_100", aSite.BuildingObject.name);
 			Assert.Equal(18, aHero.Inventory.GetItemCount("ID_10"));
 			Assert.Equal(90, aHero.Money);
 
 			Press("Greenhouse", "mBuildPanel/mBuildButton");
 			Assert.Equal(2, Building.Level);
+			Assert.Equal("GreenHouse2_100", aSite.BuildingObject.name);
 			Assert.Equal(14, aHero.Inventory.GetItemCount("ID_10"));
 
 			Building.Hp = Building.HpMax / 2;
