@@ -167,6 +167,7 @@ namespace Quavetro.Game.Bot
                 }
                 else {
                     mAi.Stop();
+                    mAi.Target = null;
                 }
 
                 mAi.Update(theDelta);
