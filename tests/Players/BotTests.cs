@@ -46,22 +46,28 @@ namespace Tests.Players
 		}
 	
 
-		// J74, J83: the bot raids the hero's land: it enters the scene as the bots' prefab and its scene AI
-		// takes the hero as its target and strikes him.
+		// J74, J83: the bot raids the hero's land after its attack period (the shipped 190-210 game hours, passed quickened): it comes in
+		// at the land's edge as the bots' prefab, its scene AI walks it to the hero and strikes him; his held Attack kills it (ID_6009).
 		[Fact]
-		public void RaidingBotEntersTheHerosSceneAndStrikesHim()
+		public void RaidingBotWalksInStrikesTheHeroAndDiesByHisBlows()
 		{
 			BotPlayer aBot = StartWithBot();
 			Player aHero = Game.Player;
 			int aHp = aHero.Hp;
 
-			aBot.MoveToLocation(aHero.Location);
-			aBot.Position = new Vector2(aHero.Position.x + 3.0f, 0.0f);
-			Game.Until(() => aBot.Behaviour != null, "the bot in the scene");
+			Time.timeScale = 50.0f;
+			Game.Until(() => aBot.Behaviour != null, "the raid", 20000);
+			Time.timeScale = 1.0f;
 			Assert.Contains("Instantiate bot " + aBot.Name, Game.Log);
+			Assert.True(Mathf.Abs(aBot.Position.x) > 190.0f);
 
+			Game.Until(() => Mathf.Abs(aBot.Position.x - aHero.Position.x) < 30.0f, "the bot walking in", 3600);
+			Game.Feed("action Attack 20");
 			Game.Until(() => aHero.Hp < aHp, "the bot's blow", 900);
 			Assert.Same(aHero.GameObject, aBot.Behaviour.Ai.Target);
+			Game.Until(() => aBot.Hp <= 0, "the hero's blows", 1200);
+			Game.Until(() => Game.Log.Contains("Add to achievment ID_6009"), "the bot's death", 300);
+			Assert.DoesNotContain("[Exception]", Game.Log);
 		}
 	}
 }
