@@ -39,8 +39,8 @@ namespace Tests.Castle
 			Game.Feed("click Minibuilding/" + theItem, "wait 2", "click " + theButton, "wait 200");
 		}
 
-		// J51, J53, J59: a greenhouse built (the site's stones hidden, its view by level and state) and upgraded from the bags, repaired when damaged
-		// (the repair hint shown), removed (the stones back)
+		// J51, J53: a greenhouse built (the site's stones hidden, its view by level and state) and upgraded from the bags, removed (the stones back);
+		// its damage and repair (J59): tests/Multiplayer/GameplayTests.cs
 		[Fact]
 		public void MinibuildingIsBuiltUpgradedRepairedAndRemoved()
 		{
@@ -58,13 +58,6 @@ namespace Tests.Castle
 			Assert.Equal(2, Building.Level);
 			Assert.Equal("GreenHouse2_100", aSite.BuildingObject.name);
 			Assert.Equal(14, aHero.Inventory.GetItemCount("ID_10"));
-
-			Building.Hp = Building.HpMax / 2;
-			Game.Feed("wait 2");
-			Assert.True(aSite.transform.Find("Icons/Repair").gameObject.activeSelf);
-			Assert.False(aSite.transform.Find("Icons/Take").gameObject.activeSelf);
-			Press("Repair", "mRepairPanel/mBuildButton");
-			Assert.Equal(Building.HpMax, Building.Hp);
 
 			Press("Greenhouse", "mBuildPanel/mDestroyButton");
 			Game.Feed("click YesNoDialog/Yes", "wait 60");

@@ -147,6 +147,29 @@ namespace Tests.Multiplayer
 			Assert.True(Kernel.FormManager.Get<GameForm>().HealthBar.gameObject.activeSelf);
 		}
 
+		// J59: Bob's hero hits the host's greenhouse (his game sends the blow to the server): its Hp falls, the repair hint shows, the repair restores it
+		[Fact]
+		public void AnotherPlayersBlowDamagesTheGreenhouseThatIsRepaired()
+		{
+			RemotePeer aBob = HostWithBob(-1);
+			Game.Player.Inventory.AddItemToBags("ID_10", 3);
+			Game.Feed(Tests.Castle.CastleScene.Minibuilding);
+			BuildingBehaviour aSite = UnityEngine.Object.FindObjectOfType<BuildingBehaviour>();
+			Game.Feed(Tests.Castle.CastleScene.Use);
+			Game.Feed("click Minibuilding/Greenhouse", "wait 2", "click mBuildPanel/mBuildButton", "wait 200");
+			Quavetro.Game.Buildings.Building aGreenhouse = aSite.Building;
+			Assert.Equal(BuildingType.GreenHouse, aGreenhouse.Type);
+
+			aBob.Send((short)NetworkMessageType.SERVER_EVENT, Event(aBob, MultiplayerEvent.BUILDING_HIT, (int)Game.Player.HomeLand, (int)aSite.button.side, aGreenhouse.HpMax / 2, string.Empty));
+			Game.Feed("wait 2");
+			Assert.Equal(aGreenhouse.HpMax - aGreenhouse.HpMax / 2, aGreenhouse.Hp);
+			Assert.True(aSite.transform.Find("Icons/Repair").gameObject.activeSelf);
+			Game.Feed(Tests.Castle.CastleScene.Use);
+			Game.Feed("click Minibuilding/Repair", "wait 2", "click mRepairPanel/mBuildButton", "wait 200");
+			Assert.Equal(aGreenhouse.HpMax, aGreenhouse.Hp);
+			Assert.DoesNotContain("[Exception]", Game.Log);
+		}
+
 		// The host's game with Bob joined (in theLand if not -1) and his world loaded
 		private static RemotePeer HostWithBob(int theLand)
 		{
