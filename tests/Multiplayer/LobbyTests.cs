@@ -46,18 +46,9 @@ namespace Tests.Multiplayer
 		[Fact]
 		public void BannedPlayerIsKickedAndCannotJoinAgain()
 		{
-			Mp.Host();
-			RemotePeer aBob = new RemotePeer("Bob");
-			aBob.Join(Kernel.Multiplayers.LobbyID);
-			aBob.ReceiveWorld();
-
-			Game.Feed("action Journal", "wait 2", "click mTabs/Diplomacy", "wait 2", "click Team1/Player2", "wait 1", "click ButtonBan", "wait 2", "click YesNoDialog/Yes", "wait 2");
-			aBob.Pump();
-
+			RemotePeer aBob;
 			// Bob's game hears it is banned
-			NetworkReader aKick = aBob.ReceivedRpcs("RpcDeletePlayer")[0];
-			Assert.Equal(aBob.Id.ToString(), aKick.ReadString());
-			Assert.True(aKick.ReadBoolean());
+			Assert.True(KickedBy("ButtonBan", out aBob));
 
 			// The lobby as Bob's server list sees it: banned, not joinable
 			LobbyData aLobby = null;
@@ -75,18 +66,26 @@ namespace Tests.Multiplayer
 		[Fact]
 		public void RemovedPlayerIsKicked()
 		{
-			Mp.Host();
-			RemotePeer aBob = new RemotePeer("Bob");
-			aBob.Join(Kernel.Multiplayers.LobbyID);
-			aBob.ReceiveWorld();
-
-			Game.Feed("action Journal", "wait 2", "click mTabs/Diplomacy", "wait 2", "click Team1/Player2", "wait 1", "click ButtonDelete", "wait 2", "click YesNoDialog/Yes", "wait 2");
-			aBob.Pump();
-
-			NetworkReader aKick = aBob.ReceivedRpcs("RpcDeletePlayer")[0];
-			Assert.Equal(aBob.Id.ToString(), aKick.ReadString());
-			Assert.False(aKick.ReadBoolean());
+			RemotePeer aBob;
+			Assert.False(KickedBy("ButtonDelete", out aBob));
 			Assert.DoesNotContain("[Exception]", Game.Log);
+		}
+
+		/// <summary>Bob joined the hosted game; the host picks him in the diplomacy sheet and presses theButton, then Yes.
+		/// Whether Bob's game hears it is banned (the kick's RPC names him).</summary>
+		private static bool KickedBy(string theButton, out RemotePeer theBob)
+		{
+			Mp.Host();
+			theBob = new RemotePeer("Bob");
+			theBob.Join(Kernel.Multiplayers.LobbyID);
+			theBob.ReceiveWorld();
+
+			Game.Feed("action Journal", "wait 2", "click mTabs/Diplomacy", "wait 2", "click Team1/Player2", "wait 1", "click " + theButton, "wait 2", "click YesNoDialog/Yes", "wait 2");
+			theBob.Pump();
+
+			NetworkReader aKick = theBob.ReceivedRpcs("RpcDeletePlayer")[0];
+			Assert.Equal(theBob.Id.ToString(), aKick.ReadString());
+			return aKick.ReadBoolean();
 		}
 	}
 }
