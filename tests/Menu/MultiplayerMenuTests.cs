@@ -52,20 +52,7 @@ namespace Tests.Menu
 		{
 			CSteamID aMe = Kernel.Multiplayers.GetSteamID();
 			RemotePeer aHal = new RemotePeer("Hal");
-			CSteamID aLobby = CSteamID.Nil;
-			aHal.As(() =>
-			{
-				SteamMatchmaking.CreateLobby(ELobbyType.k_ELobbyTypePublic, 8);
-				SteamMatchmaking.RequestLobbyList();
-				aLobby = SteamMatchmaking.GetLobbyByIndex(0);
-				SteamMatchmaking.SetLobbyData(aLobby, "name", "Hal World");
-				SteamMatchmaking.SetLobbyData(aLobby, "password", "secret");
-				SteamMatchmaking.SetLobbyData(aLobby, "creator", aHal.Id.ToString());
-				SteamMatchmaking.SetLobbyData(aLobby, "max_players", "8");
-				SteamMatchmaking.SetLobbyData(aLobby, "game_version", Kernel.Version.GetShort());
-				SteamMatchmaking.SetLobbyData(aLobby, "settings", "0|1|" + aHal.Id + "|0|Warrior|2|2|2|2|0");
-				SteamMatchmaking.SetLobbyData(aLobby, "players", "1|" + aHal.Id);
-			});
+			CSteamID aLobby = aHal.OpenLobby("0|1|" + aHal.Id + "|0|Warrior|2|2|2|2|0", "1|" + aHal.Id);
 
 			ServerListPanel aList = Game.Field<ServerListPanel>(Game.MainMenu, "mServerListPanel");
 			Game.Feed("click Multiplayer", "click Join", "wait 2");

@@ -45,6 +45,31 @@ namespace Tests.Multiplayer
 		}
 
 		/// <summary>Runs theAction with this peer signed in.</summary>
+		/// <summary>This peer's password lobby "Hal World" of this game's version, as his game hosts it: its settings and players
+		/// (a saved session's if theSaved).</summary>
+		public CSteamID OpenLobby(string theSettings, string thePlayers, bool theSaved = false)
+		{
+			CSteamID aLobby = CSteamID.Nil;
+			As(() =>
+			{
+				SteamMatchmaking.CreateLobby(ELobbyType.k_ELobbyTypePublic, 8);
+				SteamMatchmaking.RequestLobbyList();
+				aLobby = SteamMatchmaking.GetLobbyByIndex(0);
+				SteamMatchmaking.SetLobbyData(aLobby, "name", "Hal World");
+				SteamMatchmaking.SetLobbyData(aLobby, "password", "secret");
+				SteamMatchmaking.SetLobbyData(aLobby, "creator", Id.ToString());
+				if (theSaved)
+				{
+					SteamMatchmaking.SetLobbyData(aLobby, "saved_session", "1");
+				}
+				SteamMatchmaking.SetLobbyData(aLobby, "max_players", "8");
+				SteamMatchmaking.SetLobbyData(aLobby, "game_version", Quavetro.Game.Kernel.Version.GetShort());
+				SteamMatchmaking.SetLobbyData(aLobby, "settings", theSettings);
+				SteamMatchmaking.SetLobbyData(aLobby, "players", thePlayers);
+			});
+			return aLobby;
+		}
+
 		public void As(Action theAction)
 		{
 			CSteamID aWas = SteamStandIn.CurrentUser;

@@ -87,21 +87,7 @@ namespace Tests.Multiplayer
 			Game.Boot();
 			CSteamID aMe = Kernel.Multiplayers.GetSteamID();
 			RemotePeer aHal = new RemotePeer("Hal");
-			CSteamID aLobby = CSteamID.Nil;
-			aHal.As(() =>
-			{
-				SteamMatchmaking.CreateLobby(ELobbyType.k_ELobbyTypePublic, 8);
-				SteamMatchmaking.RequestLobbyList();
-				aLobby = SteamMatchmaking.GetLobbyByIndex(0);
-				SteamMatchmaking.SetLobbyData(aLobby, "name", "Hal World");
-				SteamMatchmaking.SetLobbyData(aLobby, "password", "secret");
-				SteamMatchmaking.SetLobbyData(aLobby, "creator", aHal.Id.ToString());
-				SteamMatchmaking.SetLobbyData(aLobby, "saved_session", "1");
-				SteamMatchmaking.SetLobbyData(aLobby, "max_players", "8");
-				SteamMatchmaking.SetLobbyData(aLobby, "game_version", Kernel.Version.GetShort());
-				SteamMatchmaking.SetLobbyData(aLobby, "settings", "0|2|" + aHal.Id + "|0|Warrior|" + aMe + "|0|Berserk|2|2|2|2|0");
-				SteamMatchmaking.SetLobbyData(aLobby, "players", "2|" + aHal.Id + "|" + aMe);
-			});
+			CSteamID aLobby = aHal.OpenLobby("0|2|" + aHal.Id + "|0|Warrior|" + aMe + "|0|Berserk|2|2|2|2|0", "2|" + aHal.Id + "|" + aMe, true);
 
 			Game.Feed("click Multiplayer", "click Join", "wait 2", "click joinButton", "wait 2", "text mPassword secret", "click ServerPasswordDialog/Yes");
 			Mp.Until<Quavetro.Game.UI.Forms.WorldSettingsDialog>();
