@@ -147,11 +147,16 @@ namespace Tests.Multiplayer
 			Assert.True(Kernel.FormManager.Get<GameForm>().HealthBar.gameObject.activeSelf);
 		}
 
-		// J59: Bob's hero hits the host's greenhouse (his game sends the blow to the server): its Hp falls, the repair hint shows, the repair restores it
+		// J59: in a game of two players a land its landlord is its last player (Bob), so the host's view of her greenhouse keeps the tag
+		// "Buildings": on the horde night (the state it starts from) the skeleton hits it, the repair hint shows, her bow kills it and
+		// the repair restores it (README "Multiplayer jobs": HordeA.txt; the lands' other creatures kept out, so no wolf to shoot first,
+		// and the skeleton before her: no turn)
 		[Fact]
-		public void AnotherPlayersBlowDamagesTheGreenhouseThatIsRepaired()
+		public void TheHordesBlowsDamageTheGreenhouseThatIsRepaired()
 		{
-			RemotePeer aBob = HostWithBob(-1);
+			Game.Boot();
+			Tests.World.World.WithoutFauna("ID_4000");
+			HostWithBob(-1, false);
 			Game.Player.Inventory.AddItemToBags("ID_10", 3);
 			Game.Feed(Tests.Castle.CastleScene.Minibuilding);
 			BuildingBehaviour aSite = UnityEngine.Object.FindObjectOfType<BuildingBehaviour>();
@@ -159,21 +164,26 @@ namespace Tests.Multiplayer
 			Game.Feed("click Minibuilding/Greenhouse", "wait 2", "click mBuildPanel/mBuildButton", "wait 200");
 			Quavetro.Game.Buildings.Building aGreenhouse = aSite.Building;
 			Assert.Equal(BuildingType.GreenHouse, aGreenhouse.Type);
+			Assert.Equal("Buildings", aSite.BuildingObject.tag);
 
-			aBob.Send((short)NetworkMessageType.SERVER_EVENT, Event(aBob, MultiplayerEvent.BUILDING_HIT, (int)Game.Player.HomeLand, (int)aSite.button.side, aGreenhouse.HpMax / 2, string.Empty));
-			Game.Feed("wait 2");
-			Assert.Equal(aGreenhouse.HpMax - aGreenhouse.HpMax / 2, aGreenhouse.Hp);
-			Assert.True(aSite.transform.Find("Icons/Repair").gameObject.activeSelf);
+			var aTimer = Kernel.GameSession.GameTimer;
+			aTimer.Update(((Kernel.GameBalance.Different.HordePeriod - aTimer.CurrentDay) * aTimer.HourCount + aTimer.DayHourCount - aTimer.DayHour) * aTimer.HourLength + 0.01f);
+			GameObject aHint = aSite.transform.Find("Icons/Repair").gameObject;
+			Game.Feed("action ChangeWeapon", "wait 2");
+			Game.Until(() => aHint.activeSelf, "the skeleton's blows at the greenhouse", 6000);
+			Game.Feed("action Attack 20", "wait 2100");
+			Assert.Contains("Add to achievment ID_6014", Game.Log);
 			Game.Feed(Tests.Castle.CastleScene.Use);
 			Game.Feed("click Minibuilding/Repair", "wait 2", "click mRepairPanel/mBuildButton", "wait 200");
 			Assert.Equal(aGreenhouse.HpMax, aGreenhouse.Hp);
+			Assert.False(aHint.activeSelf);
 			Assert.DoesNotContain("[Exception]", Game.Log);
 		}
 
-		// The host's game with Bob joined (in theLand if not -1) and his world loaded
-		private static RemotePeer HostWithBob(int theLand)
+		// The host's game (booted first if theBoot) with Bob joined (in theLand if not -1) and his world loaded
+		private static RemotePeer HostWithBob(int theLand, bool theBoot = true)
 		{
-			Mp.Host();
+			Mp.Host(theBoot);
 			RemotePeer aBob = new RemotePeer("Bob");
 			aBob.Join(Kernel.Multiplayers.LobbyID, theLand);
 			aBob.ReceiveWorld();

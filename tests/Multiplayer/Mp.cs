@@ -13,11 +13,15 @@ namespace Tests.Multiplayer
 	{
 		/// <summary>
 		/// Boots into the main menu and hosts a new game from the first multiplayer slot by its lines: two players a land,
-		/// the password "secret", world settings OK, the Valkyrie; frames until the session runs in the hero's location.
+		/// the password "secret", world settings OK, the Valkyrie; frames until the session runs in the hero's location
+		/// (theBoot false: from the main menu already booted).
 		/// </summary>
-		public static void Host()
+		public static void Host(bool theBoot = true)
 		{
-			Game.Boot();
+			if (theBoot)
+			{
+				Game.Boot();
+			}
 			Game.Feed("click Multiplayer", "click Host", "click Slot0/NewGame", "click mPlayerCount", "click mPlayerCount", "text mPassword secret", "click Create");
 			Enter(ActorClass.Valkyrie);
 		}
