@@ -292,6 +292,12 @@ namespace UnityEngine
 		/** By full name first, else by simple name (the game's types before the stand-ins'). */
 		internal static Type FindComponentType(string theName)
 		{
+			return FindType(theName, typeof(Component));
+		}
+
+		/** A concrete type of theBase, found as FindComponentType finds a component's. */
+		internal static Type FindType(string theName, Type theBase)
+		{
 			Type aBySimpleName = null;
 			foreach (Assembly aAssembly in AppDomain.CurrentDomain.GetAssemblies())
 			{
@@ -306,7 +312,7 @@ namespace UnityEngine
 				}
 				foreach (Type aType in aTypes)
 				{
-					if (aType == null || aType.IsAbstract || !typeof(Component).IsAssignableFrom(aType))
+					if (aType == null || aType.IsAbstract || !theBase.IsAssignableFrom(aType))
 					{
 						continue;
 					}

@@ -266,21 +266,6 @@ namespace UnityEngine
 			return aObject;
 		}
 
-		private static Type FindAssetType(string theName)
-		{
-			foreach (System.Reflection.Assembly aAssembly in AppDomain.CurrentDomain.GetAssemblies())
-			{
-				foreach (Type aType in aAssembly.GetExportedTypes())
-				{
-					if (aType.Name == theName && typeof(ScriptableObject).IsAssignableFrom(aType))
-					{
-						return aType;
-					}
-				}
-			}
-			return null;
-		}
-
 		private static Type FindType(string theName)
 		{
 			Type aType;
@@ -562,7 +547,7 @@ namespace UnityEngine
 					string aClass = aLine.Trim();
 					if (aClass.Length > 0 && !aClass.StartsWith("#") && aClass.IndexOf('=') < 0)
 					{
-						theType = typeof(Object).Assembly.GetType("UnityEngine." + aClass) ?? FindAssetType(aClass) ?? theType;
+						theType = typeof(Object).Assembly.GetType("UnityEngine." + aClass) ?? EngineHost.FindType(aClass, typeof(ScriptableObject)) ?? theType;
 						break;
 					}
 				}
