@@ -91,10 +91,7 @@ namespace Tests.Actors
 			Assert.Equal(mData.Characteristics.GetIntValue(CharacteristicType.Damage) + mHero.GetActiveWeapon().Charactersitics.GetIntValue(CharacteristicType.Damage), mHero.GetDamage());
 
 			Assert.Equal(0, mHero.GetArmorValue());
-			Game.Feed(Tests.Craft.ShopTests.ToShop);
-			Game.Feed(Tests.Craft.ShopTests.Shopping);
-			Game.Feed(Tests.Craft.ShopTests.Wear);
-			Game.Feed(Tests.Craft.ShopTests.ToSiberia);
+			Game.Feed(Tests.Craft.ShopTests.Outfit);
 			Assert.Equal(3, mHero.GetArmorValue());
 			Quavetro.Game.Packs.Pack aHelmet = mHero.Armors.GetPack(Quavetro.Game.Inventories.ArmorSlot.Hemlet);
 			int aDurability = aHelmet.Durability;

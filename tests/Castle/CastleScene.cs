@@ -71,14 +71,13 @@ namespace Tests.Castle
 
 		/** From the ground scene by the world map to the town (bought), by its forest sign to the forest, whose two grown trees (x -10, 10) are felled with Make held. */
 		public static readonly string[] ForestWood =
-		{
-			"action Teleport", "wait 5", "click YesNoDialog/Yes", "wait 300", "place SceneSettings 0 0", "wait 100", "click Town", "action UISubmit", "wait 5",
-			"click YesNoDialog/Yes", "wait 300", "place SceneSettings 0 0", "set SceneSettings.showGamePerson = true", "wait 100", "place TownTeleport 0 0",
+		[
+			.. Tests.Craft.ShopTests.ToTown, "place TownTeleport 0 0",
 			"set Forest: ActiveElement", "set Forest: GameObject.tag = use", "set Forest: GameObject.layer = 9", "set Forest: BoxCollider2D",
 			"set Forest: Transform.localPosition = 2, 0", "set TownTeleport.woodButtons.forest = Forest", "wait 5", "action Use 0.3", "wait 60", "click LocationButton1",
 			"wait 300", "place SceneSettings 0 0", "set SceneSettings.showGamePerson = true", "wait 100", "action MoveLeft 5", "action Make 20", "wait 1500",
 			"action MoveRight 8", "action Make 20", "wait 1500"
-		};
+		];
 
 		/** The Use key at the nearest object, twice: a use whose form stays open leaves that object ignored until the key is pressed again. */
 		public static readonly string[] Use = { "action Use 0.3", "wait 30", "action Use 0.3", "wait 120" };

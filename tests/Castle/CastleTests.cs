@@ -56,8 +56,7 @@ namespace Tests.Castle
 			Assert.Equal("WWL_1_100", aCastle.LeftWall.GameObject.name);
 			Assert.Equal("WTL_1_100", aCastle.LeftTower.GameObject.name);
 
-			var aTimer = Kernel.GameSession.GameTimer;
-			aTimer.Update(((Kernel.GameBalance.Different.HordePeriod - aTimer.CurrentDay) * aTimer.HourCount + aTimer.DayHourCount - aTimer.DayHour) * aTimer.HourLength + 0.01f);
+			Tests.World.GameLogicTests.To(Kernel.GameBalance.Different.HordePeriod, Kernel.GameSession.GameTimer.DayHourCount);
 			Game.Feed("action MoveLeft 1.2", "wait 200");
 			GameObject aHint = aBehaviour.transform.Find("Icons/Repair").gameObject;
 			Game.Until(() => aHint.activeSelf, "the skeleton's blows at the castle", 6000);

@@ -16,15 +16,21 @@ namespace Tests.Craft
 	[Collection("EngineHost")]
 	public class ShopTests : IDisposable
 	{
-		/** From the hero's land by the world map to the town, bought for its price; its shop door as the town's scene holds it, up into the shop. */
-		public static readonly string[] ToShop =
+		/** From the hero's land by the world map to the town, bought for its price. */
+		public static readonly string[] ToTown =
 		{
 			"action Teleport", "wait 5", "click YesNoDialog/Yes", "wait 300", "place SceneSettings 0 0", "wait 100", "click Town",
 			"action UISubmit", "wait 5", "click YesNoDialog/Yes", "wait 300", "place SceneSettings 0 0",
-			"set SceneSettings.showGamePerson = true", "wait 100", "place Door 2 0 ShopDoor", "set GameObject.tag = door",
+			"set SceneSettings.showGamePerson = true", "wait 100"
+		};
+
+		/** To the town; its shop door as the town's scene holds it, up into the shop. */
+		public static readonly string[] ToShop =
+		[
+			.. ToTown, "place Door 2 0 ShopDoor", "set GameObject.tag = door",
 			"set GameObject.layer = 9", "set BoxCollider2D", "set Door.UpLocation = Shop", "wait 5", "action MoveUp", "wait 300",
 			"place SceneSettings 0 0", "set SceneSettings.showGamePerson = true", "wait 100"
-		};
+		];
 
 		/** In the shop: the trap and the helmet bought, the shield refused (too dear), the sword sold from the hero screen's
 		    weapon slot, the shield bought; the HUD's back button to the town. */
@@ -52,6 +58,9 @@ namespace Tests.Craft
 			"click Siberia", "action UISubmit", "wait 300", "place SceneSettings 0 0", "set SceneSettings.showGamePerson = true",
 			"wait 100"
 		};
+
+		/** The shop's round from the hero's land: to the shop, the shopping, the trap, helmet and shield put on in the town, back to Siberia. */
+		public static readonly string[] Outfit = [.. ToShop, .. Shopping, .. Wear, .. ToSiberia];
 
 		public ShopTests()
 		{

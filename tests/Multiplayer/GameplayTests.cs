@@ -166,8 +166,7 @@ namespace Tests.Multiplayer
 			Assert.Equal(BuildingType.GreenHouse, aGreenhouse.Type);
 			Assert.Equal("Buildings", aSite.BuildingObject.tag);
 
-			var aTimer = Kernel.GameSession.GameTimer;
-			aTimer.Update(((Kernel.GameBalance.Different.HordePeriod - aTimer.CurrentDay) * aTimer.HourCount + aTimer.DayHourCount - aTimer.DayHour) * aTimer.HourLength + 0.01f);
+			Tests.World.GameLogicTests.To(Kernel.GameBalance.Different.HordePeriod, Kernel.GameSession.GameTimer.DayHourCount);
 			GameObject aHint = aSite.transform.Find("Icons/Repair").gameObject;
 			Game.Feed("action ChangeWeapon", "wait 2");
 			Game.Until(() => aHint.activeSelf, "the skeleton's blows at the greenhouse", 6000);

@@ -44,7 +44,6 @@ namespace Tests.Multiplayer
 			Transport.PacketHandler += OnPacket;
 		}
 
-		/// <summary>Runs theAction with this peer signed in.</summary>
 		/// <summary>This peer's password lobby "Hal World" of this game's version, as his game hosts it: its settings and players
 		/// (a saved session's if theSaved).</summary>
 		public CSteamID OpenLobby(string theSettings, string thePlayers, bool theSaved = false)
@@ -70,6 +69,7 @@ namespace Tests.Multiplayer
 			return aLobby;
 		}
 
+		/// <summary>Runs theAction with this peer signed in.</summary>
 		public void As(Action theAction)
 		{
 			CSteamID aWas = SteamStandIn.CurrentUser;

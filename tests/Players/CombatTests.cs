@@ -61,10 +61,7 @@ namespace Tests.Players
 		public void RaisedShieldTakesTheBlow()
 		{
 			Player aHero = Hero.Start();
-			Game.Feed(Tests.Craft.ShopTests.ToShop);
-			Game.Feed(Tests.Craft.ShopTests.Shopping);
-			Game.Feed(Tests.Craft.ShopTests.Wear);
-			Game.Feed(Tests.Craft.ShopTests.ToSiberia);
+			Game.Feed(Tests.Craft.ShopTests.Outfit);
 			Quavetro.Game.Packs.Pack aShield = aHero.Armors.GetPack(Quavetro.Game.Inventories.ArmorSlot.Shield);
 			int aDurability = aShield.Durability;
 

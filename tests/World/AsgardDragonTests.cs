@@ -32,10 +32,7 @@ namespace Tests.World
 		public void OdinKillsTheLoserTeamsAndShowsTheStatistics()
 		{
 			World.Start();
-			for (int i = 927; i <= 947; i++)
-			{
-				Game.Player.Team.ActivatePortalFragment("ID_" + i, false);
-			}
+			StoryTests.OtherFragmentsFound();
 			Game.Player.Inventory.AddItemToBags("ID_926", 1);
 			Game.Feed(StoryTests.Portal(-2.0f));
 			Game.Feed("action MoveLeft 0.8", "wait 60");

@@ -28,7 +28,7 @@ namespace Tests.World
 		}
 
 		// Game time to the start of the theDay's day (theHour)
-		private static void To(int theDay, int theHour)
+		internal static void To(int theDay, int theHour)
 		{
 			float aHours = (theDay - Kernel.GameSession.GameTimer.CurrentDay) * Kernel.GameSession.GameTimer.HourCount + theHour - Kernel.GameSession.GameTimer.DayHour;
 			Kernel.GameSession.GameTimer.Update(aHours * Kernel.GameSession.GameTimer.HourLength + 0.01f);

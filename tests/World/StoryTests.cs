@@ -136,10 +136,7 @@ namespace Tests.World
 		[Fact]
 		public void FragmentsOpenTheAsgardPortal()
 		{
-			for (int i = 927; i <= 947; i++)
-			{
-				Game.Player.Team.ActivatePortalFragment("ID_" + i, false);
-			}
+			OtherFragmentsFound();
 			Game.Player.Inventory.AddItemToBags("ID_36", 1);
 			Game.Feed(ToTheBeggar);
 			Letter("ID_8004");
@@ -155,6 +152,15 @@ namespace Tests.World
 			Game.LoadScene(Locations.GetSceneName(Location.Asgard), true);
 			Assert.Equal(Team.AsgardPortalState.Finished, Game.Player.Team.PortalState);
 			Assert.Contains("Add to achievment ID_6034", Game.Log);
+		}
+
+		/// <summary>The team has found the portal's fragments but the first (ID_926), which its hero is to bring.</summary>
+		internal static void OtherFragmentsFound()
+		{
+			for (int i = 927; i <= 947; i++)
+			{
+				Game.Player.Team.ActivatePortalFragment("ID_" + i, false);
+			}
 		}
 
 		/// <summary>The scene's Asgard portal at theX (README "Travel, story and other jobs"): its fragments' places, its assembled and

@@ -34,10 +34,7 @@ namespace Tests.World
 		[Fact]
 		public void TrapCatchesTheCreatureThatStepsOnIt()
 		{
-			Game.Feed(Tests.Craft.ShopTests.ToShop);
-			Game.Feed(Tests.Craft.ShopTests.Shopping);
-			Game.Feed(Tests.Craft.ShopTests.Wear);
-			Game.Feed(Tests.Craft.ShopTests.ToSiberia);
+			Game.Feed(Tests.Craft.ShopTests.Outfit);
 			Game.Feed("action HotKey1", "wait 2");
 			TrapBehaviour aTrap = UnityEngine.Object.FindObjectOfType<TrapBehaviour>();
 			Assert.Equal("TrapContainer", aTrap.transform.parent.name);
