@@ -138,7 +138,8 @@ namespace Tests.Editor
 		}
 
 		// J142: the screen's Start runs the fight of the chosen bot and creature at the typed speed to its end;
-		// each next Start fights with the weapon then chosen (the sword, then none: the first fight's unarmed hits again)
+		// each next Start fights with the class and weapon then chosen (the Warrior with the sword: hits of 15; then the
+		// Shaman, none typed: his unarmed hits of 5)
 		[Fact]
 		public void BalancerSimulatesTheFightToItsEnd()
 		{
@@ -149,15 +150,14 @@ namespace Tests.Editor
 			Assert.Equal(new[] { "Die", "StopSession" }, aStatistic.Actions.Skip(aStatistic.Actions.Count - 2).Select(theAction => theAction.Type));
 
 			Console.SetOut(mLog);
-			foreach (string aWeapon in new[] { "ID_600", "none" })
-			{
-				EngineHost.Script(new StringReader("text inputTemplate(Clone)#0 " + aWeapon + "\nwait 1\nclick startButton\nwait 600"));
-			}
+			Game.Feed("text leftPanel/ItemsLayout(Clone)/inputTemplate(Clone)#0 ID_600", "wait 1", "click startButton", "wait 600",
+				"choose leftPanel/ItemsLayout(Clone)/drowpTemplate(Clone) Shaman", "wait 1",
+				"text leftPanel/ItemsLayout(Clone)/inputTemplate(Clone)#0 none", "wait 1", "click startButton", "wait 600");
 			Console.SetOut(mConsole);
 			string[] aFights = mLog.ToString().Split("Type: StartSession");
 			Func<int, string[]> aBotHits = theFight => aFights[theFight].Split('\n').Where(theLine => theLine.Contains("Initiator: Quavetro.Game.Bot.BotPlayer")).Distinct().ToArray();
-			Assert.NotEqual(aBotHits(1), aBotHits(2));
-			Assert.Equal(aBotHits(1), aBotHits(3));
+			Assert.Contains(" Damage 15 ", Assert.Single(aBotHits(2)));
+			Assert.Contains(" Damage 5 ", Assert.Single(aBotHits(3)));
 			Assert.DoesNotContain("[Exception]", mLog.ToString());
 		}
 

@@ -359,6 +359,7 @@ public class BalancerPresenter: MonoBehaviour
             Destroy(item);
         
         actorChrList.Clear();
+        model.ActorEquip.Clear();
 
         if (actor.Description != null)
         {
