@@ -192,7 +192,7 @@ namespace UnityEngine
 			{
 				if (aComponent.GetType().Name.EndsWith("InputField"))
 				{
-					aComponent.GetType().GetProperty("text").SetValue(aComponent, theText);
+					Call(aComponent.GetType().GetProperty("text").GetSetMethod(), aComponent, new object[] { theText });
 					return;
 				}
 			}
