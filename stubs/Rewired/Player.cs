@@ -59,7 +59,8 @@ namespace Rewired
 	}
 
 	// Button states come from the host's `action <id|name> [seconds]` lines (a leading '-' on the
-	// name presses the negative direction) and from keys bound in the enabled keyboard maps.
+	// name presses the negative direction), from keys bound in the enabled keyboard maps and, while a joystick is
+	// connected, from the JoystickButton keys of the buttons bound in its enabled maps.
 	public class Player
 	{
 		private readonly Dictionary<int, ButtonState> mPositive = new Dictionary<int, ButtonState>();
@@ -177,11 +178,12 @@ namespace Rewired
 			HashSet<int> aNegative = new HashSet<int>(theNegative);
 			foreach (ControllerMap aMap in mControllers.maps.Maps)
 			{
-				if (!aMap.enabled || aMap.controllerType != ControllerType.Keyboard)
+				if (!aMap.enabled || aMap.controllerType != ControllerType.Keyboard && (aMap.controllerType != ControllerType.Joystick || mControllers.joystickCount == 0))
 					continue;
 				foreach (ActionElementMap aElement in aMap.AllMaps)
 				{
-					if (aElement.keyCode == KeyCode.None || !UnityEngine.Input.GetKey(aElement.keyCode))
+					KeyCode aKey = aMap.controllerType == ControllerType.Joystick ? KeyCode.JoystickButton0 + aElement.elementIdentifierId : aElement.keyCode;
+					if (aKey == KeyCode.None || !UnityEngine.Input.GetKey(aKey))
 						continue;
 					(aElement.axisContribution == Pole.Negative ? aNegative : aPositive).Add(aElement.actionId);
 				}

@@ -120,13 +120,16 @@ namespace Tests.Hud
 			Assert.True(aFood.GetCell(3).IsEmpty);
 		}
 
-		// J61, J32: a pad plugged in is announced, its button pressed turns the tip's key into the pad's glyph; pulled out,
-		// the key is back
+		// J61, J32: a pad plugged in is announced, its buttons press the selected cell's actions (X takes the sword off,
+		// A equips it again) and turn the tip's key into the pad's glyph; pulled out, the key is back
 		[Fact]
-		public void PadConnectedShowsItsGlyphs()
+		public void PadConnectedPressesActionsAndShowsItsGlyphs()
 		{
-			Game.Feed("action Inventory", "wait 2", "select Bag0/Cell0", "wait 2", "pad connect", "wait 2", "key JoystickButton0", "wait 2");
+			Game.Feed("action Inventory", "wait 2", "pad connect", "wait 2", "select mEquipmentView/Cell0", "wait 1", "key JoystickButton2", "wait 2");
 			Assert.Contains("A controller was connected! Name = Gamepad Id = 0 Type = Joystick", Game.Log);
+			Assert.True(Game.Player.Equipment.Storage.GetCell((int)EquipmentSlot.MeleeWeapon).IsEmpty);
+			Game.Feed("select Bag0/Cell0", "wait 1", "key JoystickButton0", "wait 2");
+			Assert.Equal("ID_600", Game.Player.Equipment.GetSlotItemId(EquipmentSlot.MeleeWeapon));
 			Assert.Contains("<sprite name=\"A\"></size> EQUIP", Hero.GetComponent<ContextTipPanel>().TipsText.Text);
 			Game.Feed("pad disconnect", "wait 2");
 			Assert.Contains("[E]</color> EQUIP", Hero.GetComponent<ContextTipPanel>().TipsText.Text);
