@@ -33,7 +33,7 @@ namespace Tests.World
 		{
 			World.Start();
 			StoryTests.OtherFragmentsFound();
-			Game.Player.Inventory.AddItemToBags("ID_926", 1);
+			Game.Player.Inventory.AddItemToBags("ID_947", 1);
 			Game.Feed(StoryTests.Portal(-2.0f));
 			Game.Feed("action MoveLeft 0.8", "wait 60");
 			Game.LoadScene(Locations.GetSceneName(Location.Asgard), true);

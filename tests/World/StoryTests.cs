@@ -130,34 +130,31 @@ namespace Tests.World
 			Assert.NotNull(Game.Player.Journal.FindRecord("ID_8005"));
 		}
 
-		// J125: the beggar's next tasks give the portal's fragments (the team has found the 21 others; the hero has his first task's pelt):
-		// the dialog's Complete takes the berry asked and gives the fragment; the hero brings it into the scene's portal, which takes it:
-		// assembled, it opens, and its opening leads him to Asgard
+		// J125: the team has found the beggar's 21 fragments; the scene's portal that lacks only the last awakes the hell: the land's wolf troop dies
+		// and the hell's troop ID_6002 rises (x -20), whose skeleton, killed by the held Attack, leaves the last fragment (ID_947); picked up and
+		// brought into the portal, it is taken: assembled, the portal opens, and its opening leads the hero to Asgard
 		[Fact]
-		public void FragmentsOpenTheAsgardPortal()
+		public void HellGivesTheLastFragmentAndThePortalOpens()
 		{
 			OtherFragmentsFound();
-			Game.Player.Inventory.AddItemToBags("ID_36", 1);
-			Game.Feed(ToTheBeggar);
-			Letter("ID_8004");
-			Game.Feed("click Message/Complete", "wait 2", "action Use 1", "wait 120");
-			Letter("ID_8006");
-			Game.Feed("click Message/Complete", "wait 2");
-			Assert.Equal(1, Game.Player.GetItemCount("ID_926"));
-
-			Game.Feed(Portal(Game.Player.Position.x - 2.0f));
-			Game.Feed("action MoveLeft 0.8", "wait 60");
+			Game.Feed(Portal(-12.0f));
+			Game.Feed("wait 600");
+			Assert.Contains("AwakeHell", Game.Log);
+			Game.Feed(World.WolfFight);
+			Game.Feed("wait 700", "action Pickup 0.5", "wait 60");
+			Assert.Equal(1, Game.Player.GetItemCount("ID_947"));
+			Game.Feed("action MoveRight 0.5", "wait 200");
 			Game.Until(() => Game.Player.Team.IsPortalAssembled, "the portal assembled", 300);
-			Assert.Equal(0, Game.Player.GetItemCount("ID_926"));
+			Assert.Equal(0, Game.Player.GetItemCount("ID_947"));
 			Game.LoadScene(Locations.GetSceneName(Location.Asgard), true);
 			Assert.Equal(Team.AsgardPortalState.Finished, Game.Player.Team.PortalState);
 			Assert.Contains("Add to achievment ID_6034", Game.Log);
 		}
 
-		/// <summary>The team has found the portal's fragments but the first (ID_926), which its hero is to bring.</summary>
+		/// <summary>The team has found the portal's fragments but the last (ID_947), the beggar's 21 (his tasks' prizes).</summary>
 		internal static void OtherFragmentsFound()
 		{
-			for (int i = 927; i <= 947; i++)
+			for (int i = 926; i <= 946; i++)
 			{
 				Game.Player.Team.ActivatePortalFragment("ID_" + i, false);
 			}
