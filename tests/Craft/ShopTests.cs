@@ -32,6 +32,15 @@ namespace Tests.Craft
 			"place SceneSettings 0 0", "set SceneSettings.showGamePerson = true", "wait 100"
 		];
 
+		/** In the shop, dragged (the shop's own take and drop): the trap from the stock to the first hot slot (bought), the pick
+		    from its slot to an empty stock cell (sold). */
+		public static readonly string[] Dragging =
+		{
+			"select Shop/mPanel/Cell12", "wait 1", "action TakeAndDrop", "wait 2", "select mHotPanel/Cell5", "wait 1",
+			"action TakeAndDrop", "wait 2", "select mHotPanel/Cell3", "wait 1", "action TakeAndDrop", "wait 2",
+			"select Shop/mPanel/Cell20", "wait 1", "action TakeAndDrop", "wait 2"
+		};
+
 		/** In the shop: the trap and the helmet bought, the shield refused (too dear), the sword sold from the hero screen's
 		    weapon slot, the shield bought; the HUD's back button to the town. */
 		public static readonly string[] Shopping =
@@ -73,8 +82,9 @@ namespace Tests.Craft
 			Game.Shutdown();
 		}
 
-		// J45: a pack of the shop's stock is bought for its cost, one the hero can't pay for is refused, one of his is sold for
-		// its sell cost; the back button leaves for the town
+		// J45: a pack dragged from the shop's stock is bought for its cost, one of the hero's dragged to it sold for its sell cost,
+		// each counted for ID_6028; by the Drop key a pack is bought, one the hero can't pay for is refused, one of his is sold;
+		// the back button leaves for the town
 		[Fact]
 		public void HeroBuysAndSellsAndCantBuyWithoutMoney()
 		{
@@ -86,9 +96,18 @@ namespace Tests.Craft
 			int aHelmet = Game.Player.GetBuyItemCost(aShop.GetCellView(0).Item);
 			int aShield = Game.Player.GetBuyItemCost(aShop.GetCellView(1).Item);
 			int aSword = Game.Player.GetSellItemCost(Kernel.GameBalance.Items.Get("ID_600"));
+			int aPick = Game.Player.GetSellItemCost(Kernel.GameBalance.Items.Get("ID_603"));
+
+			Game.Feed(Dragging);
+			Assert.Equal(1, Game.Player.GetItemCount("ID_401"));
+			Assert.Equal(0, Game.Player.GetItemCount("ID_603"));
+			Assert.Equal(aMoney - aTrap + aPick, Game.Player.Money);
+			Assert.Contains("Add to achievment ID_6028 - " + aTrap + "\n", Game.Log);
+			Assert.Contains("Add to achievment ID_6028 - " + aPick + "\n", Game.Log);
+			aMoney = Game.Player.Money;
 
 			Game.Feed(Shopping[..12]);
-			Assert.Equal(1, Game.Player.GetItemCount("ID_401"));
+			Assert.Equal(2, Game.Player.GetItemCount("ID_401"));
 			Assert.Equal(1, Game.Player.GetItemCount("ID_800"));
 			Assert.Equal(0, Game.Player.GetItemCount("ID_801"));
 			Assert.Equal(aMoney - aTrap - aHelmet, Game.Player.Money);
