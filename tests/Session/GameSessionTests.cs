@@ -35,6 +35,12 @@ namespace Tests.Session
 			Kernel.GameSession.Update(20 * 60.0f);
 			Assert.True(File.Exists(aProfileFile));
 
+			// the land's castle, whose door is updated every 30 frames, placed on each frame of that period: one of them updates in
+			// the frame the exit's fade ends (the session stopped, the castle's parts cleared)
+			for (int i = 0; i < 30; i++)
+			{
+				Game.Feed(Tests.Castle.CastleScene.Castle[..^1]);
+			}
 			Game.ExitToMainMenu();
 			Assert.False(Kernel.GameSession.Run);
 			Assert.Null(Kernel.Profiles.ActiveProfile);

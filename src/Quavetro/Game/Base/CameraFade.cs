@@ -5,7 +5,7 @@ namespace Quavetro.Game.Base
 {
 	/// <summary>
 	/// Fades the screen to a colour (fade out) or from it (fade in) over the next frames, drawn over everything.
-	/// It steps where it is drawn, in OnGUI, after the frame's Updates: its end (a scene's switch) comes after the scene's objects have run.
+	/// It steps once a frame in LateUpdate, after the frame's Updates: its end (a scene's switch) comes after the scene's objects have run.
 	/// </summary>
 	public class CameraFade : MonoBehaviour
 	{
@@ -49,7 +49,7 @@ namespace Quavetro.Game.Base
 			return sInstance;
 		}
 
-		private void Step()
+		private void LateUpdate()
 		{
 			if (!mActive)
 				return;
@@ -74,7 +74,6 @@ namespace Quavetro.Game.Base
 
 		private void OnGUI()
 		{
-			Step();
 			if (mColor.a <= 0f)
 				return;
 
