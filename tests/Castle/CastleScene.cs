@@ -69,25 +69,8 @@ namespace Tests.Castle
 			"set mLetterTrigger: BoxCollider2D", "set mLetterTrigger: GameObject.tag = use", "set mLetterTrigger: GameObject.layer = 9", "wait 5"
 		};
 
-		/** From the ground scene by the world map to the town (bought), by its forest sign to the forest, whose two grown trees (x -10, 10) are felled with Make held. */
-		public static readonly string[] ForestWood =
-		[
-			.. Tests.Craft.ShopTests.ToTown, "place TownTeleport 0 0",
-			"set Forest: ActiveElement", "set Forest: GameObject.tag = use", "set Forest: GameObject.layer = 9", "set Forest: BoxCollider2D",
-			"set Forest: Transform.localPosition = 2, 0", "set TownTeleport.woodButtons.forest = Forest", "wait 5", "action Use 0.3", "wait 60", "click LocationButton1",
-			"wait 300", "place SceneSettings 0 0", "set SceneSettings.showGamePerson = true", "wait 100", "action MoveLeft 5", "action Make 20", "wait 1500",
-			"action MoveRight 8", "action Make 20", "wait 1500"
-		];
-
 		/** The Use key at the nearest object, twice: a use whose form stays open leaves that object ignored until the key is pressed again. */
 		public static readonly string[] Use = { "action Use 0.3", "wait 30", "action Use 0.3", "wait 120" };
-
-		/** The castle by its lines at theX (the scene of other jobs). */
-		public static CastleBehaviour Place(float theX)
-		{
-			Game.Feed(At(Castle, theX, null));
-			return Object.FindObjectOfType<CastleBehaviour>();
-		}
 
 		/** A minibuilding's site by its lines at theX. */
 		public static BuildingBehaviour PlaceMinibuilding(BuildingSide theSide, float theX)

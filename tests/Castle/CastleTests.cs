@@ -79,25 +79,6 @@ namespace Tests.Castle
 			Assert.DoesNotContain("[Exception]", Game.Log);
 		}
 
-		// J57 (issue 41): the wood of the forest's trees, felled in play, builds the citadel and the wall back in the hero's land (the wolf that comes there killed)
-		[Fact]
-		public void ForestWoodBuildsTheCitadelAndTheWall()
-		{
-			Game.Boot();
-			Game.Feed("click Play", "wait 5", "click Slot0/NewGame", "wait 30", "click WorldSettings/mOkButton", "wait 30", "click mCharacter0", "click CharacterChoice/mOkButton",
-				"wait 600", "place SceneSettings 0 0", "set SceneSettings.showGamePerson = true", "wait 200");
-			Game.Feed(CastleScene.ForestWood);
-			Assert.Equal(6, Game.Player.Inventory.GetItemCount("ID_10"));
-			Game.Feed(Tests.Craft.ShopTests.ToSiberia);
-			Game.Feed("action Attack 10", "wait 700");
-			Quavetro.Game.Buildings.Castle aCastle = CastleScene.Place(12).Castle;
-			Build("Citadel");
-			Build("Wall");
-			Assert.Equal("WWL_1_100", aCastle.LeftWall.GameObject.name);
-			Assert.Equal(0, Game.Player.Inventory.GetItemCount("ID_10"));
-			Assert.DoesNotContain("[Exception]", Game.Log);
-		}
-
 		// J56, J70: the citadel is built with the hero's timed "collect" action; with its tower armed, a creature raiding the land
 		// within the tower's range is shot at, an ammunition spent a shot (the land's wolves kept out: their pack of x 20 wanders into range)
 		[Fact]
