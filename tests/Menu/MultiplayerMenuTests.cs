@@ -45,8 +45,9 @@ namespace Tests.Menu
 			Assert.Equal(Kernel.Multiplayers.GetFreeWorldSlot(), Kernel.FormManager.Get<WorldSettingsDialog>().TotemIndex);
 		}
 
-		// J16: Hal's server on the list; a wrong password leaves it there, the right one joins; Hal's game answers; Hal
-		// leaves: the lobby passes to this game, not its creator, which leaves it and tells the player
+		// J16: Hal's server on the list; a wrong password leaves it there, the right one joins (the wait form shows its text till the
+		// lobby answers); Hal's game answers; Hal leaves: the lobby passes to this game, not its creator, which leaves it and tells
+		// the player
 		[Fact]
 		public void JoiningAPasswordServerFromTheList()
 		{
@@ -60,6 +61,7 @@ namespace Tests.Menu
 			Game.Feed("click joinButton", "wait 2", "text mPassword wrong", "click ServerPasswordDialog/Yes", "wait 2");
 			Assert.False(Kernel.Multiplayers.IsInLobby());
 			Game.Feed("click joinButton", "wait 2", "text mPassword secret", "click ServerPasswordDialog/Yes");
+			Assert.Equal(Kernel.Localization.Get("LOBBY_CONNECTION_WAIT"), Kernel.FormManager.Get<MessageBlockForm>().GetComponentInChildren<TMPro.TMP_Text>().text);
 
 			// In the lobby, whose settings Hal's game updates with the new member in its land
 			Mp.Until<WorldSettingsDialog>();
