@@ -149,8 +149,8 @@ namespace Tests.Multiplayer
 
 		// J59: in a game of two players a land its landlord is its last player (Bob), so the host's view of her greenhouse keeps the tag
 		// "Buildings": on the horde night (the state it starts from) the skeleton hits it, the repair hint shows, her bow kills it and
-		// the repair restores it (README "Multiplayer jobs": HordeA.txt; the lands' other creatures kept out, so no wolf to shoot first,
-		// and the skeleton before her: no turn)
+		// the repair restores it for its price (README "Multiplayer jobs": HordeA.txt; the lands' other creatures kept out, so no wolf
+		// to shoot first, and the skeleton before her: no turn)
 		[Fact]
 		public void TheHordesBlowsDamageTheGreenhouseThatIsRepaired()
 		{
@@ -172,9 +172,13 @@ namespace Tests.Multiplayer
 			Game.Until(() => aHint.activeSelf, "the skeleton's blows at the greenhouse", 6000);
 			Game.Feed("action Attack 20", "wait 2100");
 			Assert.Contains("Add to achievment ID_6014", Game.Log);
+			Quavetro.Game.Settings.Recipe aPrice = Kernel.GameBalance.Buildings.GetRepairRecipe(aGreenhouse);
+			int aMoney = Game.Player.Money;
+			int aWood = Game.Player.GetItemCount("ID_10");
 			Game.Feed(Tests.Castle.CastleScene.Use);
 			Game.Feed("click Minibuilding/Repair", "wait 2", "click mRepairPanel/mBuildButton", "wait 200");
 			Assert.Equal(aGreenhouse.HpMax, aGreenhouse.Hp);
+			Assert.Equal(new[] { aMoney - aPrice.Cost, aWood - aPrice[0].ItemCount }, new[] { Game.Player.Money, Game.Player.GetItemCount("ID_10") });
 			Assert.False(aHint.activeSelf);
 			Assert.DoesNotContain("[Exception]", Game.Log);
 		}

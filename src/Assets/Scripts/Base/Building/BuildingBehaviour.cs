@@ -145,7 +145,7 @@ namespace Quavetro.Game.Buildings
                     break;
 
                 case MinibuildingForm.ActionResult.Repair:
-                    minibuildingForm.BuildPanel.RemoveItemByRecipe();
+                    minibuildingForm.RepairPanel.RemoveItemByRecipe();
                     mBuilding.Repair();
                     player.GetBehaviour<CraftBehaviour>().Craft(2.0f, () => player.GetBehaviour<TurnBehaviour>().TurnBack());
                     break;
