@@ -45,6 +45,7 @@ namespace Tests.World
 			Game.Until(() => Kernel.FormManager.Get<VictoryDialog>() != null && Kernel.FormManager.TopForm == Kernel.FormManager.Get<VictoryDialog>().gameObject, "the statistics banner", 1800);
 			Assert.False(Game.Player.Dead);
 			Assert.Equal("YOU_WIN", Kernel.FormManager.Get<VictoryDialog>().TextId);
+			Assert.Equal("You win!", Kernel.FormManager.Get<VictoryDialog>().Text);
 			Game.Feed("click Victory/Button", "wait 2");
 			Assert.True(Game.Field<GameObject>(Kernel.FormManager.Get<AsgardForm>(), "mStatisticsPanel").activeSelf);
 			Assert.DoesNotContain("[Exception]", Game.Log);

@@ -82,14 +82,14 @@ namespace Tests.World
 			Assert.DoesNotContain("[Exception]", Game.Log);
 		}
 
-		// J100, J149: the drought of the team's ultimatum (a day on, left undone: it expires in seconds of play) withers the land's plants;
+		// J100, J149: the drought of the team's ultimatum (a day on, left undone: it expires in a minute of play) withers the land's plants;
 		// the withered bush gives its withered loot by the Use key
 		[Fact]
 		public void DroughtWithersThePlants()
 		{
 			int aBerries = Game.Player.GetItemCount("ID_20");
 			World.Hours(24);
-			Game.Until(() => Kernel.GameSession.Lands.Get(Game.Player.HomeLand).Drought, "the ultimatum's drought", 600);
+			Game.Until(() => Kernel.GameSession.Lands.Get(Game.Player.HomeLand).Drought, "the ultimatum's drought", 4200);
 			Assert.All(Plants, thePlant => Assert.Equal(PlantState.Wizen, thePlant.State));
 
 			Game.Feed(Harvest);

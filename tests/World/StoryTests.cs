@@ -8,7 +8,9 @@ using Quavetro.Game.Teams;
 using Quavetro.Game.Journals;
 using Quavetro.Game.Settings;
 using Quavetro.Game.Stories;
+using Quavetro.Game.UI;
 using Quavetro.Game.UI.Forms;
+using Quavetro.Game.UI.Message;
 using Tests.Support;
 using Record = Quavetro.Game.Journals.Record;
 
@@ -58,7 +60,10 @@ namespace Tests.World
 			Hours(3);
 			Record aRecord = Game.Player.Team.Journal.FindRecord("ID_8001");
 			Assert.Equal(60, aRecord.Duration);
-			Letter("ID_8001");
+			MessageForm aLetter = Letter("ID_8001");
+			// the letter in words: the task's title, its text with the request and the prize
+			Assert.Equal("The team's task", aLetter.Text);
+			Assert.Equal("Bring 2 x Berries. Reward: 50 coins and 1 x Sword.", Game.Field<TaskPanel>(aLetter, "mTaskPanel").Text);
 
 			int aMoney = Game.Player.Money;
 			int aBerries = Game.Player.GetItemCount("ID_20");
@@ -74,9 +79,10 @@ namespace Tests.World
 			Assert.False(MessageForm.IsActive());
 		}
 
-		// J119, J149, J150: the team's ultimatum (ID_7002, started with the game) comes a day on, after the team's first letter; left undone it
-		// expires on the journal's timer (seconds of play) and its sanction, a drought, falls on the land, the scene's colour grading fades to
-		// the drought's tint; the drought ends after its hours, the tint fades away
+		// J119, J149, J150: the team's ultimatum (ID_7002, started with the game) comes a day on, after the team's first letter, its letter
+		// in time (in words); left undone it expires on the journal's timer (a minute of play) and its sanction, a drought, falls on the land:
+		// the hero gets the drought's effect, the scene's colour grading fades to the drought's tint; the drought ends after its hours,
+		// the effect stops and the tint fades away
 		[Fact]
 		public void ExpiredUltimatumBringsItsDrought()
 		{
@@ -84,19 +90,40 @@ namespace Tests.World
 			Assert.NotNull(Game.Player.Team.Journal.FindRecord("ID_8003"));
 			Letter("ID_8001");
 			Game.Feed("click Message/Close", "wait 2");
-			Letter("ID_8003");
-			Game.Feed("click Message/Close", "wait 180");
-			Assert.True(Kernel.GameSession.Lands.Get(Game.Player.HomeLand).Drought);
+			MessageForm aLetter = Letter("ID_8003");
+			Assert.Equal("Ultimatum: drought", aLetter.Text);
+			Assert.Equal("Bring 3 x Wolf pelt in time, or a drought will fall on your land.", Game.Field<UltimatumPanel>(aLetter, "mUltimatumPanel").Text);
+			Assert.False(Kernel.GameSession.Lands.Get(Game.Player.HomeLand).Drought);
+			Game.Feed("click Message/Close", "wait 2");
+			Game.Until(() => Kernel.GameSession.Lands.Get(Game.Player.HomeLand).Drought, "the ultimatum's drought", 3600);
+			Assert.NotNull(Game.Player.Effects.FindLast("DROUGHT"));
 			Colorful.ShadowsMidtonesHighlights aGrading = Engine.DContainer.ResolveNamed<UnityEngine.Camera>("SceneCamera").GetComponent<Colorful.ShadowsMidtonesHighlights>();
 			Game.Feed("wait 360");
 			Assert.True(aGrading.Shadows.b < 0.9f);
 
 			Hours(Kernel.GameBalance.Lands.Get((ushort)Game.Player.HomeLand).DroughtDuration + 1);
 			Assert.False(Kernel.GameSession.Lands.Get(Game.Player.HomeLand).Drought);
+			Assert.Null(Game.Player.Effects.FindLast("DROUGHT"));
 			// on into the next day's light (the night grades with its own blue)
 			Hours((int)(Kernel.GameSession.GameTimer.HourCount - Kernel.GameSession.GameTimer.DayHour) + 2);
 			Game.Feed("wait 360");
 			Assert.Equal(1.0f, aGrading.Shadows.b, 2);
+		}
+
+		// J119, J121: the ultimatum met: the hero has its 3 wolf pelts (his hunt's) when its letter comes; the letter's Complete takes them
+		// and completes it, and no drought falls when its minute is over
+		[Fact]
+		public void MetUltimatumBringsNoDrought()
+		{
+			Game.Player.Inventory.AddItemToBags("ID_36", 3);
+			Hours(24);
+			Letter("ID_8001");
+			Game.Feed("click Message/Close", "wait 2");
+			Letter("ID_8003");
+			Game.Feed("click Message/Complete", "wait 3700");
+			Assert.Equal(RequestState.Complete, Game.Player.Team.Journal.FindRecord("ID_8003").State);
+			Assert.Equal(0, Game.Player.GetItemCount("ID_36"));
+			Assert.False(Kernel.GameSession.Lands.Get(Game.Player.HomeLand).Drought);
 		}
 
 		// J122: the beggar of Siberia's fauna (troop ID_6006, at x -5), whose story waits: the hero walks to him and talks with the Use key:
@@ -141,7 +168,7 @@ namespace Tests.World
 			Game.Feed(ToTheBeggar);
 			Letter("ID_8004");
 			Game.Feed("click Message/Complete", "wait 2", "action Use 1", "wait 120");
-			Letter("ID_8006");
+			Assert.Equal("Bring me 1 x Berries. Reward: Portal fragment 1.", Game.Field<TaskPanel>(Letter("ID_8006"), "mTaskPanel").Text);
 			Game.Feed("click Message/Complete", "wait 2");
 			Assert.Equal(1, Game.Player.GetItemCount("ID_926"));
 
