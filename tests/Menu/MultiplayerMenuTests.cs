@@ -61,7 +61,7 @@ namespace Tests.Menu
 			Game.Feed("click joinButton", "wait 2", "text mPassword wrong", "click ServerPasswordDialog/Yes", "wait 2");
 			Assert.False(Kernel.Multiplayers.IsInLobby());
 			Game.Feed("click joinButton", "wait 2", "text mPassword secret", "click ServerPasswordDialog/Yes");
-			Assert.Equal(Kernel.Localization.Get("LOBBY_CONNECTION_WAIT"), Kernel.FormManager.Get<MessageBlockForm>().GetComponentInChildren<TMPro.TMP_Text>().text);
+			Assert.Equal("Connecting to the game...", Kernel.FormManager.Get<MessageBlockForm>().GetComponentInChildren<TMPro.TMP_Text>().text);
 
 			// In the lobby, whose settings Hal's game updates with the new member in its land
 			Mp.Until<WorldSettingsDialog>();
