@@ -82,8 +82,8 @@ namespace Tests.Actors
 			Assert.True(mHero.HpMax > aHpMax);
 		}
 
-		// J80: the helmet bought in the shop and worn by the hero screen (tests/Craft/ShopTests.cs) takes its armour off a
-		// skeleton's blow and wears by it
+		// J80: the helmet and the shield bought in the shop and worn by the hero screen (tests/Craft/ShopTests.cs) take their
+		// armour (3 and 1) off a skeleton's blow; the blow wears the helmet
 		[Fact]
 		public void WeaponAddsDamageAndArmourTakesItFromHits()
 		{
@@ -92,7 +92,7 @@ namespace Tests.Actors
 
 			Assert.Equal(0, mHero.GetArmorValue());
 			Game.Feed(Tests.Craft.ShopTests.Outfit);
-			Assert.Equal(3, mHero.GetArmorValue());
+			Assert.Equal(4, mHero.GetArmorValue());
 			Quavetro.Game.Packs.Pack aHelmet = mHero.Armors.GetPack(Quavetro.Game.Inventories.ArmorSlot.Hemlet);
 			int aDurability = aHelmet.Durability;
 
@@ -100,7 +100,7 @@ namespace Tests.Actors
 			Quavetro.Game.Fauna.Creature aFoe = Tests.Players.CombatTests.Spawn("ID_2002", mHero.Position.x + 1.5f);
 			int aHp = mHero.Hp;
 			Game.Until(() => mHero.Hp < aHp, "the skeleton's blow", 600);
-			Assert.Equal(aHp - (aFoe.Characteristics.GetIntValue(CharacteristicType.Damage) - 3), mHero.Hp);
+			Assert.Equal(aHp - (aFoe.Characteristics.GetIntValue(CharacteristicType.Damage) - 4), mHero.Hp);
 			Assert.Equal(aDurability - 1, aHelmet.Durability);
 			Assert.DoesNotContain("[Exception]", Game.Log);
 		}
