@@ -12,7 +12,8 @@ namespace Tests.Players
 {
 	using Kernel = Quavetro.Game.Kernel;
 
-	// J65, J71, J80: the held Attack key takes the creature in range as the target; each strike's "hit" event hurts it until it dies;
+	// J65, J71, J80: the held Attack key takes the creature in range as the target (the skeleton biting from 1.4, beyond the sword's
+	// reach: he steps up to it); each strike's "hit" event hurts it until it dies;
 	// each blow wears the sword and costs satiety, the kill is counted.
 	[Collection("EngineHost")]
 	public class CombatTests : IDisposable
@@ -35,7 +36,7 @@ namespace Tests.Players
 		public void HeroStrikesACreatureUntilItDies()
 		{
 			Player aHero = Hero.Start();
-			Creature aSkeleton = Spawn("ID_2002", 0.8f);
+			Creature aSkeleton = Spawn("ID_2002", 1.4f);
 			int aHp = aSkeleton.Hp;
 			Quavetro.Game.Packs.Pack aSword = aHero.GetActiveWeaponPack();
 			int aDurability = aSword.Durability;
