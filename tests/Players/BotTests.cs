@@ -47,7 +47,8 @@ namespace Tests.Players
 	
 
 		// J74, J83: the bot raids the hero's land after its attack period (the shipped 190-210 game hours, passed quickened): it comes in
-		// at the land's edge as the bots' prefab, its scene AI walks it to the hero and strikes him; his held Attack kills it (ID_6009).
+		// at the land's edge as the bots' prefab, its scene AI walks it to the hero and strikes him; turned to it, his held Attack kills it (ID_6009)
+		// before its blows kill him (its helmet takes 3 off each of his).
 		[Fact]
 		public void RaidingBotWalksInStrikesTheHeroAndDiesByHisBlows()
 		{
@@ -62,6 +63,7 @@ namespace Tests.Players
 			Assert.True(Mathf.Abs(aBot.Position.x) > 190.0f);
 
 			Game.Until(() => Mathf.Abs(aBot.Position.x - aHero.Position.x) < 30.0f, "the bot walking in", 3600);
+			Game.Feed(aBot.Position.x < aHero.Position.x ? "action MoveLeft 0.1" : "action MoveRight 0.1");
 			Game.Feed("action Attack 20");
 			Game.Until(() => aHero.Hp < aHp, "the bot's blow", 900);
 			Assert.Same(aHero.GameObject, aBot.Behaviour.Ai.Target);
