@@ -133,8 +133,8 @@ namespace Tests.World
 
 			Game.Feed("action MoveLeft 5", "wait 340", "action MoveUp", "wait 90", "action MoveDown", "wait 300", "action MoveLeft 14", "wait 900",
 				"action MoveUp", "wait 90", "action MoveDown", "wait 300", "action MoveRight 5", "wait 340", "action MoveLeft 0.1", "wait 10",
-				"action MoveUp", "wait 90", "action MoveDown", "wait 300", "action MoveRight 8", "wait 500", "action MoveLeft 0.1", "wait 10",
-				"action Attack 10", "wait 700");
+				"action MoveUp", "wait 90", "action MoveDown", "wait 300", "action MoveRight 8", "wait 500", "action Attack 10",
+				"wait 700");
 			Assert.Equal(4, Game.Player.Floor);
 			Assert.False(aChest.Locked);
 			Assert.Equal(1, aChest.Storage.GetItemCount("ID_601"));
