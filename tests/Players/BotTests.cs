@@ -46,9 +46,10 @@ namespace Tests.Players
 		}
 	
 
-		// J74, J83: the bot raids the hero's land after its attack period (the shipped 190-210 game hours, passed quickened): it comes in
-		// at the land's edge as the bots' prefab, its scene AI walks it to the hero and strikes him; turned to it, his held Attack kills it (ID_6009)
-		// before its blows kill him (its helmet takes 3 off each of his).
+		// J74, J83, J86: the bot raids the hero's land after its attack period (the shipped 190-210 game hours, passed quickened): it comes in
+		// at the land's edge as the bots' prefab, wearing the helmet of its evolution's third key, its scene AI walks it to the hero and strikes him;
+		// walking at it, his held Attack kills it (ID_6009) before its blows kill him (its helmet takes 3 off each of his), and its death's drawn
+		// armour slot is the helmet's: the helmet lies on the ground.
 		[Fact]
 		public void RaidingBotWalksInStrikesTheHeroAndDiesByHisBlows()
 		{
@@ -61,14 +62,17 @@ namespace Tests.Players
 			Time.timeScale = 1.0f;
 			Assert.Contains("Instantiate bot " + aBot.Name, Game.Log);
 			Assert.True(Mathf.Abs(aBot.Position.x) > 190.0f);
+			Assert.Equal("ID_800", aBot.Armors.Storage[0].Pack.ItemId);
 
 			Game.Until(() => Mathf.Abs(aBot.Position.x - aHero.Position.x) < 30.0f, "the bot walking in", 3600);
-			Game.Feed(aBot.Position.x < aHero.Position.x ? "action MoveLeft 0.1" : "action MoveRight 0.1");
+			Game.Feed(aBot.Position.x < aHero.Position.x ? "action MoveLeft 5" : "action MoveRight 5");
 			Game.Feed("action Attack 20");
 			Game.Until(() => aHero.Hp < aHp, "the bot's blow", 900);
 			Assert.Same(aHero.GameObject, aBot.Behaviour.Ai.Target);
 			Game.Until(() => aBot.Hp <= 0, "the hero's blows", 1200);
 			Game.Until(() => Game.Log.Contains("Add to achievment ID_6009"), "the bot's death", 300);
+			Assert.Null(aBot.Armors.Storage[0].Pack);
+			Assert.Contains(Kernel.GameSession.Loots.GetGroup(aBot.Location), theLoot => theLoot.Pack != null && theLoot.Pack.ItemId == "ID_800");
 			Assert.DoesNotContain("[Exception]", Game.Log);
 		}
 	}
