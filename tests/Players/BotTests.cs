@@ -62,7 +62,7 @@ namespace Tests.Players
 			Time.timeScale = 1.0f;
 			Assert.Contains("Instantiate bot " + aBot.Name, Game.Log);
 			Assert.True(Mathf.Abs(aBot.Position.x) > 190.0f);
-			Assert.Equal("ID_800", aBot.Armors.Storage[0].Pack.ItemId);
+			Assert.Equal("ID_800", aBot.Armors.GetPack(Quavetro.Game.Inventories.ArmorSlot.Hemlet).ItemId);
 
 			Game.Until(() => Mathf.Abs(aBot.Position.x - aHero.Position.x) < 30.0f, "the bot walking in", 3600);
 			Game.Feed(aBot.Position.x < aHero.Position.x ? "action MoveLeft 5" : "action MoveRight 5");
@@ -71,7 +71,7 @@ namespace Tests.Players
 			Assert.Same(aHero.GameObject, aBot.Behaviour.Ai.Target);
 			Game.Until(() => aBot.Hp <= 0, "the hero's blows", 1200);
 			Game.Until(() => Game.Log.Contains("Add to achievment ID_6009"), "the bot's death", 300);
-			Assert.Null(aBot.Armors.Storage[0].Pack);
+			Assert.Null(aBot.Armors.GetPack(Quavetro.Game.Inventories.ArmorSlot.Hemlet));
 			Assert.Contains(Kernel.GameSession.Loots.GetGroup(aBot.Location), theLoot => theLoot.Pack != null && theLoot.Pack.ItemId == "ID_800");
 			Assert.DoesNotContain("[Exception]", Game.Log);
 		}

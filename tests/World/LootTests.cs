@@ -53,7 +53,8 @@ namespace Tests.World
 			Assert.Equal(1, OnGround("ID_301"));
 			Assert.Equal(0, Game.Player.GetItemCount("ID_20") + Game.Player.GetItemCount("ID_301"));
 
-			Game.Feed("wait 60", "action MoveLeft 0.1", "wait 10", "action Pickup 0.3", "wait 60", "action Pickup 0.3", "wait 30", "action MoveRight 0.1", "wait 10", "action Pickup 0.3", "wait 30");
+			Game.Feed("wait 60", "action MoveLeft 0.1", "wait 10", "action Pickup 0.3", "wait 60", "action Pickup 0.3", "wait 30",
+				"action MoveRight 0.1", "wait 10", "action Pickup 0.3", "wait 30");
 			Assert.Equal(aBerries, Game.Player.GetItemCount("ID_20"));
 			Assert.Equal(1, Game.Player.GetItemCount("ID_301"));
 			string aFolder = Kernel.GameSession.DirectoryPath;
