@@ -93,6 +93,12 @@ namespace Tests.World
 			MessageForm aLetter = Letter("ID_8003");
 			Assert.Equal("Ultimatum: drought", aLetter.Text);
 			Assert.Equal("Bring 3 x Wolf pelt in time, or a drought will fall on your land.", Game.Field<UltimatumPanel>(aLetter, "mUltimatumPanel").Text);
+			// its timer counts the minute down
+			TMPro.TextMeshProUGUI aTimer = Game.Field<UltimatumPanel>(aLetter, "mUltimatumPanel").transform.Find("Timer").GetComponent<TMPro.TextMeshProUGUI>();
+			string aStart = aTimer.text;
+			Assert.Matches("^00:[0-5][0-9]$", aStart);
+			Game.Feed("wait 120");
+			Assert.True(string.CompareOrdinal(aTimer.text, aStart) < 0, aTimer.text + " after " + aStart);
 			Assert.False(Kernel.GameSession.Lands.Get(Game.Player.HomeLand).Drought);
 			Game.Feed("click Message/Close", "wait 2");
 			Game.Until(() => Kernel.GameSession.Lands.Get(Game.Player.HomeLand).Drought, "the ultimatum's drought", 3600);
