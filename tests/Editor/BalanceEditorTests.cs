@@ -138,8 +138,8 @@ namespace Tests.Editor
 		}
 
 		// J142: the screen's Start runs the fight of the chosen bot and creature at the typed speed to its end;
-		// each next Start fights with the class and weapon then chosen (the Warrior with the sword: hits of 15; then the
-		// Shaman, none typed: his unarmed hits of 5)
+		// each next Start fights with the class and weapon then chosen (the Warrior with the sword: hits of 15; none typed
+		// over it: his unarmed hits of 5; the sword typed again, then the Shaman chosen: none of the Warrior's items, hits of 5)
 		[Fact]
 		public void BalancerSimulatesTheFightToItsEnd()
 		{
@@ -151,13 +151,15 @@ namespace Tests.Editor
 
 			Console.SetOut(mLog);
 			Game.Feed("text leftPanel/ItemsLayout(Clone)/inputTemplate(Clone)#0 ID_600", "wait 1", "click startButton", "wait 600",
-				"choose leftPanel/ItemsLayout(Clone)/drowpTemplate(Clone) Shaman", "wait 1",
-				"text leftPanel/ItemsLayout(Clone)/inputTemplate(Clone)#0 none", "wait 1", "click startButton", "wait 600");
+				"text leftPanel/ItemsLayout(Clone)/inputTemplate(Clone)#0 none", "wait 1", "click startButton", "wait 600",
+				"text leftPanel/ItemsLayout(Clone)/inputTemplate(Clone)#0 ID_600", "wait 1",
+				"choose leftPanel/ItemsLayout(Clone)/drowpTemplate(Clone) Shaman", "wait 1", "click startButton", "wait 600");
 			Console.SetOut(mConsole);
 			string[] aFights = mLog.ToString().Split("Type: StartSession");
 			Func<int, string[]> aBotHits = theFight => aFights[theFight].Split('\n').Where(theLine => theLine.Contains("Initiator: Quavetro.Game.Bot.BotPlayer")).Distinct().ToArray();
 			Assert.Contains(" Damage 15 ", Assert.Single(aBotHits(2)));
 			Assert.Contains(" Damage 5 ", Assert.Single(aBotHits(3)));
+			Assert.Contains(" Damage 5 ", Assert.Single(aBotHits(4)));
 			Assert.DoesNotContain("[Exception]", mLog.ToString());
 		}
 

@@ -40,8 +40,8 @@ namespace Tests.World
 			Assert.Equal(0, OnGround("ID_36"));
 		}
 
-		// J116: the berries and the lamp dropped from the hero screen lie on the ground ("LootContainer"), the Pickup key (the hero
-		// turned to them, then back to what he walked past) takes both back; the saved Loot.txt holds neither
+		// J116: the berries and the lamp dropped from the hero screen lie on the ground ("LootContainer"), the Pickup key held (the hero
+		// back from a step away, turned to them) takes the nearest and, repeated after its half second, the other; the saved Loot.txt holds neither
 		[Fact]
 		public void DroppedBerriesAndLampArePickedUp()
 		{
@@ -53,8 +53,7 @@ namespace Tests.World
 			Assert.Equal(1, OnGround("ID_301"));
 			Assert.Equal(0, Game.Player.GetItemCount("ID_20") + Game.Player.GetItemCount("ID_301"));
 
-			Game.Feed("wait 60", "action MoveLeft 0.1", "wait 10", "action Pickup 0.3", "wait 60", "action Pickup 0.3", "wait 30",
-				"action MoveRight 0.1", "wait 10", "action Pickup 0.3", "wait 30");
+			Game.Feed("wait 60", "action MoveRight 0.1", "wait 60", "action MoveLeft 0.1", "wait 60", "action Pickup 1", "wait 90");
 			Assert.Equal(aBerries, Game.Player.GetItemCount("ID_20"));
 			Assert.Equal(1, Game.Player.GetItemCount("ID_301"));
 			string aFolder = Kernel.GameSession.DirectoryPath;
