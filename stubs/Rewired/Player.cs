@@ -14,7 +14,8 @@ namespace Rewired
 			controllerId = theControllerId;
 			keyboardKey = theKey;
 			elementType = ControllerElementType.Button;
-			elementIdentifierId = (int)theKey;
+			// a pad's element is its button's number (JoystickButton0 + id), a key's its KeyCode
+			elementIdentifierId = theControllerType == ControllerType.Joystick ? theKey - KeyCode.JoystickButton0 : (int)theKey;
 			elementIdentifierName = theKey.ToString();
 			elementIndex = theElementIndex;
 			axisPole = Pole.Positive;

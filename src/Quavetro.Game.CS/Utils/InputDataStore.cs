@@ -50,6 +50,7 @@ namespace Quavetro.Game.Utils
 
         protected override void OnControllerConnected(ControllerStatusChangedEventArgs args)
         {
+            ApplyJoystickMapping();
         }
 
         protected override void OnControllerDisconnected(ControllerStatusChangedEventArgs args)
