@@ -121,7 +121,8 @@ namespace Tests.Hud
 		}
 
 		// J61, J32: a pad plugged in is announced, its buttons press the selected cell's actions (X takes the sword off,
-		// A equips it again) and turn the tip's key into the pad's glyph; pulled out, the key is back
+		// A equips it again) and turn the tip's key into the pad's glyph; pulled out, the key is back. Plugged in again,
+		// its Game buttons alone walk the hero (the cross's left) to the wolf of x -20 and kill it (X held)
 		[Fact]
 		public void PadConnectedPressesActionsAndShowsItsGlyphs()
 		{
@@ -133,6 +134,11 @@ namespace Tests.Hud
 			Assert.Contains("<sprite name=\"A\"></size> EQUIP", Hero.GetComponent<ContextTipPanel>().TipsText.Text);
 			Game.Feed("pad disconnect", "wait 2");
 			Assert.Contains("[E]</color> EQUIP", Hero.GetComponent<ContextTipPanel>().TipsText.Text);
+
+			int aKilled = Game.Player.Statistic.GetStat(Quavetro.Game.Statistics.ActorStatistic.StatId.CreaturesKilled);
+			Game.Feed("click Hero/Close", "wait 2", "pad connect", "wait 2", "hold JoystickButton12", "wait 210", "release JoystickButton12", "wait 270",
+				"hold JoystickButton2", "wait 600", "release JoystickButton2", "wait 100", "pad disconnect", "wait 2");
+			Assert.Equal(aKilled + 1, Game.Player.Statistic.GetStat(Quavetro.Game.Statistics.ActorStatistic.StatId.CreaturesKilled));
 		}
 
 		// J37: selecting the sword's slot shows the item tooltip with its name, rarity and price; leaving it hides it

@@ -12,7 +12,7 @@ namespace Tests.Menu
 {
 	using Kernel = Quavetro.Game.Kernel;
 
-	// J22: a key rebound in the controls form and kept in the bindings file.
+	// J22: a key (and with a pad plugged in, a pad button) rebound in the controls form and kept in the bindings file.
 	[Collection("EngineHost")]
 	public class ControlsTests : IDisposable
 	{
@@ -37,12 +37,24 @@ namespace Tests.Menu
 			string aFile = Path.Combine(Game.DataPath, "Resources", "InputSettings3.txt");
 			Assert.Contains(aAction + "|F9", File.ReadAllLines(aFile));
 
-			// The defaults back in this run; the next start reads the saved key
-			Game.Feed("wait 30", "action ControlsDefault");
+			// J22, J61: a pad plugged in, the selector turns to its lines (its default buttons); one rebound is kept beside the keys
+			Game.Feed("pad connect", "wait 30", "action KeybordSelectorRight", "wait 30");
+			Assert.Equal("Button 14", aField.mappingLabel.text);
+			Game.Feed("click inputLine", "wait 2", "key JoystickButton19", "wait 30", "action ControlsSave");
+			Assert.Contains(aAction + "|19|Button|Positive|Positive", File.ReadAllLines(aFile));
+
+			// The defaults back in this run (the pad's, then, pulled out, the keys'); the next start reads the saved key and,
+			// the pad plugged in, its button
+			Game.Feed("wait 30", "action ControlsDefault", "wait 2");
+			Assert.Equal("Button 14", aField.mappingLabel.text);
+			Game.Feed("pad disconnect", "wait 30", "action ControlsDefault");
 			Assert.NotEqual("F9", aField.mappingLabel.text);
 			Game.Boot(true);
-			ControllerMap aMap = ReInput.players.GetPlayer("Player0").controllers.maps.GetFirstMapInCategory(ControllerType.Keyboard, 0, "Game");
-			Assert.Equal(KeyCode.F9, aMap.GetFirstElementMapWithAction(aAction).keyCode);
+			Rewired.Player.ControllerHelper.MapHelper aMaps = ReInput.players.GetPlayer("Player0").controllers.maps;
+			Assert.Equal(KeyCode.F9, aMaps.GetFirstMapInCategory(ControllerType.Keyboard, 0, "Game").GetFirstElementMapWithAction(aAction).keyCode);
+			Game.Feed("pad connect", "wait 2");
+			Assert.Equal(19, aMaps.GetFirstMapInCategory(ControllerType.Joystick, 0, "Game").GetFirstElementMapWithAction(aAction).elementIdentifierId);
+			Game.Feed("pad disconnect", "wait 2");
 		}
 	}
 }
