@@ -76,6 +76,9 @@ namespace Tests.Castle
 			Game.Feed("click Castle/Ammunition1", "wait 2", "click mAmmunitionPanel/mCraftButton", "wait 2");
 			Assert.Equal(aCastle.LeftTower.LevelData.WeaponAmmmoId1, aCastle.AmmunitionCell1.ItemId);
 			Assert.True(aHero.Inventory.GetItemCount("ID_10") < aWood);
+			// J57: the panel's note (shown while the materials are short) in words
+			Quavetro.Game.UI.Castle.CastleAmmunitionPanel aPanel = Game.Field<Quavetro.Game.UI.Castle.CastleAmmunitionPanel>(Kernel.FormManager.Get<Quavetro.Game.UI.Forms.CastleForm>(), "mAmmunitionPanel");
+			Assert.Equal("Not enough materials for the ammunition.", Game.Field<Engine.UI.TextLabel>(aPanel, "mTextLabel").Text);
 			Assert.DoesNotContain("[Exception]", Game.Log);
 		}
 

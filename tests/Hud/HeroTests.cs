@@ -164,7 +164,7 @@ namespace Tests.Hud
 			Assert.True(Game.Player.Inventory.GetItemCount("ID_20") < aFood);
 		}
 
-		// J38: the skills key shows a bar a skill as long as its level and the selected skill's experience
+		// J38: the skills key shows a bar a skill as long as its level and the selected skill's experience and description
 		[Fact]
 		public void SkillsSheetShowsTheHerosSkills()
 		{
@@ -177,6 +177,7 @@ namespace Tests.Hud
 			Assert.Equal(aLevel / 10.0f * 826.0f, aProgress.sizeDelta.x, 2);
 			Assert.Equal("Experience: " + Game.Player.Experience.GetSkillExperience(SkillType.Warrior) + " / " + Game.Player.Experience.GetSkillNextLevelExperience(SkillType.Warrior),
 				Game.Field<TMPro.TextMeshProUGUI>(aSkills, "labelExperience").text);
+			Assert.StartsWith("The warrior fights", Game.Field<TMPro.TextMeshProUGUI>(aSkills, "labelDescJob").text);
 		}
 	}
 }

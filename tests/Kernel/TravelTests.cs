@@ -16,7 +16,10 @@ namespace Tests.Boot
 		{
 			Game.Boot();
 			Game.StartNewGame(ActorClass.Warrior);
-			Game.Feed("action Teleport", "wait 5", "click YesNoDialog/Yes");
+			// J11: the teleport's question reads its words
+			Game.Feed("action Teleport", "wait 5");
+			Assert.Equal("Teleport to the world map?", Kernel.FormManager.Get<Quavetro.Game.UI.Forms.YesNoDialog>().Text);
+			Game.Feed("click YesNoDialog/Yes");
 			Game.LoadScene("MainMap");
 		}
 

@@ -60,7 +60,7 @@ namespace Tests.World
 			Assert.Equal(1, Kernel.GameSession.Statistics.KillCount(Game.Player.HomeLand, CreatureType.Wolf));
 		}
 
-		// J91, J90: the night before a horde day the warning comes; the horde night sends the horde's troop at the land's horde point;
+		// J91, J90: the night before a horde day the warning comes (the event log's words, then the horde's start); the horde night sends the horde's troop at the land's horde point;
 		// with the hero away its skeleton moves off-screen
 		[Fact]
 		public void HordeWarningComesTheNightBeforeTheHorde()
@@ -70,10 +70,13 @@ namespace Tests.World
 			Assert.Contains("Horde warning start", Game.Log);
 			Assert.NotNull(Kernel.FormManager.Get<HordeWarningForm>());
 			Assert.DoesNotContain("Horde start", Game.Log);
+			Quavetro.Game.UI.EventLog.EventLogPanel aLog = Kernel.FormManager.Get<GameForm>().EventLogPanel;
+			Assert.StartsWith("The horde comes in ", Game.Field<Quavetro.Game.UI.Game.GameLogMessageView>(aLog, "mHordeMessage").MessageText);
 
 			To(aPeriod, Kernel.GameSession.GameTimer.DayHourCount);
 
 			Assert.Contains("Horde start", Game.Log);
+			Assert.Equal("The horde is on its way!", Game.Field<Quavetro.Game.UI.Game.GameLogMessageView>(aLog, "mLastMessage").MessageText);
 			Troop aHorde = null;
 			foreach (Troop aTroop in Kernel.GameSession.Fauna.GetGroup(Game.Player.HomeLocation))
 			{
