@@ -92,9 +92,10 @@ namespace Tests.World
 			Game.Feed("click Message/Close", "wait 2");
 			MessageForm aLetter = Letter("ID_8003");
 			Assert.Equal("Ultimatum: drought", aLetter.Text);
-			Assert.Equal("Bring 3 x Wolf pelt in time, or a drought will fall on your land.", Game.Field<UltimatumPanel>(aLetter, "mUltimatumPanel").Text);
+			UltimatumPanel aPanel = Game.Field<UltimatumPanel>(aLetter, "mUltimatumPanel");
+			Assert.Equal("Bring 3 x Wolf pelt in time, or a drought will fall on your land.", aPanel.Text);
 			// its timer counts the minute down
-			TMPro.TextMeshProUGUI aTimer = Game.Field<UltimatumPanel>(aLetter, "mUltimatumPanel").transform.Find("Timer").GetComponent<TMPro.TextMeshProUGUI>();
+			TMPro.TextMeshProUGUI aTimer = aPanel.transform.Find("Timer").GetComponent<TMPro.TextMeshProUGUI>();
 			string aStart = aTimer.text;
 			Assert.Matches("^00:[0-5][0-9]$", aStart);
 			Game.Feed("wait 120");
