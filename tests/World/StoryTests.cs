@@ -79,27 +79,34 @@ namespace Tests.World
 			Assert.False(MessageForm.IsActive());
 		}
 
-		// J119, J149, J150: the team's ultimatum (ID_7002, started with the game) comes a day on, after the team's first letter, its letter
+		// J119, J149, J150: the team's ultimatum (ID_7002, started with the game) comes a day on, after the team's task completed and its message, its letter
 		// in time (in words); left undone it expires on the journal's timer (a minute of play) and its sanction, a drought, falls on the land:
 		// the hero gets the drought's effect, the scene's colour grading fades to the drought's tint; the drought ends after its hours,
 		// the effect stops and the tint fades away
 		[Fact]
 		public void ExpiredUltimatumBringsItsDrought()
 		{
-			Hours(24);
-			Assert.NotNull(Game.Player.Team.Journal.FindRecord("ID_8003"));
+			Hours(3);
 			Letter("ID_8001");
+			Game.Feed("click Message/Complete", "wait 2");
+			Hours(21);
+			Assert.NotNull(Game.Player.Team.Journal.FindRecord("ID_8003"));
+			Letter("ID_8002");
 			Game.Feed("click Message/Close", "wait 2");
 			MessageForm aLetter = Letter("ID_8003");
 			Assert.Equal("Ultimatum: drought", aLetter.Text);
 			UltimatumPanel aPanel = Game.Field<UltimatumPanel>(aLetter, "mUltimatumPanel");
 			Assert.Equal("Bring 3 x Wolf pelt in time, or a drought will fall on your land.", aPanel.Text);
-			// its timer counts the minute down
+			// its timer counts its own minute down, the letters before it done
 			TMPro.TextMeshProUGUI aTimer = aPanel.transform.Find("Timer").GetComponent<TMPro.TextMeshProUGUI>();
 			string aStart = aTimer.text;
 			Assert.Matches("^00:[0-5][0-9]$", aStart);
 			Game.Feed("wait 120");
 			Assert.True(string.CompareOrdinal(aTimer.text, aStart) < 0, aTimer.text + " after " + aStart);
+			// the second it turns, it shows the ultimatum's own record
+			string aShown = aTimer.text;
+			Game.Until(() => aTimer.text != aShown, "the timer's next second", 60);
+			Assert.Equal(Game.Player.Team.Journal.FindRecord("ID_8003").RemainingTimeText, aTimer.text);
 			Assert.False(Kernel.GameSession.Lands.Get(Game.Player.HomeLand).Drought);
 			Game.Feed("click Message/Close", "wait 2");
 			Game.Until(() => Kernel.GameSession.Lands.Get(Game.Player.HomeLand).Drought, "the ultimatum's drought", 3600);

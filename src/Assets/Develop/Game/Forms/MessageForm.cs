@@ -101,6 +101,7 @@ namespace Quavetro.Game.UI.Forms
                 if (!object.ReferenceEquals(mMessage, value))
                 {
                     mMessage = value;
+                    mRecord = null;
                     mInvalidState = true;
                 }
             }
@@ -150,6 +151,15 @@ namespace Quavetro.Game.UI.Forms
             {
                 mMessagePanel.Expose();
             }
+        }
+
+        protected override void OnActivate()
+        {
+            base.OnActivate();
+
+            mContinueStoryOnDeactivate = false;
+            mResult = ResultType.Close;
+            mResourcesRequested = false;
         }
 
         protected override void OnDispose()
