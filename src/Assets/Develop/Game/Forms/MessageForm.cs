@@ -203,9 +203,12 @@ namespace Quavetro.Game.UI.Forms
             {
                 if (mActor != null && mMessage != null)
                 {
-                    mRecord = mActor.Journal.FindRecord(mMessage.Id);
+                    if (mActor.Journal != null)
+                    {
+                        mRecord = mActor.Journal.FindRecord(mMessage.Id);
+                    }
 
-                    if (mRecord == null)
+                    if (mRecord == null && mActor.Team != null && mActor.Team.Journal != null)
                     {
                         mRecord = mActor.Team.Journal.FindRecord(mMessage.Id);
                     }
