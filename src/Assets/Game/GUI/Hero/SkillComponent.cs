@@ -8,7 +8,7 @@ namespace Quavetro.Game.UI.Hero
 	[RequireComponent(typeof(Image))]
 	[AddComponentMenu("UI/Engine/SkillComponent")]
     [RequireComponent(typeof(Button))]
-    public class SkillComponent : MonoBehaviour
+    public class SkillComponent : MonoBehaviour, IPointerEnterHandler, ISelectHandler
 	{
 		public enum States
 		{
