@@ -402,6 +402,8 @@ namespace Quavetro.Game.Actors
             if (!Remove(anActor))
                 return false;
 
+            Players.Remove(anActor as Player);
+            Bots.Remove(anActor as BotPlayer);
             anActor.Dispose();
             return true;
         }
@@ -763,7 +765,8 @@ namespace Quavetro.Game.Actors
             {
                 if (aPlayer.OwnsLand(theLand))
                 {
-                    noPlayer = false;
+                    if (!Profiles.IsMultiplayerMode)
+                        noPlayer = false;
                     if (Profiles.IsMultiplayerMode)
                     {
                         var aPlayerData = Multiplayer.FindPlayer(aPlayer.SteamID);
