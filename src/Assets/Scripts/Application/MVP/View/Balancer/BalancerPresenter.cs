@@ -166,7 +166,7 @@ public class BalancerPresenter: MonoBehaviour
 
                 var loot = lootSet.Where(l =>
                     levelFilter(l, model.CreatureLevel) 
-                    && Random.Range(1, 100) > l.Chance
+                    && Random.Range(1, 100) <= l.Chance
                     && rareDropFilter(l)
                     );
 
@@ -207,6 +207,13 @@ public class BalancerPresenter: MonoBehaviour
         }
         
         mobChrList.Clear();
+
+        foreach (var item in mobLevelList)
+        {
+            Destroy(item);
+        }
+        mobLevelList.Clear();
+        model.CreatureLevel = 0;
         
         mobChrList.Add(CreateLabel("CreatureType = " + creature.CreatureType, parent).gameObject);
 
@@ -357,9 +364,14 @@ public class BalancerPresenter: MonoBehaviour
 
         foreach (var item in actorChrList)
             Destroy(item);
+
+        foreach (var item in actorLevelList)
+            Destroy(item);
         
         actorChrList.Clear();
+        actorLevelList.Clear();
         model.ActorEquip.Clear();
+        model.ActorLevel.Clear();
 
         if (actor.Description != null)
         {
