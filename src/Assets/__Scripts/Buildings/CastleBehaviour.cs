@@ -602,6 +602,12 @@ namespace Quavetro.Game.Buildings {
 
         void StopCreate() 
          {
+            if (mCreateSoundPlayer != null)
+             {
+                mCreateSoundPlayer.Stop();
+                mCreateSoundPlayer = null;
+             }
+
             if (GM.IsMultiplayer()) 
              {
                 Kernel.Multiplayers.BuildingButtonEnable(MP_BuildingButton.Castle);

@@ -78,6 +78,12 @@ namespace Quavetro.Game.Buildings
 
         private void StopCreate()
         {
+            if (mCreateSoundPlayer != null)
+            {
+                mCreateSoundPlayer.Stop();
+                mCreateSoundPlayer = null;
+            }
+
             if (GM.IsMultiplayer())
                 Kernel.Multiplayers.BuildingButtonEnable(BuildingButtonID);
         }
