@@ -350,7 +350,7 @@ namespace Quavetro.Game.ContextTip
         {
             if (mSprites == null)
             {
-                mSprites = UnityEngine.Resources.Load("Objects\\ActionSprites") as ActionSprites;
+                mSprites = UnityEngine.Resources.Load("Objects/ActionSprites") as ActionSprites;
                 if (mSprites == null)
                     return null;
             }
