@@ -42,6 +42,11 @@ namespace Quavetro.Game.Settings
             Cost = etalon.Cost;
             IsShop = etalon.IsShop;
             TraderLevel = etalon.TraderLevel;
+            Index = etalon.Index;
+            TextId = etalon.TextId;
+            DurabilityType = etalon.DurabilityType;
+            Durability = etalon.Durability;
+            Rarity = etalon.Rarity;
         }
 
         object IChild.Parent
@@ -544,6 +549,11 @@ namespace Quavetro.Game.Settings
             {
                 var aMiscKey = "DESCRIPTION_" + Id + "_MISC";
                 var aLocalization = this.Localization;
+                if (aLocalization == null)
+                {
+                    return string.Empty;
+                }
+
                 if (aLocalization.TryGetText(aMiscKey, out aResult))
                 {
                     return aResult;
