@@ -38,7 +38,15 @@ namespace Quavetro.Game.Flora
                 
                 if (landGroup != null && Quavetro.Game.Base.Lands.GetGround(landGroup.Land) == mLocation)
                 {
+                    if (mLandGroup != null)
+                    {
+                        mLandGroup.DroughtStartEvent -= OnDroughtStartEvent;
+                        mLandGroup.DroughtStopEvent -= OnDroughtStopEvent;
+                    }
+
                     mLandGroup = landGroup;
+                    mLandGroup.DroughtStartEvent += OnDroughtStartEvent;
+                    mLandGroup.DroughtStopEvent += OnDroughtStopEvent;
                 }
             }
         }
