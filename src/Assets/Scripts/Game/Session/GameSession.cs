@@ -657,7 +657,7 @@ namespace Quavetro.Game.Session
                 var inventory = player.Inventory.GetStorage(Inventory.StorageType.Temporary);
                 foreach (var cell in inventory)
                 {
-                    if (!cell.IsEmpty) continue;
+                    if (cell.IsEmpty) continue;
                     player.Behaviour.Drop(cell.Pack);
                     cell.RemovePack();
                 }
