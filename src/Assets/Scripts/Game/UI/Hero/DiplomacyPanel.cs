@@ -190,6 +190,7 @@ namespace Quavetro.Game.UI.Hero
                 return;
             }
 
+            Actor actor = line.Actor;
             YesNoDialog.ShowTextId("ARE_YOU_SURE", (theForm) =>
             {
                 YesNoDialog dialog = theForm as YesNoDialog;
@@ -197,7 +198,7 @@ namespace Quavetro.Game.UI.Hero
                 {
                     if (dialog.Result)
                     {
-                        Kernel.Multiplayers.BanPlayer(line.Actor.SteamID);
+                        Kernel.Multiplayers.BanPlayer(actor.SteamID);
                         this.UpdatePlayers();
                     }
                 }
@@ -211,6 +212,7 @@ namespace Quavetro.Game.UI.Hero
                 return;
             }
 
+            Actor actor = line.Actor;
             YesNoDialog.ShowTextId("ARE_YOU_SURE", (theForm) =>
             {
                 YesNoDialog dialog = theForm as YesNoDialog;
@@ -218,7 +220,7 @@ namespace Quavetro.Game.UI.Hero
                 {
                     if (dialog.Result)
                     {
-                        Kernel.Multiplayers.RemovePlayer(line.Actor.SteamID, false);
+                        Kernel.Multiplayers.RemovePlayer(actor.SteamID, false);
                         this.UpdatePlayers();
                     }
                 }
