@@ -77,28 +77,28 @@ namespace Quavetro.Game.UI.Hero
                     {
                         return -1;
                     }
-                    return 1;
+                    return this.mLocation == dt.mLocation ? 0 : 1;
                 }
                 return 1;
             }
 
-            if (dt.Team == null || this.mTeam.IsPortalFinished)
+            if (dt.Team == null || (this.mTeam.IsPortalFinished && !dt.Team.IsPortalFinished))
             { // another team does not exist or the team opened a portal
                 return -1;
             }
 
-            if (dt.Team.IsPortalFinished)
+            if (dt.Team.IsPortalFinished && !this.mTeam.IsPortalFinished)
             { // the team opened a portal
                 return 1;
             }
 
-            if (dt.Team.PortalFragmentCount == this.mTeam.PortalFragmentCount)
+            if (dt.Team.IsPortalFinished || dt.Team.PortalFragmentCount == this.mTeam.PortalFragmentCount)
             { // compare by banners
                 if (this.mLocation < dt.mLocation)
                 {
                     return -1;
                 }
-                return 1;
+                return this.mLocation == dt.mLocation ? 0 : 1;
             }
 
             if (dt.Team.PortalFragmentCount > this.mTeam.PortalFragmentCount)
