@@ -1379,7 +1379,7 @@ namespace Quavetro.Game.Utils
 				return;
 			}
 
-			if (id != -1 && pReceiver.networkID != id && pReceiver != pSender)
+			if (id != -1 && Kernel.Multiplayers.GetNetworkID() != pReceiver.networkID && Kernel.Multiplayers.GetNetworkID() != pSender.networkID)
 			{
 				// message is not for local player
 				return;
@@ -1536,7 +1536,7 @@ namespace Quavetro.Game.Utils
 				return;
 			}
 			string troop_id = sp[0];
-			Vector2 pos = new Vector2(float.Parse(sp[1]), 0);
+			Vector2 pos = new Vector2(float.Parse(sp[1], CultureInfo.InvariantCulture), 0);
 			string pawn_id = sp[2];
 			Troop troop = Kernel.GameSession.Fauna.CreateTemporaryTroop(location, pos, troop_id, count, pawn_id);
 			if (troop == null)
@@ -2234,7 +2234,10 @@ namespace Quavetro.Game.Utils
 			}
 			Player pl = p.player;
 			bool state = IsBuildinButtonEnabled((int)pl.Location, button, player_id);
-			EnableBuildingButton(player_id, button, false);
+			if (state)
+			{
+				EnableBuildingButton(player_id, button, false);
+			}
 			Kernel.Multiplayers.SendEvent(MultiplayerEvent.BUILDING_BUTTON_PRESS, (int)button, player_id, (state) ? 1 : 0, string.Empty);
 		}
 
@@ -2505,6 +2508,9 @@ namespace Quavetro.Game.Utils
 					break;
 				case MultiplayerEvent.LOOT_TAKE_FAILED:
 					TakeLootFailed(data0, data1);
+					break;
+				case MultiplayerEvent.TRAP_TAKE_FAILED:
+					TakeTrapFailed(data0, data1);
 					break;
 				case MultiplayerEvent.LOOT_CREATE_ENEMY:
 					ServerCreateEnemyLoot((Location)data0, data1, data2, data_str);
