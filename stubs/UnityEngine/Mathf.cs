@@ -29,6 +29,7 @@ namespace UnityEngine
 		/** Rounds half to even, as Unity (Math.Round) does. */
 		public static float Round(float theValue) { return (float)Math.Round(theValue); }
 		public static int RoundToInt(float theValue) { return (int)Math.Round(theValue); }
+		public static int FloorToInt(float theValue) { return (int)Math.Floor(theValue); }
 
 		public static float Sin(float theRadians) { return (float)Math.Sin(theRadians); }
 		public static float Cos(float theRadians) { return (float)Math.Cos(theRadians); }

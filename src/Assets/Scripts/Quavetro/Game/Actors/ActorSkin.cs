@@ -136,7 +136,7 @@ namespace Quavetro.Game.Actors
         public void SetBlood(float theRatio)
         {
             string[] bloodSlotNames = new[] { "blood_01", "blood_02", "blood_03" };
-            int index = (int)((theRatio) * bloodSlotNames.Length - 0.2f);
+            int index = Mathf.FloorToInt((theRatio) * bloodSlotNames.Length - 0.2f);
             for (int i = 0; i < bloodSlotNames.Length; i++)
                 SetAttachment(bloodSlotNames[i], i > index ? "NULL" : bloodSlotNames[i]);
         }
