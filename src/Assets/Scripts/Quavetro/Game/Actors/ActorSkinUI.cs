@@ -122,7 +122,7 @@ namespace Quavetro.Game.Actors
         public void SetBlood(float theRatio)
         {
             string[] slots = { "blood_01", "blood_02", "blood_03" };
-            int level = (int)(theRatio * slots.Length - 0.2f);
+            int level = Mathf.FloorToInt(theRatio * slots.Length - 0.2f);
             for (int i = 0; i < slots.Length; i++)
             SetAttachment(slots[i], i > level ? "NULL" : slots[i]);
         }
