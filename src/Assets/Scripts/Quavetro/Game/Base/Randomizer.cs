@@ -62,7 +62,7 @@ namespace Quavetro.Game.Base
                 result += num;
             }
 
-            return result + 1;
+            return result;
         }
 
         private static int GetObjectIndex(int[] chances, int rand)
@@ -70,7 +70,7 @@ namespace Quavetro.Game.Base
             int index = 0;
             int tmpSumm = chances[index];
 
-            while(tmpSumm < rand)
+            while(tmpSumm <= rand && index < chances.Length - 1)
             {
                 index++;
 
