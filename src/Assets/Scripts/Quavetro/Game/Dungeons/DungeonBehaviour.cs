@@ -59,6 +59,7 @@ namespace Quavetro.Game.Dungeons
 		readonly TileContainer<GameObject> mDoors = new TileContainer<GameObject>();
 		readonly TileContainer<GameObject> mPortals = new TileContainer<GameObject>();
 		bool isLoading = false;
+		int mStreamVersion = 0;
 		int countWallBlocks = 0;
 		int indexCave = 1;
 		GameObject playerLight;
@@ -305,6 +306,7 @@ namespace Quavetro.Game.Dungeons
 
 		IEnumerator StreamBlocks()
 		{
+			var aVersion = ++mStreamVersion;
 			countWallBlocks = 0;
 
 			var aPlayerFloor = scene.GetActorFloor(null);
@@ -334,6 +336,10 @@ namespace Quavetro.Game.Dungeons
 						aBlock = CreateBlock(aX, aY, aIndex);
 						mBlocks[aX, aY] = aBlock;
 						yield return new WaitForEndOfFrame();
+						if (aVersion != mStreamVersion)
+						{
+							yield break;
+						}
 					}
 				}
 			}
@@ -348,6 +354,10 @@ namespace Quavetro.Game.Dungeons
 						mBlocks[aX, aY] = null;
 						Destroy(aObject);
 						yield return new WaitForEndOfFrame();
+						if (aVersion != mStreamVersion)
+						{
+							yield break;
+						}
 					}
 				}
 			}
@@ -363,6 +373,10 @@ namespace Quavetro.Game.Dungeons
 						mBlocks[aX, aY] = null;
 						Destroy(aObject);
 						yield return new WaitForEndOfFrame();
+						if (aVersion != mStreamVersion)
+						{
+							yield break;
+						}
 					}
 				}
 			}
