@@ -74,7 +74,8 @@ namespace Quavetro.Game.Settings
 		public override void ReadData(Engine.Storage.BlockReader reader)
 		{
 			Balances.Clear ();
-			CurrBalanceName = preferedBalanceName != null ? preferedBalanceName : reader.ReadString ();
+			string storedBalanceName = reader.ReadString ();
+			CurrBalanceName = preferedBalanceName != null ? preferedBalanceName : storedBalanceName;
 			int count = reader.ReadInt();
 			for (int i = 0; i < count; ++i)
 			{
