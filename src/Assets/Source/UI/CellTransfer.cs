@@ -209,6 +209,7 @@ namespace Quavetro.Game.UI
 			{
 				int appendCount = carrierPack.Add(takeCount);
 				cellPack.Remove(appendCount);
+				takeCount = appendCount;
 				theEventData.ItemCount = carrierPack.ItemCount;
 				theEventData.Take = true;
 			}
@@ -285,7 +286,7 @@ namespace Quavetro.Game.UI
 			theEventData.PortionSize = cellPackCount;
 			
 			if(mDropEvent != null)
-				mDropEvent(this, mCell.Item, dropCount);
+				mDropEvent(this, mCell.Item, cellPackCount);
 
 			return true;
 		}
