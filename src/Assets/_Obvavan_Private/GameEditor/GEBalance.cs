@@ -36,7 +36,8 @@ namespace Quavetro.Game.Utils
                 DirectoryCopy(
                     PathEx.Combine(Application.streamingAssetsPath, Kernel.Paths.Get("GAME_BALANCE_FOLDER"), mBalanceData.CurrBalanceName),
                     PathEx.Combine(Application.streamingAssetsPath, Kernel.Paths.Get("GAME_BALANCE_FOLDER"), mBalanceData.CurrBalanceName+"Copy"));
-                mBalanceData.Balances.Add(mBalanceData.CurrBalanceName+"Copy");
+                if (!mBalanceData.Balances.Contains(mBalanceData.CurrBalanceName+"Copy"))
+                    mBalanceData.Balances.Add(mBalanceData.CurrBalanceName+"Copy");
                 mBalanceData.Save();
             }
             GUILayout.EndHorizontal();
@@ -106,7 +107,7 @@ namespace Quavetro.Game.Utils
             foreach (FileInfo file in files)
             {
                 string temppath = System.IO.Path.Combine(destDirName, file.Name);
-                file.CopyTo(temppath, false);
+                file.CopyTo(temppath, true);
             }
         }
     }
