@@ -219,6 +219,8 @@ namespace Quavetro.Game.Fauna
         public Troop CreateTroop(Vector2 thePosition, string theCreatureId, int theCreatureCount)
         {
             Troop aTroop = CreateTroop();
+            if (aTroop == null)
+                return null;
             aTroop.DataId = "NULL";
             aTroop.PointId = -1;
             if (Dungeon != null && FaunaGrid != null)
@@ -239,6 +241,8 @@ namespace Quavetro.Game.Fauna
         public Troop CreateTroop(Vector2 thePosition, string theTroopId)
         {
             Troop aTroop = CreateTroop();
+            if (aTroop == null)
+                return null;
             aTroop.DataId = theTroopId;
             aTroop.PointId = -1;
             if (Dungeon != null && FaunaGrid != null)
@@ -258,6 +262,8 @@ namespace Quavetro.Game.Fauna
         public Troop GenerateTroop(FaunaGridPoint thePoint, string theTroopDataId)
         {
             Troop aTroop = CreateTroop();
+            if (aTroop == null)
+                return null;
             aTroop.DataId = theTroopDataId;
             aTroop.PointId = thePoint.Id;
             if (Dungeon != null)
@@ -294,6 +300,8 @@ namespace Quavetro.Game.Fauna
         public bool GenerateTroop(FaunaGridPoint thePoint, PartOfDay theActivityPeriod, int thePlayerLevel, int theTimeLevel)
         {
             Troop aTroop = GenerateTroop(thePoint, "NULL");
+            if (aTroop == null)
+                return false;
             aTroop.PreferedActivityPeriod = theActivityPeriod;
             Settings.Troop aTroopData;
             if (TryGetTroopData(out aTroopData, thePoint.Level, thePlayerLevel, theTimeLevel, theActivityPeriod))
