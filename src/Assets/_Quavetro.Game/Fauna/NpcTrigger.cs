@@ -94,7 +94,7 @@ namespace Quavetro.Game.Fauna
 
             Player aPlayer = mGameSession.Actors.Player;
 
-            if (aPlayer == null || aPlayer.StoryLine == null)
+            if (aPlayer == null)
                 return false;
 
             StoryTeller aStoryTeller = StoryTeller;

@@ -373,10 +373,10 @@ public class RavenBehaviour : InteractiveElement
     StoryTeller FindTeller()
     {
         var player = mGameSession.Actors.Player;
-        if (player == null || player.StoryLine == null)
+        if (player == null)
             return null;
 
-        StoryTeller teller = player.StoryLine.FindTeller("RAVEN");
+        StoryTeller teller = player.StoryLine != null ? player.StoryLine.FindTeller("RAVEN") : null;
         if (teller == null)
         {
             if (player.Team != null && player.Team.StoryLine != null)

@@ -299,10 +299,10 @@ namespace Quavetro.Game.Entities
     private bool IsHellStoryComplete()
     {
       var player = Kernel.GameSession.Actors.Player;
-      if (player == null || player.StoryLine == null)
+      if (player == null)
         return false;
 
-      var teller = player.StoryLine.FindTeller("ID_3116");
+      var teller = player.StoryLine != null ? player.StoryLine.FindTeller("ID_3116") : null;
       if (teller == null)
       {
         if (player.Team != null && player.Team.StoryLine != null)

@@ -457,11 +457,7 @@ namespace Quavetro.Game.Utils
             if (sender.IsAlly(Kernel.GameSession.Actors.Player))
             {
                 Player player = Kernel.GameSession.Actors.Player;
-                if (player.StoryLine == null)
-                {
-                    return;
-                }
-                StoryTeller teller = player.StoryLine.FindTeller("RAVEN");
+                StoryTeller teller = player.StoryLine != null ? player.StoryLine.FindTeller("RAVEN") : null;
                 if (teller == null)
                 {
                     if (player.Team != null && player.Team.StoryLine != null)
