@@ -69,7 +69,7 @@ namespace Quavetro.Game.UI.Castle
         public override string GetDescriptionText()
         {
             var aPartLevel = GetCastlePartLevel();
-            if (mDescriptionIds == null)
+            if (mDescriptionIds == null || mDescriptionIds.Length == 0)
             {
                 return base.GetDescriptionText();
             }
