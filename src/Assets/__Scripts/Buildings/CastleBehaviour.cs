@@ -68,6 +68,9 @@ namespace Quavetro.Game.Buildings {
 
         private IEnumerator AsyncUpdateParts() 
          {
+            if (mCastle == null)
+                yield break;
+
             mCastle.UpdateState();
 
             bool isActiveAdit = (mCastle.Citadel.Material == CastlePartMaterial.None);
