@@ -410,7 +410,7 @@ public class RavenBehaviour : InteractiveElement
         if (player.Journal == null || player.Journal.FindRecord(teller.KeyEvent.MessageId) != null)
             return false;
 
-        if (player.Team == null || player.Team.Journal == null || player.Team.Journal.FindRecord(teller.KeyEvent.MessageId) != null)
+        if (player.Team != null && (player.Team.Journal == null || player.Team.Journal.FindRecord(teller.KeyEvent.MessageId) != null))
             return false;
 
         return true;
