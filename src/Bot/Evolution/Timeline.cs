@@ -141,6 +141,12 @@ namespace Quavetro.Game.Bot.Evolution
                 return Key.Type.Workshop;
             else if (theKeyType == typeof(KeyWorkshopChest))
                 return Key.Type.WorkshopChest;
+            else if (theKeyType == typeof(KeyDungeonDigging))
+                return Key.Type.DungeonDigging;
+            else if (theKeyType == typeof(KeyFlora))
+                return Key.Type.Flora;
+            else if (theKeyType == typeof(KeyMoney))
+                return Key.Type.Money;
             return Key.Type.Undefined;
         }
 
