@@ -53,7 +53,7 @@ namespace Quavetro.Game.Utils
                 Color aColor = GUI.color;
                 bool isSelected = mCreatureIndex == i;
                 GUI.color = isSelected ? Color.yellow : aColor;
-                if (Foldout("Creature : " + mLocalization.Get(Item.GetItemNameId(aCreature.ItemId)), theTrapIndex + "_" + i, out aFoldout))
+                if (Foldout("Creature : " + (mLocalization != null ? mLocalization.Get(Item.GetItemNameId(aCreature.ItemId)) : aCreature.ItemId), theTrapIndex + "_" + i, out aFoldout))
                     mCreatureIndex = i;
                 GUI.color = aColor;
 

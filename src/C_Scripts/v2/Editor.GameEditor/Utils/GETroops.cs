@@ -111,7 +111,7 @@ namespace Quavetro.Game.Utils
             for (int i = 0; i < mCreatures.Count; i++)
             {
                 aIds.Add(mCreatures[i].Id);
-                aNames.Add(mCreatures[i].Id + " '" + mLocalization.Get(mCreatures[i].NameId) + "'");
+                aNames.Add(mLocalization == null ? mCreatures[i].Id : mCreatures[i].Id + " '" + mLocalization.Get(mCreatures[i].NameId) + "'");
             }
 
             mCreatureIds = aIds.ToArray();
@@ -162,7 +162,7 @@ namespace Quavetro.Game.Utils
 
                 string aName = (i + 1) + ". ";
                 var aCreature = mCreatures.Get(theCreatureIds[i]);
-                if (aCreature != null)
+                if (aCreature != null && mLocalization != null)
                     aName += "'" + mLocalization.Get(aCreature.NameId) + "'  (" + aCreature.PrefabName + ")";
                 theCreatureIds[i] = DropDownList(aName, theCreatureIds[i], mCreatureIds, mCreatureNames, false);
 
