@@ -217,7 +217,7 @@ namespace Quavetro.Game.UI.Hero
 
             if (theFirst.StoryTeller != null && theSecond.StoryTeller != null)
             {
-                return theFirst.StoryTeller.OrderIndex > theSecond.StoryTeller.OrderIndex ? 1 : -1;
+                return theFirst.StoryTeller.OrderIndex.CompareTo(theSecond.StoryTeller.OrderIndex);
             }
 
             return 0;
