@@ -188,7 +188,6 @@ namespace Quavetro.Game.GameEditor
             {
                 onChanged?.Invoke(newItem);
                 item.Copy(newItem);
-                theBase.DrawItemChance(item, onChanged);
             }
         }
 
