@@ -172,7 +172,7 @@ namespace Engine.UI
 
 		public void Deactivate(GameObject theObject)
 		{
-			Form aForm = theObject != null ? theObject.GetComponent<Form>() : null;
+			Form aForm = FindOpenForm(theObject);
 			if (aForm != null)
 			{
 				DeactivateForm(aForm, false);
@@ -181,7 +181,7 @@ namespace Engine.UI
 
 		public void DeactivateWithDecorator(GameObject theObject)
 		{
-			Form aForm = theObject != null ? theObject.GetComponent<Form>() : null;
+			Form aForm = FindOpenForm(theObject);
 			if (aForm != null)
 			{
 				DeactivateForm(aForm, true);
@@ -454,6 +454,12 @@ namespace Engine.UI
 				}
 			}
 			return null;
+		}
+
+		// Открытая форма на этом объекте (на объекте может быть несколько компонентов Form)
+		private Form FindOpenForm(GameObject theObject)
+		{
+			return theObject != null ? FindTop(theForm => theForm.gameObject == theObject) : null;
 		}
 
 		private void UpdateFocus(Form theForm)
