@@ -156,7 +156,7 @@ namespace Engine.Audio
                 return null;
             }
 
-            var aPlayer = Play(theAudioClip, false, theVolume, source_object, follow_source);
+            var aPlayer = Play(theAudioClip, theLoop, theVolume, source_object, follow_source);
             if (aPlayer == null)
             {
                 return null;
