@@ -262,7 +262,7 @@ namespace Engine.Audio
             mVolume = theVolue;
             mFadeVolume = 1.0f;
             UpdateVolume();
-            mAudio.loop = false;
+            mAudio.loop = theLoop;
 
             if (theSourceObject != null)
             {
@@ -383,6 +383,7 @@ namespace Engine.Audio
                 mAudio.Stop();
             }
 
+            mIsPaused = false;
             OnStop();
             return true;
         }
