@@ -93,7 +93,15 @@ namespace Engine.Common
                 LinkedListNode<IEnumerator> aNodeNext = aNode;
                 aNode = aNode.Next;
 
-                if (!Update(aNodeNext.Value))
+                IEnumerator aCoroutine = aNodeNext.Value;
+                bool aAlive = Update(aCoroutine);
+                bool aInList = Object.ReferenceEquals(aNodeNext.List, mCoroutines) && aNodeNext.Value == aCoroutine;
+                if (aNode != null && !Object.ReferenceEquals(aNode.List, mCoroutines))
+                {
+                    aNode = aInList ? aNodeNext.Next : null;
+                }
+
+                if (!aAlive && aInList)
                 {
                     Stop(aNodeNext);
                 }
