@@ -111,6 +111,10 @@ namespace Quavetro.Game.UI.Components
             {
                 foreach (var aIngType in mIngredients)
                 {
+                    if (aIngType == null)
+                    {
+                        continue;
+                    }
                     aIngType.UpdateState();
                 }
             }
