@@ -197,10 +197,11 @@ namespace Quavetro.Game.UI
             var aPack = Pack;
             var sb = StringBuilderPool.Singleton.Allocate();
             int aCost = 0;
-            if(mOwner != null && aPack != null)
+            var aPlayer = mGameSession != null ? mGameSession.Actors.Player : null;
+            if(mOwner != null && aPack != null && aPlayer != null)
             {
-                aCost = mOwner.ShowBuyCost ? mGameSession.Actors.Player.GetBuyItemCost(aPack.Item) :
-                                                    mGameSession.Actors.Player.GetSellItemCost(aPack.Item);
+                aCost = mOwner.ShowBuyCost ? aPlayer.GetBuyItemCost(aPack.Item) :
+                                                    aPlayer.GetSellItemCost(aPack.Item);
             }
             if(aPack != null && aPack.DurabilityType != DurabilityType.None)
             {
