@@ -565,7 +565,7 @@ namespace Quavetro.Game.Players
         }
         protected void BeforeActionStart(byte theActionId)
         {
-            mBehaviourStack.BeforeActionStart(mActionId);
+            mBehaviourStack.BeforeActionStart(theActionId);
         }
         protected void OnActionStart()
         {
