@@ -234,7 +234,7 @@ namespace Quavetro.Game.UI.Forms
             if( mRecipeView != null )
             {
                 mRecipeView.Expose();
-                if( mRecipeView.ProductItem != null && mRecipeView.ProductItem.ItemImage != null )
+                if( mProcessTween != null && mRecipeView.ProductItem != null && mRecipeView.ProductItem.ItemImage != null )
                 {
                     mProcessTween.Append(mRecipeView.ProductItem.ItemImage.rectTransform.DOScale(new Vector3(mProductTweenScale, mProductTweenScale, 1), mProductTweenDuration).SetLoops(2, LoopType.Yoyo));
                 }
