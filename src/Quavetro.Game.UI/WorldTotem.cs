@@ -207,6 +207,10 @@ namespace Quavetro.Game.UI.Components
                         playerIds[j] = playerIds[j + 1];
                         players[j].InvalidateState();
                     }
+                    players[numPlayersMax - 1].Text = DefaultPlayerText();
+                    players[numPlayersMax - 1].Color = Color.white;
+                    players[numPlayersMax - 1].InvalidateState();
+                    playerIds[numPlayersMax - 1] = CSteamID.Nil;
                     --numPlayers;
                     if (numPlayers == 0)
                     {
