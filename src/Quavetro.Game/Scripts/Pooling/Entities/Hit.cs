@@ -86,9 +86,11 @@ namespace Quavetro.Game.Rpgs
             EntitySubId = -1;
 
             Critical = false;
+            IgnoreArmor = false;
 
             EffectId = "NULL";
             EffectType = EffectType.None;
+            IsEffectAdded = false;
         }
 
         public object Clone()
