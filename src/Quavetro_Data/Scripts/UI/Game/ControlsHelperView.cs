@@ -76,6 +76,7 @@ namespace Quavetro.Game.UI.Game
 
             public void Reset()
             {
+                StopTargetBurn();
                 Go.SetActive(false);
                 LastTarget = null;
                 IsEnabled = false;
@@ -94,7 +95,10 @@ namespace Quavetro.Game.UI.Game
                     parent = go.GetComponent<MonoBehaviour>();
                     Go.SetActive(false);
                     if (Coroutine != null)
+                    {
+                        StopTargetBurn();
                         parent.StopCoroutine(Coroutine);
+                    }
                     LastTarget = nearTarget.Item1;
                     if (useOffsetCollider)
                     {
@@ -115,6 +119,14 @@ namespace Quavetro.Game.UI.Game
                     return true;
                 }
                 return false;
+            }
+
+            private void StopTargetBurn()
+            {
+                if (!UseBurnShader || LastTarget == null) return;
+                var activeElement = LastTarget.GetComponentInHeirarchy<ActiveElement>();
+                if (activeElement != null)
+                    activeElement.StopBurn();
             }
 
             public void Active(bool status = true)
