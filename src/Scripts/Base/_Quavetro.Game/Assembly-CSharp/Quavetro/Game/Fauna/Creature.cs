@@ -286,7 +286,7 @@ namespace Quavetro.Game.Fauna
 		
 		public override bool IsValidTarget ()
 		{
-			return base.IsValidTarget () && !this.mData.Npc && (this.mBehaviour == null || this.mBehaviour.isActiveAndEnabled);
+			return base.IsValidTarget () && (this.Data == null || !this.mData.Npc) && (this.mBehaviour == null || this.mBehaviour.isActiveAndEnabled);
 		}
 		public override Quavetro.Game.Settings.Effect GetHitEffect ()
 		{
