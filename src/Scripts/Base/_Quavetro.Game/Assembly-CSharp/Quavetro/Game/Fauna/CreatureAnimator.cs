@@ -39,7 +39,7 @@ namespace Quavetro.Game.Fauna
 		}
 		#region Behaviour
 		private void	OnAnimationStart(TrackEntry theTrackEntry) {
-			if(theTrackEntry == null || theTrackEntry.Animation == null || !this.anim.enabled) {return;}
+			if(theTrackEntry == null || theTrackEntry.Animation == null || (this.anim != null && !this.anim.enabled)) {return;}
 			#region Start State
 			if(mStartEvent != null) {mStartEvent(this);}			
 			if(this.mAudioPlayer != null) {this.mAudioPlayer.FadeOut(0.3f); this.mAudioPlayer = null;}
@@ -89,6 +89,7 @@ namespace Quavetro.Game.Fauna
 						effect.transform.localScale		= Vector3.one;
 						effect.transform.localRotation	= Quaternion.AngleAxis(this.mBehaviour.transform.localScale.x > 0.0f? theAnimationEffect.Angle: 180.0f - theAnimationEffect.Angle, Vector3.forward);
 						if(theAnimationEffect.Loop) {
+							if(this.mEffectPlayer != null) {this.mEffectPlayer.Stop();}
 							this.mEffectPlayer = effect;
 							this.mEffectPlayer.StopEvent	+= this.OnEffectPlayerStop;
 						}
@@ -98,7 +99,7 @@ namespace Quavetro.Game.Fauna
 			}
 		}
 		private void	OnAnimationComplete(TrackEntry theTrackEntry) {
-			if(theTrackEntry == null || theTrackEntry.Animation == null || !this.anim.enabled) {return;}
+			if(theTrackEntry == null || theTrackEntry.Animation == null || (this.anim != null && !this.anim.enabled)) {return;}
 			if(this.mCompleteEvent != null) {this.mCompleteEvent(this);}
 			String theAnimationName = theTrackEntry.Animation.Name;
 			if(this.mBehaviour != null && this.mBehaviour.Creature != null && this.mBehaviour.Creature.Data != null) {
