@@ -268,7 +268,6 @@ namespace Quavetro.Game.Fauna
                 string nowAnimation = Quavetro.Game.Base.Randomizer.GetOne(nowAi.Animator.attackAnimation);
                 if (nowAi.StartAction(GetGlobalActionId((byte)Action.Attack), nowAnimation))
                 {
-                    ++mBlowSeries;
                     mAttack = false;
                     return true;
                 }
@@ -276,7 +275,6 @@ namespace Quavetro.Game.Fauna
 
             if (nowAi.StartAction(GetGlobalActionId((byte)Action.Attack), 1.0f))
             {
-                ++mBlowSeries;
                 mAttack = false;
                 return true;
             }
