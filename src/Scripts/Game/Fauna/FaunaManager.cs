@@ -241,10 +241,10 @@ namespace Quavetro.Game.Fauna
 
         public void HourUpdate(int theHours) {
             if (mHourCorutineRun == true) {
-                mHourDelta++;
+                mHourDelta += theHours;
                 return;
             }
-            mCoroutines.Start(AsyncHourUpdate(mHourDelta));
+            mCoroutines.Start(AsyncHourUpdate(mHourDelta - 1 + theHours));
             mHourDelta = 1;
         }
 

@@ -201,11 +201,11 @@ public class FloraManager : LocationContainer<FloraGroup>
 
 		if (mHourCorutineRun)
 		{
-			mHourDelta++;
+			mHourDelta += theDelta;
 			return;
 		}
 
-		mCoroutines.Start(AsyncHourUpdate(mHourDelta));
+		mCoroutines.Start(AsyncHourUpdate(mHourDelta - 1 + theDelta));
 		mHourDelta = 1;
 	}
 
