@@ -167,7 +167,8 @@ namespace Quavetro.Game.Bot.SimpleAi
 								bool result = true;
 								int c = mBehaviours.Count;
 								for (int i = 0; i < c; ++i) {
-										if (mBehaviours [i].CanStopAction ()) {
+										if (!mBehaviours [i].CanStopAction ()) {
+												result = false;
 												break;
 										}
 								}

@@ -157,8 +157,9 @@ namespace Quavetro.Game.Fauna.SimpleAi
             bool can_stop = true;
             for (int i = 0, count = mBehaviours.Count; i < count; i++)
             {
-                if (mBehaviours[i].CanStopAction())
+                if (!mBehaviours[i].CanStopAction())
                 {
+                    can_stop = false;
                     break;
                 }
             }
