@@ -402,42 +402,13 @@ namespace Quavetro.Game.Inventories
 
 		public int CanAddItemToBags(string theItemId, int theItemCount = 1)
 		{
-			var addedCount = 0;
+			var gameBalance = GameBalance;
+			var item = gameBalance != null ? gameBalance.Items.Get(theItemId) : null;
+			if (item == null)
+				return 0;
 
-            // add to similar stacks
-            for (var storageType = StorageType.WeaponBag; storageType <= StorageType.ArmorBag; storageType++)
-            {
-                var storage = GetStorage(storageType);
-                if (storage == null)
-                    continue;
-
-                var appendedCount = storage.CanAppendItem(theItemId, theItemCount);
-                addedCount += appendedCount;
-                theItemCount -= appendedCount;
-
-                if (theItemCount <= 0)
-                    break;
-            }
-
-            if (theItemCount <= 0)
-                return addedCount;
-
-            // add to empty cells
-            for (var storageType = StorageType.WeaponBag; storageType <= StorageType.ArmorBag; storageType++)
-			{
-				var storage = GetStorage(storageType);
-				if (storage == null)
-					continue;
-
-				var puttedCount = storage.CanPutItem(theItemId, theItemCount);
-				addedCount += puttedCount;
-				theItemCount -= puttedCount;
-
-				if (theItemCount <= 0)
-					break;
-			}
-
-            return addedCount;
+			var storage = GetStorage(GetBagStorageForItem(item.Type));
+			return storage != null ? storage.CanAddItem(theItemId, theItemCount) : 0;
 		}
 
 		public int AddItemToBags(string theItemId, int theItemCount)
