@@ -288,14 +288,17 @@ namespace Quavetro.Game.Journals
         {
             Story aStory = StoryTeller != null ? StoryTeller.Story : null;
             string aPostfix = string.Empty;
-            switch (mMessage.Type)
+            if (Message != null)
             {
-                case MessageType.Message:
-                    aPostfix = "_STORY_N";
-                    break;
-                case MessageType.Task:
-                    aPostfix = "_QUEST_N";
-                    break;
+                switch (mMessage.Type)
+                {
+                    case MessageType.Message:
+                        aPostfix = "_STORY_N";
+                        break;
+                    case MessageType.Task:
+                        aPostfix = "_QUEST_N";
+                        break;
+                }
             }
 
             return aStory != null ? "{" + aStory.Id + aPostfix + "}" : string.Empty;
