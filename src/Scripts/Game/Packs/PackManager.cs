@@ -188,7 +188,7 @@ namespace Quavetro.Game.Packs
 		    catch (Exception theExc)
 		    {
 		        Debug.Log(theExc.Message);
-		        return;
+		        throw;
 		    }
 		}
 
