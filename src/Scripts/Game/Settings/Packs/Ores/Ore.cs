@@ -90,7 +90,7 @@ namespace Quavetro.Game.Settings
     public static Ore GetOreByChance(IEnumerable<Ore> theOres)
     {
       int sum = theOres.Sum(theOre => theOre.Chance);
-      int index = UnityEngine.Random.Range(1, sum);
+      int index = UnityEngine.Random.Range(1, sum + 1);
 
       RangeI aRange = RangeI.Zero;
       foreach (Ore ore in theOres)
