@@ -87,6 +87,7 @@ namespace Quavetro.Game.Statistics
 
                     try { itemId = (StatId)System.Enum.Parse(typeof(StatId), theReader.ReadLine()); }
                     catch {
+                        theReader.ReadLine();
                         continue;
                     }
 
