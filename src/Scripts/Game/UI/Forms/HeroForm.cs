@@ -434,7 +434,7 @@ namespace Quavetro.Game.UI.Forms
 			SheetIndex = index < 0 ? mSheetChachedIndex : index;
 			if (mTabs != null)
 			{
-				mTabs.SelectTab(index);
+				mTabs.SelectTab(mSheetIndex);
 			}
 		}
 
