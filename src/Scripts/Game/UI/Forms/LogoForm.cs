@@ -123,7 +123,7 @@ namespace Quavetro.Game.UI.Forms
 				mSkipButton.gameObject.SetActive(false);
 			}
 
-			mSubtitlesRun = true;
+			mSubtitlesRun = SubtitleKeys != null && SubtitleKeys.Length > 0;
 		}
 
 		private void InitializeVideo()
