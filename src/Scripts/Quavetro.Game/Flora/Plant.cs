@@ -560,6 +560,8 @@ namespace Quavetro.Game.Flora
 			mDead = false;
 			mRespawnDelay = 0;
 			mLevel = 1;
+			mLevelData = null;
+			RestoreHp();
 		}
 		public void StartGrow()
 		{
