@@ -67,6 +67,8 @@ namespace Quavetro.Game.GameEditor
 
         private static string GetIngredientName(Ingredient theItem, int theIndex)
         {
+            if (mLocalization == null)
+                return theItem.ItemId;
             return theItem.ItemId + " '" + mLocalization.Get("DESCRIPTION_" + theItem.ItemId) + "'";
         }
 
