@@ -363,9 +363,9 @@ namespace Quavetro.Game.Teams
             foreach(TeamMember aMember in this)
             {
                 Actor theActor = aMember.Actor;
-                if(theActor != null)
+                if(theActor != null && theActor.GetItemCountEx(fragmentId) > 0)
                 {
-                    return theActor.GetItemCountEx(fragmentId) > 0;
+                    return true;
                 }
             }
             return false;
