@@ -197,12 +197,13 @@ namespace Quavetro.Game.Traps
             // Take special item
             if (mTrap.PackId != "NULL")
             {
+                string aTrapItemId = mTrap.Pack.ItemId;
                 aCount = aPlayer.AddPack(mTrap.Pack);
                 if (aCount == 0)
                 {
                     return false;
                 }
-                GameForm.LogItemAdded(mTrap.Pack.ItemId, aCount, true);
+                GameForm.LogItemAdded(aTrapItemId, aCount, true);
             }
             SoundManager.Play("item_get", false, 1f, null, true);
             // Enable item renderer

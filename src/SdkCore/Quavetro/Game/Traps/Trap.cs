@@ -237,6 +237,12 @@ namespace Quavetro.Game.Traps
         {
             mBehaviour = null;
             mData = null;
+            if(mPack != null)
+            {
+                mPack.ChangeEvent -= OnPackChanged;
+                mPack.DestroyEvent -= OnPackDestroy;
+                mPack.ReleaseRef();
+            }
             mPack = null;
         }
 
@@ -362,6 +368,7 @@ namespace Quavetro.Game.Traps
             if(mPack != null)
             {
                 mPack.AddRef();
+                mPack.ChangeEvent += OnPackChanged;
                 mPack.DestroyEvent += OnPackDestroy;
 
                 if(mPack.ItemCount == 0)
