@@ -79,6 +79,7 @@ public class FloraUpdater : MonoBehaviour
         if (!mRun)
             return;
 
+        mRun = false;
         StopAllCoroutines();
     }
 
