@@ -825,7 +825,11 @@ namespace Quavetro.Game.Rpgs
             var aEffect = FindLast(theDataId);
             while (aEffect != null)
             {
-                aEffect.Stop();
+                if (!aEffect.Stop())
+                {
+                    Remove(aEffect);
+                    EffectPool.Singleton.Free(aEffect);
+                }
                 aEffect = FindLast(theDataId);
             }
             return true;
@@ -836,7 +840,11 @@ namespace Quavetro.Game.Rpgs
             var aEffect = FindLast(theEffectType);
             while (aEffect != null)
             {
-                aEffect.Stop();
+                if (!aEffect.Stop())
+                {
+                    Remove(aEffect);
+                    EffectPool.Singleton.Free(aEffect);
+                }
                 aEffect = FindLast(theEffectType);
             }
             return true;
