@@ -19,7 +19,7 @@ namespace Quavetro.Game.Entities
 
 		public float Radius 
         {
-            get { return transform != null ? transform.localScale.x : 0.0f; }
+            get { return transform != null ? transform.localScale.x * 0.5f : 0.0f; }
             set { if(transform != null) { Vector3 scale = transform.localScale; scale.x = value * 2.0f; transform.localScale = scale; } }
         }
 		
