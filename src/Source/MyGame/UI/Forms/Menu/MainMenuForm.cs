@@ -490,7 +490,6 @@ namespace Quavetro.Game.UI.Forms
 			mMultiplayers.CreateLobby(mMultiplayers.gameSettings.NumPlayerSlots());
 			mCoroutineManager.StartAction(() => {
 				MessageBlockForm.ShowTextId("CREATE_LOBBY");
-				mManager.Activate("WorldSettings", null, OnWorldSettingsDialogDeactivate);
 			});
 		}
 
