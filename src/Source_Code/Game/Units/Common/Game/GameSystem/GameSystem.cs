@@ -386,7 +386,7 @@ namespace Quavetro.Game.Base
 
         protected void UpdateFloor()
         {
-            if (mPrevPosition.y.Equals(transform.position.y))
+            if (mFloor != -1 && mPrevPosition.y.Equals(transform.position.y))
                 return;
 
             mFloor = -1;
