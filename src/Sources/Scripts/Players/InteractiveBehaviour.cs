@@ -83,7 +83,7 @@ namespace Quavetro.Game.Players
             if (!aPlayer)
                 return;
 
-            var aInteractiveElement = aPlayer.Target.GetComponent<InteractiveElement>();
+            var aInteractiveElement = aPlayer.Target ? aPlayer.Target.GetComponent<InteractiveElement>() : null;
             if(!aInteractiveElement || aInteractiveElement.PostAction == null)
                 return;
 
