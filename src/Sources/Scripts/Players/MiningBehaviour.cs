@@ -39,7 +39,7 @@ namespace Quavetro.Game.Players
         }
         public override void OnCommandStop(byte theLocalCommandId)
         {
-            base.OnCommandComplete(theLocalCommandId);
+            base.OnCommandStop(theLocalCommandId);
 
             if (!Kernel.InputModule.GetButton((byte)(ActionParam.MakeButton)))
                 Controller.Player.SelectAttackWeapon();

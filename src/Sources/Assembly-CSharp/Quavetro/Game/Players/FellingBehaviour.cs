@@ -122,7 +122,7 @@ namespace Quavetro.Game.Players
 
         public override void OnCommandStop(byte theLocalCommandId)
         {
-            base.OnCommandComplete(theLocalCommandId);
+            base.OnCommandStop(theLocalCommandId);
             if (!Kernel.InputModule.GetButton(3))
             {
                 base.Controller.Player.SelectAttackWeapon();
