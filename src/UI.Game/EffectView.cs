@@ -198,7 +198,11 @@ namespace Quavetro.Game.UI.Game
 
         public IEnumerator _RemoveView()
         {
-            GetComponent<EffectFader>().FadeOut();
+            var lFader = GetComponent<EffectFader>();
+            if (lFader != null)
+            {
+                lFader.FadeOut();
+            }
             yield return new WaitForSeconds(0.3f);
             gameObject.SetActive(false);
             Dispose();
