@@ -699,13 +699,13 @@ public partial class Dungeon : SafeDataBlock, IOwnerId<UInt16>, IChild, IResetta
 	{
 		if (UnityEngine.Random.Range(0, 2) == 0)
 		{
-			for (int i = 0; i < Width; ++i)
+			for (int i = 0; i < Width2; ++i)
 				if (MakeDoor(new Vector2i(i, theFloor)))
 					break;
 		}
 		else
 		{
-			for (int i = mWidth - 1; i >= 0; --i)
+			for (int i = Width2 - 1; i >= 0; --i)
 				if (MakeDoor(new Vector2i(i, theFloor)))
 					break;
 		}
