@@ -237,6 +237,7 @@ namespace Engine.Carrier
             if (mInputModule == null || String.IsNullOrEmpty(TakeDropAction)) return;
 
             if (mInputModule.GetButtonDown(this.MouseAction)
+                || mInputModule.GetButtonDown(this.TakeOneAction)
                 || mInputModule.GetButtonDown(this.TakeHalfAction)
                 || mInputModule.GetButtonDown(this.PutOneAction)
                 || mInputModule.GetButtonDown(this.TakeDropAction))
