@@ -138,7 +138,8 @@ namespace Quavetro.Game.Players
                                 }
                                 else
                                 {
-                                    theActionId = mParent.GetBehaviour<TurnBehaviour>().TurnActionId;
+                                    var aTurn = mParent.GetBehaviour<TurnBehaviour>();
+                                    theActionId = aTurn != null ? aTurn.TurnActionId : GetGlobalActionId((byte)Action.Interact);
                                     return true;
                                 }
                             }

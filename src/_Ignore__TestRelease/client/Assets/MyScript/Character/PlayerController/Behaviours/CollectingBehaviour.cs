@@ -164,8 +164,19 @@ namespace Quavetro.Game.Players
                 }
                 else     // 未转身
                 {
-                    theActionId = mParent.GetBehaviour<TurnBehaviour>().TurnActionId;
-                    return true;
+                    TurnBehaviour turn = mParent.GetBehaviour<TurnBehaviour>();
+                    if (turn != null)
+                    {
+                        theActionId = turn.TurnActionId;
+                        return true;
+                    }
+
+                    if (mInteractCompleted == false &&
+                        CheckTarget(controller.Target))
+                    {
+                        theActionId = GetGlobalActionId((byte)Action.Interact);
+                        return true;
+                    }
                 }
             }
             else        // 无需转身
