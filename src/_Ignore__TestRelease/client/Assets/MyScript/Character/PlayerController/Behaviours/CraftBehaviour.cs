@@ -131,7 +131,7 @@ namespace Quavetro.Game.Players
                 switch ((CraftBehaviour.Command)id)
                 {
                     case CraftBehaviour.Command.Craft:
-                        if (controller.Turned == true)
+                        if (controller.Turned == true || mParent.GetBehaviour<TurnBehaviour>() == null)
                         {
                             if (mCraftCompleted == true)
                             {
@@ -149,7 +149,7 @@ namespace Quavetro.Game.Players
                         }
 
                     case CraftBehaviour.Command.SimpleCraft:
-                        if (controller.Turned == true)
+                        if (controller.Turned == true || mParent.GetBehaviour<TurnBehaviour>() == null)
                         {
                             theActionId = GetGlobalActionId((byte)Action.Craft);
                             return true;
@@ -185,9 +185,10 @@ namespace Quavetro.Game.Players
                 mCraftDuration = theDuration;
                 mCraftCompleted = false;
                 mCraftCancelEvent = theCraftCancel;
+                return true;
             }
 
-            return true;
+            return false;
         }
 
         public bool SimpleCraft(float theDuration, System.Action theCraftComplete = null,
@@ -207,9 +208,10 @@ namespace Quavetro.Game.Players
                 mCraftDuration = theDuration;
                 mCraftCompleted = false;
                 mCraftCancelEvent = theCraftCancel;
+                return true;
             }
 
-            return true;
+            return false;
         }
 
         private bool CraftAction()
