@@ -431,7 +431,6 @@ namespace Quavetro.Game.UI.Forms
             mCoroutineManager.StartAction(() =>
             {
                 MessageBlockForm.ShowTextId("CREATE_LOBBY");
-                mManager.Activate("WorldSettings", null, OnWorldSettingsDialogDeactivate);
             });
         }
 
