@@ -91,7 +91,7 @@ namespace Quavetro.Game.UI.Castle
                 return;
             }
 
-            if (mCell.FreeSpace < aItemRecipe.ProductCount)
+            if (mCell.FreeSpace < aItemRecipe.ProductCount || !mActor.CanCraftRecipe(mRecipe))
             {
                 return;
             }
