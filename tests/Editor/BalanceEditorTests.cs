@@ -74,7 +74,7 @@ namespace Tests.Editor
 			Assert.Equal("5\nSiberia 100\nStone 154\nSwamp 154\nForest 154\nTown 200\n", Table("LandSettings.txt"));
 		}
 
-		// J137: a balance is duplicated, renamed, exported and loaded after Reload; the last balance can't be deleted
+		// J137: a balance is duplicated, renamed, exported (again over its export) and loaded after Reload; the last balance can't be deleted
 		[Fact]
 		public void BalancesAreCopiedRenamedExportedLoadedAndDeleted()
 		{
@@ -172,6 +172,7 @@ namespace Tests.Editor
 			Assert.Contains(" Name: Warrior \n Win: True \n Hits: ", aResult);
 			Assert.Contains(" Name: Wolf \n Win: False \n Hits: ", aResult);
 			Assert.Contains(" Drop :", aResult);
+			Assert.Contains("\tID_36:", aResult);
 		}
 
 		// J144: the hits of both sides are in the action log and the balancer's output

@@ -92,6 +92,17 @@ namespace Tests.Hud
 			Assert.Equal("ID_601", Game.Player.Equipment.GetSlotItemId(EquipmentSlot.RangedWeapon));
 		}
 
+		// J36: the take-one key alone takes one item of a stack into the carrier
+		[Fact]
+		public void TakeOneKeyCarriesOneItemOfTheStack()
+		{
+			Game.Player.Inventory.AddItemToBags("ID_700", 5);
+			Game.Feed("action Inventory", "wait 2");
+			Game.Feed(Press("Bag0/Cell0", "TakeOne"));
+			Assert.False(Kernel.CarrierManager.Inactive);
+			Assert.Equal(4, Game.Player.Inventory.GetStorage(Inventory.StorageType.WeaponBag).GetCell(0).ItemCount);
+		}
+
 		// J35, J32: the context tip of a bag cell shows the equip key's glyph; the equip action equips a bow and an
 		// armour from the bags, take off takes the bow off; sort closes a gap in the food bag (its tab chosen)
 		[Fact]

@@ -22,13 +22,14 @@ namespace Tests.Players
 			return aSlot != null && aSlot.Attachment != null ? aSlot.Attachment.Name : null;
 		}
 
-		// The Valkyrie's skeleton shows her hair; the bow she takes up (the ChangeWeapon key) goes to the left hand
+		// The Valkyrie's skeleton shows her hair and, unhurt, no blood; the bow she takes up (the ChangeWeapon key) goes to the left hand
 		[Fact]
 		public void ViewDrawsHairAndTheActiveWeapon()
 		{
 			Player aHero = Hero.Start(ActorClass.Valkyrie);
 			Game.Feed("wait 2");
 			Assert.Equal("head_" + Quavetro.Game.Hair.GetName(aHero.HairColor), Attachment(aHero, "head"));
+			Assert.Null(Attachment(aHero, "blood_01"));
 
 			Game.Feed("action ChangeWeapon", "wait 2");
 			Assert.Equal("ID_601", Attachment(aHero, "gun_l"));

@@ -79,6 +79,8 @@ namespace Tests.World
 			World.Hours(25);
 			Assert.True(At(-30).Borned);
 			Assert.Equal(1, At(-30).Level);
+			Assert.Equal("Tree_1", At(-30).LevelData.NormalPrefabName);
+			Assert.Equal(At(-30).HpMax, At(-30).Hp);
 			Assert.DoesNotContain("[Exception]", Game.Log);
 		}
 

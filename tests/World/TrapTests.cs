@@ -51,6 +51,8 @@ namespace Tests.World
 			Assert.Equal(1, Game.Player.GetItemCount("ID_402"));
 			Assert.Equal(1, Game.Player.GetItemCount("ID_401"));
 			Assert.Equal(1, Game.Player.Experience.GetSkillExperience(SkillType.Hunter));
+			// the picked-up trap lets its pack go: the bag's cell alone holds it
+			Assert.Contains(Game.Player.Inventory.GetStorage(Quavetro.Game.Inventories.Inventory.StorageType.ConsumableBag), theCell => theCell.ItemId == "ID_401" && theCell.Pack.RefCount == 1);
 		}
 	}
 }
