@@ -72,7 +72,7 @@ namespace Quavetro.Game.UI.Castle
 
         private void OnInput(int action, GameObject selectedObject)
         {
-            if (action == 118 && mCraftButton != null && mCraftButton.interactable)
+            if (action == RewiredActions.Build && mCraftButton != null && mCraftButton.interactable)
             {
                 PressCraft();
             }

@@ -55,12 +55,12 @@ namespace Quavetro.Game.UI.Forms
 
         private void OnMusicVolimeInput(int action, GameObject selectedObject)
         {
-            if (action == 84)
+            if (action == RewiredActions.VolumeDown)
             {
                 musicSlider.value -= 0.05f;
                 return;
             }
-            if (action == 83)
+            if (action == RewiredActions.VolumeUp)
             {
                 musicSlider.value += 0.05f;
                 return;
@@ -69,12 +69,12 @@ namespace Quavetro.Game.UI.Forms
 
         private void OnSoundVolimeInput(int action, GameObject selectedObject)
         {
-            if (action == 84)
+            if (action == RewiredActions.VolumeDown)
             {
                 soundSlider.value -= 0.05f;
                 return;
             }
-            if (action == 83)
+            if (action == RewiredActions.VolumeUp)
             {
                 soundSlider.value += 0.05f;
                 return;
@@ -83,12 +83,12 @@ namespace Quavetro.Game.UI.Forms
 
         private void OnAmbientVolimeInput(int action, GameObject selectedObject)
         {
-            if (action == 84)
+            if (action == RewiredActions.VolumeDown)
             {
                 ambientSlider.value -= 0.05f;
                 return;
             }
-            if (action == 83)
+            if (action == RewiredActions.VolumeUp)
             {
                 ambientSlider.value += 0.05f;
                 return;
@@ -97,12 +97,12 @@ namespace Quavetro.Game.UI.Forms
 
         private void OnHintsInput(int action, GameObject selectedObject)
         {
-            if (action == 81)
+            if (action == RewiredActions.LeftSelect)
             {
                 hintsSelector.SelectPrev();
                 return;
             }
-            if (action == 82)
+            if (action == RewiredActions.RightSelect)
             {
                 hintsSelector.SelectNext();
                 return;
@@ -111,12 +111,12 @@ namespace Quavetro.Game.UI.Forms
 
         private void OnFullscreenInput(int action, GameObject selectedObject)
         {
-            if (action == 81)
+            if (action == RewiredActions.LeftSelect)
             {
                 fullscreenSelector.SelectPrev();
                 return;
             }
-            if (action == 82)
+            if (action == RewiredActions.RightSelect)
             {
                 fullscreenSelector.SelectNext();
                 return;
@@ -125,12 +125,12 @@ namespace Quavetro.Game.UI.Forms
 
         private void OnResolutionInput(int action, GameObject selectedObject)
         {
-            if (action == 81)
+            if (action == RewiredActions.LeftSelect)
             {
                 resolutionSelector.SelectPrev();
                 return;
             }
-            if (action == 82)
+            if (action == RewiredActions.RightSelect)
             {
                 resolutionSelector.SelectNext();
                 return;
@@ -139,12 +139,12 @@ namespace Quavetro.Game.UI.Forms
 
         private void OnVSyncInput(int action, GameObject selectedObject)
         {
-            if (action == 81)
+            if (action == RewiredActions.LeftSelect)
             {
                 vsyncSelector.SelectPrev();
                 return;
             }
-            if (action == 82)
+            if (action == RewiredActions.RightSelect)
             {
                 vsyncSelector.SelectNext();
                 return;
@@ -153,12 +153,12 @@ namespace Quavetro.Game.UI.Forms
 
         private void OnLanguageInput(int action, GameObject selectedObject)
         {
-            if (action == 81)
+            if (action == RewiredActions.LeftSelect)
             {
                 languageSelector.SelectPrev();
                 return;
             }
-            if (action == 82)
+            if (action == RewiredActions.RightSelect)
             {
                 languageSelector.SelectNext();
                 return;
@@ -167,13 +167,13 @@ namespace Quavetro.Game.UI.Forms
 
         private void OnFpsInput(int action, GameObject selectedObject)
         {
-            if (action == 81)
+            if (action == RewiredActions.LeftSelect)
             {
                 fpsSelector.SelectPrev();
                 return;
             }
 
-            if (action == 82)
+            if (action == RewiredActions.RightSelect)
             {
                 fpsSelector.SelectNext();
             }

@@ -56,7 +56,7 @@ namespace Quavetro.Game.UI.Castle
 
         void OnInput(int action, GameObject selectedObject)
         {
-            if (action == 118 && mBuildButton != null && mBuildButton.interactable && mBuildButton.gameObject.activeSelf)
+            if (action == RewiredActions.Build && mBuildButton != null && mBuildButton.interactable && mBuildButton.gameObject.activeSelf)
             {
                 PressRepair();
             }

@@ -71,7 +71,7 @@ public class ActionTipSack : BaseActionTip
 
     private void PerformAction()
     {
-        if (input.GetButtonDown(131))
+        if (input.GetButtonDown(RewiredActions.Equip))
         {
             if (cellComponent == null)
             {
@@ -86,12 +86,12 @@ public class ActionTipSack : BaseActionTip
             Filter(cellComponent);
         }
 
-        if (input.GetButtonDown(132))
+        if (input.GetButtonDown(RewiredActions.ShowStats))
         {
             panelCharacteristics.ShowCharacteristics(true);
         }
 
-        if (input.GetButtonUp(132))
+        if (input.GetButtonUp(RewiredActions.ShowStats))
         {
             panelCharacteristics.ShowCharacteristics(false);
         }

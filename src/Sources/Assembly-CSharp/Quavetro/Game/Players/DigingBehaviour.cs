@@ -13,8 +13,8 @@ namespace Quavetro.Game.Players
             PlayerController controller = base.Controller;
             if (controller != null)
             {
-                controller.AddAction(base.GetGlobalActionId(0), new PlayerController.Action(this.DigAction));
-                controller.AddCommand(base.GetGlobalCommandId(0), base.GetGlobalActionId(0));
+                controller.AddAction(base.GetGlobalActionId((byte)Action.Dig), new PlayerController.Action(this.DigAction));
+                controller.AddCommand(base.GetGlobalCommandId((byte)Command.Dig), base.GetGlobalActionId((byte)Action.Dig));
             }
         }
 
@@ -26,7 +26,7 @@ namespace Quavetro.Game.Players
                 return false;
             }
             controller.LookAtTarget();
-            return controller.StartAction(base.GetGlobalActionId(0), ActorAnimator.AnimationId.pickAxeBlowFloor);
+            return controller.StartAction(base.GetGlobalActionId((byte)Action.Dig), ActorAnimator.AnimationId.pickAxeBlowFloor);
         }
 
         public override bool CanStopAction(byte theLocalActionId)
@@ -41,7 +41,7 @@ namespace Quavetro.Game.Players
             {
                 return false;
             }
-            if (!controller.SetCommand(base.GetGlobalCommandId(0), theCommandComplete))
+            if (!controller.SetCommand(base.GetGlobalCommandId((byte)Command.Dig), theCommandComplete))
             {
             }
             return true;
@@ -72,7 +72,7 @@ namespace Quavetro.Game.Players
             }
             if (num == 0)
             {
-                theActionId = base.GetGlobalActionId(0);
+                theActionId = base.GetGlobalActionId((byte)Action.Dig);
                 return true;
             }
             return false;
@@ -81,7 +81,7 @@ namespace Quavetro.Game.Players
         public override bool GeneratePassiveAction(out byte theActionId)
         {
             PlayerController controller = base.Controller;
-            if ((controller == null) || (controller.PrevActionId != base.GetGlobalActionId(0)))
+            if ((controller == null) || (controller.PrevActionId != base.GetGlobalActionId((byte)Action.Dig)))
             {
                 return base.GeneratePassiveAction(out theActionId);
             }

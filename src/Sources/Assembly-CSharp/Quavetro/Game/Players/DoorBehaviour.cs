@@ -14,17 +14,17 @@ namespace Quavetro.Game.Players
             PlayerController controller = base.Controller;
             if (controller != null)
             {
-                controller.AddAction(base.GetGlobalActionId(1), new PlayerController.Action(this.InteractAction));
-                controller.AddAction(base.GetGlobalActionId(2), new PlayerController.Action(this.TurnToDoorAction));
-                controller.AddAction(base.GetGlobalActionId(3), new PlayerController.Action(this.TurnBackAction));
-                controller.AddAction(base.GetGlobalActionId(4), new PlayerController.Action(this.EnterAction));
-                controller.AddAction(base.GetGlobalActionId(5), new PlayerController.Action(this.MoveUpAction));
-                controller.AddAction(base.GetGlobalActionId(6), new PlayerController.Action(this.MoveDownAction));
-                controller.AddCommand(base.GetGlobalCommandId(0), base.GetGlobalActionId(1));
-                controller.AddCommand(base.GetGlobalCommandId(3), base.GetGlobalActionId(5));
-                controller.AddCommand(base.GetGlobalCommandId(4), base.GetGlobalActionId(6));
-                controller.AddCommand(base.GetGlobalCommandId(2), base.GetGlobalActionId(4));
-                controller.AddCommand(base.GetGlobalCommandId(1), base.GetGlobalActionId(3));
+                controller.AddAction(base.GetGlobalActionId((byte)Action.Interact), new PlayerController.Action(this.InteractAction));
+                controller.AddAction(base.GetGlobalActionId((byte)Action.TurnToDoor), new PlayerController.Action(this.TurnToDoorAction));
+                controller.AddAction(base.GetGlobalActionId((byte)Action.TurnBack), new PlayerController.Action(this.TurnBackAction));
+                controller.AddAction(base.GetGlobalActionId((byte)Action.Enter), new PlayerController.Action(this.EnterAction));
+                controller.AddAction(base.GetGlobalActionId((byte)Action.MoveUp), new PlayerController.Action(this.MoveUpAction));
+                controller.AddAction(base.GetGlobalActionId((byte)Action.MoveDown), new PlayerController.Action(this.MoveDownAction));
+                controller.AddCommand(base.GetGlobalCommandId((byte)Command.Interact), base.GetGlobalActionId((byte)Action.Interact));
+                controller.AddCommand(base.GetGlobalCommandId((byte)Command.MoveUp), base.GetGlobalActionId((byte)Action.MoveUp));
+                controller.AddCommand(base.GetGlobalCommandId((byte)Command.MoveDown), base.GetGlobalActionId((byte)Action.MoveDown));
+                controller.AddCommand(base.GetGlobalCommandId((byte)Command.Enter), base.GetGlobalActionId((byte)Action.Enter));
+                controller.AddCommand(base.GetGlobalCommandId((byte)Command.TurnBack), base.GetGlobalActionId((byte)Action.TurnBack));
             }
         }
 
@@ -35,7 +35,7 @@ namespace Quavetro.Game.Players
             {
                 return false;
             }
-            return controller.StartAction(base.GetGlobalActionId(1), 0.001f);
+            return controller.StartAction(base.GetGlobalActionId((byte)Action.Interact), 0.001f);
         }
 
         private bool TurnBackAction()
@@ -45,7 +45,7 @@ namespace Quavetro.Game.Players
             {
                 return false;
             }
-            return controller.StartAction(base.GetGlobalActionId(3), ActorAnimator.AnimationId.turnBack);
+            return controller.StartAction(base.GetGlobalActionId((byte)Action.TurnBack), ActorAnimator.AnimationId.turnBack);
         }
 
         private bool TurnToDoorAction()
@@ -55,7 +55,7 @@ namespace Quavetro.Game.Players
             {
                 return false;
             }
-            return controller.StartAction(base.GetGlobalActionId(2), ActorAnimator.AnimationId.turn);
+            return controller.StartAction(base.GetGlobalActionId((byte)Action.TurnToDoor), ActorAnimator.AnimationId.turn);
         }
     
 
@@ -66,7 +66,7 @@ namespace Quavetro.Game.Players
             {
                 return false;
             }
-            return controller.StartAction(base.GetGlobalActionId(4), ActorAnimator.AnimationId.enter);
+            return controller.StartAction(base.GetGlobalActionId((byte)Action.Enter), ActorAnimator.AnimationId.enter);
         }
 
         private bool MoveUpAction()
@@ -76,7 +76,7 @@ namespace Quavetro.Game.Players
             {
                 return false;
             }
-            return controller.StartAction(base.GetGlobalActionId(5), 0.001f);
+            return controller.StartAction(base.GetGlobalActionId((byte)Action.MoveUp), 0.001f);
         }
 
         private bool MoveDownAction()
@@ -86,7 +86,7 @@ namespace Quavetro.Game.Players
             {
                 return false;
             }
-            return controller.StartAction(base.GetGlobalActionId(6), 0.001f);
+            return controller.StartAction(base.GetGlobalActionId((byte)Action.MoveDown), 0.001f);
         }
 
         public override byte GetActionCount()
@@ -164,7 +164,7 @@ namespace Quavetro.Game.Players
             {
                 return false;
             }
-            theActionId = base.GetGlobalActionId(4);
+            theActionId = base.GetGlobalActionId((byte)Action.Enter);
             return true;
         }
 
@@ -180,7 +180,7 @@ namespace Quavetro.Game.Players
             {
                 return false;
             }
-            theActionId = base.GetGlobalActionId(3);
+            theActionId = base.GetGlobalActionId((byte)Action.TurnBack);
             return true;
         }
 
@@ -191,7 +191,7 @@ namespace Quavetro.Game.Players
             {
                 return false;
             }
-            if (!controller.SetCommand(base.GetGlobalCommandId(2), theCommandComplete))
+            if (!controller.SetCommand(base.GetGlobalCommandId((byte)Command.Enter), theCommandComplete))
             {
                 Debug.Log("Can't enter to door!");
             }
@@ -247,7 +247,7 @@ namespace Quavetro.Game.Players
             {
                 return false;
             }
-            if (controller.SetCommand(base.GetGlobalCommandId(0),theCommandComplete))
+            if (controller.SetCommand(base.GetGlobalCommandId((byte)Command.Interact),theCommandComplete))
             {
                 controller.Target = theObject;
             }
@@ -275,7 +275,7 @@ namespace Quavetro.Game.Players
             {
                 return false;
             }
-            theActionId = base.GetGlobalActionId(6);
+            theActionId = base.GetGlobalActionId((byte)Action.MoveDown);
             return true;
         }
 
@@ -291,7 +291,7 @@ namespace Quavetro.Game.Players
             {
                 return false;
             }
-            theActionId = base.GetGlobalActionId(5);
+            theActionId = base.GetGlobalActionId((byte)Action.MoveUp);
             return true;
         }
 
@@ -303,7 +303,7 @@ namespace Quavetro.Game.Players
                 switch (((Action) theLocalActionId))
                 {
                     case Action.TurnToDoor:
-                        controller.SetFixedState(PlayerController.State.InDoorway, base.GetGlobalActionId(3));
+                        controller.SetFixedState(PlayerController.State.InDoorway, base.GetGlobalActionId((byte)Action.TurnBack));
                         return;
 
                     case Action.TurnBack:
@@ -383,10 +383,10 @@ namespace Quavetro.Game.Players
             {
                 if (controller.InDoorway)
                 {
-                    theActionId = base.GetGlobalActionId(1);
+                    theActionId = base.GetGlobalActionId((byte)Action.Interact);
                     return true;
                 }
-                theActionId = base.GetGlobalActionId(2);
+                theActionId = base.GetGlobalActionId((byte)Action.TurnToDoor);
                 return true;
             }
             theActionId = base.mParent.GetBehaviour<MoveBehaviour>().ComeUpActionId;
@@ -405,19 +405,19 @@ namespace Quavetro.Game.Players
 
         public override bool GenerateCommand(out byte theCommandId)
         {
-            if (Kernel.InputModule.GetButtonDown(7) && this.IsAvailableTarget())
+            if (Kernel.InputModule.GetButtonDown(RewiredActions.MoveUp) && this.IsAvailableTarget())
             {
                 if (base.Controller.InDoorway)
                 {
-                    theCommandId = base.GetGlobalCommandId(3);
+                    theCommandId = base.GetGlobalCommandId((byte)Command.MoveUp);
                     return true;
                 }
-                theCommandId = base.GetGlobalCommandId(0);
+                theCommandId = base.GetGlobalCommandId((byte)Command.Interact);
                 return true;
             }
-            if (((Kernel.InputModule.GetButtonDown(8) && this.IsAvailableTarget()) && base.Controller.InDoorway))
+            if (((Kernel.InputModule.GetButtonDown(RewiredActions.MoveDown) && this.IsAvailableTarget()) && base.Controller.InDoorway))
             {
-                theCommandId = base.GetGlobalCommandId(4);
+                theCommandId = base.GetGlobalCommandId((byte)Command.MoveDown);
                 return true;
             }
             return base.GenerateCommand(out theCommandId);
@@ -430,7 +430,7 @@ namespace Quavetro.Game.Players
             {
                 return false;
             }
-            if (!controller.SetCommand(base.GetGlobalCommandId(1), theCommandComplete))
+            if (!controller.SetCommand(base.GetGlobalCommandId((byte)Command.TurnBack), theCommandComplete))
             {
                 Debug.Log("turn back - false");
                 return false;

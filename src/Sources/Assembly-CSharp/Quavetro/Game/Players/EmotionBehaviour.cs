@@ -11,8 +11,8 @@ namespace Quavetro.Game.Players
             PlayerController controller = base.Controller;
             if (controller != null)
             {
-                controller.AddAction(base.GetGlobalActionId(0), new PlayerController.Action(this.VictoryAction));
-                controller.AddCommand(base.GetGlobalCommandId(0), base.GetGlobalActionId(0));
+                controller.AddAction(base.GetGlobalActionId((byte)Action.Victory), new PlayerController.Action(this.VictoryAction));
+                controller.AddCommand(base.GetGlobalCommandId((byte)Command.Victory), base.GetGlobalActionId((byte)Action.Victory));
             }
         }
 
@@ -23,7 +23,7 @@ namespace Quavetro.Game.Players
             {
                 return false;
             }
-            return controller.StartAction(base.GetGlobalActionId(0), ActorAnimator.AnimationId.victoriDancing);
+            return controller.StartAction(base.GetGlobalActionId((byte)Action.Victory), ActorAnimator.AnimationId.victoriDancing);
         }
 
         public override bool CanStopAction(byte theLocalActionId)
@@ -58,7 +58,7 @@ namespace Quavetro.Game.Players
                         theActionId = controller.ResetFixedStateActionId;
                         return true;
                     }
-                    theActionId = base.GetGlobalActionId(0);
+                    theActionId = base.GetGlobalActionId((byte)Action.Victory);
                     return true;
                 }
             }
@@ -69,7 +69,7 @@ namespace Quavetro.Game.Players
         {
             if (Kernel.InputModule.GetButtonDown(0x73))
             {
-                theCommandId = base.GetGlobalCommandId(0);
+                theCommandId = base.GetGlobalCommandId((byte)Command.Victory);
                 return true;
             }
             return base.GenerateCommand(out theCommandId);

@@ -71,7 +71,7 @@ namespace Quavetro.Game.Players
         public override bool GenerateCommand(out byte theCommandId)
         {
             theCommandId = 0xff;
-            if (Kernel.InputModule.GetButton(3) && this.IsAvailableTarget())
+            if (Kernel.InputModule.GetButton(RewiredActions.Make) && this.IsAvailableTarget())
             {
                 this.RefreshTarget();
                 theCommandId = base.GetGlobalCommandId(0);
@@ -123,7 +123,7 @@ namespace Quavetro.Game.Players
         public override void OnCommandStop(byte theLocalCommandId)
         {
             base.OnCommandStop(theLocalCommandId);
-            if (!Kernel.InputModule.GetButton(3))
+            if (!Kernel.InputModule.GetButton(RewiredActions.Make))
             {
                 base.Controller.Player.SelectAttackWeapon();
             }

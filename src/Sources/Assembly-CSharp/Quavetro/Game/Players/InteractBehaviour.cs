@@ -46,8 +46,8 @@ namespace Quavetro.Game.Players
             PlayerController controller = base.Controller;
             if (controller != null)
             {
-                controller.AddAction(base.GetGlobalActionId(0), new PlayerController.Action(this.InteractAction));
-                controller.AddCommand(base.GetGlobalCommandId(0), base.GetGlobalActionId(0));
+                controller.AddAction(base.GetGlobalActionId((byte)Action.Interact), new PlayerController.Action(this.InteractAction));
+                controller.AddCommand(base.GetGlobalCommandId((byte)Command.Interact), base.GetGlobalActionId((byte)Action.Interact));
             }
         }
 
@@ -73,7 +73,7 @@ namespace Quavetro.Game.Players
             {
                 return false;
             }
-            if (controller.SetCommand(base.GetGlobalCommandId(0),null))
+            if (controller.SetCommand(base.GetGlobalCommandId((byte)Command.Interact),null))
             {
                 this.mInteractCompleted = false;
                 controller.Target = theObject;
@@ -191,7 +191,7 @@ namespace Quavetro.Game.Players
             {
                 if (controller.Turned)
                 {
-                    theActionId = base.GetGlobalActionId(0);
+                    theActionId = base.GetGlobalActionId((byte)Action.Interact);
                     return true;
                 }
                 theActionId = base.mParent.GetBehaviour<TurnBehaviour>().TurnActionId;
@@ -202,7 +202,7 @@ namespace Quavetro.Game.Players
                 theActionId = base.mParent.GetBehaviour<TurnBehaviour>().TurnBackActionId;
                 return true;
             }
-            theActionId = base.GetGlobalActionId(0);
+            theActionId = base.GetGlobalActionId((byte)Action.Interact);
             return true;
         }
 
