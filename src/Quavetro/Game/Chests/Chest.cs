@@ -272,12 +272,12 @@ namespace Quavetro.Game.Chests
 
 		public bool GenerateCode()
 		{
-			int num = mCode.Length;
-			if (num > 9)
+			int codeLength = mCode.Length;
+			if (codeLength > 9)
 			{
 				return false;
 			}
-			bool[] array = new[]
+			bool[] usedDigits = new[]
 			{
 				true,
 				false,
@@ -290,15 +290,15 @@ namespace Quavetro.Game.Chests
 				false,
 				false
 			};
-			for (int i = 0; i < num; i++)
+			for (int i = 0; i < codeLength; i++)
 			{
-				int num2 = Random.Range(1, 10);
-				while (array[num2])
+				int digit = Random.Range(1, 10);
+				while (usedDigits[digit])
 				{
-					num2 = (num2 + 1) % 10;
+					digit = (digit + 1) % 10;
 				}
-				mCode[i] = (byte)num2;
-				array[num2] = true;
+				mCode[i] = (byte)digit;
+				usedDigits[digit] = true;
 			}
 			return true;
 		}
@@ -309,17 +309,17 @@ namespace Quavetro.Game.Chests
 			{
 				return;
 			}
-			foreach (Cell current in Storage)
+			foreach (Cell cell in Storage)
 			{
-				if (!current.IsEmpty)
+				if (!cell.IsEmpty)
 				{
-					Settings.Item item = current.Item;
+					Settings.Item item = cell.Item;
 					if (item.Type == Settings.ItemType.Resource || item.Type == Settings.ItemType.Eat)
 					{
-						int numItems = Mathf.Max((int)(current.ItemCount * theFarction), 1);
+						int numItems = Mathf.Max((int)(cell.ItemCount * theFarction), 1);
 						if (numItems > 0)
 						{
-							current.RemoveItem(numItems);
+							cell.RemoveItem(numItems);
 						}
 					}
 				}

@@ -88,30 +88,30 @@ namespace Quavetro.Game.Dungeons
 
 		private void BurnPath(Vector2i theStart)
 		{
-			Vector2i vector2i = theStart;
-			Vector2i zero = Vector2i.Zero;
+			Vector2i current = theStart;
+			Vector2i next = Vector2i.Zero;
 			int i = 0;
 			while (i < dungeon.Height - 3)
 			{
-				zero.x = GetRandX(vector2i.x, data.lenghtBurn);
-				zero.y = vector2i.y + 1;
-				if (zero.x > 3 && zero.x < dungeon.Width - 4 && zero.y < dungeon.Height - 2)
+				next.x = GetRandX(current.x, data.lenghtBurn);
+				next.y = current.y + 1;
+				if (next.x > 3 && next.x < dungeon.Width - 4 && next.y < dungeon.Height - 2)
 				{
-					if (vector2i.x <= zero.x)
+					if (current.x <= next.x)
 					{
-						for (int j = vector2i.x - 2; j <= zero.x; j++)
+						for (int j = current.x - 2; j <= next.x; j++)
 						{
-							dungeon.SetBlock(j, zero.y, 101);
+							dungeon.SetBlock(j, next.y, 101);
 						}
 					}
 					else
 					{
-						for (int k = vector2i.x + 2; k >= zero.x; k--)
+						for (int k = current.x + 2; k >= next.x; k--)
 						{
-							dungeon.SetBlock(k, zero.y, 101);
+							dungeon.SetBlock(k, next.y, 101);
 						}
 					}
-					vector2i = zero;
+					current = next;
 					i++;
 				}
 			}
@@ -119,20 +119,20 @@ namespace Quavetro.Game.Dungeons
 
 		private int GetRandX(int currentX, int amplitude)
 		{
-			int num = UnityEngine.Random.Range(-amplitude, amplitude + 1);
-			if (Mathf.Abs(num) <= 2)
+			int offset = UnityEngine.Random.Range(-amplitude, amplitude + 1);
+			if (Mathf.Abs(offset) <= 2)
 			{
-				int num1 = UnityEngine.Random.Range(1, 100);
-				if (num1 % 2 == 0)
+				int roll = UnityEngine.Random.Range(1, 100);
+				if (roll % 2 == 0)
 				{
-					num = 3;
+					offset = 3;
 				}
 				else
 				{
-					num = -3;
+					offset = -3;
 				}
 			}
-			return currentX + num;
+			return currentX + offset;
 		}
 
 		private void ClearArtefacts()
@@ -197,7 +197,7 @@ namespace Quavetro.Game.Dungeons
 
 		private void PlaceFireflies()
 		{
-			int num = 0;
+			int floorCount = 0;
 			for (int i = 0; i < dungeon.Height; i++)
 			{
 				for (int j = 0; j < dungeon.Width2; j++)
@@ -205,12 +205,12 @@ namespace Quavetro.Game.Dungeons
 					EntityType entity = dungeon.GetEntity(j, i);
 					if (entity == EntityType.Floor || entity == EntityType.BumpyFloor)
 					{
-						num++;
+						floorCount++;
 					}
 				}
 			}
-			int fireflyCount = num / data.FireflyCount;
-			int num1 = 0;
+			int fireflyCount = floorCount / data.FireflyCount;
+			int floorsSinceLast = 0;
 			for (int k = 0; k < dungeon.Height; k++)
 			{
 				for (int l = 0; l < dungeon.Width2; l++)
@@ -218,10 +218,10 @@ namespace Quavetro.Game.Dungeons
 					EntityType entityType = dungeon.GetEntity(l, k);
 					if (entityType == EntityType.Floor || entityType == EntityType.BumpyFloor)
 					{
-						num1++;
-						if (num1 == fireflyCount)
+						floorsSinceLast++;
+						if (floorsSinceLast == fireflyCount)
 						{
-							num1 = 0;
+							floorsSinceLast = 0;
 							dungeon.PlaceLightSource(l, k, "FireflySwarm");
 						}
 					}
@@ -281,44 +281,44 @@ namespace Quavetro.Game.Dungeons
 
 		private void FillWays()
 		{
-			int[] numArray = new int[] { 100, 101, 102, 103, 106, 107, 108, 109, 110, 111, 112, 127, 128, 129, 130 };
-			int[,] numArray1 = new int[15, 18];
-			int num = 131;
+			int[] wayBlocks = new int[] { 100, 101, 102, 103, 106, 107, 108, 109, 110, 111, 112, 127, 128, 129, 130 };
+			int[,] wayVariants = new int[15, 18];
+			int nextBlock = 131;
 			for (int i = 0; i < 15; i++)
 			{
-				numArray1[i, 0] = numArray[i];
+				wayVariants[i, 0] = wayBlocks[i];
 			}
 			for (int j = 0; j < 15; j++)
 			{
 				for (int k = 1; k < 18; k++)
 				{
-					numArray1[j, k] = num;
-					num++;
+					wayVariants[j, k] = nextBlock;
+					nextBlock++;
 				}
 			}
-			int num1 = UnityEngine.Random.Range(7, 16);
-			int num2 = UnityEngine.Random.Range(0, 18);
+			int runLeft = UnityEngine.Random.Range(7, 16);
+			int variant = UnityEngine.Random.Range(0, 18);
 			for (int l = 0; l < dungeon.Height - 1; l++)
 			{
 				for (int m = 0; m < dungeon.Width - 1; m++)
 				{
-					int num3 = 0;
-					while (num3 < numArray.Length)
+					int wayIndex = 0;
+					while (wayIndex < wayBlocks.Length)
 					{
-						if (dungeon.GetBlock(m, l) != numArray[num3])
+						if (dungeon.GetBlock(m, l) != wayBlocks[wayIndex])
 						{
-							num3++;
+							wayIndex++;
 						}
 						else
 						{
-							if (num1 == 0)
+							if (runLeft == 0)
 							{
-								num1 = UnityEngine.Random.Range(7, 16);
-								num2 = UnityEngine.Random.Range(0, 18);
+								runLeft = UnityEngine.Random.Range(7, 16);
+								variant = UnityEngine.Random.Range(0, 18);
 								dungeon.SetPatch(m, l, (PatchType)UnityEngine.Random.Range(1, 4));
 							}
-							dungeon.SetBlock(m, l, numArray1[num3, num2]);
-							num1--;
+							dungeon.SetBlock(m, l, wayVariants[wayIndex, variant]);
+							runLeft--;
 							break;
 						}
 					}
@@ -369,7 +369,7 @@ namespace Quavetro.Game.Dungeons
 
 		private void InitializeTileArray()
 		{
-			int num = 1;
+			int wayNumber = 1;
 			graphArray = new BaseDungeonGenerator.Point[dungeon.Width * 2, dungeon.Height];
 			for (int i = 0; i < dungeon.Height; i++)
 			{
@@ -386,66 +386,66 @@ namespace Quavetro.Game.Dungeons
 					{
 						graphArray[l * 2, k].value = EntityType.Floor;
 						graphArray[l * 2 + 1, k].value = EntityType.Floor;
-						graphArray[l * 2, k].numWay = num;
-						graphArray[l * 2 + 1, k].numWay = num;
+						graphArray[l * 2, k].numWay = wayNumber;
+						graphArray[l * 2 + 1, k].numWay = wayNumber;
 					}
 					else if (dungeon.GetBlock(l, k) == 103 || dungeon.GetBlock(l, k) == 108)
 					{
 						graphArray[l * 2, k].value = EntityType.Floor;
 						graphArray[l * 2 + 1, k].value = EntityType.FloorEnd;
-						graphArray[l * 2, k].numWay = num;
-						graphArray[l * 2 + 1, k].numWay = num;
-						num++;
+						graphArray[l * 2, k].numWay = wayNumber;
+						graphArray[l * 2 + 1, k].numWay = wayNumber;
+						wayNumber++;
 					}
 					else if (dungeon.GetBlock(l, k) == 107 || dungeon.GetBlock(l, k) == 109)
 					{
 						graphArray[l * 2, k].value = EntityType.FloorBegin;
 						graphArray[l * 2 + 1, k].value = EntityType.Floor;
-						graphArray[l * 2, k].numWay = num;
-						graphArray[l * 2 + 1, k].numWay = num;
+						graphArray[l * 2, k].numWay = wayNumber;
+						graphArray[l * 2 + 1, k].numWay = wayNumber;
 					}
 					else if (dungeon.GetBlock(l, k) == 110 || dungeon.GetBlock(l, k) == 128)
 					{
 						graphArray[l * 2, k].value = EntityType.BumpyFloor;
 						graphArray[l * 2 + 1, k].value = EntityType.Floor;
-						graphArray[l * 2, k].numWay = num;
-						graphArray[l * 2 + 1, k].numWay = num;
+						graphArray[l * 2, k].numWay = wayNumber;
+						graphArray[l * 2 + 1, k].numWay = wayNumber;
 					}
 					else if (dungeon.GetBlock(l, k) == 111 || dungeon.GetBlock(l, k) == 127)
 					{
 						graphArray[l * 2, k].value = EntityType.Floor;
 						graphArray[l * 2 + 1, k].value = EntityType.BumpyFloor;
-						graphArray[l * 2, k].numWay = num;
-						graphArray[l * 2 + 1, k].numWay = num;
+						graphArray[l * 2, k].numWay = wayNumber;
+						graphArray[l * 2 + 1, k].numWay = wayNumber;
 					}
 					else if (dungeon.GetBlock(l, k) == 100 || dungeon.GetBlock(l, k) == 130)
 					{
 						graphArray[l * 2, k].value = EntityType.FloorBegin;
 						graphArray[l * 2 + 1, k].value = EntityType.BumpyFloor;
-						graphArray[l * 2, k].numWay = num;
-						graphArray[l * 2 + 1, k].numWay = num;
+						graphArray[l * 2, k].numWay = wayNumber;
+						graphArray[l * 2 + 1, k].numWay = wayNumber;
 					}
 					else if (dungeon.GetBlock(l, k) == 101 || dungeon.GetBlock(l, k) == 112)
 					{
 						graphArray[l * 2, k].value = EntityType.BumpyFloor;
 						graphArray[l * 2 + 1, k].value = EntityType.BumpyFloor;
-						graphArray[l * 2, k].numWay = num;
-						graphArray[l * 2 + 1, k].numWay = num;
+						graphArray[l * 2, k].numWay = wayNumber;
+						graphArray[l * 2 + 1, k].numWay = wayNumber;
 					}
 					else if (dungeon.GetBlock(l, k) == 106 || dungeon.GetBlock(l, k) == 129)
 					{
 						graphArray[l * 2, k].value = EntityType.BumpyFloor;
 						graphArray[l * 2 + 1, k].value = EntityType.FloorEnd;
-						graphArray[l * 2, k].numWay = num;
-						graphArray[l * 2 + 1, k].numWay = num;
-						num++;
+						graphArray[l * 2, k].numWay = wayNumber;
+						graphArray[l * 2 + 1, k].numWay = wayNumber;
+						wayNumber++;
 					}
 					if (dungeon.GetBlock(l, k) == 120 || dungeon.GetBlock(l, k) == 121 || dungeon.GetBlock(l, k) == 125 || dungeon.GetBlock(l, k) == 126)
 					{
 						graphArray[l * 2, k].value = EntityType.CaveFloor;
 						graphArray[l * 2 + 1, k].value = EntityType.CaveFloor;
-						graphArray[l * 2, k].numWay = num;
-						graphArray[l * 2 + 1, k].numWay = num;
+						graphArray[l * 2, k].numWay = wayNumber;
+						graphArray[l * 2 + 1, k].numWay = wayNumber;
 					}
 				}
 			}
@@ -453,21 +453,21 @@ namespace Quavetro.Game.Dungeons
 
 		private void SetStartDoor()
 		{
-			int num = 0;
+			int floorCount = 0;
 			for (int i = 0; i < dungeon.Width2; i++)
 			{
 				if (graphArray[i, 1].value == EntityType.Floor || graphArray[i, 1].value == EntityType.BumpyFloor)
 				{
-					num++;
+					floorCount++;
 				}
 			}
-			num = num / 2;
+			floorCount = floorCount / 2;
 			for (int j = 0; j < dungeon.Width2; j++)
 			{
 				if (graphArray[j, 1].value == EntityType.Floor || graphArray[j, 1].value == EntityType.BumpyFloor)
 				{
-					num--;
-					if (num == 0)
+					floorCount--;
+					if (floorCount == 0)
 					{
 						graphArray[j, 1].value = EntityType.StartDoor;
 						break;
@@ -489,21 +489,21 @@ namespace Quavetro.Game.Dungeons
 						{
 							wayNode.Add(graphArray[j, i].numWay, new BaseDungeonGenerator.WayNode());
 						}
-						BaseDungeonGenerator.WayNode item = wayNode[graphArray[j, i].numWay];
-						item.numWay = graphArray[j, i].numWay;
-						item.Add(j, i);
+						BaseDungeonGenerator.WayNode way = wayNode[graphArray[j, i].numWay];
+						way.numWay = graphArray[j, i].numWay;
+						way.Add(j, i);
 					}
 				}
 			}
 			foreach (KeyValuePair<int, BaseDungeonGenerator.WayNode> keyValuePair in wayNode)
 			{
-				BaseDungeonGenerator.WayNode value = keyValuePair.Value;
-				int num = UnityEngine.Random.Range(0, value.nodes.Count);
-				for (int k = 0; k < value.nodes.Count; k++)
+				BaseDungeonGenerator.WayNode way = keyValuePair.Value;
+				int startIndex = UnityEngine.Random.Range(0, way.nodes.Count);
+				for (int k = 0; k < way.nodes.Count; k++)
 				{
-					int index = (num + k) % value.nodes.Count;
-					int tileX = value.nodes[index].tileX;
-					int tileY = value.nodes[index].tileY;
+					int index = (startIndex + k) % way.nodes.Count;
+					int tileX = way.nodes[index].tileX;
+					int tileY = way.nodes[index].tileY;
 					if (graphArray[tileX, tileY + 1].value == EntityType.Floor || graphArray[tileX, tileY + 1].value == EntityType.BumpyFloor)
 					{
 						graphArray[tileX, tileY].value = EntityType.Doorway;
@@ -516,53 +516,53 @@ namespace Quavetro.Game.Dungeons
 
 		private void SetCracks()
 		{
-			int num = 0;
+			int floorCount = 0;
 			for (int i = 0; i < dungeon.Height; i++)
 			{
 				for (int j = 0; j < dungeon.Width * 2; j++)
 				{
 					if (graphArray[j, i].value == EntityType.Floor || graphArray[j, i].value == EntityType.BumpyFloor)
 					{
-						num++;
+						floorCount++;
 					}
 				}
 			}
-			int countCracks = num / data.countCracks;
-			int num1 = 0;
-			int[] numArray = new int[data.countCracks];
-			int[] numArray1 = new int[] { 6, 7, 8 };
+			int countCracks = floorCount / data.countCracks;
+			int floorsSinceLast = 0;
+			int[] cracks = new int[data.countCracks];
+			int[] crackTypes = new int[] { 6, 7, 8 };
 			for (int k = 0; k < data.countCracks; k++)
 			{
 				if (k < data.countCracks / 3)
 				{
-					numArray[k] = Randomizer.GetOne<int>(numArray1, data.chancesFirst);
+					cracks[k] = Randomizer.GetOne<int>(crackTypes, data.chancesFirst);
 				}
 				else if (k < data.countCracks - data.countCracks / 3)
 				{
-					numArray[k] = Randomizer.GetOne<int>(numArray1, data.chancesSecond);
+					cracks[k] = Randomizer.GetOne<int>(crackTypes, data.chancesSecond);
 				}
 				else
 				{
-					numArray[k] = Randomizer.GetOne<int>(numArray1, data.chancesThird);
+					cracks[k] = Randomizer.GetOne<int>(crackTypes, data.chancesThird);
 				}
 			}
-			int num2 = 0;
+			int crackIndex = 0;
 			for (int l = 0; l < dungeon.Height; l++)
 			{
 				for (int m = 0; m < dungeon.Width * 2; m++)
 				{
 					if (graphArray[m, l].value == EntityType.Floor || graphArray[m, l].value == EntityType.BumpyFloor)
 					{
-						num1++;
-						if (num1 == countCracks)
+						floorsSinceLast++;
+						if (floorsSinceLast == countCracks)
 						{
-							num1 = 0;
-							graphArray[m, l].value = (EntityType)numArray[num2];
-							if (num2 >= data.countCracks - 1)
+							floorsSinceLast = 0;
+							graphArray[m, l].value = (EntityType)cracks[crackIndex];
+							if (crackIndex >= data.countCracks - 1)
 							{
 								continue;
 							}
-							num2++;
+							crackIndex++;
 						}
 					}
 				}
@@ -571,36 +571,36 @@ namespace Quavetro.Game.Dungeons
 
 		private void SetSigils()
 		{
-			int num = 0;
+			int floorCount = 0;
 			for (int i = 0; i < dungeon.Height; i++)
 			{
 				for (int j = 0; j < dungeon.Width * 2; j++)
 				{
 					if (graphArray[j, i].value == EntityType.Floor || graphArray[j, i].value == EntityType.BumpyFloor)
 					{
-						num++;
+						floorCount++;
 					}
 				}
 			}
-			int count = num / sigilsList.Count;
-			int num1 = 0;
-			int num2 = 0;
+			int count = floorCount / sigilsList.Count;
+			int floorsSinceLast = 0;
+			int sigilIndex = 0;
 			for (int k = 0; k < dungeon.Height; k++)
 			{
 				for (int l = 0; l < dungeon.Width * 2; l++)
 				{
 					if (graphArray[l, k].value == EntityType.Floor || graphArray[l, k].value == EntityType.BumpyFloor)
 					{
-						num1++;
-						if (num1 == count)
+						floorsSinceLast++;
+						if (floorsSinceLast == count)
 						{
-							num1 = 0;
-							graphArray[l, k].value = (EntityType)sigilsList[num2];
-							if (num2 >= sigilsList.Count - 1)
+							floorsSinceLast = 0;
+							graphArray[l, k].value = (EntityType)sigilsList[sigilIndex];
+							if (sigilIndex >= sigilsList.Count - 1)
 							{
 								continue;
 							}
-							num2++;
+							sigilIndex++;
 						}
 					}
 				}
@@ -609,37 +609,37 @@ namespace Quavetro.Game.Dungeons
 
 		private void SetChests()
 		{
-			int num = 0;
+			int floorCount = 0;
 			for (int i = 0; i < dungeon.Height; i++)
 			{
 				for (int j = 0; j < dungeon.Width2; j++)
 				{
 					if (graphArray[j, i].value == EntityType.Floor || graphArray[j, i].value == EntityType.BumpyFloor)
 					{
-						num++;
+						floorCount++;
 					}
 				}
 			}
-			int chestCount = num / data.ChestCount;
-			int num1 = 0;
-			int num2 = 0;
+			int chestCount = floorCount / data.ChestCount;
+			int floorsSinceLast = 0;
+			int chestIndex = 0;
 			for (int k = 0; k < dungeon.Height; k++)
 			{
 				for (int l = 0; l < dungeon.Width * 2; l++)
 				{
 					if (graphArray[l, k].value == EntityType.Floor || graphArray[l, k].value == EntityType.BumpyFloor)
 					{
-						num1++;
-						if (num1 == chestCount)
+						floorsSinceLast++;
+						if (floorsSinceLast == chestCount)
 						{
-							num1 = 0;
+							floorsSinceLast = 0;
 							graphArray[l, k].value = (EntityType)UnityEngine.Random.Range(201, 215);
 							CreateChest(l, k);
-							if (num2 >= data.ChestCount - 1)
+							if (chestIndex >= data.ChestCount - 1)
 							{
 								continue;
 							}
-							num2++;
+							chestIndex++;
 						}
 					}
 				}
@@ -667,9 +667,9 @@ namespace Quavetro.Game.Dungeons
 		private void WriteFloraGrid()
 		{
 			float x = dungeon.TileOffset.x;
-			float num = dungeon.TileOffset.y;
-			string str = PathEx.Combine(Kernel.Profiles.DirectoryPath, data.Location + "FloraGrid.txt");
-			using (StreamWriter streamWriter = new StreamWriter(str))
+			float y = dungeon.TileOffset.y;
+			string filePath = PathEx.Combine(Kernel.Profiles.DirectoryPath, data.Location + "FloraGrid.txt");
+			using (StreamWriter streamWriter = new StreamWriter(filePath))
 			{
 				for (int i = 0; i < dungeon.Height; i++)
 				{
@@ -677,11 +677,11 @@ namespace Quavetro.Game.Dungeons
 					{
 						if (dungeon.GetEntity(j, i) == EntityType.Floor)
 						{
-							float single = num - (float)i * 7.38f - UnityEngine.Random.Range(4.75f, 5f);
-							float single1 = x + (float)j * 5.12f + UnityEngine.Random.Range(-1f, 1f);
-							string str1 = string.Format(CultureInfo.InvariantCulture, "{0:0.00},{1:0.00}", single1
-								, single);
-							streamWriter.WriteLine(str1);
+							float pointY = y - (float)i * 7.38f - UnityEngine.Random.Range(4.75f, 5f);
+							float pointX = x + (float)j * 5.12f + UnityEngine.Random.Range(-1f, 1f);
+							string line = string.Format(CultureInfo.InvariantCulture, "{0:0.00},{1:0.00}", pointX
+								, pointY);
+							streamWriter.WriteLine(line);
 						}
 					}
 				}
@@ -692,7 +692,7 @@ namespace Quavetro.Game.Dungeons
 		private void WriteFaunaGrid()
 		{
 			float x = dungeon.TileOffset.x;
-			float num = dungeon.TileOffset.y;
+			float y = dungeon.TileOffset.y;
 			FaunaGrid faunaGrid = new FaunaGrid();
 			faunaGrid.IsAutoGrid = true;
 			faunaGrid.FolderPath = Kernel.Profiles.DirectoryPath;
@@ -703,28 +703,28 @@ namespace Quavetro.Game.Dungeons
 					EntityType entity = dungeon.GetEntity(j, i);
 					if ((int)entity >= 6 && (int)entity <= 8)
 					{
-						float single = num - (float)i * 7.38f - 4.75f;
-						float single1 = x + (float)j * 5.12f + 2.56f;
-						faunaGrid.Add(new FaunaGridPoint(single1, single, 0, -1));
+						float pointY = y - (float)i * 7.38f - 4.75f;
+						float pointX = x + (float)j * 5.12f + 2.56f;
+						faunaGrid.Add(new FaunaGridPoint(pointX, pointY, 0, -1));
 					}
 				}
 			}
 			faunaGrid.SetDungeonPointLevels();
 			foreach (Vector2i cavePosition in dungeon.Caves)
 			{
-				float single2 = num - (float)(cavePosition.y + 1) * 7.38f - 4.75f;
-				float single3 = x + (float)((cavePosition.x + 1) * 2) * 5.12f + 2.56f;
-				string str = null;
-				if (!dungeon.TryGetCave(cavePosition.x, cavePosition.y, out str))
+				float caveY = y - (float)(cavePosition.y + 1) * 7.38f - 4.75f;
+				float caveX = x + (float)((cavePosition.x + 1) * 2) * 5.12f + 2.56f;
+				string caveId = null;
+				if (!dungeon.TryGetCave(cavePosition.x, cavePosition.y, out caveId))
 				{
 					continue;
 				}
-				Cave cave = Kernel.GameBalance.Caves.Get(str);
+				Cave cave = Kernel.GameBalance.Caves.Get(caveId);
 				if (cave == null)
 				{
 					continue;
 				}
-				FaunaGridPoint faunaGridPoint = new FaunaGridPoint(single3, single2, 0, -1)
+				FaunaGridPoint faunaGridPoint = new FaunaGridPoint(caveX, caveY, 0, -1)
 				{
 					Level = cave.PointLevel
 				};
@@ -779,10 +779,10 @@ namespace Quavetro.Game.Dungeons
 						mIdCaves.Add(caveId);
 					}
 				}
-				int num = UnityEngine.Random.Range(0, mIdCaves.Count);
-				string item = mIdCaves[num];
-				mIdCaves.RemoveAt(num);
-				return item;
+				int index = UnityEngine.Random.Range(0, mIdCaves.Count);
+				string chosenId = mIdCaves[index];
+				mIdCaves.RemoveAt(index);
+				return chosenId;
 			}
 			mUniqueCaveUsed = true;
 			return data.UniqueCaveId;

@@ -101,11 +101,11 @@ namespace Quavetro.Game.Players
 
         public override bool GenerateAction(out byte theActionId)
         {
-            byte num;
+            byte localCommandId;
             PlayerController controller = base.Controller;
-            if ((controller != null) && base.GetLocalCommandId(controller.CommandId, out num))
+            if ((controller != null) && base.GetLocalCommandId(controller.CommandId, out localCommandId))
             {
-                switch (((Command) num))
+                switch (((Command) localCommandId))
                 {
                     case Command.Interact:
                         if (this.InteractCommandSolver(out theActionId))
@@ -223,17 +223,17 @@ namespace Quavetro.Game.Players
             {
                 return null;
             }
-            UnityEngine.GameObject obj2 = controller.FindNearestTargetByTag(new PlayerController.GameObjectFilter(this.FindFilter), new string[] { "door" });
-            if (obj2 == null)
+            UnityEngine.GameObject nearest = controller.FindNearestTargetByTag(new PlayerController.GameObjectFilter(this.FindFilter), new string[] { "door" });
+            if (nearest == null)
             {
                 return null;
             }
-            InteractiveElement component = obj2.GetComponent<InteractiveElement>();
-            if (component == null)
+            InteractiveElement element = nearest.GetComponent<InteractiveElement>();
+            if (element == null)
             {
                 return null;
             }
-            return component.gameObject;
+            return element.gameObject;
         }
 
         public bool Interact(UnityEngine.GameObject theObject, System.Action theCommandComplete = null)
@@ -322,10 +322,10 @@ namespace Quavetro.Game.Players
                 {
                     case Command.Interact:
                     {
-                        InteractiveElement component = controller.Target.GetComponent<InteractiveElement>();
-                        if ((component != null) && (component.PostAction != null))
+                        InteractiveElement element = controller.Target.GetComponent<InteractiveElement>();
+                        if ((element != null) && (element.PostAction != null))
                         {
-                            component.PostAction();
+                            element.PostAction();
                         }
                         return;
                     }
@@ -340,10 +340,10 @@ namespace Quavetro.Game.Players
                     }
                     case Command.MoveDown:
                     {
-                        BaseDoor door2 = controller.Target.GetComponent<BaseDoor>();
-                        if (door2 != null)
+                        BaseDoor door = controller.Target.GetComponent<BaseDoor>();
+                        if (door != null)
                         {
-                            door2.MoveDown();
+                            door.MoveDown();
                         }
                         return;
                     }
@@ -453,8 +453,8 @@ namespace Quavetro.Game.Players
             {
                 return false;
             }
-            Door component = theTarget.GetComponent<Door>();
-            if ((component != null) && component.gameObject.activeInHierarchy)
+            Door door = theTarget.GetComponent<Door>();
+            if ((door != null) && door.gameObject.activeInHierarchy)
             {
                 return true;
             }
@@ -463,8 +463,8 @@ namespace Quavetro.Game.Players
             {
                 return true;
             }
-            DungeonDoor door2 = theTarget.GetComponent<DungeonDoor>();
-            if ((door2 != null) && door2.gameObject.activeInHierarchy)
+            DungeonDoor dungeonDoor = theTarget.GetComponent<DungeonDoor>();
+            if ((dungeonDoor != null) && dungeonDoor.gameObject.activeInHierarchy)
             {
                 return true;
             }
