@@ -90,10 +90,10 @@ namespace Quavetro.Game.UI
         {
             if (line.Lobby != null)
             {
-                Toggle component = line.GetComponent<Toggle>();
-                if (component != null)
+                Toggle toggle = line.GetComponent<Toggle>();
+                if (toggle != null)
                 {
-                    component.isOn = true;
+                    toggle.isOn = true;
                     SelectedServer = line.Lobby;
                 }
                 Kernel.FormManager.FocusObject = line.gameObject;
@@ -103,19 +103,19 @@ namespace Quavetro.Game.UI
         public void OnServerSelect(ServerLine line)
         {
             SelectedServer = line.Lobby;
-            Toggle component = line.GetComponent<Toggle>();
-            if (component != null)
+            Toggle toggle = line.GetComponent<Toggle>();
+            if (toggle != null)
             {
                 if (line.Lobby != null)
                 {
-                    if (!component.isOn)
+                    if (!toggle.isOn)
                     {
-                        component.isOn = true;
+                        toggle.isOn = true;
                     }
                 }
-                else if (component.isOn)
+                else if (toggle.isOn)
                 {
-                    component.isOn = false;
+                    toggle.isOn = false;
                 }
             }
         }
@@ -239,29 +239,29 @@ namespace Quavetro.Game.UI
 
         private void UpdateServers()
         {
-            var num = Math.Max(multiplayerManager.lobbies.Count, lineCount);
-            if (num > servers.Count)
+            var requiredLines = Math.Max(multiplayerManager.lobbies.Count, lineCount);
+            if (requiredLines > servers.Count)
             {
-                AddServerLines(num - servers.Count);
+                AddServerLines(requiredLines - servers.Count);
             }
             foreach (var server in servers)
             {
                 server.gameObject.SetActive(true);
-                var component = server.GetComponent<Toggle>();
-                if (component != null)
+                var toggle = server.GetComponent<Toggle>();
+                if (toggle != null)
                 {
-                    component.isOn = false;
-                    var navigation = component.navigation;
+                    toggle.isOn = false;
+                    var navigation = toggle.navigation;
                     navigation.selectOnDown = null;
                     navigation.selectOnUp = null;
-                    component.navigation = navigation;
+                    toggle.navigation = navigation;
                 }
                 server.gameObject.SetActive(false);
             }
-            var num2 = 0;
+            var shownCount = 0;
             var enumerator = servers.GetEnumerator();
             var needSelectLine = false;
-            ServerLine serverLine = null;
+            ServerLine previousLine = null;
             foreach (var lobbyData in multiplayerManager.lobbies)
             {
                 if ((friendsOnlyMode && !lobbyData.isOwnerFriend) || !multiplayerManager.IsServerVisible(lobbyData))
@@ -279,31 +279,31 @@ namespace Quavetro.Game.UI
                     needSelectLine = true;
                     SelectServer(enumerator.Current);
                 }
-                if (serverLine != null)
+                if (previousLine != null)
                 {
-                    var component3 = serverLine.GetComponent<Selectable>();
-                    var component4 = enumerator.Current.GetComponent<Selectable>();
-                    if (component4 != null && component3 != null)
+                    var previousSelectable = previousLine.GetComponent<Selectable>();
+                    var currentSelectable = enumerator.Current.GetComponent<Selectable>();
+                    if (currentSelectable != null && previousSelectable != null)
                     {
-                        var navigation2 = component3.navigation;
-                        navigation2.selectOnDown = component4;
-                        component3.navigation = navigation2;
-                        navigation2 = component4.navigation;
-                        navigation2.selectOnUp = component3;
-                        component4.navigation = navigation2;
+                        var linkNavigation = previousSelectable.navigation;
+                        linkNavigation.selectOnDown = currentSelectable;
+                        previousSelectable.navigation = linkNavigation;
+                        linkNavigation = currentSelectable.navigation;
+                        linkNavigation.selectOnUp = previousSelectable;
+                        currentSelectable.navigation = linkNavigation;
                     }
                 }
-                serverLine = enumerator.Current;
-                num2++;
+                previousLine = enumerator.Current;
+                shownCount++;
                 Debug.Log("Server " + lobbyData.ID + " owner " + lobbyData.ownerID);
             }
-            while (num2 < lineCount)
+            while (shownCount < lineCount)
             {
                 enumerator.MoveNext();
                 enumerator.Current.gameObject.SetActive(true);
                 enumerator.Current.Interactable = false;
                 enumerator.Current.Lobby = null;
-                num2++;
+                shownCount++;
             }
         }
 
@@ -311,11 +311,11 @@ namespace Quavetro.Game.UI
         {
             for (var i = 0; i < count; i++)
             {
-                var gameObject = Instantiate(serverLine, serverLine.transform.parent);
-                var component = gameObject.GetComponent<ServerLine>();
-                if (component != null)
+                var lineObject = Instantiate(serverLine, serverLine.transform.parent);
+                var newLine = lineObject.GetComponent<ServerLine>();
+                if (newLine != null)
                 {
-                    servers.Add(component);
+                    servers.Add(newLine);
                 }
             }
         }

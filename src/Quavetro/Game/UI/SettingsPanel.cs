@@ -81,18 +81,18 @@ namespace Quavetro.Game.UI
             if (mResolutionSelector != null)
             {
                 mResolutionSelector.RemoveAllItems();
-                foreach (var str in Kernel.GameSettings.resolutions)
+                foreach (var resolution in Kernel.GameSettings.resolutions)
                 {
-                    mResolutionSelector.AddItem(str, null);
+                    mResolutionSelector.AddItem(resolution, null);
                 }
                 mResolutionSelector.SelectedIndex = Kernel.GameSettings.ResolutionId;
             }
             if (mLanguageSelector != null)
             {
                 mLanguageSelector.RemoveAllItems();
-                foreach (var str2 in GameSettings.langArray)
+                foreach (var language in GameSettings.langArray)
                 {
-                    mLanguageSelector.AddItem(str2, null);
+                    mLanguageSelector.AddItem(language, null);
                 }
                 mLanguageSelector.SelectedIndex = Kernel.GameSettings.LanguageId;
             }
@@ -155,25 +155,25 @@ namespace Quavetro.Game.UI
             {
                 return;
             }
-            var num = selector.SelectedIndex / mMaxVolume;
+            var volume = selector.SelectedIndex / mMaxVolume;
             if (selector == mSoundSelector)
             {
                 if (Kernel.SoundManager != null)
                 {
-                    Kernel.SoundManager.Volume = num;
+                    Kernel.SoundManager.Volume = volume;
                 }
                 if (Kernel.UISoundManager != null)
                 {
-                    Kernel.UISoundManager.Volume = num;
+                    Kernel.UISoundManager.Volume = volume;
                 }
             }
             if (selector == mMusicSelector && Kernel.MusicManager != null)
             {
-                Kernel.MusicManager.Volume = num;
+                Kernel.MusicManager.Volume = volume;
             }
             if (selector == mAmbientSelector && Kernel.AmbientManager != null)
             {
-                Kernel.AmbientManager.Volume = num;
+                Kernel.AmbientManager.Volume = volume;
             }
         }
 

@@ -179,29 +179,29 @@ namespace Quavetro.Game.Utils
 
 		public TType Field<TType>(string theName, TType theValue)
 		{
-			string text2 = string.Empty;
+			string fieldText = string.Empty;
 			TypeCode theTypeCode = Convert.GetTypeCode(theValue);
 			GEBeginIndent();
 			GUILayout.Label(theName, skin.label);
 			switch (theTypeCode)
 			{
 			case TypeCode.Boolean:
-				text2 = GUILayout.Toggle((bool)(object)theValue, string.Empty, GUILayout.Width(310f)).ToString();
+				fieldText = GUILayout.Toggle((bool)(object)theValue, string.Empty, GUILayout.Width(310f)).ToString();
 				break;
 			case TypeCode.Double:
-				text2 = GUILayout.TextField(((double)(object)theValue).ToString("0.###"), skin.textField, GUILayout.Width(310f));
+				fieldText = GUILayout.TextField(((double)(object)theValue).ToString("0.###"), skin.textField, GUILayout.Width(310f));
 				break;
 			case TypeCode.Single:
-				text2 = GUILayout.TextField(((float)(object)theValue).ToString("0.###"), skin.textField, GUILayout.Width(310f));
+				fieldText = GUILayout.TextField(((float)(object)theValue).ToString("0.###"), skin.textField, GUILayout.Width(310f));
 				break;
 			default:
-				text2 = GUILayout.TextField(ReferenceEquals(theValue, null) ? string.Empty : theValue.ToString(), skin.textField, GUILayout.Width(310f));
+				fieldText = GUILayout.TextField(ReferenceEquals(theValue, null) ? string.Empty : theValue.ToString(), skin.textField, GUILayout.Width(310f));
 				break;
 			}
 			GEEndIndent();
 			try
 			{
-				TType result = (TType)Convert.ChangeType(text2.Trim().Replace(" ", string.Empty), theTypeCode);
+				TType result = (TType)Convert.ChangeType(fieldText.Trim().Replace(" ", string.Empty), theTypeCode);
 				return result;
 			}
 			catch
@@ -254,8 +254,8 @@ namespace Quavetro.Game.Utils
 					isOpen[popupNumber] = !isOpen[popupNumber];
 				}
 				float x = GUILayoutUtility.GetLastRect().x + GUILayoutUtility.GetLastRect().width + 10f;
-				float num = GUILayoutUtility.GetLastRect().y + 100f - scrollPos.y + 15f;
-				windRect = new Rect(x, num, 300f, 200f);
+				float y = GUILayoutUtility.GetLastRect().y + 100f - scrollPos.y + 15f;
+				windRect = new Rect(x, y, 300f, 200f);
 			});
 			GUILayout.EndHorizontal();
 			if (isOpen[popupNumber])
@@ -267,32 +267,32 @@ namespace Quavetro.Game.Utils
 				GEIndent(delegate
 				{
 					scrollPopup = GUILayout.BeginScrollView(scrollPopup, GUILayout.MinHeight(200f));
-					int num = 0;
-					string[] array = displayedOptions;
-					foreach (string text in array)
+					int optionIndex = 0;
+					string[] options = displayedOptions;
+					foreach (string option in options)
 					{
 						Texture2D texture = null;
-						if (text != "NULL")
+						if (option != "NULL")
 						{
-							texture = Kernel.ItemSprites.GetTextureEx(text);
+							texture = Kernel.ItemSprites.GetTextureEx(option);
 						}
 						if ((bool)texture)
 						{
 							GUILayout.BeginHorizontal();
-							GUILayout.Label(text, skin.label, GUILayout.Width(100f));
+							GUILayout.Label(option, skin.label, GUILayout.Width(100f));
 							if (GUILayout.Button(texture, skin.button, GUILayout.ExpandWidth(expand: true), GUILayout.MaxWidth(100f)))
 							{
-								index = num;
+								index = optionIndex;
 								isOpen[popupNumber] = false;
 							}
 							GUILayout.EndHorizontal();
 						}
-						else if (GUILayout.Button(text, skin.button, GUILayout.ExpandWidth(expand: true), GUILayout.Width(290f)))
+						else if (GUILayout.Button(option, skin.button, GUILayout.ExpandWidth(expand: true), GUILayout.Width(290f)))
 						{
-							index = num;
+							index = optionIndex;
 							isOpen[popupNumber] = false;
 						}
-						num++;
+						optionIndex++;
 					}
 					GUILayout.EndScrollView();
 				});
@@ -334,16 +334,16 @@ namespace Quavetro.Game.Utils
 				GEIndent(delegate
 				{
 					scrollPopup = GUILayout.BeginScrollView(scrollPopup, GUILayout.MinHeight(100f));
-					int num = 0;
-					string[] array = displayedOptions;
-					foreach (string text in array)
+					int optionIndex = 0;
+					string[] options = displayedOptions;
+					foreach (string option in options)
 					{
-						if (GUILayout.Button(text, skin.button, GUILayout.ExpandWidth(expand: true), GUILayout.Width(290f)))
+						if (GUILayout.Button(option, skin.button, GUILayout.ExpandWidth(expand: true), GUILayout.Width(290f)))
 						{
-							index = num;
+							index = optionIndex;
 							isOpen[popupNumber] = false;
 						}
-						num++;
+						optionIndex++;
 					}
 					GUILayout.EndScrollView();
 				});
@@ -624,31 +624,31 @@ namespace Quavetro.Game.Utils
 			GEBeginIndent();
 			if (GUILayout.Button("Add", GEMain.buttonsSkin.button))
 			{
-				TItem item2 = ((theItemAllocator != null) ? theItemAllocator() : new TItem());
+				TItem addedItem = ((theItemAllocator != null) ? theItemAllocator() : new TItem());
 				if (theUniqueIdGenerator != null)
 				{
-					IOwnerId<TId> ownerId = item2 as IOwnerId<TId>;
+					IOwnerId<TId> ownerId = addedItem as IOwnerId<TId>;
 					if (ownerId != null)
 					{
 						ownerId.Id = theUniqueIdGenerator();
 					}
 				}
-				theList.Add(item2);
+				theList.Add(addedItem);
 				if (theSortFunc != null)
 				{
 					theSortFunc(theList);
 				}
-				theSelectedIndex = theList.IndexOf(item2);
+				theSelectedIndex = theList.IndexOf(addedItem);
 			}
 			if (theCopyFunc != null && theSelectedIndex >= 0 && theSelectedIndex < theList.Count && GUILayout.Button("Clone", GEMain.buttonsSkin.button))
 			{
 				TItem newItem = ((theItemAllocator != null) ? theItemAllocator() : new TItem());
 				if (theUniqueIdGenerator != null)
 				{
-					IOwnerId<TId> ownerId2 = newItem as IOwnerId<TId>;
-					if (ownerId2 != null)
+					IOwnerId<TId> newOwnerId = newItem as IOwnerId<TId>;
+					if (newOwnerId != null)
 					{
-						ownerId2.Id = theUniqueIdGenerator();
+						newOwnerId.Id = theUniqueIdGenerator();
 					}
 				}
 				theList.Add(newItem);
@@ -682,10 +682,10 @@ namespace Quavetro.Game.Utils
 				}
 				IndentLevel++;
 				Color original = GUI.color;
-				bool flag = theSelectedIndex == i;
-				GUI.color = (flag ? Color.yellow : original);
-				string text = ((theNameResolver != null) ? theNameResolver(item, i) : i.ToString());
-				if (Foldout(text, i.ToString(), out var theVisible))
+				bool isSelected = theSelectedIndex == i;
+				GUI.color = (isSelected ? Color.yellow : original);
+				string label = ((theNameResolver != null) ? theNameResolver(item, i) : i.ToString());
+				if (Foldout(label, i.ToString(), out var theVisible))
 				{
 					theSelectedIndex = i;
 				}
@@ -706,10 +706,10 @@ namespace Quavetro.Game.Utils
 			GEBeginIndent();
 			if (GUILayout.Button("Add", GEMain.buttonsSkin.button))
 			{
-				TItem item2 = ((theItemAllocator != null) ? theItemAllocator() : new TItem());
+				TItem addedItem = ((theItemAllocator != null) ? theItemAllocator() : new TItem());
 				if (theUniqueIdGenerator != null)
 				{
-					IOwnerId<TId> ownerId = item2 as IOwnerId<TId>;
+					IOwnerId<TId> ownerId = addedItem as IOwnerId<TId>;
 					if (ownerId != null)
 					{
 						ownerId.Id = theUniqueIdGenerator();
@@ -717,16 +717,16 @@ namespace Quavetro.Game.Utils
 				}
 				if (addAction == null)
 				{
-					theList.Add(item2);
+					theList.Add(addedItem);
 					if (theSortFunc != null)
 					{
 						theSortFunc(theList);
 					}
-					theSelectedIndex = theList.IndexOf(item2);
+					theSelectedIndex = theList.IndexOf(addedItem);
 				}
 				else
 				{
-					addAction(item2);
+					addAction(addedItem);
 				}
 			}
 			if (theCopyFunc != null && theSelectedIndex >= 0 && theSelectedIndex < theList.Count && GUILayout.Button("Clone", GEMain.buttonsSkin.button))
@@ -734,10 +734,10 @@ namespace Quavetro.Game.Utils
 				TItem newItem = ((theItemAllocator != null) ? theItemAllocator() : new TItem());
 				if (theUniqueIdGenerator != null)
 				{
-					IOwnerId<TId> ownerId2 = newItem as IOwnerId<TId>;
-					if (ownerId2 != null)
+					IOwnerId<TId> newOwnerId = newItem as IOwnerId<TId>;
+					if (newOwnerId != null)
 					{
-						ownerId2.Id = theUniqueIdGenerator();
+						newOwnerId.Id = theUniqueIdGenerator();
 					}
 				}
 				theList.Add(newItem);
@@ -782,10 +782,10 @@ namespace Quavetro.Game.Utils
 				}
 				IndentLevel++;
 				Color original = GUI.color;
-				bool flag = theSelectedIndex == i;
-				GUI.color = (flag ? Color.yellow : original);
-				string text = ((theNameResolver != null) ? theNameResolver(item, i) : i.ToString());
-				if (Foldout(text, theFolderPrefix + i, out var theVisible))
+				bool isSelected = theSelectedIndex == i;
+				GUI.color = (isSelected ? Color.yellow : original);
+				string label = ((theNameResolver != null) ? theNameResolver(item, i) : i.ToString());
+				if (Foldout(label, theFolderPrefix + i, out var theVisible))
 				{
 					theSelectedIndex = i;
 				}
@@ -831,11 +831,11 @@ namespace Quavetro.Game.Utils
 			{
 				IndentLevel++;
 				Color original = GUI.color;
-				bool flag = theSelectedIndex == i;
-				GUI.color = (flag ? Color.yellow : original);
+				bool isSelected = theSelectedIndex == i;
+				GUI.color = (isSelected ? Color.yellow : original);
 				TItem item = theList[i];
-				string text = theElementName + "[" + i + "] = " + item;
-				if (Foldout(text, theElementKey + i, out var theVisible))
+				string label = theElementName + "[" + i + "] = " + item;
+				if (Foldout(label, theElementKey + i, out var theVisible))
 				{
 					theSelectedIndex = i;
 				}

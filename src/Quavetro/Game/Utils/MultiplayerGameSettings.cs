@@ -53,14 +53,14 @@ namespace Quavetro.Game.Utils
 		{
 			get
 			{
-				int num1 = this.numPlayersMax / 4;
-				int num2 = 0;
+				int slotsPerWorld = this.numPlayersMax / 4;
+				int aiCount = 0;
 				for (int index = 0; index < 4; ++index)
 				{
 					if (this.worldMode[index] == MultiplayerWorldMode.Ai)
-						num2 += num1;
+						aiCount += slotsPerWorld;
 				}
-				return num2;
+				return aiCount;
 			}
 		}
 
@@ -120,133 +120,133 @@ namespace Quavetro.Game.Utils
 
 		public string GetSettings()
 		{
-			string str1 = string.Empty + (object)this.AICount;
-			int num1 = 0;
+			string aiCountText = string.Empty + (object)this.AICount;
+			int playerCount = 0;
 			for (int index = 0; index < 16; ++index)
 			{
 				if (!this.players[index].IsEmpty())
-					++num1;
+					++playerCount;
 			}
-			string str2 = str1 + "|" + (object)num1;
+			string settings = aiCountText + "|" + (object)playerCount;
 			for (int index = 0; index < 16; ++index)
 			{
 				if (!this.players[index].IsEmpty())
-					str2 = str2 + "|" + this.players[index].GetSettings();
+					settings = settings + "|" + this.players[index].GetSettings();
 			}
 			for (int index = 0; index < this.AICount; ++index)
-				str2 = str2 + "|" + this.bots[index].GetData();
+				settings = settings + "|" + this.bots[index].GetData();
 			for (int index = 0; index < 4; ++index)
-				str2 = str2 + "|" + ((int)this.worldMode[index]).ToString();
-			string str3 = str2 + "|" + this.bannedPlayers.Count;
+				settings = settings + "|" + ((int)this.worldMode[index]).ToString();
+			string fullSettings = settings + "|" + this.bannedPlayers.Count;
 			foreach (CSteamID bannedPlayer in this.bannedPlayers)
-				str3 = str3 + "|" + bannedPlayer.ToString();
-			return str3;
+				fullSettings = fullSettings + "|" + bannedPlayer.ToString();
+			return fullSettings;
 		}
 
 		public void SetSettings(string s)
 		{
 			for (int index = 0; index < 16; ++index)
 				this.players[index].isOnline = false;
-			string[] strArray = s.Split('|');
-			if (strArray.Length <= 1)
+			string[] fields = s.Split('|');
+			if (fields.Length <= 1)
 				return;
-			int index1 = 0;
-			int num1 = int.Parse(strArray[index1]);
-			int index2 = index1 + 1;
-			int num2 = Math.Max(0, Math.Min(int.Parse(strArray[index2]), 16));
-			int index3 = index2 + 1;
-			for (int index4 = 0; index4 < num2; ++index4)
+			int aiCountIndex = 0;
+			int aiCount = int.Parse(fields[aiCountIndex]);
+			int playerCountIndex = aiCountIndex + 1;
+			int playerCount = Math.Max(0, Math.Min(int.Parse(fields[playerCountIndex]), 16));
+			int fieldIndex = playerCountIndex + 1;
+			for (int playerNumber = 0; playerNumber < playerCount; ++playerNumber)
 			{
-				if (index3 + 2 >= strArray.Length)
+				if (fieldIndex + 2 >= fields.Length)
 				{
-					num2 = index4;
+					playerCount = playerNumber;
 					break;
 				}
-				CSteamID id = (CSteamID)ulong.Parse(strArray[index3]);
-				int num3 = int.Parse(strArray[index3 + 1]);
-				ActorClass actorClass = (ActorClass)System.Enum.Parse(typeof(ActorClass), strArray[index3 + 2]);
-				index3 += 3;
-				bool flag = true;
-				for (int index5 = 0; index5 < 16; ++index5)
+				CSteamID id = (CSteamID)ulong.Parse(fields[fieldIndex]);
+				int totemId = int.Parse(fields[fieldIndex + 1]);
+				ActorClass actorClass = (ActorClass)System.Enum.Parse(typeof(ActorClass), fields[fieldIndex + 2]);
+				fieldIndex += 3;
+				bool isNewPlayer = true;
+				for (int slotIndex = 0; slotIndex < 16; ++slotIndex)
 				{
-					if (this.players[index5].ID == id)
+					if (this.players[slotIndex].ID == id)
 					{
-						this.players[index5].totemID = num3;
-						this.players[index5].actorClass = actorClass;
-						flag = false;
+						this.players[slotIndex].totemID = totemId;
+						this.players[slotIndex].actorClass = actorClass;
+						isNewPlayer = false;
 						break;
 					}
 				}
-				if (flag)
+				if (isNewPlayer)
 				{
-					for (int index5 = 0; index5 < 16; ++index5)
+					for (int slotIndex = 0; slotIndex < 16; ++slotIndex)
 					{
-						if (this.players[index5].IsEmpty())
+						if (this.players[slotIndex].IsEmpty())
 						{
-							this.players[index5].ID = id;
-							this.players[index5].totemID = num3;
-							this.players[index5].actorClass = actorClass;
+							this.players[slotIndex].ID = id;
+							this.players[slotIndex].totemID = totemId;
+							this.players[slotIndex].actorClass = actorClass;
 							break;
 						}
 					}
 				}
 			}
-			for (int index4 = 0; index4 < num1 && index4 < this.bots.Length && index3 < strArray.Length; ++index4)
+			for (int botIndex = 0; botIndex < aiCount && botIndex < this.bots.Length && fieldIndex < fields.Length; ++botIndex)
 			{
-				this.bots[index4].mindIndex = int.Parse(strArray[index3]);
-				++index3;
+				this.bots[botIndex].mindIndex = int.Parse(fields[fieldIndex]);
+				++fieldIndex;
 			}
-			if (index3 <= strArray.Length - 4)
+			if (fieldIndex <= fields.Length - 4)
 			{
-				for (int index4 = 0; index4 < 4; ++index4)
+				for (int worldIndex = 0; worldIndex < 4; ++worldIndex)
 				{
-					this.worldMode[index4] = (MultiplayerWorldMode)int.Parse(strArray[index3]);
-					++index3;
+					this.worldMode[worldIndex] = (MultiplayerWorldMode)int.Parse(fields[fieldIndex]);
+					++fieldIndex;
 				}
 			}
 			else
 			{
-				for (int index4 = 0; index4 < 4; ++index4)
-					this.worldMode[index4] = MultiplayerWorldMode.Players;
+				for (int worldIndex = 0; worldIndex < 4; ++worldIndex)
+					this.worldMode[worldIndex] = MultiplayerWorldMode.Players;
 			}
-			this.numPlayers = num2;
+			this.numPlayers = playerCount;
 			this.bannedPlayers.Clear();
-			if (index3 >= strArray.Length - 1)
+			if (fieldIndex >= fields.Length - 1)
 				return;
-			int num4 = int.Parse(strArray[index3]);
-			int index6 = index3 + 1;
-			for (int index4 = 0; index4 < num4 && index6 < strArray.Length; ++index4)
+			int bannedCount = int.Parse(fields[fieldIndex]);
+			int bannedIndex = fieldIndex + 1;
+			for (int bannedNumber = 0; bannedNumber < bannedCount && bannedIndex < fields.Length; ++bannedNumber)
 			{
-				this.bannedPlayers.Add(new CSteamID(ulong.Parse(strArray[index6])));
-				++index6;
+				this.bannedPlayers.Add(new CSteamID(ulong.Parse(fields[bannedIndex])));
+				++bannedIndex;
 			}
 		}
 
 		public string GetPlayerList()
 		{
-			int num = 0;
-			string str = string.Empty;
+			int playerCount = 0;
+			string idList = string.Empty;
 			for (int index = 0; index < 16; ++index)
 			{
 				if (!this.players[index].IsEmpty())
 				{
-					++num;
-					str = str + "|" + this.players[index].ID.ToString();
+					++playerCount;
+					idList = idList + "|" + this.players[index].ID.ToString();
 				}
 			}
-			return num.ToString() + str;
+			return playerCount.ToString() + idList;
 		}
 
 		public int NumPlayerSlots()
 		{
-			int num1 = 0;
-			int num2 = this.numPlayersMax / 4;
+			int slotCount = 0;
+			int slotsPerWorld = this.numPlayersMax / 4;
 			for (int index = 0; index < 4; ++index)
 			{
 				if (this.worldMode[index] == MultiplayerWorldMode.Players)
-					num1 += num2;
+					slotCount += slotsPerWorld;
 			}
-			return num1;
+			return slotCount;
 		}
 
 		public bool IsTotemEnabled(int totemId)
@@ -256,25 +256,25 @@ namespace Quavetro.Game.Utils
 
 		public int GetPlayerIndex(CSteamID playerId)
 		{
-			int num1 = -1;
+			int totemId = -1;
 			for (int index = 0; index < this.numPlayersMax; ++index)
 			{
 				if (!this.players[index].IsEmpty() && this.players[index].ID == playerId)
 				{
-					num1 = this.players[index].totemID;
+					totemId = this.players[index].totemID;
 					break;
 				}
 			}
-			if (num1 == -1)
+			if (totemId == -1)
 				return -1;
-			int num2 = 0;
+			int indexInTotem = 0;
 			for (int index = 0; index < this.numPlayersMax; ++index)
 			{
-				if (!this.players[index].IsEmpty() && this.players[index].totemID == num1)
+				if (!this.players[index].IsEmpty() && this.players[index].totemID == totemId)
 				{
 					if (this.players[index].ID == playerId)
-						return num2;
-					++num2;
+						return indexInTotem;
+					++indexInTotem;
 				}
 			}
 			return -1;
