@@ -159,7 +159,7 @@ public class BalancerPresenter: MonoBehaviour
             if (initiator.EntityType == EntityType.Creature)
             {
                 var creature = (Creature) initiator.EntityData;
-                var lootSet = ((Creature) initiator.EntityData).LootItems;
+                var lootSet = creature.LootItems;
 
                 var rareDropFilter = DropItemsFilters.CreateRareFilter(gameBalance);
                 var levelFilter = DropItemsFilters.CreateFilterByLevel();
