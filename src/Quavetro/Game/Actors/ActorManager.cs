@@ -765,8 +765,6 @@ namespace Quavetro.Game.Actors
             {
                 if (aPlayer.OwnsLand(theLand))
                 {
-                    if (!Profiles.IsMultiplayerMode)
-                        noPlayer = false;
                     if (Profiles.IsMultiplayerMode)
                     {
                         var aPlayerData = Multiplayer.FindPlayer(aPlayer.SteamID);
@@ -775,6 +773,8 @@ namespace Quavetro.Game.Actors
                             return false;
                         }
                     }
+                    else
+                        noPlayer = false;
                 }
             }
             return noPlayer;
