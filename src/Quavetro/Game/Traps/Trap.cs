@@ -237,12 +237,7 @@ namespace Quavetro.Game.Traps
         {
             mBehaviour = null;
             mData = null;
-            if(mPack != null)
-            {
-                mPack.ChangeEvent -= OnPackChanged;
-                mPack.DestroyEvent -= OnPackDestroy;
-                mPack.ReleaseRef();
-            }
+            SetPack(null);
             mPack = null;
         }
 
