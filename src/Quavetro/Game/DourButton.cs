@@ -29,12 +29,12 @@ namespace Quavetro.Game
 		{
 			base.Update();
 
-			if (Kernel.InputModule.GetButtonDown(8))
+			if (Kernel.InputModule.GetButtonDown(RewiredActions.MoveDown))
 			{
 				if (isNearPlayer ())
 					StartAction (Direction.DOWN);
 			}
-			else if (Kernel.InputModule.GetButtonDown(7))
+			else if (Kernel.InputModule.GetButtonDown(RewiredActions.MoveUp))
 			{
 				if (isNearPlayer ())
 					StartAction (Direction.UP);

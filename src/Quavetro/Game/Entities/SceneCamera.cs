@@ -218,7 +218,7 @@ namespace Quavetro.Game.Entities
             }
 
             //LeftPressed
-            if (Kernel.InputModule.GetButtonDown(23) && mCarrierManager != null && mCarrierManager.Inactive )
+            if (Kernel.InputModule.GetButtonDown(RewiredActions.Mouse0) && mCarrierManager != null && mCarrierManager.Inactive )
             {
                 leftObject = hoverObject;
                 if (leftObject != null)
@@ -226,14 +226,14 @@ namespace Quavetro.Game.Entities
                     GetIteractiveElement(leftObject).OnPressDown();
                 }
             }
-            if (Kernel.InputModule.GetButtonUp(23) && leftObject != null)
+            if (Kernel.InputModule.GetButtonUp(RewiredActions.Mouse0) && leftObject != null)
             {
                 GetIteractiveElement(leftObject).OnPressUp();
                 leftObject = null;
             }
 
             //RightPressed 
-            if (Kernel.InputModule.GetButtonDown(24))
+            if (Kernel.InputModule.GetButtonDown(RewiredActions.Mouse1))
             {
                 rightObject = hoverObject;
                 if (rightObject != null)
@@ -241,7 +241,7 @@ namespace Quavetro.Game.Entities
                     GetIteractiveElement(rightObject).OnPressDownR();
                 }
             }
-            if (Kernel.InputModule.GetButtonUp(24) && rightObject != null)
+            if (Kernel.InputModule.GetButtonUp(RewiredActions.Mouse1) && rightObject != null)
             {
                 GetIteractiveElement(rightObject).OnPressUpR();
                 rightObject = null;

@@ -67,7 +67,7 @@ namespace Quavetro.Game.Players
 
         public override bool GenerateCommand(out byte theCommandId)
         {
-            if (Kernel.InputModule.GetButtonDown(0x73))
+            if (Kernel.InputModule.GetButtonDown(RewiredActions.Victory))
             {
                 theCommandId = base.GetGlobalCommandId((byte)Command.Victory);
                 return true;
