@@ -96,7 +96,7 @@ namespace Quavetro.Game.Fauna
                     continue;
                 }
 
-                var dist = ai.Behaviour.Creature.Position.x - player.Position.x;
+                var dist = Mathf.Abs(ai.Behaviour.Creature.Position.x - player.Position.x);
                 if (dist < nearDist)
                 {
                     theMarker = player.GameObject;
@@ -120,11 +120,11 @@ namespace Quavetro.Game.Fauna
             {
                 if (ai.Contact.transform.position.x > ai.Position.x)
                 {
-                    moveRightSpace = ai.Position.x + ai.VisibleRange;
+                    moveRightSpace = ai.Position.x - ai.VisibleRange;
                 }
                 else
                 {
-                    moveRightSpace = ai.Position.x - ai.VisibleRange;
+                    moveRightSpace = ai.Position.x + ai.VisibleRange;
                 }
 
                 return ai.MoveTo(GetGlobalActionId((byte)Action.RunAway), moveRightSpace);
