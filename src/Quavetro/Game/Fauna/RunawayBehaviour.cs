@@ -54,11 +54,11 @@ namespace Quavetro.Game.Fauna
             {
                 if (ai.Contact.transform.position.x > ai.Position.x)
                 {
-                    moveRightSpace = ai.Position.x + ai.VisibleRange;
+                    moveRightSpace = ai.Position.x - ai.VisibleRange;
                 }
                 else
                 {
-                    moveRightSpace = ai.Position.x - ai.VisibleRange;
+                    moveRightSpace = ai.Position.x + ai.VisibleRange;
                 }
 
                 return ai.MoveTo(GetGlobalActionId((byte)Action.RunAway), moveRightSpace);
