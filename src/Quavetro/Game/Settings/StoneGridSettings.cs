@@ -12,7 +12,13 @@ namespace Quavetro.Game.Settings
 {
     public class StoneGridSettings : BaseSettings
     {
-        public string sceneName;
+        private string mSceneName;
+
+        public string sceneName
+        {
+            get { return mSceneName; }
+            set { mSceneName = value; FileName = mSceneName + "StonesGrid.txt"; }
+        }
 
         public List<FaunaGridPoint> points = new List<FaunaGridPoint>();
 
