@@ -1802,7 +1802,6 @@ namespace Quavetro.Game.Utils
 
 		public void Clear()
 		{
-			isServer = false;
 			isLoadedSession = false;
 
 			IsGameStarted = false;
@@ -1829,6 +1828,8 @@ namespace Quavetro.Game.Utils
 					NetworkManager.singleton.UseExternalClient(null);
 				}
 			}
+
+			isServer = false;
 
 			Kernel.GameSession.Storages.PackReplacmentEvent -= InventoryPackReplaceHandler;
 
