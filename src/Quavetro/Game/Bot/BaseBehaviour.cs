@@ -147,11 +147,11 @@ namespace Quavetro.Game.Bot
                 {
                     if (aAi.Contact.transform.position.x > aAi.Position.x)
                     {
-                        theActionId = GetGlobalActionId((byte)Action.MoveRight); 
+                        theActionId = aAi.GetBehaviour<MoveBehaviour>().GetGlobalActionId((byte)MoveBehaviour.Action.StepRight); 
                         return true;
                     }
 
-                    theActionId = GetGlobalActionId((byte)Action.MoveLeft);
+                    theActionId = aAi.GetBehaviour<MoveBehaviour>().GetGlobalActionId((byte)MoveBehaviour.Action.StepLeft);
                     return true;
                 }
             }
