@@ -175,6 +175,7 @@ namespace Quavetro.Game.Profiles
                     reader.TryRead(out mPlayerName);
                     reader.TryRead(out mPlayTime);
                     reader.TryRead(out mFragmentCount);
+                    reader.TryRead(out mPlayerLevel);
                 }
             }
         }
@@ -192,6 +193,7 @@ namespace Quavetro.Game.Profiles
             writer.Write(mPlayerName);
             writer.Write(mPlayTime);
             writer.Write(mFragmentCount);
+            writer.Write(mPlayerLevel);
         }
 
         public bool Load()
