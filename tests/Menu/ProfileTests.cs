@@ -13,7 +13,7 @@ namespace Tests.Menu
 	using Kernel = Quavetro.Game.Kernel;
 
 	// J19, J20: the main menu's profile slots: games made in two, one deleted by holding DeleteProfile on its slot;
-	// the game's exit copies the profiles to the Steam cloud, the next start reads them back.
+	// the game's exit copies the profiles to the Steam cloud, the next start reads them back (the hero's level with them).
 	[Collection("EngineHost")]
 	public class ProfileTests : IDisposable
 	{
@@ -31,6 +31,7 @@ namespace Tests.Menu
 		public void OneOfTwoGamesIsDeletedByItsSlot()
 		{
 			Game.StartNewGame(ActorClass.Valkyrie);
+			Game.Player.Experience.AddSkillExperience(SkillType.Warrior, Game.Player.Experience.GetSkillNextLevelExperience(SkillType.Warrior));
 			Game.ExitToMainMenu();
 			Game.Feed("click Play", "click Slot1/NewGame", "wait 30", "click WorldSettings/mOkButton", "wait 30", "click mCharacter0", "click CharacterChoice/mOkButton");
 			Game.Until(() => Kernel.GameSession.Run && Game.Player != null, "second game started", 3000);
@@ -60,6 +61,7 @@ namespace Tests.Menu
 			Assert.True(Directory.Exists(aFirst.DirectoryPath));
 			Assert.True(Game.MainMenu.transform.Find("mTabsContainer/Profiles/Slot0/Continue").gameObject.activeSelf);
 			Assert.True(Game.MainMenu.transform.Find("mTabsContainer/Profiles/Slot1/NewGame").gameObject.activeSelf);
+			Assert.Equal(1, Kernel.Profiles.GetProfile(ProfileGroup.GroupType.Begin, 0).PlayerLevel);
 			Assert.DoesNotContain("[Exception]", Game.Log);
 		}
 	}
