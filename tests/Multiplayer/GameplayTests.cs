@@ -127,7 +127,7 @@ namespace Tests.Multiplayer
 			Assert.InRange(aBob.ReceivedRpcs("RpcUpdatePlayerData").FindAll(r => r.ReadPackedUInt32() == 0).Count, 9, 11);
 		}
 
-		// J133
+		// J133; an outgoing creature runs from the nearest player of its location, the remote one too
 		[Fact]
 		public void RemotePlayerShowsItsHealthAndIsAnEnemyToAttack()
 		{
@@ -145,6 +145,20 @@ namespace Tests.Multiplayer
 			Vector3 aScreen = Engine.DContainer.Resolve<Quavetro.Game.Entities.SceneCamera>().Camera.WorldToScreenPoint(aBehaviour.GetComponentInChildren<InteractiveElement>().transform.position);
 			Game.Feed("mouse " + aScreen.x + " " + aScreen.y, "wait 2");
 			Assert.True(Kernel.FormManager.Get<GameForm>().HealthBar.gameObject.activeSelf);
+
+			// a player the fauna sees too: Bob stops 5 left of the wolf of x -20 (the hero at 0 farther right); its troop's life
+			// passes while he sees it, so it goes out running from the nearer player, Bob: to the right
+			Quavetro.Game.Fauna.Creature aWolf = Kernel.GameSession.Fauna.GetGroup(Game.Player.Location).GetByIndex(0).GetCreature(0);
+			Vector2 aStop = new Vector2(aWolf.Position.x - 5.0f, 0);
+			aBob.Command("CmdPlayerMoveStop", w => { w.WritePackedUInt32(aId); w.Write(aStop); });
+			for (int i = 0; i < 200 && !aWolf.Parent.OutDated; i++)
+			{
+				Tests.World.World.Hours(1);
+			}
+			Game.Until(() => aWolf.Behaviour.Outgoing, "the wolf going out");
+			float aX = aWolf.Position.x;
+			Game.Frames(120);
+			Assert.True(aWolf.Position.x > aX, "the outgoing wolf ran from " + aX + " to " + aWolf.Position.x + ", Bob at " + aStop.x);
 		}
 
 		// J59: in a game of two players a land its landlord is its last player (Bob), so the host's view of her greenhouse keeps the tag
